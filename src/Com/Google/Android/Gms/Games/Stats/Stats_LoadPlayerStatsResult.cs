@@ -1,0 +1,8 @@
+namespace Com.Google.Android.Gms.Games.Stats {
+    /// <summary>
+    /// Extends Result, so getStatus is available alongside getPlayerStats.
+    /// </summary>
+    public interface Stats_LoadPlayerStatsResult : Com.Google.Android.Gms.Common.Api.Result {
+        PlayerStats getPlayerStats();
+    }
+}

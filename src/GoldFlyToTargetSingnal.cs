@@ -1,0 +1,9 @@
+using UnityEngine;
+using strange.extensions.signal.impl;
+
+/// <summary>
+/// Takes no arguments.
+/// </summary>
+public class GoldFlyToTargetSingnal: Signal 
+{
+}
