@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.Audio;
 using strange.extensions.signal.impl;
+using TabTale;
 
 /// <summary>
 /// Design stage model view.

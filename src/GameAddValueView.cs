@@ -4,6 +4,7 @@ using strange.extensions.mediation.impl;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using System.Collections.Generic;
+using TabTale;
 
 /// <summary>
 /// 进度条管理

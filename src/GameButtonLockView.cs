@@ -2,7 +2,7 @@ using UnityEngine;
 using strange.extensions.mediation.impl;
 using UnityEngine.EventSystems;
 using TabTale.Publishing;
-using DG.Tweening;
+using TabTale;
 /// <summary>
 /// 按钮锁住状态View
 /// </summary>

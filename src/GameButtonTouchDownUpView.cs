@@ -1,6 +1,7 @@
 using UnityEngine;
 using strange.extensions.mediation.impl;
 using UnityEngine.EventSystems;
+using TabTale;
 
 /// <summary>
 /// 按钮下按以及放松的响应方法

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using TabTale;
+using strange.extensions.signal.impl;
 using System.Collections;
 using UnityEngine.UI;
 using System.Collections.Generic;

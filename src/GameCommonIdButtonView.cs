@@ -10,7 +10,7 @@ using UnityEngine.EventSystems;
 /// </summary>
 public class GameCommonIdButtonView : GameUIButtonView
 {
-    public GameButtonID selfButtonId = GameButtonID.Unknown;
+    public GameButtonID selfButtonId = GameButtonID.None;
     public bool handleEvents = false;
     public UnityEvent targetEvent;
     public bool handleButtonClick = true;

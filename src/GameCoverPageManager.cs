@@ -229,7 +229,7 @@ public class GameCoverPageManager : GameSceneManagerBase
 			List<CrewRoleData> pCrewRoles = gameData.crewGroupsList [0];
 			for (int i = 0; i < pCrewRoles.Count; ++i) {
 				
-				DressPersonType pTyp = pCrewRoles [i].isGirl ? DressPersonType.tallenor : DressPersonType.jack;
+				DressPersonType pTyp = pCrewRoles [i].isGirl ? DressPersonType.tallenor : DressPersonType.boy;
 				characterControllers [i + 1] = dressController.CreateNewCharaterTrans ("TempRole_" + (i + 1), pTyp, 0);
 				characterControllers [i + 1].mCharacterRootTrans.SetParent (characterParent [i + 1].transform);
 				characterControllers [i + 1].mCharacterRootTrans.localScale = Vector3.one;

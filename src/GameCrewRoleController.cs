@@ -2,7 +2,6 @@ using UnityEngine;
 using strange.extensions.mediation.impl;
 using TabTale;
 
-using MiniJSON;
 
 /// <summary>
 /// Applies makeup materials and skin colour to the character's skinned mesh renderers, found by

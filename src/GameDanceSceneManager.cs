@@ -279,7 +279,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
         List<CrewRoleData> pCrewRoles = gameData.crewGroupsList[0];
         for (int i = 0; i < pCrewRoles.Count; i++)
         {
-            DressPersonType pTyp = pCrewRoles[i].isGirl ? DressPersonType.Character_Girl : DressPersonType.Character_Boy;
+            DressPersonType pTyp = pCrewRoles[i].isGirl ? DressPersonType.tallenor : DressPersonType.boy;
             characterControllers[i + 1] = dressController.CreateNewCharaterTrans("TempRole_" + (i + 1).ToString(), pTyp);
             characterControllers[i + 1].mCharacterRootTrans.SetParent(characterParent[i + 1].transform);
             characterControllers[i + 1].mCharacterRootTrans.localScale = Vector3.one;
@@ -808,7 +808,7 @@ public class GameDanceSceneManager : GameSceneManagerBase
     private bool SetAniamiotnType(int pIndex)
     {
         bool isChangeType = false;
-        if (gameData.mDanceAnimaType == DanceAnimationType.Null || gameData.mDanceAnimaType == DanceAnimationType.TypeA)
+        if (gameData.mDanceAnimaType == DanceAnimationType.None || gameData.mDanceAnimaType == DanceAnimationType.TypeA)
         {
             if (gameData.danceAnimData_TypeA.ContainsKey(pIndex))
             {

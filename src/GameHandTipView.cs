@@ -1,5 +1,6 @@
 using UnityEngine;
 using strange.extensions.mediation.impl;
+using TabTale;
 
 /// <summary>
 /// 手指提示生成器

@@ -3,14 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using TabTale;
 using strange.extensions.context.api;
-using GestureRecognizer;
-using TabTale.Plugins.Ads;
-using TMPro;
-using DG.Tweening;
-using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using CoreUIDotween;
 
 /// <summary>
 /// Map screen view: scrolls the town map, lights a star per location finished since the last visit,

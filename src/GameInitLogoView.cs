@@ -1,7 +1,7 @@
 using UnityEngine;
 using strange.extensions.mediation.impl;
 using UnityEngine.UI;
-using ZenmeNia;
+using TabTale;
 
 public class GameInitLogoView : GameView
 {

@@ -1,8 +1,5 @@
-using Common;
 using TabTale;
 using strange.extensions.command.impl;
-using TabTale.Plugins.TTPInterstitial.Interfaces;
-using Assets.Resources.Tile_GameMain;
 using UnityEngine;
 
 

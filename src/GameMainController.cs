@@ -11,9 +11,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
-using Assets.Scripts.ZenmeNia;
 
-using TabTale.Plugins.PS4;
 
 using System.Linq;
 using UnityEngine.EventSystems;

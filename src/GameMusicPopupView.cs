@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using RSG;
 using TabTale;
 using UnityEngine;
 using UnityEngine.EventSystems;

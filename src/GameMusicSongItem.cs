@@ -1,6 +1,5 @@
 using System.Collections;
 using System.IO;
-using RSG;
 using TabTale;
 using UnityEngine;
 using UnityEngine.EventSystems;

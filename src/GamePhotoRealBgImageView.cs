@@ -95,7 +95,7 @@ public class GamePhotoRealBgImageView : GameView
         transform.localPosition = tPos;
         if (!isSelfType)
         {
-            if (pType == PhotoBgType.Bg_Default)
+            if (pType == PhotoBgType.ImageBg)
             {
                 //Release Webcame
                 if (webCamTexture != null)

@@ -794,7 +794,7 @@ public class GamePluginManager : GameView
         LogFlurry(eventName, pParameterDic);
     }
 
-    public void SceneEntryRecord(string popName, bool pLock)
+    public void SceneEntryRecord(string popName, bool pLock = false)
     {
         Dictionary<String, System.Object> pParameterDic = new Dictionary<String, System.Object>();
         pParameterDic.Add("Game_Duration", recordStateModel.totalTime.ToString());

@@ -2,11 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.InteropServices.ComTypes;
-using Assets.Seltalio_Assets.Scripts.Course;
 using UnityEngine;
 using UnityEngine.UI;
 using TabTale;
-using CnControls;
 using strange.extensions.signal.impl;
 
 /// <summary>

@@ -30,7 +30,7 @@ public class GameSalonItemView : GameView, IPointerClickHandler, IPointerDownHan
 	[Inject]
 	public GameData gameData{ get; set; }
 	[Inject]
-	public Publishing.IRewardedAds rewardedAds{ get; set; }
+	public TabTale.Publishing.IRewardedAds rewardedAds{ get; set; }
 	[Inject]
 	public RequestRewardedAdsSignal requestRvSignal{ get; set;}
 	[Inject]

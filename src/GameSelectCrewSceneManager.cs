@@ -3,11 +3,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using strange.extensions.signal.impl;
-using HighlightingSystem;
 using UnityEngine.SceneManagement;
-using strange.extensions.promise.api;
-using ObjectExtend;
-using UnityEngine.Stores;
 using UnityEngine.UI;
 using TabTale;
 
@@ -569,7 +565,7 @@ public class GameSelectCrewSceneManager : GameView
         {
 
             DressPersonType type = DressPersonType.none;
-            type = pCrewRoles[i].isGirl ? DressPersonType.tallenor : DressPersonType.ggg;
+            type = pCrewRoles[i].isGirl ? DressPersonType.tallenor : DressPersonType.boy;
             crewCharacterControl[i] = dressController.CreateNewCharaterTrans(ground + "_TempRole_" + (i + 1), type);
             crewCharacterControl[i].transform.parent.SetParent(crewGround.transform);
             crewCharacterControl[i].transform.parent.localPosition = Vector3.zero;

@@ -4,7 +4,6 @@ using TabTale;
 using System.Collections;
 using System;
 using UnityEngine.UI;
-using Cloth3DPartyDance;
 
 public class GameShowSceneManager : GameSceneManagerBase
 {
@@ -465,7 +464,7 @@ public class GameShowSceneManager : GameSceneManagerBase
         List<CrewRoleData> tCrewRoles = gameData.crewGroupsList[0];
         for (int i = 0; i < tCrewRoles.Count; ++i)
         {
-            DressPersonType tTyp = tCrewRoles[i].isGirl ? DressPersonType.Girl : DressPersonType.Boy;
+            DressPersonType tTyp = tCrewRoles[i].isGirl ? DressPersonType.tallenor : DressPersonType.boy;
             characterControllers[i + 1] = dressController.CreateNewCharaterTrans("TempRole_" + (i + 1), tTyp, 0);
             characterControllers[i + 1].mCharacterRootTrans.SetParent(characterParent[i + 1].transform);
             characterControllers[i + 1].mCharacterRootTrans.localScale = Vector3.one;
@@ -2206,7 +2205,7 @@ public class GameShowSceneManager : GameSceneManagerBase
         curShowVideoIndex++;
         pluginManager.ShowVideoAccumulateFlurry(recordStateModel.ShowVideoTotalNum.ToString());
         pluginManager.SaveTextureToPersistentDataPath(pluginManager.TempScreenCaptureTexture, gameData.curRecordVideoData.preViewTexturePath);
-        string tRecordData = LitJson.JsonMapper.ToJson(gameData.curRecordVideoData, false);
+        string tRecordData = LitJson.JsonMapper.ToJson(gameData.curRecordVideoData);
         recordStateModel.AddShowRecordData(tRecordData);
         recordStateModel.PlayerRankVideo = tRecordData;
     }

@@ -1,10 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using Common;
 using TabTale;
-using TabTale.Commands;
-using TabTale.Services;
 using TabTale.Publishing;
 
 public class HomeButtonFlurry : GameView,IPointerClickHandler

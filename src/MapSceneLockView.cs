@@ -43,7 +43,7 @@ public class MapSceneLockView : GameView
 		mMatColor = new Dictionary<Material, Dictionary<string, Color>> ();
 
 		if (getSceneHasLocked) {
-			if (lockType == LockGameObjectType.missionItem) {
+			if (lockType == LockGameObjectType.ThreeDim) {
 				InitThreeDimRenderer ();
 			} else {
 				transform.gameObject.SetActive (false);
@@ -75,7 +75,7 @@ public class MapSceneLockView : GameView
 		// Waits a frame before checking the purchase state again.
 		yield return new WaitForEndOfFrame ();
 		if (!getSceneHasLocked) {
-			if (lockType == LockGameObjectType.missionItem) {
+			if (lockType == LockGameObjectType.ThreeDim) {
 				ResetThreeDimRenderer ();
 			} else if(lockType == LockGameObjectType.UI){
 				transform.gameObject.SetActive (true);

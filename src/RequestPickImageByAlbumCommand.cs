@@ -4,7 +4,6 @@ using UnityEngine;
 
 using strange.extensions.command.impl;
 using TabTale;
-using Common;
 
 
 /// <summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using TabTale;
 using UnityEngine.UI;
-using Common;
 using TabTale.Plugins;
 
 /// <summary>

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using Zenject;
 
 /// <summary>
 /// Results popup whose behaviour is chosen by targetDanceStep. Each step sets up its own widgets in

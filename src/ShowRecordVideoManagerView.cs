@@ -1,9 +1,7 @@
-using DG.Tweening;
 using System;
 using System.Collections.Generic;
 using System.Collections;
 using TabTale;
-using TabTale.Plugins.Ads;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.Events;
@@ -395,7 +393,7 @@ public class ShowRecordVideoManagerView : GameView, IBackButtonListener
         List<CrewRoleData> allCrewList = gameData.crewGroupsList[0];
 		for (int i = 0 ; i < allCrewList.Count ; i ++)
 		{
-			DressPersonType curPersonType = allCrewList[i].isGirl ? DressPersonType.FakeTallenor_Girl : DressPersonType.FakeTallenor_Boy;
+			DressPersonType curPersonType = allCrewList[i].isGirl ? DressPersonType.tallenor : DressPersonType.boy;
 			characterControllers[i + 1] = dressController.CreateNewCharaterTrans ("pNewCharacter_"+ (i + 1).ToString() , curPersonType , 0);
 
 			string[] cloths = allCrewList[i].allCloths.ToArray();

@@ -5,11 +5,8 @@ using System.Collections.Generic;
 using TabTale;
 using strange.extensions.mediation.impl;
 using UnityEngine.SceneManagement;
-using GameConsts;
-using TabTale.Plugins.Ads;
 using UnityEngine.UI;
 using UnityEngine.Audio;
-using GameEvents;
 
 /// <summary>
 /// Replays a recorded dance clip inside a popup. It builds a separate stage under
@@ -547,7 +544,7 @@ public class ShowRecordVideoPopupView : GameView, IBackButtonListener
 		List<CrewRoleData> pCrewRoleDataList = this.gameData.crewGroupsList[0];		
 		for (int i = 0; i < pCrewRoleDataList.Count; i++)
 		{
-			DressPersonType tempType = (pCrewRoleDataList[i].isGirl ? DressPersonType.girl : DressPersonType.boy);
+			DressPersonType tempType = (pCrewRoleDataList[i].isGirl ? DressPersonType.tallenor : DressPersonType.boy);
 			this.characterControllers[i + 1] = this.dressController.CreateNewCharaterTrans("pNewCharacter_" + (i + 1), tempType, 0);
 
 			string[] allTempCloths = pCrewRoleDataList[i].allCloths.ToArray();

@@ -21,7 +21,7 @@ public class TallenorUIButtonView : GameView, IPointerClickHandler, IPointerDown
 
 	public bool handleButtonSignal = true;
 	public string selfButtonName = "NoName";
-	public TallenorUIButtonId selfButtonId = TallenorUIButtonId.NoHandle;
+	public TallenorUIButtonId selfButtonId = TallenorUIButtonId.None;
 
 	public bool handleImage = false;
 	public Sprite toSprite;

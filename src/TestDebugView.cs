@@ -1,6 +1,5 @@
 using UnityEngine;
 using strange.extensions.mediation.impl;
-using ZenmeNia;
 using TabTale;
 using UnityEngine.EventSystems;
 

@@ -4,11 +4,8 @@ namespace GooglePlayGames
     using GooglePlayGames.BasicApi;
     using GooglePlayGames.BasicApi.Events;
     using GooglePlayGames.BasicApi.Multiplayer;
-    using GooglePlayGames.BasicApi.SavedGame;
     using GooglePlayGames.Native;
-    using GooglePlayGames.OurUtils;
     using GooglePlayGames.Native.PInvoke;
-    using Types = GooglePlayGames.Native.Types;
 
     using UnityEngine.SocialPlatforms;
 

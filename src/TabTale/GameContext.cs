@@ -1,5 +1,4 @@
 using strange.extensions.context.impl;
-using TabTale.MediationBinding;
 using TabTale.Plugins;
 using UnityEngine;
 namespace TabTale

@@ -636,6 +636,11 @@ namespace TabTale
 
         private float showInterval = 10;
         private float curshowTime = 10;
+        private void ProcessTapGesture(TapGesture pTapGesture)
+        {
+            havetapSomething = true;
+        }
+
         private void OnFingerDownEvent(FingerDownEvent pEvent)
         {
             gameData.hideFeedTipHandSignal.Dispatch(0);

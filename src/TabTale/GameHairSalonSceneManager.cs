@@ -1,4 +1,3 @@
-using Eggs;
 using System;
 using System.Collections;
 using System.Collections.Generic;

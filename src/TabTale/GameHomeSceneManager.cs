@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Linq;
 using TabTale;
-using TalleNorFoundatationPackage;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using FaceDesign;
@@ -355,7 +354,7 @@ namespace TabTale
 			var grideCount = 0;
 
 			if (pCategory.faceStep == DesignFaceStep.Eyecolor || pCategory.faceStep == DesignFaceStep.Eyebrow) {
-				AssetCategoryType targetCategory = pCategory.faceStep == DesignFaceStep.Eyecolor ? AssetCategoryType.Dressup_Eye : AssetCategoryType.Dressup_Eyebrow;
+				AssetCategoryType targetCategory = pCategory.faceStep == DesignFaceStep.Eyecolor ? AssetCategoryType.Makeup_Eyecolor : AssetCategoryType.Makeup_Eyebrow;
 				List<TallenorAssetsHolder> targetDataList = new List<TallenorAssetsHolder>();
 
 				// If the asset config is not ready, the list stays empty and the grid shows no eye

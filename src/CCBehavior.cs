@@ -1,0 +1,24 @@
+using System;
+using TabTale;
+
+/// <summary>
+/// Notes when the player leaves the app, which is how long-away rewarded-ad unlocks expire.
+/// </summary>
+public class CCBehavior : GameView
+{
+	[Inject]
+	public GameRecordStateModel recordStateModel { get; set; }
+
+	void OnApplicationPause(bool pPause)
+	{
+		if (pPause)
+		{
+			recordStateModel.CloseAppTime = DateTime.Now;
+		}
+	}
+
+	void OnApplicationQuit()
+	{
+		recordStateModel.CloseAppTime = DateTime.Now;
+	}
+}

@@ -1,0 +1,169 @@
+using UnityEngine;
+using TabTale;
+
+/// <summary>
+/// The dance music of a scene: the song the player picked through the music plugin when there
+/// is one, else the AudioSource of the stage's music model (named GameData.currMusicModelName).
+/// Nothing plays while the Music layer is muted.
+/// </summary>
+public class GameMusicControl : GameView
+{
+	[Inject]
+	public SoundManager soundManager { get; set; }
+
+	[Inject]
+	public MusicManager musicManager { get; set; }
+
+	[Inject]
+	public GameData gameData { get; set; }
+
+	[Inject]
+	public GameMainController mainController { get; set; }
+
+	bool pickedSongStopped;
+
+	/// <summary>
+	/// The plugin that plays the device's songs runs on iOS only.
+	/// </summary>
+	public bool MusicPluginIsAvailable
+	{
+		get { return Application.platform == RuntimePlatform.IPhonePlayer; }
+	}
+
+	bool PickedSongAvailable
+	{
+		get { return gameData.havePickedSong && gameData.pickedSongInfo != null; }
+	}
+
+	AudioSource StageMusic
+	{
+		get
+		{
+			GameObject model = string.IsNullOrEmpty(gameData.currMusicModelName) ? null : GameObject.Find(gameData.currMusicModelName);
+			return model == null ? null : model.GetComponentInChildren<AudioSource>();
+		}
+	}
+
+	/// <summary>
+	/// Plays the music the dance was recorded with: the picked song from its start, else the
+	/// stage's music.
+	/// </summary>
+	public void PlayRecordMusic()
+	{
+		if (PickedSongAvailable && !soundManager.IsLayerMuted(SoundLayer.Music))
+		{
+			musicManager.MusicSetLoop(true);
+			musicManager.MusicPlayBySongInfo(gameData.pickedSongInfo);
+			pickedSongStopped = false;
+			return;
+		}
+		PlayAnimBgMusic();
+	}
+
+	public void PlayAnimBgMusic()
+	{
+		if (soundManager.IsLayerMuted(SoundLayer.Music))
+		{
+			return;
+		}
+		if (PickedSongAvailable)
+		{
+			musicManager.MusicPlay();
+			pickedSongStopped = false;
+			return;
+		}
+		AudioSource music = StageMusic;
+		if (music != null)
+		{
+			music.volume = 1;
+			music.time = 0;
+			music.Play();
+		}
+	}
+
+	/// <summary>
+	/// Pauses the Main layer's sounds too; a stopped picked song is not restarted by unpausing.
+	/// </summary>
+	public void PauseAnimBgMusic(bool pPause)
+	{
+		if (pPause)
+		{
+			soundManager.PauseSoundLayer(SoundLayer.Main);
+		}
+		else
+		{
+			soundManager.UnPauseSoundLayer(SoundLayer.Main);
+		}
+		if (soundManager.IsLayerMuted(SoundLayer.Music))
+		{
+			return;
+		}
+		if (PickedSongAvailable)
+		{
+			if (pPause)
+			{
+				musicManager.MusicPause();
+			}
+			else if (!pickedSongStopped)
+			{
+				musicManager.MusicPlay();
+			}
+			return;
+		}
+		AudioSource music = StageMusic;
+		if (music == null)
+		{
+			return;
+		}
+		if (pPause)
+		{
+			music.Pause();
+		}
+		else
+		{
+			music.Play();
+		}
+	}
+
+	/// <summary>
+	/// Without pAtOnce the stage music fades out over one second; a picked song stops at once.
+	/// </summary>
+	public void StopAnimBgMusic(bool pAtOnce)
+	{
+		mainController.StopSound();
+		if (soundManager.IsLayerMuted(SoundLayer.Music))
+		{
+			return;
+		}
+		if (PickedSongAvailable)
+		{
+			musicManager.MusicStop();
+			pickedSongStopped = true;
+		}
+		else if (pAtOnce)
+		{
+			ChangeAudioVolume(0);
+		}
+		else
+		{
+			LeanTween.value(gameObject, 1f, 0, 1f).setOnUpdate(ChangeAudioVolume);
+		}
+	}
+
+	/// <summary>
+	/// Sets the stage music's volume; at 0 it stops.
+	/// </summary>
+	public void ChangeAudioVolume(float pVolume)
+	{
+		AudioSource music = StageMusic;
+		if (music == null)
+		{
+			return;
+		}
+		music.volume = pVolume;
+		if (pVolume == 0)
+		{
+			music.Stop();
+		}
+	}
+}

@@ -1,0 +1,32 @@
+using UnityEngine;
+using strange.extensions.command.impl;
+
+/// <summary>
+/// A pressed button shrinks a little.
+/// </summary>
+public class GameUITouchDownAnimationCommand : Command
+{
+	[Inject]
+	public Transform buttonTrans { get; set; }
+
+	public override void Execute()
+	{
+		LeanTween.cancel(buttonTrans.gameObject);
+		LeanTween.scale(buttonTrans.gameObject, Vector3.one * 0.9f, 0.1f);
+	}
+}
+
+/// <summary>
+/// A released button springs back to its size.
+/// </summary>
+public class GameUITouchUpAnimationCommand : Command
+{
+	[Inject]
+	public Transform buttonTrans { get; set; }
+
+	public override void Execute()
+	{
+		LeanTween.cancel(buttonTrans.gameObject);
+		LeanTween.scale(buttonTrans.gameObject, Vector3.one, 0.2f).setEase(LeanTweenType.easeOutBack);
+	}
+}

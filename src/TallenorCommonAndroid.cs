@@ -1,0 +1,26 @@
+using UnityEngine;
+
+/// <summary>
+/// Android helpers.
+/// </summary>
+public static class TallenorCommonAndroid
+{
+    /// <summary>
+    /// The device language as an Android locale code ("zh_CN", "ja", "ko", "ru"; "en" otherwise).
+    /// </summary>
+    public static string GetCurrentLanguage()
+    {
+        switch (Application.systemLanguage)
+        {
+            case SystemLanguage.Chinese:
+                return "zh_CN";
+            case SystemLanguage.Japanese:
+                return "ja";
+            case SystemLanguage.Korean:
+                return "ko";
+            case SystemLanguage.Russian:
+                return "ru";
+        }
+        return "en";
+    }
+}

@@ -1,0 +1,27 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using TabTale;
+
+/// <summary>
+/// A button that sends its name (the GameObject's name unless buttonName is set) through
+/// GameCommonNameButtonSignal when clicked while enabled.
+/// </summary>
+public class TallenorNameButtonView : GameView, IPointerClickHandler
+{
+    public string buttonName = string.Empty;
+
+    [Inject]
+    public GameCommonNameButtonSignal nameButtonSignal { get; set; }
+    [Inject]
+    public SoundManager soundManager { get; set; }
+
+    public void OnPointerClick(PointerEventData eventData)
+    {
+        if (!enabled)
+        {
+            return;
+        }
+        soundManager.PlaySound(CustomSoundMapping.Map.CommonButtonClick, SoundLayer.Main);
+        nameButtonSignal.Dispatch(string.IsNullOrEmpty(buttonName) ? name : buttonName);
+    }
+}
