@@ -228,6 +228,8 @@ namespace TabTale
             injectionBinder.Bind<GameRequestGiftSignal>().ToSingleton();
             injectionBinder.Bind<GiftGoldMoveFinishSignal>().ToSingleton();
             injectionBinder.Bind<CloseBubbleTipSignal>().ToSingleton();
+            injectionBinder.Bind<GoldMoveFinishSignal>().ToSingleton();
+            injectionBinder.Bind<ProgressBarScoreSignal>().ToSingleton();
             injectionBinder.Bind<MapStarFlyFinishSignal>().ToSingleton();
 
             injectionBinder.Bind<CloseRankAndVideoSignal>().ToSingleton();

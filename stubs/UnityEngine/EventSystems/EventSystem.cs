@@ -61,7 +61,6 @@ namespace UnityEngine.EventSystems
     public struct RaycastResult
     {
         public GameObject gameObject;
-        public float distance;
         public Vector3 worldPosition;
         public Vector2 screenPosition;
     }
