@@ -18,7 +18,12 @@ public static class Program
         SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine("[host] scene loaded: " + scene.name);
         Console.WriteLine("[host] data folder: " + folder);
         SceneManager.LoadScene("CoverPage");
-        EngineLoop.Run(seconds);
+        // The player on the title screen: Start once the squad dances, and Skip if the intro plays.
+        EngineLoop.Run(Math.Min(seconds, 3f));
+        if (seconds > 3f) Console.WriteLine("[host] tap CoverPageStart: " + Scenes.Tap("CoverPageStart"));
+        EngineLoop.Run(Math.Min(seconds - 3f, 2f));
+        if (seconds > 5f && SceneManager.GetActiveScene().name == "CoverPage") Console.WriteLine("[host] tap SkipIntro: " + Scenes.Tap("SkipIntro"));
+        EngineLoop.Run(seconds - 5f);
         Console.WriteLine("[host] ran " + seconds + " s, scene: " + SceneManager.GetActiveScene().name);
         return EngineLoop.Exceptions.Count == 0 ? 0 : 1;
     }

@@ -32,12 +32,21 @@ public static partial class Scenes
     {
         // The build's Resources folder holds the sound table asset, with its default lists.
         EngineLoop.RegisterAsset("CustomSoundMapping", ScriptableObject.CreateInstance<CustomSoundMapping>());
+        RegisterCharacterAssets();
+        RegisterSceneChange();
         foreach (var scene in Managers)
         {
             Type manager = scene.Value;
             EngineLoop.RegisterScene(scene.Key, () => Build(manager));
         }
+        CommonContent();
+        ShowPrefabs();
     }
+
+    // Prefabs that views of every scene load by path.
+    static partial void CommonContent();
+    // The rank table and the recorded shows' popups, which the map scenes open.
+    static partial void ShowPrefabs();
 
     // The first scene also holds the persistent root: the context view and the controllers.
     public static GameObject BuildRoot()
@@ -53,6 +62,7 @@ public static partial class Scenes
         Fill(root.AddComponent<GamePlayerDressController>(), 2);
         Fill(root.AddComponent<GameMakeupController>(), 2);
         root.SetActive(true);
+        StoryDialogContent(main.transform.Find("DialogCanvas"));
         return root;
     }
 

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;
 
-public class GamePlayParticleSoundView : MonoBehaviour
+public class GamePlayParticleSoundView : TabTale.GameView
 {
 	[Inject]
 	public TabTale.SoundManager soundManager{get;set;}

@@ -75,7 +75,7 @@ public class TallenorAssetsManager
         return tCategory;
     }
 
-    // pWord is the id, then "*" when locked until bought, or "^n" when locked below rank level n.
+    // pWord is the id, then "*" when locked until bought, and "^n" when that lock is a rank level.
     private static TallenorAssetsHolder NewHolder(AssetCategoryType pType, string pScene, int pIndex, string pWord)
     {
         TallenorAssetsHolder tHolder = new TallenorAssetsHolder();

@@ -1,7 +1,7 @@
 /// <summary>
 /// The asset table: lines of "category scene id id ...", where scene is the GameSceneID name of
 /// the scene that lists the assets, and an id's place in its category is its index.
-/// An id ending in "*" is locked until bought; "^n" locks it below rank level n.
+/// An id ending in "*" is locked until bought; "*^n" instead locks it while the rank level is above n.
 /// </summary>
 public static class TallenorAssetsTable
 {
@@ -27,12 +27,12 @@ HairSalon_Hair HairSalon hair_008_1 hair_008_2 hair_008_3 hair_008_4 hair_008_5 
 HairSalon_Hair HairSalon hair_009_1 hair_009_2 hair_009_3 hair_009_4 hair_009_5 hair_009_6 hair_009_7
 HairSalon_HeadDress HairSalon headdress_001_1 headdress_002_1 headdress_003_1 headdress_004_1 headdress_005_1 headdress_006_1
 Dressup_Top Dress top_001_1 top_002_1 top_003_1 top_004_1 top_005_1 top_006_1 top_007_1 top_008_1
-Dressup_Top Dress top_009_1 top_010_1* top_011_1* top_012_1^2 top_013_1
+Dressup_Top Dress top_009_1 top_010_1* top_011_1* top_012_1*^2 top_013_1
 Dressup_Skirts Dress skirts_001_1 skirts_002_1 skirts_003_1 skirts_004_1 skirts_005_1 skirts_006_1
 Dressup_Skirts Dress skirts_007_1 skirts_008_1 skirts_009_1 skirts_010_1* skirts_011_1*
-Dressup_Skirts Dress skirts_012_1^2 skirts_013_1
+Dressup_Skirts Dress skirts_012_1*^2 skirts_013_1
 Dressup_Suits Dress suits_001_1 suits_002_1 suits_003_1 suits_004_1 suits_005_1 suits_006_1
-Dressup_Suits Dress suits_007_1 suits_008_1 suits_009_1 suits_010_1* suits_011_1* suits_012_1^2
+Dressup_Suits Dress suits_007_1 suits_008_1 suits_009_1 suits_010_1* suits_011_1* suits_012_1*^2
 Dressup_Suits Dress suits_013_1
 Dressup_Leotards Dress leotards_001_1 leotards_002_1 leotards_003_1 leotards_004_1*
 Dressup_Tutus Dress tutus_001_1 tutus_002_1 tutus_003_1 tutus_004_1*

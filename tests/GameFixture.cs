@@ -25,7 +25,11 @@ public static class GameFixture
     public static void Reset(string dataFolder = null)
     {
         EngineLoop.Reset();
+        // A new run starts with no one listening on the game's static signals.
+        foreach (FieldInfo f in typeof(TallenorSignals).GetFields(BindingFlags.Public | BindingFlags.Static))
+            (f.GetValue(null) as strange.extensions.signal.impl.BaseSignal)?.RemoveAllListeners();
         typeof(GameData).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        typeof(GameMusicData).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         EngineLoop.SetDataFolder(dataFolder ?? NewDataFolder());
         Scenes.RegisterAll();
     }

@@ -160,7 +160,7 @@ namespace TabTale
             // Copies the worn hair material onto every material of the moving hair prop, so the
             // prop shows the character's current colour.
             Material mat = pData.targetSMRs[0].material;
-            foreach (Material material in hairMoveObj.GetComponentInChildren<SkinnedMeshRenderer>().materials)
+            foreach (Material material in hairMoveObj.GetComponentInChildren<SkinnedMeshRenderer>(true).materials)
             {
                 material.CopyPropertiesFromMaterial(mat);
             }

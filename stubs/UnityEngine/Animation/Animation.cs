@@ -1,6 +1,7 @@
 // Stand-in for Unity's Animator, Animation and their clip and state types (UnityEngine), written for
-// this project: no poses, only which state or clip plays and for how long. Time is read from
-// Time.time when asked; a state or clip lasts 1 s unless a clip of that name says otherwise
+// this project: no skinned poses, only which state or clip plays and for how long, the controller's
+// transitions, clip events and Transform position/scale curves. Time is read from Time.time when
+// asked; a state or clip lasts 1 s unless a clip of that name says otherwise
 // (RuntimeAnimatorController.animationClips, Animation.AddClip).
 using System.Collections.Generic;
 
@@ -13,18 +14,76 @@ namespace UnityEngine
         public float length = 1f;
         public float frameRate = 30f;
         public WrapMode wrapMode;
+        internal readonly List<AnimationEvent> evts = new List<AnimationEvent>();
+        internal readonly List<KeyValuePair<string, KeyValuePair<string, AnimationCurve>>> curves = new List<KeyValuePair<string, KeyValuePair<string, AnimationCurve>>>();
         public AnimationClip() { name = ""; }
+        public AnimationEvent[] events { get { return evts.ToArray(); } }
+        public void AddEvent(AnimationEvent evt) { evts.Add(evt); }
+        // Only a Transform's m_LocalPosition.x/y/z and m_LocalScale.x/y/z are animated.
+        public void SetCurve(string relativePath, System.Type type, string propertyName, AnimationCurve curve)
+        {
+            curves.Add(new KeyValuePair<string, KeyValuePair<string, AnimationCurve>>(relativePath, new KeyValuePair<string, AnimationCurve>(propertyName, curve)));
+        }
     }
 
+    public struct Keyframe
+    {
+        public float time, value;
+        public Keyframe(float time, float value) { this.time = time; this.value = value; }
+    }
+
+    // Straight lines between the keys (no tangents), held before the first and after the last.
+    public class AnimationCurve
+    {
+        public Keyframe[] keys;
+        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
+        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
+        {
+            return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
+        }
+        public float Evaluate(float time)
+        {
+            if (keys.Length == 0) return 0f;
+            if (time <= keys[0].time) return keys[0].value;
+            for (int i = 1; i < keys.Length; i++)
+                if (time <= keys[i].time) return Mathf.Lerp(keys[i - 1].value, keys[i].value, (time - keys[i - 1].time) / (keys[i].time - keys[i - 1].time));
+            return keys[keys.Length - 1].value;
+        }
+    }
+
+    // A call the clip makes to its object's scripts when its time passes `time`.
+    public class AnimationEvent
+    {
+        public float time;
+        public string functionName;
+    }
+
+    // The controller asset's state machine: the state entered first, the clip each state plays (by
+    // default the clip of the state's name) and the transitions between states.
     public class RuntimeAnimatorController : Object
     {
         public AnimationClip[] animationClips = new AnimationClip[0];
+        public string defaultState;
+        public Dictionary<string, string> stateClips = new Dictionary<string, string>();
+        public List<AnimatorTransition> transitions = new List<AnimatorTransition>();
 
         internal AnimationClip Clip(string state)
         {
-            foreach (AnimationClip c in animationClips) if (c != null && c.name == state) return c;
+            string name;
+            if (state == null || !stateClips.TryGetValue(state, out name)) name = state;
+            foreach (AnimationClip c in animationClips) if (c != null && c.name == name) return c;
             return null;
         }
+    }
+
+    // From a state (null: any other state) to another, when the bool `condition` has `value` (no
+    // condition: always), and if hasExitTime only once the state's clip has played to its end.
+    public class AnimatorTransition
+    {
+        public string from, to, condition;
+        public bool value = true, hasExitTime;
+        // Set: `condition` names an int parameter that must equal it.
+        public int? intValue;
     }
 
     public class StateMachineBehaviour : ScriptableObject
@@ -62,15 +121,31 @@ namespace UnityEngine
         [System.NonSerialized] string state;
         [System.NonSerialized] float stateTime, last;
         [System.NonSerialized] bool running;
+        [System.NonSerialized] RuntimeAnimatorController seen;
         float rate = 1f;
 
-        // Brings stateTime up to now; time counts only while active and enabled.
+        // Brings stateTime up to now (time counts only while active and enabled), then follows the
+        // controller's transitions; a new controller starts at its default state.
         void Sample()
         {
             float now = Time.time;
             if (running) stateTime += (now - last) * rate;
             last = now;
             running = isActiveAndEnabled;
+            RuntimeAnimatorController c = runtimeAnimatorController;
+            if (c != seen)
+            {
+                seen = c;
+                if (c != null && c.defaultState != null) { state = c.defaultState; stateTime = 0f; }
+            }
+            for (int n = 0; c != null && n < 16; n++)
+            {
+                AnimatorTransition t = c.transitions.Find(x => (x.from == null ? x.to != state : x.from == state)
+                    && (x.condition == null || (x.intValue.HasValue ? GetInteger(x.condition) == x.intValue : GetBool(x.condition) == x.value)) && (!x.hasExitTime || stateTime >= StateLength()));
+                if (t == null) return;
+                stateTime = t.hasExitTime ? stateTime - StateLength() : 0f;
+                state = t.to;
+            }
         }
         internal override void ActiveChanged() { Sample(); }
 
@@ -102,6 +177,7 @@ namespace UnityEngine
 
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
         {
+            Sample();
             AnimationClip c = runtimeAnimatorController != null ? runtimeAnimatorController.Clip(state) : null;
             return c == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo { clip = c, weight = 1f } };
         }
@@ -118,7 +194,7 @@ namespace UnityEngine
 
         public void SetTrigger(string name) { bools[name] = true; }
         public void ResetTrigger(string name) { bools[name] = false; }
-        public void SetBool(string name, bool value) { bools[name] = value; }
+        public void SetBool(string name, bool value) { Sample(); bools[name] = value; }
         public bool GetBool(string name) { bool v; return bools.TryGetValue(name, out v) && v; }
         public void SetFloat(string name, float value) { floats[name] = value; }
         public float GetFloat(string name) { float v; return floats.TryGetValue(name, out v) ? v : 0f; }
@@ -143,7 +219,11 @@ namespace UnityEngine
         internal void Advance(float dt)
         {
             if (!playing) return;
+            float from = t;
             t += dt * speed;
+            owner.Pose(clip, Mathf.Min(t, length));
+            foreach (AnimationEvent e in clip.evts.ToArray())
+                if (e.time > from && e.time <= t && playing) owner.Fire(e.functionName);
             WrapMode m = wrapMode != WrapMode.Default ? wrapMode : clip.wrapMode;
             if (m != WrapMode.Loop && m != WrapMode.PingPong && m != WrapMode.ClampForever && t >= length)
             {
@@ -160,14 +240,46 @@ namespace UnityEngine
         [System.NonSerialized] float last;
         [System.NonSerialized] bool running;
 
+        public bool playAutomatically = true;
+
         internal void Sample()
         {
             float now = Time.time;
-            if (running) foreach (AnimationState s in states) s.Advance(now - last);
+            float dt = now - last;
             last = now;
+            if (running) foreach (AnimationState s in states.ToArray()) s.Advance(dt);
             running = isActiveAndEnabled;
         }
-        internal override void ActiveChanged() { Sample(); }
+        // Like Unity, an enabled Animation with a default clip plays it when it comes to life.
+        internal override void ActiveChanged()
+        {
+            bool was = running;
+            Sample();
+            if (running && !was && playAutomatically && defaultClip != null) Play(defaultClip.name);
+        }
+
+        internal void Pose(AnimationClip c, float time)
+        {
+            foreach (var curve in c.curves)
+            {
+                Transform tr = curve.Key == "" ? transform : transform.Find(curve.Key);
+                string[] p = curve.Value.Key.Split('.');
+                if (tr == null || p.Length != 2) continue;
+                bool scale = p[0] == "m_LocalScale";
+                Vector3 v = scale ? tr.localScale : tr.localPosition;
+                float f = curve.Value.Value.Evaluate(time);
+                if (p[1] == "x") v.x = f; else if (p[1] == "y") v.y = f; else v.z = f;
+                if (scale) tr.localScale = v; else tr.localPosition = v;
+            }
+        }
+
+        // Clip events reach the scripts of this object; the runner samples clips that have events
+        // or curves.
+        internal void Fire(string method)
+        {
+            foreach (Component c in gameObject.GetComponents<Component>())
+                if (c is MonoBehaviour b && b.isActiveAndEnabled && b.Find(method) != null) b.Call(method);
+        }
         internal override void CopiedFrom(Component original, Dictionary<Object, Object> map)
         {
             foreach (AnimationState s in ((Animation)original).states) AddClip(s.clip, s.name);
@@ -210,6 +322,8 @@ namespace UnityEngine
             AnimationState target = State(animation);
             foreach (AnimationState s in states) if (s != target) { s.playing = false; s.t = 0f; }
             target.playing = true;
+            Pose(target.clip, target.t);
+            if (target.clip.evts.Count > 0 || target.clip.curves.Count > 0) AnimationEventRunner.Watch(this);
             return true;
         }
         public void Stop()
@@ -222,6 +336,33 @@ namespace UnityEngine
             Sample();
             AnimationState s = GetState(name);
             if (s != null) { s.playing = false; s.t = 0f; }
+        }
+    }
+
+    // The hidden object's behaviour: samples each frame the animations whose clips have events or curves.
+    public class AnimationEventRunner : MonoBehaviour
+    {
+        static readonly List<Animation> watched = new List<Animation>();
+        static AnimationEventRunner runner;
+
+        internal static void Watch(Animation a)
+        {
+            if (runner == null)
+            {
+                watched.Clear();
+                GameObject host = new GameObject("~AnimationEvents");
+                DontDestroyOnLoad(host);
+                runner = host.AddComponent<AnimationEventRunner>();
+            }
+            if (!watched.Contains(a)) watched.Add(a);
+        }
+
+        void Update()
+        {
+            foreach (Animation a in watched.ToArray())
+            {
+                if (a == null || !a.isPlaying) watched.Remove(a);
+            }
         }
     }
 }

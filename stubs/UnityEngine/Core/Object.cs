@@ -191,7 +191,8 @@ namespace UnityEngine
             List<KeyValuePair<Component, Component>> pairs = new List<KeyValuePair<Component, Component>>();
             GameObject root = Shell(src, map, pairs);
             Transform rt = root.transform, st = src.transform;
-            if (parent != null) rt.SetParent(parent, false);
+            // Attached quietly: the copy comes to life below, once its fields are set.
+            if (parent != null) rt.AttachTo(parent);
             if (pose.HasValue)
             {
                 rt.position = pose.Value.Key;
@@ -270,6 +271,8 @@ namespace UnityEngine
         // A copy as Unity's serializer makes it: references into the copied tree remapped, lists and data objects new.
         internal static object Remap(object v, Dictionary<Object, Object> map, int depth)
         {
+            // A call on an object of the copied tree (a UnityEvent's persistent call) goes to its copy.
+            if (v is Delegate d && d.Target is Object dt && map.TryGetValue(dt, out Object nt)) return Delegate.CreateDelegate(d.GetType(), nt, d.Method);
             if (v == null || v is string || v is Delegate) return v;
             if (v is Object o) return map.TryGetValue(o, out Object n) ? n : o;
             Type t = v.GetType();

@@ -14,7 +14,6 @@ namespace UnityEngine
         internal Vector3 lpos;
         Quaternion lrot = Quaternion.identity;
         Vector3 lscale = Vector3.one;
-        public bool hasChanged { get; set; }
 
         internal virtual Vector3 LocalPos { get { return lpos; } set { lpos = value; } }
 
@@ -123,16 +122,10 @@ namespace UnityEngine
         }
         public void SetAsFirstSibling() { SetSiblingIndex(0); }
         public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public void DetachChildren() { foreach (Transform c in children.ToArray()) c.SetParent(null, true); }
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t.parentT) if (t == p) return true;
-            return false;
-        }
 
-        public Vector3 localPosition { get { return LocalPos; } set { LocalPos = value; hasChanged = true; } }
-        public Quaternion localRotation { get { return lrot; } set { lrot = value.normalized; hasChanged = true; } }
-        public Vector3 localScale { get { return lscale; } set { lscale = value; hasChanged = true; } }
+        public Vector3 localPosition { get { return LocalPos; } set { LocalPos = value; } }
+        public Quaternion localRotation { get { return lrot; } set { lrot = value.normalized; } }
+        public Vector3 localScale { get { return lscale; } set { lscale = value; } }
         public Vector3 localEulerAngles { get { return lrot.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
         public Vector3 position
@@ -148,39 +141,20 @@ namespace UnityEngine
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public Vector3 lossyScale { get { return parentT == null ? lscale : Vector3.Scale(parentT.lossyScale, lscale); } }
 
-        public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
-        public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
         public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
-
-        public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
 
         public Vector3 TransformPoint(Vector3 p)
         {
             Vector3 q = LocalPos + lrot * Vector3.Scale(lscale, p);
             return parentT == null ? q : parentT.TransformPoint(q);
         }
-        public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             Vector3 q = parentT == null ? p : parentT.InverseTransformPoint(p);
             q = Quaternion.Inverse(lrot) * (q - LocalPos);
             return new Vector3(Div(q.x, lscale.x), Div(q.y, lscale.y), Div(q.z, lscale.z));
         }
-        public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 TransformDirection(float x, float y, float z) { return TransformDirection(new Vector3(x, y, z)); }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-        public Vector3 TransformVector(Vector3 v) { return TransformPoint(v) - TransformPoint(Vector3.zero); }
-        public Vector3 InverseTransformVector(Vector3 v) { return InverseTransformPoint(v) - InverseTransformPoint(Vector3.zero); }
-
-        public void Translate(Vector3 v) { Translate(v, Space.Self); }
-        public void Translate(Vector3 v, Space relativeTo)
-        {
-            position += relativeTo == Space.World ? v : TransformDirection(v);
-        }
-        public void Translate(Vector3 v, Transform relativeTo) { position += relativeTo != null ? relativeTo.TransformDirection(v) : v; }
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
-        public void Translate(float x, float y, float z, Space relativeTo) { Translate(new Vector3(x, y, z), relativeTo); }
 
         public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
         public void Rotate(Vector3 eulers, Space relativeTo)
@@ -189,21 +163,12 @@ namespace UnityEngine
             if (relativeTo == Space.Self) localRotation = lrot * q;
             else rotation = q * rotation;
         }
-        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
-        public void Rotate(float x, float y, float z, Space relativeTo) { Rotate(new Vector3(x, y, z), relativeTo); }
         public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
         public void Rotate(Vector3 axis, float angle, Space relativeTo)
         {
             Vector3 a = relativeTo == Space.Self ? TransformDirection(axis) : axis;
             rotation = Quaternion.AngleAxis(angle, a) * rotation;
         }
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
-        public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
         public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
         public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
         public void LookAt(Vector3 worldPosition, Vector3 worldUp)
@@ -216,7 +181,6 @@ namespace UnityEngine
     public sealed class RectTransform : Transform
     {
         public enum Axis { Horizontal, Vertical }
-        public enum Edge { Left, Right, Top, Bottom }
 
         Vector2 ap, size = new Vector2(100, 100), amin = new Vector2(0.5f, 0.5f), amax = new Vector2(0.5f, 0.5f), piv = new Vector2(0.5f, 0.5f);
 
@@ -246,7 +210,6 @@ namespace UnityEngine
         public Vector2 sizeDelta { get { return size; } set { size = value; } }
         public Vector2 anchorMin { get { return amin; } set { amin = value; } }
         public Vector2 anchorMax { get { return amax; } set { amax = value; } }
-        public Vector2 pivot { get { return piv; } set { piv = value; } }
 
         public Rect rect
         {
@@ -290,29 +253,5 @@ namespace UnityEngine
         public void SetWidth(float w) { SetSizeWithCurrentAnchors(Axis.Horizontal, w); }
         public void SetHeight(float h) { SetSizeWithCurrentAnchors(Axis.Vertical, h); }
         public void SetSize(Vector2 s) { SetWidth(s.x); SetHeight(s.y); }
-
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float s)
-        {
-            int i = edge == Edge.Top || edge == Edge.Bottom ? 1 : 0;
-            bool end = edge == Edge.Top || edge == Edge.Right;
-            amin[i] = end ? 1 : 0;
-            amax[i] = end ? 1 : 0;
-            size[i] = s;
-            ap[i] = end ? -inset - s * (1 - piv[i]) : inset + s * piv[i];
-        }
-
-        public void GetLocalCorners(Vector3[] corners)
-        {
-            Rect r = rect;
-            corners[0] = new Vector3(r.xMin, r.yMin);
-            corners[1] = new Vector3(r.xMin, r.yMax);
-            corners[2] = new Vector3(r.xMax, r.yMax);
-            corners[3] = new Vector3(r.xMax, r.yMin);
-        }
-        public void GetWorldCorners(Vector3[] corners)
-        {
-            GetLocalCorners(corners);
-            for (int i = 0; i < 4; i++) corners[i] = TransformPoint(corners[i]);
-        }
     }
 }

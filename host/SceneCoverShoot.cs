@@ -1,0 +1,77 @@
+// The cover shoot scene: the drifting camera, the pose state machine of the character's
+// controller, and the popups (covers to pick, photos to pick) with the objects their views move.
+using TabTale;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static partial class Scenes
+{
+    static partial void CoverShootContent(GameCoverShootSceneManager manager)
+    {
+        GameObject camera = GameObject.Find("Main Camera");
+        CoverShootCameraAni drift = camera.AddComponent<CoverShootCameraAni>();
+        drift.mCameraPos = new[] { new Vector3(0, 1.2f, 4f) };
+        drift.mCameraAngel = new[] { new Vector3(0, 180f, 0) };
+        camera.AddComponent<CoverShootCameraPhotoView>();
+        manager.mCharacterAnimatorController = PoseController();
+
+        GameObject covers = PsPrefab("UIPrefabs/CoverShoot_SelectCover_Prefab");
+        covers.AddComponent<RectTransform>();
+        GameCoverShootCoverPopupView coverPopup = covers.AddComponent<GameCoverShootCoverPopupView>();
+        CoverView[] coverViews = new CoverView[3];
+        for (int i = 0; i < 3; i++)
+        {
+            coverViews[i] = PsNode(covers.transform, "Cover" + i, typeof(Image), typeof(CoverView)).GetComponent<CoverView>();
+            coverViews[i].mCoverIndex = (CoverIndex)i;
+            coverViews[i].mPopupView = coverPopup;
+            PsNode(coverViews[i].transform, "Effect", typeof(ParticleSystem));
+        }
+        coverPopup.mCoverBG1 = coverViews[0].gameObject;
+        coverPopup.mCoverBG2 = coverViews[1].gameObject;
+        coverPopup.mCoverBG3 = coverViews[2].gameObject;
+        coverPopup.mCharacter = PsNode(covers.transform, "Character", typeof(Image));
+        coverPopup.mTalk = PsNode(covers.transform, "Talk", typeof(Image));
+
+        GameObject photos = PsPrefab("UIPrefabs/CoverShoot_SelectPhoto_Prefab");
+        photos.AddComponent<RectTransform>();
+        GameCoverShootPhotoPopupView photoPopup = photos.AddComponent<GameCoverShootPhotoPopupView>();
+        PhotoView[] photoViews = new PhotoView[3];
+        for (int i = 0; i < 3; i++)
+        {
+            photoViews[i] = PsNode(photos.transform, "Photo" + i, typeof(Image), typeof(PhotoView)).GetComponent<PhotoView>();
+            photoViews[i].mPhotoIndex = (PhotoIndex)i;
+            photoViews[i].mPopupView = photoPopup;
+            photoViews[i].mPhotoContent = PsNode(photoViews[i].transform, "Content", typeof(Image)).GetComponent<Image>();
+            PsNode(photoViews[i].transform, "Effect", typeof(ParticleSystem));
+        }
+        photoPopup.mPhotoView1 = photoViews[0];
+        photoPopup.mPhotoView2 = photoViews[1];
+        photoPopup.mPhotoView3 = photoViews[2];
+        photoPopup.mCharacter = PsNode(photos.transform, "Character", typeof(Image));
+        photoPopup.mPeopleTalk = PsNode(photos.transform, "Talk", typeof(Image));
+        PsNode(photoPopup.mPeopleTalk.transform, "Text", typeof(Text));
+        photoPopup.mClockText = PsNode(photos.transform, "Clock", typeof(Text)).GetComponent<Text>();
+        photoPopup.mBtnOk = PsNode(photos.transform, "Button_OK", typeof(Image));
+        photoPopup.mBtnSave = PsNode(photos.transform, "Button_Save", typeof(Image), typeof(GameCommonIdButtonView));
+        photoPopup.mBtnSave.GetComponent<GameCommonIdButtonView>().selfButtonId = GameButtonID.CoverShoot_SavePhoto;
+        photoPopup.mBtnDone = PsNode(photos.transform, "Button_Done", typeof(Image));
+        photoPopup.mBtnOk.SetActive(false);
+        photoPopup.mBtnSave.SetActive(false);
+        photoPopup.mBtnDone.SetActive(false);
+        PsNode(photos.transform, "ShowPhoto", typeof(Image), typeof(ShowPhotoView));
+    }
+
+    // The cover shoot's animator controller: from idle into the pose "TPoes<n>" while the TPose
+    // integer is n, and back to idle when it is 0.
+    static RuntimeAnimatorController PoseController()
+    {
+        RuntimeAnimatorController controller = new RuntimeAnimatorController { name = "CoverShootPoses" };
+        controller.defaultState = "Idle";
+        for (int n = 1; n <= 4; n++)
+        {
+            controller.transitions.Add(new AnimatorTransition { from = "Idle", to = "TPoes" + n, condition = "TPose", intValue = n });
+            controller.transitions.Add(new AnimatorTransition { from = "TPoes" + n, to = "Idle", condition = "TPose", intValue = 0 });
+        }
+        return controller;
+    }
+}

@@ -1,0 +1,174 @@
+// What the gym scene holds: the three stage games and the countdown on the manager's object, the
+// combo, score and perfect labels, the star bar with its flying stars, the grade and description
+// popups, the timed rings (one and double) and the character's gym state machine.
+using System;
+using TabTale;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+public static partial class Scenes
+{
+    static partial void GymContent(GYMSceneManager manager)
+    {
+        Transform t = manager.transform;
+        manager.gameObject.AddComponent<GYMBalanceGame>();
+        manager.gameObject.AddComponent<GYMRotateGame>();
+        GYMJumpGame jump = manager.gameObject.AddComponent<GYMJumpGame>();
+        GameObject countDown = GymNode(t, "CountDown", typeof(Image));
+        countDown.SetActive(false);
+        GYMCountDownView view = countDown.AddComponent<GYMCountDownView>();
+        view.countDownSprites = new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite() };
+        jump.countDown = countDown;
+        foreach (string label in new[] { "CombooPanel", "ScorePanel", "PerfectPanel" })
+            t.Find(label).gameObject.AddComponent<Text>();
+        manager.bubbleSprites = new[] { new Sprite(), new Sprite(), new Sprite() };
+        manager.targetAnimatorController = GymAnimator();
+
+        GoldScoreBarView bar = GoldBar(t);
+        GymGoldFlyView fly = GymNode(t, "GoldFly").AddComponent<GymGoldFlyView>();
+        fly.GoldParent = fly.transform;
+        fly.flyToTarget = bar.TargetGold;
+        // Once the finished star has flown, the bubble tip and the next button show.
+        GameBubbleView bubble = GymNode(t, "Bubble").AddComponent<GameBubbleView>();
+        bubble.next = manager.nextButton;
+        bubble.bubbleTip = GymNode(bubble.transform, "BubbleBg", typeof(Image));
+        CommonPrefab("UIPrefabs/GYMGold", GymNode(null, "GYMGold", typeof(Image)));
+        CommonPrefab("UIPrefabs/GYMSelectGradePrefab", GymGradePopup());
+        GameObject desc = GymNode(null, "GYMDescPanel", typeof(Image), typeof(AppModalView));
+        TallenorUIButtonView close = GymNode(desc.transform, "CloseButton", typeof(Image)).AddComponent<TallenorUIButtonView>();
+        close.selfButtonName = "GymDescCloseButton";
+        close.handleEvents = true;
+        close.targetEvent = new UnityEvent();
+        close.targetEvent.AddListener(desc.GetComponent<AppModalView>().Close);
+        CommonPrefab("UIPrefabs/GYMDescPanel", desc);
+        CommonPrefab("GYMCatwalk_Button_One", GymOneRing());
+        CommonPrefab("GYMCatwalk_Button_Double", GymDoubleRing());
+        GiftPrefabs();
+    }
+
+    static GameObject GymNode(Transform parent, string name, params Type[] components)
+    {
+        GameObject go = CommonNode(parent, name, components);
+        if (go.GetComponent<RectTransform>() == null) go.AddComponent<RectTransform>();
+        return go;
+    }
+
+    static AnimationClip GymClip(string name, float length)
+    {
+        AnimationClip c = new AnimationClip();
+        c.name = name;
+        c.length = length;
+        return c;
+    }
+
+    // Each stage starts, loops its "ing" state, drops back into it after a fall and ends on a win.
+    static RuntimeAnimatorController GymAnimator()
+    {
+        RuntimeAnimatorController c = new RuntimeAnimatorController();
+        c.defaultState = "gym_idle";
+        c.animationClips = new[]
+        {
+            GymClip("gym_idle", 2f), GymClip("gym_jump_start", 1f), GymClip("gym_jump_ing", 2f), GymClip("gym_jump_drop", 3.2f),
+            GymClip("gym_jump_win", 2.7f), GymClip("gym_balance_start", 1f), GymClip("gym_balance_ing", 2f),
+            GymClip("gym_balance_drop", 4.5f), GymClip("gym_balance_win", 2.3f), GymClip("gym_rotate_start", 2f),
+            GymClip("gym_rotate_drop", 3.3f), GymClip("gym_rotate_win", 2.7f),
+        };
+        c.transitions.Add(new AnimatorTransition { from = "gym_jump_start", to = "gym_jump_ing", hasExitTime = true });
+        c.transitions.Add(new AnimatorTransition { from = "gym_jump_drop", to = "gym_jump_ing", hasExitTime = true });
+        c.transitions.Add(new AnimatorTransition { from = "gym_balance_start", to = "gym_balance_ing", hasExitTime = true });
+        c.transitions.Add(new AnimatorTransition { from = "gym_balance_drop", to = "gym_balance_ing", hasExitTime = true });
+        c.transitions.Add(new AnimatorTransition { from = "gym_rotate_drop", to = "gym_rotate_start", hasExitTime = true });
+        return c;
+    }
+
+    static GameObject GymGradePopup()
+    {
+        // Picking a grade closes the popup.
+        GameObject root = GymNode(null, "GYMSelectGradePrefab", typeof(Image), typeof(AppModalView));
+        foreach (GYMGrade grade in new[] { GYMGrade.Easy, GYMGrade.Normal, GYMGrade.Hard })
+        {
+            GymGradeBtnView button = GymNode(root.transform, grade.ToString(), typeof(Image)).AddComponent<GymGradeBtnView>();
+            button.grade = grade;
+            button.targetEvent = new UnityEvent();
+            button.targetEvent.AddListener(root.GetComponent<AppModalView>().Close);
+        }
+        return root;
+    }
+
+    // A ring: its show clip shrinks the background ring, which a tap is scored by, and ends with the
+    // onButtonShowEnd event; the four score marks wait hidden.
+    static GameObject GymOneRing()
+    {
+        GameObject root = GymNode(null, "GYMCatwalk_Button_One");
+        root.AddComponent<Animation>().clip = GymRingClip("GYMDance_ButtonEffect", "Image - Button - BG");
+        GYMDanceSceneButton ring = root.AddComponent<GYMDanceSceneButton>();
+        ring.mButtonObj = GymNode(root.transform, "Button", typeof(Image), typeof(CanvasGroup));
+        GymNode(root.transform, "Image - Button - BG", typeof(Image));
+        ring.mScorePerfect = GymMark(root.transform, "Perfect");
+        ring.mScoreGood = GymMark(root.transform, "Good");
+        ring.mScoreCool = GymMark(root.transform, "Cool");
+        ring.mScoreMiss = GymMark(root.transform, "Miss");
+        ring.mTralling = GymNode(root.transform, "Tralling", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        ring.mBoom = GymNode(root.transform, "Boom", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        ring.mNotCanClickSpr = new Sprite();
+        return root;
+    }
+
+    static GameObject GymDoubleRing()
+    {
+        GameObject root = GymNode(null, "GYMCatwalk_Button_Double");
+        root.AddComponent<Animation>().clip = GymRingClip("GYMDance_DoubleButtonEffect", "DanceButton1/Image - Button - BG", "DanceButton2/Image - Button - BG");
+        GYMDanceSceneDoubleButton pair = root.AddComponent<GYMDanceSceneDoubleButton>();
+        GameObject[] rings = { GymNode(root.transform, "DanceButton1"), GymNode(root.transform, "DanceButton2") };
+        GameObject[] buttons = new GameObject[2];
+        pair.mScorePerfect = new GameObject[2];
+        pair.mScoreGood = new GameObject[2];
+        pair.mScoreCool = new GameObject[2];
+        pair.mScoreMiss = new GameObject[2];
+        pair.mTralling = new ParticleSystem[2];
+        pair.mBoom = new ParticleSystem[2];
+        for (int i = 0; i < 2; i++)
+        {
+            Transform r = rings[i].transform;
+            buttons[i] = GymNode(r, "Button", typeof(Image), typeof(CanvasGroup));
+            GymNode(r, "Image - Button - BG", typeof(Image));
+            pair.mScorePerfect[i] = GymMark(r, "Perfect");
+            pair.mScoreGood[i] = GymMark(r, "Good");
+            pair.mScoreCool[i] = GymMark(r, "Cool");
+            pair.mScoreMiss[i] = GymMark(r, "Miss");
+            pair.mTralling[i] = GymNode(r, "Tralling", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            pair.mBoom[i] = GymNode(r, "Boom", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        }
+        pair.mButton1Obj = buttons[0];
+        pair.mButton2Obj = buttons[1];
+        pair.mNotCanClickSpr = new Sprite();
+        GymSet(pair, "mDanceButton1", rings[0]);
+        GymSet(pair, "mDanceButton2", rings[1]);
+        GymSet(pair, "mFlash", GymNode(root.transform, "Flash", typeof(Image)));
+        return root;
+    }
+
+    // The background ring shrinks from 1.5 to nothing over the clip; a tap scores best midway.
+    static AnimationClip GymRingClip(string name, params string[] backgrounds)
+    {
+        AnimationClip clip = GymClip(name, 2f);
+        foreach (string path in backgrounds)
+            foreach (string axis in new[] { "x", "y" })
+                clip.SetCurve(path, typeof(Transform), "m_LocalScale." + axis, AnimationCurve.Linear(0f, 1.5f, 2f, 0f));
+        clip.AddEvent(new AnimationEvent { time = 2f, functionName = "onButtonShowEnd" });
+        return clip;
+    }
+
+    static GameObject GymMark(Transform parent, string name)
+    {
+        GameObject mark = GymNode(parent, name, typeof(Image), typeof(Animation));
+        mark.SetActive(false);
+        return mark;
+    }
+
+    static void GymSet(object owner, string field, object value)
+    {
+        owner.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(owner, value);
+    }
+}

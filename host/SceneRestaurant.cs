@@ -1,0 +1,195 @@
+// What the restaurant scene holds: five foods to drag onto the table's collider, the hint hand,
+// the coins and the scene's value bar, and the character's eating state machine. Below it, the
+// gift, gold and star pieces that several scenes share: the UI camera with the star icon, the
+// star bar, the coin and the finished-star popup.
+using System;
+using System.Collections.Generic;
+using TabTale;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static partial class Scenes
+{
+    static readonly GameRestaurantItemId[] RestaurantFoods = { GameRestaurantItemId.Hamburg, GameRestaurantItemId.Cake, GameRestaurantItemId.Salad, GameRestaurantItemId.Juice, GameRestaurantItemId.coffee };
+
+    static partial void RestaurantContent(GameRestaurantSceneManager manager)
+    {
+        Transform t = manager.transform;
+        GiftUICamera();
+        manager.targetAnimatorController = RestaurantAnimator();
+        manager.NextButton.AddComponent<GameLoadLevelButtonView>();
+        manager.BubbleObj.AddComponent<GameLoadLevelButtonView>();
+        GymNode(manager.BubbleObj.transform, "BubbleImage", typeof(Image));
+        manager.photoSprite = new Sprite();
+
+        // The table: whatever is dropped over it is eaten.
+        GameObject table = GymNode(t, "TableCollider");
+        table.transform.position = new Vector3(0, 1, 0);
+        table.AddComponent<BoxCollider>().size = new Vector3(3, 2, 1);
+        GameObject shield = GymNode(t, "Shield", typeof(Image));
+        GameRestaurantTipView tip = GymNode(t, "Tip").AddComponent<GameRestaurantTipView>();
+        tip.TipTrans = GymNode(t, "TipBlink").transform;
+        GymNode(tip.TipTrans, "Blink", typeof(Image));
+        tip.handTrans = GymNode(t, "Hand", typeof(Image)).transform;
+        tip.handTrans.gameObject.SetActive(false);
+        tip.targetPos = table.transform.localPosition;
+        tip.ItemTrans = new Transform[RestaurantFoods.Length];
+        for (int i = 0; i < RestaurantFoods.Length; i++)
+        {
+            GameObject food = GymNode(t, RestaurantFoods[i].ToString(), typeof(Image));
+            food.transform.localPosition = new Vector3(-4 + 2 * i, -3, 0);
+            GameRestaurantDragItemView item = food.AddComponent<GameRestaurantDragItemView>();
+            item.itemId = RestaurantFoods[i];
+            item.mLockedObj = GymNode(food.transform, "Locked", typeof(Image));
+            item.mGetFreeObj = GymNode(food.transform, "GetFree", typeof(Image));
+            item.shiledObj = shield;
+            tip.ItemTrans[i] = food.transform;
+        }
+
+        GameGenerateStarView coins = GymNode(t, "Coins").AddComponent<GameGenerateStarView>();
+        coins.starRange = new Vector2[RestaurantFoods.Length];
+        for (int i = 0; i < RestaurantFoods.Length; i++) coins.starRange[i] = new Vector2(-3 + i, -2 + i);
+        coins.y = 0;
+        GymSet(coins, "m_ParentTransform", coins.transform);
+        GameAddValueView bar = GymNode(t, "ValueBar").AddComponent<GameAddValueView>();
+        bar.sceneId = GameSceneID.Restaurant;
+        bar.BarImage = GymNode(bar.transform, "Fill", typeof(Image)).GetComponent<Image>();
+        bar.scoreText = GymNode(bar.transform, "Score", typeof(Text)).GetComponent<Text>();
+        bar.starAnima = GymNode(bar.transform, "AddStar", typeof(Animation)).GetComponent<Animation>();
+        GymNode(bar.starAnima.transform, "Particle", typeof(ParticleSystem));
+        bar.Effect = GymNode(bar.transform, "Fireworks");
+        bar.Effect.SetActive(false);
+        GiftPrefabs();
+        // Here a coin is counted by the scene's value bar: it carries the restaurant's coin view,
+        // worth 4 (five coins a food, five foods fill the bar), and its star coin view is off.
+        GameObject coin = GoldCoinPrefab();
+        GameObject gold = coin.transform.Find("Gold").gameObject;
+        gold.GetComponent<GameGoldMoveView>().enabled = false;
+        GameRestaurantGoldMoveView move = gold.AddComponent<GameRestaurantGoldMoveView>();
+        move.value = 4;
+        move.starPar = gold.GetComponent<GameGoldMoveView>().starPar;
+        CommonPrefab("Prefabs/Gold", coin);
+    }
+
+    // Waiting is the entry state; each food's bool starts its clip, which ends back in waiting, as
+    // do the glance and the win.
+    static RuntimeAnimatorController RestaurantAnimator()
+    {
+        RuntimeAnimatorController c = new RuntimeAnimatorController();
+        c.defaultState = "Idle";
+        string[] states = { "EatHamburger", "EatCake", "EatSalad", "DrinkJuice", "DrinkCoffee", "look", "Win" };
+        string[] bools = { "IsEatHamburger", "IsEatCake", "IsEatSalad", "IsDrinkJuice", "IsDrinkCoffee", "IsLook", "IsWin" };
+        string[] clips = { "restaurant_hamburger", "restaurant_cake", "restaurant_salad", "restaurant_heguozhi", "restaurant_coffee", "restaurant_look", "restaurant_chibaohezu" };
+        List<AnimationClip> all = new List<AnimationClip> { GymClip("restaurant_dengdaishiwu", 3f) };
+        c.stateClips["Idle"] = "restaurant_dengdaishiwu";
+        for (int i = 0; i < states.Length; i++)
+        {
+            all.Add(GymClip(clips[i], 2f));
+            c.stateClips[states[i]] = clips[i];
+            c.transitions.Add(new AnimatorTransition { from = "Idle", to = states[i], condition = bools[i] });
+            c.transitions.Add(new AnimatorTransition { from = states[i], to = "Idle", hasExitTime = true });
+        }
+        c.animationClips = all.ToArray();
+        return c;
+    }
+
+    // The UI camera of a scene, with the star icon that coins and stars fly to.
+    static Camera GiftUICamera()
+    {
+        GameObject go = GymNode(null, "Camera_UI");
+        go.SetActive(true);
+        Camera cam = go.AddComponent<Camera>();
+        cam.orthographic = true;
+        go.transform.position = new Vector3(0, 0, -10);
+        GameObject icon = GymNode(go.transform, "statesIcon", typeof(Image));
+        icon.transform.localPosition = new Vector3(3, 4, 10);
+        return cam;
+    }
+
+    // The star bar the coins fill, on the UI camera; returns the icon the stars fly to.
+    public static GoldScoreBarView GoldBar(Transform parent)
+    {
+        Camera ui = GiftUICamera();
+        GoldScoreBarView bar = GymNode(parent, "GoldScoreBar").AddComponent<GoldScoreBarView>();
+        bar.transform.position = ui.transform.position + new Vector3(0, 4, 10);
+        bar.Progress = GymNode(bar.transform, "Progress", typeof(Image));
+        bar.TextScore = GymNode(bar.transform, "Score", typeof(Text)).GetComponent<Text>();
+        bar.TargetGold = GymNode(bar.transform, "TargetGold", typeof(Image));
+        GymNode(bar.TargetGold.transform, "Shine", typeof(ParticleSystem));
+        bar.iconSprites = new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite() };
+        return bar;
+    }
+
+    // The coin prefab, the finished-star popup: what any scene that gives stars loads by path.
+    public static void GiftPrefabs()
+    {
+        CommonPrefab("Prefabs/Gold", GoldCoinPrefab());
+        CommonPrefab("UIPrefabs/FinishedStarPrefab", FinishedStarPrefab());
+    }
+
+    static GameObject GoldCoinPrefab()
+    {
+        GameObject root = GymNode(null, "Gold");
+        GameObject gold = GymNode(root.transform, "Gold", typeof(Image), typeof(Animation));
+        GameGoldMoveView view = gold.AddComponent<GameGoldMoveView>();
+        view.starPar = GymNode(gold.transform, "Star", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        GymSet(view, "iconSprites", new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite() });
+        return root;
+    }
+
+    // The star falls and flies to the crew's star bar, then the scene's skill icon flies to its
+    // profile meter (style, fitness, dance), which fills and levels up.
+    static GameObject FinishedStarPrefab()
+    {
+        GameObject root = GymNode(null, "FinishedStarPrefab", typeof(Camera));
+        GameFinishedStarView view = root.AddComponent<GameFinishedStarView>();
+        Transform t = root.transform;
+        view.flyStarUI = GymNode(t, "FlyStar");
+        GymNode(view.flyStarUI.transform, "Particle System - Star", typeof(ParticleSystem));
+        GymNode(view.flyStarUI.transform, "GiftLighting", typeof(Image));
+        GymNode(view.flyStarUI.transform, "Image_Star", typeof(Image));
+        view.progressBarUI = GymNode(t, "ProgressBar");
+        ProgressBarControl control = view.progressBarUI.AddComponent<ProgressBarControl>();
+        control.fillImage = GymNode(view.progressBarUI.transform, "Fill", typeof(Image)).GetComponent<Image>();
+        control.starMarks = new GameObject[0];
+        GymNode(view.progressBarUI.transform, "star", typeof(Image), typeof(ParticleSystem), typeof(Animation));
+        view.profileUI = GymNode(t, "Profile");
+        view.profileIcons = new GameObject[3];
+        view.profileFillUIs = new GameObject[3];
+        view.flyIconUIs = new GameObject[3];
+        view.levelTexts = new Text[3];
+        string[] skills = { "Style", "Fitness", "Dance" };
+        for (int i = 0; i < 3; i++)
+        {
+            Transform p = view.profileUI.transform;
+            view.profileIcons[i] = GymNode(p, skills[i] + "Icon", typeof(Animation));
+            GymNode(view.profileIcons[i].transform, "Face", typeof(Image));
+            GameObject circle = GymNode(p, skills[i] + "Progress_Circle_BG", typeof(Image));
+            view.profileFillUIs[i] = GymNode(circle.transform, "Fill", typeof(Image));
+            view.levelTexts[i] = GymNode(p, skills[i] + "Level", typeof(Text)).GetComponent<Text>();
+            view.flyIconUIs[i] = GymNode(t, skills[i] + "FlyIcon", typeof(Image));
+            GymNode(view.flyIconUIs[i].transform, "GiftLighting", typeof(Image));
+        }
+        view.profileParticles = new[] { GymNode(t, "FlyParticle", typeof(ParticleSystem)).GetComponent<ParticleSystem>(), GymNode(t, "EndParticle", typeof(ParticleSystem)).GetComponent<ParticleSystem>() };
+        view.shiledImage = GymNode(t, "Shield", typeof(Image));
+        view.changeColor = Color.gray;
+        return root;
+    }
+
+    // A gift box: its lid, the star coin inside, the backdrop and the light around it.
+    public static GameObject GiftPrefab()
+    {
+        GameObject root = GymNode(null, "Gift", typeof(Image), typeof(Animation));
+        GymNode(root.transform, "Gift_Top", typeof(Image));
+        GymNode(root.transform, "Gift_Bg", typeof(Image));
+        GymNode(root.transform, "GiftLighting", typeof(Image));
+        GameObject star = GymNode(root.transform, "Gift_Star", typeof(Image), typeof(Animation));
+        GameGoldMoveView coin = star.AddComponent<GameGoldMoveView>();
+        coin.starPar = GymNode(star.transform, "Star", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        GymSet(coin, "iconSprites", new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite() });
+        GameGiftView gift = root.AddComponent<GameGiftView>();
+        gift.starPar = GymNode(root.transform, "StarParticle", typeof(ParticleSystem));
+        gift.starPar.SetActive(false);
+        return root;
+    }
+}

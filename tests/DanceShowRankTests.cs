@@ -1,0 +1,323 @@
+using System.Linq;
+using TabTale;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class DanceShowRankTests
+{
+    // Shows what the loop caught before a test asserts there was nothing.
+    static void PrintExceptions()
+    {
+        foreach (var e in EngineLoop.Exceptions) System.Console.WriteLine(e);
+    }
+
+    // The player has dressed up (as in the Dressup scene): top, skirt and shoes instead of the intro dress.
+    static void Dress()
+    {
+        GameCharacterController player = GamePlayerDressController.Instance.mCharacterController;
+        foreach (string id in new[] { "top_001_1", "skirts_001_1", "shoes_001_1" }) player.RequestNewClothByDesign(id, false);
+        EngineLoop.Run(0.5f);
+    }
+
+    static void Click(GameObject go)
+    {
+        foreach (var h in go.GetComponents<UnityEngine.EventSystems.IPointerClickHandler>()) h.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+    }
+
+    static void Press(GameObject go)
+    {
+        var e = new UnityEngine.EventSystems.PointerEventData(null);
+        foreach (var h in go.GetComponents<UnityEngine.EventSystems.IPointerDownHandler>()) h.OnPointerDown(e);
+        foreach (var h in go.GetComponents<UnityEngine.EventSystems.IPointerUpHandler>()) h.OnPointerUp(e);
+        Click(go);
+    }
+
+    static GameObject Move(int i)
+    {
+        return Object.FindObjectsOfType<DesignDanceSkillItemView>().Single(v => v.targetAnimIndex == i).gameObject;
+    }
+
+    // Job 17: on the first visit the guide plays move 0 into the routine, the player taps moves
+    // into the free slots, removes one and refills it, then saves: the routine is kept in the
+    // record, the scene's star is given and the map comes back.
+    [Fact]
+    public void DanceDesignBuildsRemovesAndSavesARoutine()
+    {
+        GameFixture.Boot();
+        Dress();
+        var record = GameFixture.Get<GameRecordStateModel>();
+        int stars = record.currentStar;
+        GameFixture.Get<GameLoadLevelSignal>().Dispatch(GameSceneID.Dance);
+        EngineLoop.Run(6f);
+        GameData data = GameData.Instance;
+        Assert.Equal(DanceStep.DesignDance, data.curDanceStep);
+        Press(Move(0));
+        EngineLoop.Run(7f);
+        Assert.Equal(0, data.designDanceDataArray[0]);
+        for (int i = 1; i < 6; i++)
+        {
+            Press(Move(i));
+            EngineLoop.Run(0.5f);
+        }
+        Assert.True(data.designDanceIsFull);
+        Assert.Equal(new[] { 0, 1, 2, 3, 4, 5, -1, -1 }, data.designDanceDataArray);
+        Click(GameObject.Find("Slot_2").transform.Find("Delete").gameObject);
+        Assert.False(data.designDanceIsFull);
+        Press(Move(4));
+        EngineLoop.Run(0.5f);
+        Press(GameObject.Find("DanceComplete"));
+        Assert.Equal(new[] { 0, 1, 4, 3, 4, 5, -1, -1 }, record.designDanceStepDataList);
+        EngineLoop.Run(15f);
+        PrintExceptions();
+        Assert.Equal(GameSceneID.MainScene, data.CurSceneID);
+        Assert.Equal(stars + 1, record.currentStar);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    static void ClickDialogButtons()
+    {
+        foreach (var b in Object.FindObjectsOfType<Button>().Where(b => b.name == "Button" && b.gameObject.activeInHierarchy)) b.onClick.Invoke();
+    }
+
+    // Job 18: the first show. The player sets the stage, the crew performs the saved routine
+    // while she taps the rings (combo, perfect, effects), the judges' vote runs on the replay,
+    // the final score gives the fans, and leaving saves the show and adds the fans.
+    static UnityEngine.EventSystems.PointerEventData At(Camera camera, Transform t)
+    {
+        return new UnityEngine.EventSystems.PointerEventData(null) { position = camera.WorldToScreenPoint(t.position) };
+    }
+
+    static string LastModal()
+    {
+        return ((AppModalHandle)((ModalityManager)GameFixture.Get<IModalityManager>()).OpenModals.Last()).path;
+    }
+
+    // The routine's rules after the guide: the full routine sends another move to a locked slot's
+    // store offer; store, ad and rank locked moves open their offers and add nothing; dragging a
+    // slot onto another swaps them; Back asks before leaving and leaves on OK.
+    [Fact]
+    public void DanceDesignLocksSwapsAndLeaves()
+    {
+        GameFixture.Boot();
+        var record = GameFixture.Get<GameRecordStateModel>();
+        record.curGuideIndex = GameData.Instance.GuideNum;
+        Dress();
+        GameFixture.Get<GameLoadLevelSignal>().Dispatch(GameSceneID.Dance);
+        EngineLoop.Run(6f);
+        GameData data = GameData.Instance;
+        for (int i = 0; i < 6; i++)
+        {
+            Press(Move(i));
+            EngineLoop.Run(0.5f);
+        }
+        Press(Move(2));
+        EngineLoop.Run(1f);
+        Assert.Equal(new[] { 0, 1, 2, 3, 4, 5, -1, -1 }, data.designDanceDataArray);
+        Assert.Equal("MiniStorePrefab", LastModal());
+        Assert.Equal(GameProductId.DanceTime, data.LimitShowSceneProductId);
+        Press(Move(12));
+        Assert.Equal(GameProductId.DanceMoves, data.LimitShowSceneProductId);
+        Press(Move(10));
+        Assert.Equal("UIPrefabs/RankStorePrefab", LastModal());
+        Assert.Equal(3, data.rankStoreLimitIndex);
+        Assert.Equal(new[] { 0, 1, 2, 3, 4, 5, -1, -1 }, data.designDanceDataArray);
+
+        var slot0 = Object.FindObjectsOfType<DesignDanceListItemView>().Single(v => v.name == "Slot_0");
+        Transform slot5 = GameObject.Find("Slot_5").transform;
+        Camera ui = slot0.GetComponentInParent<Camera>();
+        var from = At(ui, slot0.transform);
+        var to = At(ui, slot5);
+        slot0.OnBeginDrag(from);
+        slot0.OnDrag(to);
+        slot0.OnEndDrag(to);
+        Assert.Equal(new[] { 5, 1, 2, 3, 4, 0, -1, -1 }, data.designDanceDataArray);
+
+        // The player closes the offers, then presses Back.
+        foreach (var popup in Object.FindObjectsOfType<AppModalView>()) popup.Close();
+        EngineLoop.Run(0.1f);
+        GameFixture.Get<BackButtonService>().PressBack();
+        Assert.Equal(0f, Time.timeScale);
+        EngineLoop.Run(0.5f);
+        Click(GameObject.Find("ShowConfirmOk"));
+        EngineLoop.Run(3f);
+        PrintExceptions();
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(GameSceneID.MainScene, data.CurSceneID);
+        Assert.Empty(record.designDanceStepDataList);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void ShowPerformsTheRoutineVotesScoresAndRewards()
+    {
+        GameFixture.Boot();
+        Dress();
+        var record = GameFixture.Get<GameRecordStateModel>();
+        record.designDanceStepDataList = new System.Collections.Generic.List<int> { 0, 1, 8, 3, 4, 5, -1, -1 };
+        GameData data = GameData.Instance;
+        GameFixture.Get<GameLoadLevelSignal>().Dispatch(GameSceneID.Show);
+        EngineLoop.Run(8f);
+        Assert.Equal(DanceStep.DesignStage, data.curDanceStep);
+        Click(GameObject.Find("Category_Backgrounds"));
+        EngineLoop.Run(1f);
+        Click(GameObject.Find("dance_background_02"));
+        EngineLoop.Run(1f);
+        Assert.Contains("dance_background_02", data.listDesignStageData);
+        Click(GameObject.Find("SwitchToDesignDance"));
+        EngineLoop.Run(1f);
+        Click(GameObject.Find("OnTipClose"));
+        EngineLoop.Run(0.5f);
+        Assert.Equal(DanceStep.PlayDance, data.curDanceStep);
+        int taps = 0;
+        for (int i = 0; i < 120 && data.curDanceStep == DanceStep.PlayDance; i++)
+        {
+            EngineLoop.Run(0.5f);
+            foreach (var ring in Object.FindObjectsOfType<EventTriggerListener>())
+            {
+                if (taps++ % 3 != 2) ring.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null));
+            }
+        }
+        Assert.Equal(new[] { 0, 1, 8, 3, 4, 5 }, data.curRecordVideoData.animOrderIndex);
+        Assert.True(data.PerfectNum > 0 && data.EffectsScore > 0);
+
+        // The judges' vote: the mean judge talks, the replay plays, the player gives three stars.
+        for (int i = 0; i < 40 && !data.videoPopupIsShow; i++)
+        {
+            EngineLoop.Run(0.5f);
+            ClickDialogButtons();
+        }
+        EngineLoop.Run(1f);
+        Click(GameObject.Find("VotingStar2"));
+        Assert.Equal(Vector3.one, GameObject.Find("VotingStar2").transform.GetChild(0).localScale);
+        EngineLoop.Run(28f);
+        Assert.Equal(DanceStep.ShowFinalScore, data.curDanceStep);
+        Assert.Equal(80 + 20 + 75, data.styleScore + data.fitnessScore + data.danceScore);
+        Click(GameObject.Find("ShowFinalScoreNext"));
+        EngineLoop.Run(1f);
+        Click(GameObject.Find("ShowStoreClose"));
+        EngineLoop.Run(0.5f);
+        // The player closes the store offer and the rate-us prompt.
+        foreach (var popup in Object.FindObjectsOfType<AppModalView>()) popup.Close();
+        EngineLoop.Run(3f);
+        PrintExceptions();
+        Assert.Equal(GameSceneID.MainScene, data.CurSceneID);
+        Assert.Equal(337, record.fansValue);
+        Assert.Equal(1, record.ShowCompleteTimes);
+        Assert.Single(record.ShowRecordList);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // A returning player's sixth show: it starts at once; pausing stops it until resumed; rings
+    // left untapped are misses, so no combo and the lowest dance score, and the fans follow the
+    // scores. Replaying opens the effect packs: a league pack stays locked, a free one plays next.
+    [Fact]
+    public void ShowPausesScoresMissesAndReplaysWithAnEffectPack()
+    {
+        GameFixture.Boot();
+        var record = GameFixture.Get<GameRecordStateModel>();
+        record.curGuideIndex = GameData.Instance.GuideNum;
+        record.showTimes = 5;
+        record.ShowCompleteTimes = 5;
+        record.designDanceStepDataList = new System.Collections.Generic.List<int> { 0, 1, 2, 3, 4, 5, -1, -1 };
+        Dress();
+        GameData data = GameData.Instance;
+        GameFixture.Get<GameLoadLevelSignal>().Dispatch(GameSceneID.Show);
+        EngineLoop.Run(6f);
+        Assert.Equal(DanceStep.PlayDance, data.curDanceStep);
+        Click(GameObject.Find("DancePause"));
+        Assert.Equal(0f, Time.timeScale);
+        Assert.Equal("UIPrefabs/ShowPauseUIPrefab", LastModal());
+        EngineLoop.Run(0.5f);
+        Click(GameObject.Find("ShowPauseClose"));
+        Assert.Equal(1f, Time.timeScale);
+        for (int i = 0; i < 120 && data.curDanceStep == DanceStep.PlayDance; i++) EngineLoop.Run(0.5f);
+        Assert.Equal(0, data.CombooNum);
+        Assert.Equal(30, data.danceScore);
+        Assert.Equal(Mathf.RoundToInt(1800f * (data.styleScore + data.fitnessScore + 30) / 300 + 20 * 6), data.fansNum);
+
+        for (int i = 0; i < 40 && !data.videoPopupIsShow; i++)
+        {
+            EngineLoop.Run(0.5f);
+            ClickDialogButtons();
+        }
+        EngineLoop.Run(1f);
+        Click(GameObject.Find("VotingStarFinished"));
+        EngineLoop.Run(8f);
+        Assert.Equal(DanceStep.ShowFinalScore, data.curDanceStep);
+        Click(GameObject.Find("ShowFinalScoreReplay"));
+        EngineLoop.Run(1.5f);
+        Assert.Equal(DanceStep.DesignDance, data.curDanceStep);
+        Click(GameObject.Find("EffectPack_2"));
+        Assert.Equal("UIPrefabs/RankStorePrefab", LastModal());
+        Click(GameObject.Find("EffectPack_1"));
+        EngineLoop.Run(4f);
+        Click(GameObject.Find("OnTipClose"));
+        EngineLoop.Run(0.5f);
+        PrintExceptions();
+        Assert.Equal(1, data.selectEffectPackIndex);
+        Assert.Equal(DanceStep.PlayDance, data.curDanceStep);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // Job 19: a saved show replays from the recorded shows: the crew is dressed as recorded, the
+    // routine plays, the show is no longer new, and the replay ends back on the map.
+    [Fact]
+    public void RecordedShowReplaysTheSavedRoutine()
+    {
+        GameFixture.Boot();
+        var record = GameFixture.Get<GameRecordStateModel>();
+        RecordVideoData show = GameMainController.Instance.CreateRandomVideoData();
+        show.showName = "1_0";
+        show.isMy = true;
+        record.AddShowRecordData(LitJson.JsonMapper.ToJson(show));
+        GameFixture.Get<GameLoadMyStatusSignal>().Dispatch(MyStatusType.Video);
+        EngineLoop.Run(0.5f);
+        GameData data = GameData.Instance;
+        data.playRecordVideoSignal.Dispatch("1_0", false);
+        EngineLoop.Run(3f);
+        Assert.True(data.isPlayingRecord);
+        Assert.False(LitJson.JsonMapper.ToObject<RecordVideoData>(record.ShowRecordList[0]).isNew);
+        GameCharacterController dancer = Object.FindObjectsOfType<GameCharacterController>().Single(c => c.selfCharacterName == "pNewCharacter_main");
+        Assert.Contains(show.allCloths[0], dancer.GetDressupStatusDic.Values.Select(a => a.targetAssetId));
+        for (int i = 0; i < 120 && data.isPlayingRecord; i++) EngineLoop.Run(0.5f);
+        PrintExceptions();
+        Assert.False(data.isPlayingRecord);
+        Assert.Null(GameObject.Find("environmentParent_New"));
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // Job 20: after a show the player's fans place her in the table (rank up from the bottom),
+    // a league tab shows its twenty rivals, and a rival's video opens from its row.
+    [Fact]
+    public void RankTablePlacesThePlayerByFansAndOpensARivalsVideo()
+    {
+        GameFixture.Boot();
+        var record = GameFixture.Get<GameRecordStateModel>();
+        record.fansValue = 337;
+        var plugins = GameFixture.Get<GamePluginManager>();
+        plugins.SaveTextureToPersistentDataPath(new Texture2D(8, 8), plugins.characterAvatarImagePathForSmall);
+        GameFixture.Get<GameLoadMyStatusSignal>().Dispatch(MyStatusType.Rank);
+        EngineLoop.Run(5f);
+        PrintExceptions();
+        RankItemView[] rows = Object.FindObjectOfType<RankPrefabView>().rankLines.Select(l => l.GetComponent<RankItemView>()).ToArray();
+        Assert.Equal(95, record.rankValue);
+        Assert.Equal("337", rows.Single(r => r.isMy).mPlayerFans.text);
+        Assert.Equal(15, System.Array.FindIndex(rows, r => r.isMy));
+
+        // The top league lists the best rivals; tapping the first one's video opens it, no longer new.
+        RecordVideoData shown = null;
+        GameData.Instance.showVideoPopupSignal.AddListener(v => shown = v);
+        Click(GameObject.Find("table4"));
+        Assert.Equal("179200", rows[0].mPlayerFans.text);
+        Assert.DoesNotContain(rows, r => r.isMy);
+        rows[0].videoButton.GetComponent<Button>().onClick.Invoke();
+        Assert.Equal(rows[0].mPlayerName.text, shown.showName);
+        Assert.Equal(shown.showName, GameData.Instance.curVideoName);
+        Assert.False(GameMainController.Instance.GetRecordVideoDataByIndex(98).isNew);
+        EngineLoop.Run(3f);
+        Assert.True(GameData.Instance.videoPopupIsShow && GameData.Instance.isPlayingRecord);
+        PrintExceptions();
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+}

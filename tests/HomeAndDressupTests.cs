@@ -1,0 +1,146 @@
+using System.Linq;
+using FaceDesign;
+using TabTale;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class HomeAndDressupTests
+{
+    static void Click(Component target)
+    {
+        ExecuteEvents.Execute(target.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+        EngineLoop.Run(0.5f);
+    }
+
+    static T Item<T>(string name) where T : Component
+    {
+        return Object.FindObjectsOfType<T>().First(v => v.name == name || v.transform.parent.name == name);
+    }
+
+    static GameCharacterController Enter(string folder, GameSceneID scene)
+    {
+        GameFixture.Boot(folder, 3f);
+        GameFixture.Get<GameLoadLevelSignal>().Dispatch(scene);
+        EngineLoop.Run(7f);
+        return GamePlayerDressController.Instance.mCharacterController;
+    }
+
+    [Fact]
+    public void HomeFaceDesignShapesTheFaceAndIsKeptInTheRecord()
+    {
+        string folder = GameFixture.NewDataFolder();
+        GameCharacterController doll = Enter(folder, GameSceneID.Home);
+        Assert.Equal("Home", SceneManager.GetActiveScene().name);
+        SkinnedMeshRenderer head = doll.GetDressupStatusRef(AssetCategoryType.Basic_Head).targetSMRs[0];
+
+        Click(Item<HomeUIItemView>("face_3"));
+        Assert.Equal(new float[] { 0, 0, 100, 0, 0, 0 }, Enumerable.Range(6, 6).Select(head.GetBlendShapeWeight));
+        Assert.Contains("face_3", GameData.Instance.designFaceDataList);
+        Assert.DoesNotContain("face_1", GameData.Instance.designFaceDataList);
+
+        FaceDesignData faces = FaceDesignData.instance;
+        faces.curSelectedFaceCategorySignal.Dispatch(faces.designFaceCategoryList.First(c => c.faceStep == DesignFaceStep.Skin));
+        EngineLoop.Step();
+        Click(Item<HomeUIItemView>("skin_4"));
+        Assert.Equal(GameData.Instance.GetColorByIndex(3), head.materials[0].color);
+        Click(Item<ChangeSkin>("skinother_3"));
+        Assert.Equal(GameData.Instance.GetColorByIndex(2), GameObject.Find("Sphere").GetComponent<MeshRenderer>().material.color);
+        faces.curSelectedFaceCategorySignal.Dispatch(faces.designFaceCategoryList.First(c => c.faceStep == DesignFaceStep.Eyecolor));
+        EngineLoop.Step();
+        Click(Item<GameMakeupWearItemView>("eyecolor_003_1"));
+        Assert.Equal("eyecolor_003_1", doll.GetDressupStatusRef(AssetCategoryType.Makeup_Eyecolor).targetAssetId);
+
+        Assert.True(Scenes.Tap("NextButton"));
+        EngineLoop.Run(7f);
+        Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
+
+        // The next run's doll has the same face.
+        GameFixture.Boot(folder, 3f);
+        doll = GamePlayerDressController.Instance.mCharacterController;
+        Assert.Equal(2, GameData.Instance.DesignFaceDataDic[DesignFaceStep.Face]);
+        Assert.Equal(100, doll.GetDressupStatusRef(AssetCategoryType.Basic_Head).targetSMRs[0].GetBlendShapeWeight(8));
+        Assert.Equal("eyecolor_003_1", doll.GetDressupStatusRef(AssetCategoryType.Makeup_Eyecolor).targetAssetId);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void DressUpWearsAndRemovesItemsWithStarsOnFirstWearAndColours()
+    {
+        GameCharacterController doll = Enter(null, GameSceneID.Dress);
+        Assert.Equal(8, Object.FindObjectsOfType<GameDressupCategoryView>().Length);
+        int stars = 0;
+        System.Action<int, int> count = (n, score) => stars += n;
+        TallenorSignals.GenerateStarSingal.AddListener(count);
+
+        GameDressupItemView leotard = Item<GameDressupItemView>("leotards_003_1");
+        Click(leotard);
+        TallenorAssetData worn = doll.GetDressupStatusRef(AssetCategoryType.Dressup_Leotards);
+        Assert.Equal("leotards_003_1", worn.targetAssetId);
+        Assert.True(worn.targetSMRs[0].bones[0].IsChildOf(doll.transform));
+        Assert.True(leotard.mSelectObj.activeSelf);
+        Assert.Equal(3, stars);
+        Click(leotard);
+        Assert.Null(doll.GetDressupStatusRef(AssetCategoryType.Dressup_Leotards));
+        Click(leotard);
+        Assert.NotNull(doll.GetDressupStatusRef(AssetCategoryType.Dressup_Leotards));
+        Assert.Equal(3, stars);
+
+        Click(Item<GameDressupCategoryView>("Dressup_Top"));
+        Assert.Equal(13, Object.FindObjectsOfType<GameDressupItemView>().Length);
+        GameDressupItemView locked = Item<GameDressupItemView>("top_010_1");
+        Assert.True(locked.mLockekObj.activeSelf);
+        Click(locked);
+        Assert.Null(doll.GetDressupStatusRef(AssetCategoryType.Dressup_Top));
+        Click(Item<GameDressupItemView>("top_002_1"));
+        Assert.Equal(6, stars);
+        Click(Item<GameDressupChangeColorView>("Red"));
+        Assert.Equal(Color.red, doll.GetDressupStatusRef(AssetCategoryType.Dressup_Top).targetSMRs[0].materials[0].color);
+        TallenorSignals.GenerateStarSingal.RemoveListener(count);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void OutfitRulesSuitsDesignFallbackAndLocks()
+    {
+        GameCharacterController doll = Enter(null, GameSceneID.Dress);
+        ModalityManager modals = (ModalityManager)GameFixture.Get<IModalityManager>();
+        GameFixture.Get<GameRecordStateModel>().rankValue = 99;
+        Click(Item<GameDressupCategoryView>("Dressup_Top"));
+        // Below the rank it needs, an item opens the rank store.
+        Click(Item<GameDressupItemView>("top_012_1"));
+        Assert.Contains(modals.OpenModals, m => ((AppModalHandle)m).path == "UIPrefabs/RankStorePrefab");
+        Assert.Null(doll.GetDressupStatusRef(AssetCategoryType.Dressup_Top));
+        modals.CloseAllModals();
+
+        // A top and skirt of one number make that suit.
+        Click(Item<GameDressupItemView>("top_002_1"));
+        Click(Item<GameDressupCategoryView>("Dressup_Skirts"));
+        Click(Item<GameDressupItemView>("skirts_002_1"));
+        Assert.Equal("suits_002_1", doll.GetDressupStatusRef(AssetCategoryType.Dressup_Suits).targetAssetId);
+        // Taking off a skirt puts the design outfit's skirt back.
+        Click(Item<GameDressupItemView>("skirts_002_1"));
+        Assert.Equal("skirts_001_1", doll.GetDressupStatusRef(AssetCategoryType.Dressup_Skirts).targetAssetId);
+        Assert.Null(doll.GetDressupStatusRef(AssetCategoryType.Dressup_Suits));
+        // What is worn is the saved outfit.
+        Assert.Contains("skirts_001_1", GameData.Instance.GetCharacterDressRecord(GameData.Instance.curRole));
+        Assert.Contains("top_002_1", GameData.Instance.GetCharacterDressRecord(GameData.Instance.curRole));
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void LockedFaceItemsOpenTheStoreAndChangeNothing()
+    {
+        GameCharacterController doll = Enter(null, GameSceneID.Home);
+        SkinnedMeshRenderer head = doll.GetDressupStatusRef(AssetCategoryType.Basic_Head).targetSMRs[0];
+        HomeUIItemView locked = Item<HomeUIItemView>("face_5");
+        Assert.True(locked.isLocked);
+        Assert.True(locked.lockEffectObj.activeSelf);
+        Click(locked);
+        Assert.Contains(((ModalityManager)GameFixture.Get<IModalityManager>()).OpenModals, m => ((AppModalHandle)m).path == "MiniStorePrefab");
+        Assert.Equal(0, head.GetBlendShapeWeight(10));
+        Assert.Equal(0, GameData.Instance.DesignFaceDataDic[DesignFaceStep.Face]);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+}

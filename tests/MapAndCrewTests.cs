@@ -1,0 +1,382 @@
+using System.Collections.Generic;
+using TabTale;
+using TabTale.Billing;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class MapAndCrewTests
+{
+    static void Click(GameObject target)
+    {
+        ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+    }
+
+    static void Drag(ContinuousGesturePhase phase, float dx)
+    {
+        TallenorSignals.DragGestureSignal.Dispatch(new DragGesture { Phase = phase, DeltaMove = new Vector2(dx, 0) });
+    }
+
+    [Fact]
+    public void MainSceneTutorialStoryThenTapOnAPlaceEntersIt()
+    {
+        GameFixture.Boot();
+        GameFixture.Get<GameLoadLevelSignal>().Dispatch(GameSceneID.MainScene);
+        EngineLoop.Run(4.5f);
+        Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
+        TallenorStoryDialogManager story = TallenorStoryDialogManager.Instance;
+        Transform bubbles = story.transform.Find("Items");
+        // The first chat: the captain and the player, behind the mask, until the mask is tapped.
+        Assert.True(story.isUseMask);
+        Assert.Equal(2, bubbles.childCount);
+        Assert.Equal("Mia", bubbles.GetChild(1).Find("Name").GetComponent<UnityEngine.UI.Text>().text);
+        for (int i = 0; i < 6; i++)
+        {
+            Click(story.transform.Find("Mask").gameObject);
+            EngineLoop.Run(0.5f);
+        }
+        Assert.False(story.isUseMask);
+        Assert.Equal(0, bubbles.childCount);
+        // Then the activity menu slides in with the finger on it; the paid places keep their lock.
+        GameObject menu = GameObject.Find("ActivityMenu");
+        Assert.Equal(300f, menu.transform.localPosition.x, 1);
+        Assert.True(GameObject.Find("FingerTip").activeSelf);
+        Assert.True(menu.transform.Find("Spa/Lock").gameObject.activeSelf);
+
+        Click(menu.transform.Find("Dress").gameObject);
+        EngineLoop.Run(5f);
+        Assert.Equal(GameSceneID.Dress, GameData.Instance.CurSceneID);
+        Assert.Equal(GameSceneID.MainScene, GameData.Instance.lastSceneId);
+        Assert.Equal(0, GameFixture.Get<GameRecordStateModel>().curGuideIndex);
+        Assert.Equal("Dressup", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void TownMapLightsFinishedPlacesScrollsAndZoomsIntoATappedPlace()
+    {
+        GameFixture.Boot();
+        int stars = 0;
+        GameFixture.Get<MapStarFlyFinishSignal>().AddListener(() => stars++);
+        GameData.Instance.sceneIdList = new List<GameSceneID> { GameSceneID.Gym, GameSceneID.Dress };
+        GameData.Instance.lastStarCount = 1;
+        var map = GameFixture.Load<GameImageMapSceneManager>("Map", 6f);
+        // The finished places' stars flew to the bar and are gone; the others never showed.
+        Assert.Equal(2, stars);
+        Assert.True(map.mapStar[0] == null && map.mapStar[5] == null);
+        Assert.False(map.mapStar[1].activeSelf);
+        Assert.Empty(GameData.Instance.sceneIdList);
+        Assert.Equal("1 / 1", map.starText.text);
+        // The entry sweep ends at the right edge; a drag scrolls, held inside the map.
+        Assert.Equal(456f, map.mFingerGestureTrans.position.x, 1);
+        Drag(ContinuousGesturePhase.Started, 0);
+        Drag(ContinuousGesturePhase.Updated, -3000);
+        Assert.Equal(396f, map.mFingerGestureTrans.position.x, 1);
+        for (int i = 0; i < 20; i++) Drag(ContinuousGesturePhase.Updated, -3000);
+        Drag(ContinuousGesturePhase.Ended, 0);
+        Assert.Equal(-456f, map.mFingerGestureTrans.position.x, 1);
+
+        Click(map.buttonParent.Find("Photo").gameObject);
+        EngineLoop.Run(1.6f);
+        Assert.Equal(1.5f, map.createPos.localScale.x, 2);
+        Assert.Equal(-330.7f, map.createPos.GetComponent<RectTransform>().anchoredPosition.x, 1);
+        EngineLoop.Run(5f);
+        Assert.Equal(GameSceneID.Photo, GameData.Instance.CurSceneID);
+        Assert.Equal("Photo", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void TownMapIgnoresInputDuringItsEntryAndEntersHomeWithoutZoom()
+    {
+        GameFixture.Boot();
+        var map = GameFixture.Load<GameImageMapSceneManager>("Map", 0.3f);
+        Click(map.buttonParent.Find("Photo").gameObject);
+        Drag(ContinuousGesturePhase.Started, 0);
+        Drag(ContinuousGesturePhase.Updated, 3000);
+        EngineLoop.Run(2.5f);
+        Assert.Equal(GameSceneID.CoverPage, GameData.Instance.CurSceneID);
+        Assert.Equal(456f, map.mFingerGestureTrans.position.x, 1);
+        Assert.True(map.buttonParent.Find("Photo").GetComponent<GameLoadLevelMapButtonView>().allowTouch);
+
+        Click(map.buttonParent.Find("Home").gameObject);
+        Assert.Equal(GameSceneID.Home, GameData.Instance.CurSceneID);
+        Assert.Equal(1f, map.createPos.localScale.x);
+    }
+
+    [Fact]
+    public void SelectCrewBrowsesTheCrewsRecoloursAndPicksAnOpenOne()
+    {
+        GameFixture.Boot();
+        var record = GameFixture.Get<GameRecordStateModel>();
+        var names = GameFixture.Get<GameCommonNameButtonSignal>();
+        GameFixture.Load<GameSelectCrewSceneManager>("SelectCrew", 3f);
+        Assert.Equal(11, GameObject.Find("Pages").transform.childCount);
+        float last = Camera.main.transform.position.x;
+        Assert.True(last < 0);
+
+        // One crew left is a locked one: it cannot be picked.
+        names.Dispatch("LeftBtn");
+        EngineLoop.Run(1f);
+        Assert.Equal(last * 9 / 10, Camera.main.transform.position.x, 2);
+        names.Dispatch("Select");
+        EngineLoop.Run(0.2f);
+        Assert.NotEqual(GameSceneID.MainScene, GameData.Instance.CurSceneID);
+        Assert.False(GameObject.Find("Select").GetComponent<TallenorNameButtonView>().enabled);
+
+        // A drag to the right brings the open last crew back; its left member takes the third skin.
+        Drag(ContinuousGesturePhase.Started, 0);
+        for (int i = 0; i < 30; i++) Drag(ContinuousGesturePhase.Updated, -1000);
+        Drag(ContinuousGesturePhase.Ended, 0);
+        EngineLoop.Run(1f);
+        Assert.Equal(last, Camera.main.transform.position.x, 2);
+        names.Dispatch("color3_L");
+        Assert.True(GameObject.Find("SkinBar_L").transform.Find("color3_L/Mark").gameObject.activeSelf);
+        Assert.Equal(2, GameObject.Find("Crew10").GetComponentsInChildren<CharacterColorControl>()[0].ColorIndex);
+
+        names.Dispatch("Select");
+        EngineLoop.Run(0.2f);
+        Assert.Equal(10, record.curCrewGroupIndex);
+        Assert.Equal(new List<int> { 5, 0 }, record.curCrewSkinColorIndex);
+        Assert.Equal(GameSceneID.MainScene, GameData.Instance.CurSceneID);
+    }
+
+    static void TapCharacter()
+    {
+        Vector3 body = GameFixture.Get<GamePlayerDressController>().mCharacterTrans.position + Vector3.up * 0.6f;
+        TallenorSignals.TapGestureSignal.Dispatch(new TapGesture { Position = Camera.main.WorldToScreenPoint(body) });
+        EngineLoop.Run(0.5f);
+    }
+
+    [Fact]
+    public void MainSceneCharacterTapBackKeyAndLockBadgesFollowTheGuideAndPurchases()
+    {
+        BillingService.MarkPaid("Photo");
+        try
+        {
+            GameFixture.Boot();
+            var record = GameFixture.Get<GameRecordStateModel>();
+            var back = (BackButtonService)GameFixture.Get<IBackButtonService>();
+            record.curGuideIndex = (int)GuideProcessType.Exchange2;
+            var main = GameFixture.Load<GameMainSceneManager>("MainScene", 2f);
+            GameObject menu = main.transform.Find("MainUI/ActivityMenu").gameObject;
+            // Up to Exchange2 the character is not a button and the back key is swallowed.
+            TapCharacter();
+            Assert.False(menu.activeSelf);
+            Assert.True(back.PressBack());
+            EngineLoop.Run(2f);
+            Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
+
+            record.curGuideIndex = (int)GuideProcessType.CheckRegisterNotify;
+            TapCharacter();
+            Assert.True(menu.activeSelf);
+            // The bought place lost its lock badge; the others keep theirs.
+            Assert.False(menu.transform.Find("Photo/Lock").gameObject.activeSelf);
+            Assert.True(menu.transform.Find("Clinic/Lock").gameObject.activeSelf);
+            // Back closes the open menu rather than leaving.
+            Assert.True(back.PressBack());
+            EngineLoop.Run(0.5f);
+            Assert.False(menu.activeSelf);
+            Assert.Equal(GameSceneID.CoverPage, GameData.Instance.CurSceneID);
+        }
+        finally
+        {
+            BillingService.MarkPaid("Photo", false);
+        }
+    }
+
+    [Fact]
+    public void SecondTutorialStepGreysTheDressEntryAndBackGoesOnToDance()
+    {
+        GameFixture.Boot();
+        GameFixture.Get<GameRecordStateModel>().curGuideIndex = (int)GuideProcessType.Exchange1;
+        var main = GameFixture.Load<GameMainSceneManager>("MainScene", 3f);
+        Transform menu = main.transform.Find("MainUI/ActivityMenu");
+        Assert.True(menu.gameObject.activeSelf);
+        Assert.Equal(Color.gray, menu.Find("Dress").GetComponent<UnityEngine.UI.Image>().color);
+        Assert.Equal(-242f, main.transform.Find("MainUI/FingerTip").localPosition.x, 1);
+        // The captain speaks without a mask; the top bar stays hidden through the tutorial.
+        Assert.Equal(1, TallenorStoryDialogManager.Instance.transform.Find("Items").childCount);
+        Assert.False(TallenorStoryDialogManager.Instance.isUseMask);
+        Assert.False(main.transform.Find("MainUI/TopBar").gameObject.activeSelf);
+        Assert.True(((BackButtonService)GameFixture.Get<IBackButtonService>()).PressBack());
+        Assert.Equal(GameSceneID.Dance, GameData.Instance.CurSceneID);
+    }
+
+    [Fact]
+    public void SecondShowStoryWaitsForTheRankThenItsButtonSendsToTheGym()
+    {
+        GameFixture.Boot();
+        var record = GameFixture.Get<GameRecordStateModel>();
+        record.curGuideIndex = (int)GuideProcessType.GotoKJAnimation;
+        record.ShowCompleteTimes = (int)CharacterShowType.Basketball;
+        GameData.Instance.lastSceneId = GameSceneID.Show;
+        GameFixture.Load<GameMainSceneManager>("MainScene", 2f);
+        Transform bubbles = TallenorStoryDialogManager.Instance.transform.Find("Items");
+        Assert.True(record.HasKey("MainScene_Story2"));
+        Assert.Equal(0, bubbles.childCount);
+        GameFixture.Get<CloseRankAndVideoSignal>().Dispatch();
+        EngineLoop.Run(0.5f);
+        Assert.Equal(2, bubbles.childCount);
+        for (int i = 0; i < 12 && bubbles.childCount != 1; i++)
+        {
+            TallenorStoryDialogManager.Instance.OnMaskClose();
+            EngineLoop.Run(0.5f);
+        }
+        // The captain's last line waits for its button, which sends the player to the gym.
+        TallenorStoryDialogManager.Instance.OnMaskClose();
+        EngineLoop.Run(0.5f);
+        Assert.Equal(1, bubbles.childCount);
+        Click(bubbles.GetChild(0).Find("Button").gameObject);
+        EngineLoop.Run(0.5f);
+        Assert.Equal(GameSceneID.Gym, GameData.Instance.CurSceneID);
+        Assert.Equal(EnteySceneClickType.From_Phone_Click, GameData.Instance.ClickEnteySceneType);
+    }
+
+    [Fact]
+    public void GuideHandDialogAndBlinkFollowTheGuideStep()
+    {
+        GameFixture.Boot();
+        var record = GameFixture.Get<GameRecordStateModel>();
+        record.curGuideIndex = (int)GuideProcessType.CheckRegisterNotify;
+        GameFixture.Load<GameMainSceneManager>("MainScene", 1f);
+        GuideSystemControl guide = Object.FindObjectOfType<GuideSystemControl>();
+        Transform hand = guide.transform.Find("GuideHand");
+        bool touched = false;
+        guide.OnTargetBtnTouch = () => touched = true;
+        record.curGuideIndex = 0;
+        guide.ShowGuide();
+        Assert.True(hand.gameObject.activeSelf && guide.MaskUI.activeSelf);
+        Click(hand.Find("clicktarget").gameObject);
+        Assert.True(touched);
+        Assert.False(hand.gameObject.activeSelf);
+        // The last step tells the guide is over, mirrors the hand and never shows it.
+        int finished = 0;
+        GameData.Instance.mGuideFinishSignal.AddListener(() => finished++);
+        record.curGuideIndex = 2;
+        guide.ShowGuide();
+        Assert.Equal(1, finished);
+        Assert.False(hand.gameObject.activeSelf);
+        Assert.Equal(-40f, hand.Find("hand").localPosition.x, 1);
+
+        // The guide's dialog slides in from the right, pops its frame, then slides out again.
+        MainSceneGuideDialogControl dialog = guide.GetComponentInChildren<MainSceneGuideDialogControl>();
+        Assert.Equal(1053f, dialog.transform.localPosition.x, 1);
+        bool shown = false;
+        dialog.OnShowDialogOver = () => shown = true;
+        dialog.ShowDialog("txt_guide");
+        EngineLoop.Run(1.5f);
+        Assert.True(shown);
+        Assert.Equal(0f, dialog.transform.localPosition.x, 1);
+        Assert.Equal(1f, dialog.transform.Find("dialoganchor").localScale.x, 2);
+        Assert.Equal("txt_guide", dialog.GetComponentInChildren<UnityEngine.UI.Text>().text);
+        dialog.HideDialog();
+        EngineLoop.Run(0.7f);
+        Assert.Equal(1053f, dialog.transform.localPosition.x, 1);
+
+        // The next-step arrow blinks half a second on, half off.
+        var blink = Object.FindObjectOfType<NextGuideControl>().GetComponent<UnityEngine.UI.Image>();
+        var seen = new HashSet<bool>();
+        for (int i = 0; i < 40; i++) { EngineLoop.Step(); seen.Add(blink.enabled); }
+        Assert.Equal(2, seen.Count);
+    }
+
+    [Fact]
+    public void MapLabelsShowTheDressCodeTheCrewHeadAndDimBoughtItems()
+    {
+        BillingService.MarkPaid("Spa");
+        try
+        {
+            GameFixture.Boot();
+            GameData.Instance.curRole = GameCharacterTypes.Kelly;
+            GameFixture.Load<GameMainSceneManager>("MainScene", 1f);
+            Assert.Equal("head_Kelly", Object.FindObjectOfType<GameMapCharacterChooseView>().GetComponent<UnityEngine.UI.Image>().overrideSprite.name);
+            GameData.Instance.CurMasterProperty = "Sporty";
+            GameData.Instance.CurDeputyProperty = "Cute";
+            GameFixture.Get<DressCodesChangeSignal>().Dispatch();
+            Assert.Equal("Sporty & Cute", Object.FindObjectOfType<MapDressCodeView>().GetComponent<TextMesh>().text);
+
+            // A 3D item whose product is bought is shown at half its colour.
+            GameObject item = new GameObject("SpaSign");
+            item.SetActive(false);
+            item.AddComponent<MeshRenderer>().sharedMaterial.color = new Color(0.8f, 0.6f, 0.4f, 1f);
+            item.AddComponent<MapSceneLockView>().gameProductId = GameProductId.Spa;
+            item.SetActive(true);
+            EngineLoop.Step();
+            Color c = item.GetComponent<MeshRenderer>().material.color;
+            Assert.Equal(0.4f, c.r, 3);
+            Assert.Equal(0.2f, c.b, 3);
+            Assert.Equal(1f, c.a, 3);
+        }
+        finally
+        {
+            BillingService.MarkPaid("Spa", false);
+        }
+    }
+
+    [Fact]
+    public void LockedCrewOpensTheStoreAndOnlyABoughtUnlockLetsItBePicked()
+    {
+        try
+        {
+            GameFixture.Boot();
+            var names = GameFixture.Get<GameCommonNameButtonSignal>();
+            GameFixture.Load<GameSelectCrewSceneManager>("SelectCrew", 3f);
+            names.Dispatch("LeftBtn");
+            EngineLoop.Run(1f);
+            CrewGroundControl badge = System.Array.Find(Object.FindObjectsOfType<CrewGroundControl>(), b => b.crewIndex == 9);
+            Assert.True(badge.lockObj.activeSelf);
+            Click(badge.gameObject);
+            Assert.True(GameFixture.Get<IModalityManager>().IsModalPresent);
+            Assert.Equal(TallenorStoreType.Mini, GameData.Instance.curTallenorStoreType);
+            // Closing the store unpaid changes nothing; paid, the crew opens.
+            TallenorSignals.StorePopupCloseSignal.Dispatch();
+            Assert.True(badge.lockObj.activeSelf);
+            BillingService.MarkPaid("AllItems");
+            TallenorSignals.StorePopupCloseSignal.Dispatch();
+            Assert.False(badge.lockObj.activeSelf);
+            Assert.True(GameObject.Find("Select").GetComponent<TallenorNameButtonView>().enabled);
+            names.Dispatch("Select");
+            Assert.Equal(9, GameFixture.Get<GameRecordStateModel>().curCrewGroupIndex);
+        }
+        finally
+        {
+            BillingService.MarkPaid("AllItems", false);
+        }
+    }
+
+    [Fact]
+    public void CrewCarouselWrapsAroundSlidesToTheChosenCrewAndSendsItOff()
+    {
+        GameFixture.Boot();
+        var crews = new Dictionary<int, CrewGroupSelectControl>();
+        foreach (int i in new[] { 0, 1, 2, 10 })
+        {
+            GameObject go = new GameObject("Crew" + i);
+            go.transform.position = new Vector3(i == 0 ? 0 : 50, 0.15f, -3.58f);
+            crews[i] = go.AddComponent<CrewGroupSelectControl>();
+            crews[i].CrewIndex = i;
+            crews[i].screenWidth = 6.2f;
+        }
+        EngineLoop.Step();
+        // Crew 0 in the middle: the last crew is its left neighbour, crew 1 its right one.
+        GameData.Instance.mShowOtherCrewSignal.Dispatch(0);
+        EngineLoop.Run(0.4f);
+        Assert.Equal(2f, crews[10].transform.position.x, 2);
+        Assert.Equal(-2f, crews[1].transform.position.x, 2);
+        Assert.Equal(50f, crews[2].transform.position.x, 2);
+        // One step on: every crew slides a slot, crew 1 comes to the middle at full size and
+        // crew 2 enters behind it.
+        GameData.Instance.mSelectCrewSignal.Dispatch(1, mDragMoveType.Right, 1);
+        EngineLoop.Run(0.6f);
+        Assert.Equal(0f, crews[1].transform.position.x, 2);
+        Assert.Equal(1f, crews[1].transform.localScale.x, 2);
+        Assert.Equal(2f, crews[0].transform.position.x, 2);
+        Assert.Equal(-2f, crews[2].transform.position.x, 2);
+        // The chosen crew travels to its place; the others leave the screen.
+        GameData.Instance.mSureSelectCrewSignal.Dispatch(1, new Vector3(0, 0.15f, -1f));
+        EngineLoop.Run(1f);
+        Assert.Equal(-1f, crews[1].transform.position.z, 2);
+        Assert.Equal(10000f, crews[0].transform.position.x);
+        Assert.Equal(10000f, crews[10].transform.position.x);
+    }
+}

@@ -1,0 +1,349 @@
+using System.Linq;
+using TabTale;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class SalonSpaMakeupClinicTests
+{
+    static PointerEventData At(Vector3 world)
+    {
+        Camera cam = GameObject.Find("Camera_UI").GetComponent<Camera>();
+        return new PointerEventData(null) { position = cam.WorldToScreenPoint(world) };
+    }
+
+    static T Named<T>(string name) where T : Component
+    {
+        return Object.FindObjectsOfType<T>().First(c => c.name == name);
+    }
+
+    static void Enter(GameSceneID scene, float seconds = 5f, System.Action before = null)
+    {
+        GameFixture.Boot();
+        Scenes.RegisterSalonScenes();
+        if (before != null) before();
+        GameData.Instance.CurSceneID = scene;
+        EngineLoop.Exceptions.Clear();
+        SceneManager.LoadScene(scene.GetSceneName());
+        EngineLoop.Run(seconds);
+    }
+
+    [Fact]
+    public void ClinicToolsAndBoneGameTreatThePatientAndTheChecklistShowsIt()
+    {
+        Enter(GameSceneID.Clinic);
+        GameData data = GameData.Instance;
+        GameClinicItemView injector = Object.FindObjectsOfType<GameClinicItemView>().First(v => v.itemId == GameClinicItemId.Injector);
+        GameClinicSickItemView arm = Named<GameClinicSickItemView>("spot_Injector");
+
+        injector.OnPointerDown(At(Vector3.zero));
+        Assert.True(arm.tipObj.activeSelf);
+        injector.OnBeginDrag(At(Vector3.zero));
+        injector.OnDrag(At(new Vector3(-5f, -1f, 0)));
+        Assert.False(data.GetClinicItemState(GameClinicItemId.Injector));
+        injector.OnDrag(At(arm.transform.position));
+        Assert.True(data.GetClinicItemState(GameClinicItemId.Injector));
+        Assert.False(arm.tipObj.activeSelf);
+        EngineLoop.Run(2f);
+        Assert.Equal(0f, injector.TargetGameObject.transform.Find("bar").GetComponent<UnityEngine.UI.Image>().fillAmount);
+
+        // The X-ray machine finds a broken bone and opens its bone game; five pieces mend it.
+        GameClinicMeachinView machine = Object.FindObjectOfType<GameClinicMeachinView>();
+        machine.OnBeginDrag(At(Vector3.zero));
+        int broken = System.Array.FindIndex(machine.boneColliders, b => b.activeSelf);
+        Vector3 bone = machine.boneColliders[broken].transform.position;
+        machine.OnDrag(At(bone + new Vector3(0.7f, -0.7f, 0)));
+        EngineLoop.Run(1.5f);
+        Assert.True(machine.bones[broken].activeSelf);
+        foreach (GameClinicPieceDragItemView piece in machine.bones[broken].GetComponentsInChildren<GameClinicPieceDragItemView>())
+        {
+            piece.OnPointerDown(At(Vector3.zero));
+            piece.OnDrag(At(piece.targetTrans.position));
+            Assert.Equal(piece.tarPos, piece.transform.localPosition);
+        }
+        Assert.True(data.GetClinicItemState(GameClinicItemId.Perspective));
+        EngineLoop.Run(1.5f);
+        Assert.False(machine.bones[broken].activeSelf);
+        Assert.True(machine.mCompleteObj.activeSelf);
+        Assert.True(injector.mCompleteObj.activeSelf);
+
+        // The finish panel's checklist marks what was treated; closing it goes back to the main scene.
+        GameObject finish = GameObject.Find("Clinic").transform.Find("FinishPanel").gameObject;
+        finish.SetActive(true);
+        EngineLoop.Step();
+        Assert.True(finish.transform.Find("check_Injector").gameObject.activeSelf);
+        Assert.True(finish.transform.Find("check_Perspective").gameObject.activeSelf);
+        Assert.False(finish.transform.Find("check_Pill").gameObject.activeSelf);
+        finish.GetComponentInChildren<GameClinicCloseFinishPanelView>().OnPointerClick(null);
+        Assert.False(finish.activeSelf);
+        Assert.Equal(GameSceneID.MainScene, data.CurSceneID);
+    }
+
+    [Fact]
+    public void ClinicHeartMonitorHandTipTrayAndBackKeyFollowTheirSignals()
+    {
+        Enter(GameSceneID.Clinic);
+        GameClinicItemView stethoscope = Object.FindObjectsOfType<GameClinicItemView>().First(v => v.itemId == GameClinicItemId.Stethoscope);
+        stethoscope.OnBeginDrag(At(Vector3.zero));
+        stethoscope.OnDrag(At(Named<GameClinicSickItemView>("spot_Stethoscope").transform.position));
+        GameClinicHeartBeatEffectView monitor = Object.FindObjectOfType<GameClinicHeartBeatEffectView>();
+        EngineLoop.Run(3f);
+        Assert.All(monitor.hearts, h => Assert.Equal(Vector3.one, h.transform.localScale));
+
+        // The hand tip goes to one sick spot and leaves it again.
+        GameFixture.Get<SprayHandTipSignal>().Dispatch(true);
+        Transform hand = Object.FindObjectOfType<GameHandTipView>().handTip;
+        Assert.True(hand.gameObject.activeSelf);
+        Assert.Contains(Object.FindObjectsOfType<GameClinicSickItemView>(), s => s.transform.position == hand.position);
+        GameFixture.Get<SprayHandTipSignal>().Dispatch(false);
+        Assert.False(hand.gameObject.activeSelf);
+
+        // The tray slides up on a click, and the signal leaves it there once it is up.
+        GameLeanTweenPositionView tray = Object.FindObjectOfType<GameLeanTweenPositionView>();
+        tray.OnPointerClick(null);
+        EngineLoop.Run(0.5f);
+        Assert.Equal(tray.targetPosition, tray.target.transform.localPosition);
+        GameFixture.Get<ClinicItemUpDownStateSignal>().Dispatch(MoveType.Up);
+        Assert.Equal(tray.targetPosition, tray.target.transform.localPosition);
+
+        // The back key closes an open bone game, dropping its progress.
+        GameClinicMeachinView machine = Object.FindObjectOfType<GameClinicMeachinView>();
+        Assert.False(machine.HandleBackButtonPress());
+        machine.bones[1].SetActive(true);
+        machine.bones[1].GetComponentInChildren<GameClinicPieceDragItemView>().OnDrag(At(machine.bones[1].transform.Find("slot1").position));
+        Assert.True(machine.HandleBackButtonPress());
+        EngineLoop.Run(1f);
+        Assert.False(machine.bones[1].activeSelf);
+        Assert.False(machine.mCompleteObj.activeSelf);
+        Assert.False(GameData.Instance.GetClinicItemState(GameClinicItemId.Perspective));
+    }
+
+    static GameObject Step(int index)
+    {
+        return Object.FindObjectOfType<GameHairSalonSceneManager>().SalonGameObjects[index];
+    }
+
+    [Fact]
+    public void HairSalonWashesDriesDyesCombsAndDecoratesTheHair()
+    {
+        Enter(GameSceneID.HairSalon, 2f);
+        int stars = 0;
+        System.Action<int, int> count = (n, v) => stars++;
+        TallenorSignals.GenerateStarSingal.AddListener(count);
+        GameCharacterController girl = GameFixture.Get<GamePlayerDressController>().mCharacterController;
+        GameObject drop = ((Transform)typeof(GameHairSalonSceneManager).GetField("dropObj", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Object.FindObjectOfType<GameHairSalonSceneManager>())).gameObject;
+        Assert.False(drop.activeSelf);
+
+        // Shampoo: foam rises where the bottle passes over the hair.
+        GameSalonShampooItemView shampoo = Object.FindObjectOfType<GameSalonShampooItemView>();
+        shampoo.OnBeginDrag(At(Vector3.zero));
+        foreach (Transform spot in shampoo.FoamParent.transform) shampoo.OnDrag(At(spot.position));
+        Assert.True(drop.activeSelf);
+        EngineLoop.Run(5f);
+        Assert.True(Step(1).activeSelf);
+
+        // Shower: rinsing every foam starts the drops.
+        GameSalonShowerItemView shower = Object.FindObjectOfType<GameSalonShowerItemView>();
+        shower.OnPointerDown(At(Vector3.zero));
+        foreach (Transform f in shower.FoamParent.transform) shower.OnDrag(At(f.position));
+        EngineLoop.Run(5f);
+        Assert.True(Step(2).activeSelf);
+        Assert.Contains(Object.FindObjectsOfType<UnityEngine.UI.Image>(), i => i.name == "Water(Clone)");
+
+        // Drier: blowing over the drops dries them away.
+        GameSalonDrierItemView drier = Object.FindObjectOfType<GameSalonDrierItemView>();
+        drier.OnPointerDown(At(Vector3.zero));
+        Vector3 wet = drier.waterParent.GetChild(3).position;
+        for (int i = 0; i < 110; i++) drier.OnDrag(At(wet));
+        EngineLoop.Step();
+        Assert.True(drop == null);
+        EngineLoop.Run(5f);
+        Assert.True(Step(3).activeSelf);
+
+        // Dye: brushing the head turns the hair red.
+        GameSalonDyeItemView dye = Object.FindObjectOfType<GameSalonDyeItemView>();
+        dye.OnBeginDrag(At(Vector3.zero));
+        for (int i = 0; i < 80; i++) dye.OnDrag(At(dye.mCollider.transform.position));
+        Material hair = girl.GetDressupStatusRef(AssetCategoryType.HairSalon_Hair).targetMats[0];
+        Assert.Equal(Color.red, hair.GetColor("_Discolor"));
+        EngineLoop.Run(5f);
+        Assert.True(Step(4).activeSelf);
+
+        // Comb: combing long enough gives the comb's hair style.
+        GameSalonCombItemView comb = Object.FindObjectOfType<GameSalonCombItemView>();
+        comb.OnBeginDrag(At(Vector3.zero));
+        for (int i = 0; i < 40; i++) comb.OnDrag(At(comb.mCollider.transform.position));
+        EngineLoop.Run(5f);
+        Assert.True(Step(5).activeSelf);
+        Assert.StartsWith("hair_002", girl.GetDressupStatusRef(AssetCategoryType.HairSalon_Hair).targetAssetId);
+
+        // Head dress: a tap puts it on; each of the six steps gave stars once.
+        GameSalonItemView deco = Object.FindObjectsOfType<GameSalonItemView>().First(v => v.type == SalonItemType.HeadDress);
+        deco.OnPointerClick(null);
+        EngineLoop.Run(1f);
+        Assert.Equal(deco.itemData.modelName + "_1", girl.GetDressupStatusRef(AssetCategoryType.HairSalon_HeadDress).targetAssetId);
+        Assert.Equal(6, stars);
+        TallenorSignals.GenerateStarSingal.RemoveListener(count);
+    }
+
+    // The main character, dressed, as the scenes without a manager find it.
+    static GameCharacterController Girl()
+    {
+        GamePlayerDressController dress = GameFixture.Get<GamePlayerDressController>();
+        dress.mCurCharacterController = dress.CreateMainCharacter();
+        dress.mCharacterRootTrans.localPosition = Vector3.zero;
+        EngineLoop.Run(1f);
+        return dress.mCurCharacterController;
+    }
+
+    static Transform Head(GameCharacterController girl)
+    {
+        return girl.GetComponentsInChildren<SkinnedMeshRenderer>().First(r => r.name.Contains("_head_")).transform;
+    }
+
+    // The screen point over a texture coordinate of the face quad.
+    static PointerEventData Face(Transform head, float u, float v)
+    {
+        Vector3 world = head.TransformPoint(new Vector3(0.08f - 0.16f * u, 1.02f + 0.16f * v, 0.09f));
+        return new PointerEventData(null) { position = Camera.main.WorldToScreenPoint(world) };
+    }
+
+    [Fact]
+    public void SpaMaskDropsAndNozzleCleanTheFace()
+    {
+        GameCharacterController girl = null;
+        Enter(GameSceneID.Spa, 0.5f, () => girl = Girl());
+        GameData data = GameData.Instance;
+        Transform head = Head(girl);
+        GameFixture.Get<GameSpaSetupSignal>().Dispatch(head);
+        Texture2D face = (Texture2D)head.GetComponent<Renderer>().material.mainTexture;
+        Color bare = face.GetPixel(face.width * 45 / 100, face.height * 58 / 100);
+        var over = new System.Collections.Generic.List<AssetCategoryType>();
+        System.Action<AssetCategoryType> done = c => over.Add(c);
+        TallenorSignals.SpaCategoryOverSignal.AddListener(done);
+        TallenorSignals.SpaShowOrHidePlateSignal.Dispatch(true, AssetCategoryType.Spa_Mask);
+
+        // The mask brush covers the face's six spots.
+        GameSpaPaintItemView mask = Object.FindObjectsOfType<GameSpaPaintItemView>().First(v => v.targetCategoryType == AssetCategoryType.Spa_Mask);
+        mask.OnPointerDown(Face(head, 0.5f, 0.5f));
+        mask.OnBeginDrag(Face(head, 0.5f, 0.5f));
+        foreach (Vector2 spot in data.listSpaPaintPos.ToArray()) mask.OnDrag(Face(head, spot.x, spot.y));
+        mask.OnEndDrag(null);
+        mask.OnPointerUp(null);
+        Assert.Empty(data.listSpaPaintPos);
+        Assert.NotEqual(bare, face.GetPixel(face.width * 45 / 100, face.height * 58 / 100));
+
+        // A cucumber slice goes to the nearest free place over an eye.
+        GameSpaDropItemView cucumber = Object.FindObjectOfType<GameSpaDropItemView>();
+        Vector3 tray = cucumber.transform.localPosition;
+        cucumber.OnPointerDown(At(Vector3.zero));
+        cucumber.OnPointerUp(null);
+        EngineLoop.Run(0.5f);
+        Assert.True(data.spaDropItemInUse);
+        Assert.Equal(new Vector3(-190f, 335f, 0), cucumber.transform.localPosition);
+
+        // The nozzle's water rinses the mask off; the slice goes back to the plate.
+        GameSpaNozzleItemView nozzle = Object.FindObjectOfType<GameSpaNozzleItemView>();
+        foreach (Vector2 spot in data.listSpaNozzlePos.ToArray().Concat(new[] { new Vector2(0.5f, 0.5f) }))
+        {
+            TallenorSignals.SpaMoveModelByPosSignal.Dispatch(nozzle.gameObject, (Vector3)Face(head, spot.x, spot.y).position + new Vector3(120f, -50f, 0));
+        }
+        TallenorSignals.SpaMoveModelByPosSignal.Dispatch(nozzle.gameObject, new Vector3(0, 0, -1f));
+        TallenorSignals.SpaCategoryOverSignal.RemoveListener(done);
+        Assert.False(data.spaDropItemInUse);
+        Assert.Equal(tray, cucumber.transform.localPosition);
+        Assert.Empty(data.listSpaNozzlePos);
+        Assert.Equal(new[] { AssetCategoryType.None, AssetCategoryType.Spa_Mask }, over);
+        Assert.Equal(bare, face.GetPixel(face.width * 45 / 100, face.height * 58 / 100));
+    }
+
+    // An item of the make-up list, made and given its asset as the category list does.
+    static T ListItem<T>(string prefab, AssetCategoryType type, int index) where T : Component
+    {
+        GameObject go = (GameObject)Object.Instantiate(Resources.Load<GameObject>(prefab));
+        go.transform.SetParent(GameObject.Find("Content").transform, false);
+        TallenorAssetData data = new TallenorAssetData();
+        data.InitAssetData(TallenorAssetsManager.instance.GetTargetCategoryHolder(type).assetsHolderList[index]);
+        GameFixture.Get<InitUICategoryItemButtonSignal>().Dispatch(data);
+        return go.GetComponentInChildren<T>();
+    }
+
+    [Fact]
+    public void MakeupPaintsLipstickOnTheFaceAndWearsAndRemovesEyelashes()
+    {
+        GameCharacterController girl = null;
+        Enter(GameSceneID.MakeUp, 0.5f, () => girl = Girl());
+        Transform head = Head(girl);
+        var over = new System.Collections.Generic.List<string>();
+        System.Action<AssetCategoryType, string> done = (c, id) => over.Add(c + " " + id);
+        TallenorSignals.MakeupCategoryOverSignal.AddListener(done);
+
+        // A sideways drag from the lipstick paints it where the tool passes over the face.
+        MakeupPaintItemView lipstick = ListItem<MakeupPaintItemView>("UIPrefabs/MakeupPaintItem", AssetCategoryType.Makeup_Lipstick, 0);
+        lipstick.OnPointerDown(Face(head, 0.3f, 0.2f));
+        Texture2D face = (Texture2D)head.GetComponent<Renderer>().material.mainTexture;
+        Color bare = face.GetPixel(32, 12);
+        lipstick.OnBeginDrag(Face(head, 0.3f, 0.2f));
+        lipstick.OnDrag(Face(head, 0.4f, 0.2f));
+        Assert.Equal(bare, face.GetPixel(32, 12));
+        lipstick.OnDrag(Face(head, 0.5f, 0.2f));
+        lipstick.OnEndDrag(Face(head, 0.5f, 0.2f));
+        lipstick.OnPointerUp(Face(head, 0.5f, 0.2f));
+        TallenorSignals.MakeupCategoryOverSignal.RemoveListener(done);
+        Assert.NotEqual(bare, face.GetPixel(32, 12));
+        Assert.Equal(new[] { "Makeup_Lipstick lipstick_001_1" }, over);
+        Assert.Contains("lipstick_001_1", GameData.Instance.listMakupUsedItems);
+
+        // A worn item goes on with a tap, giving stars the first time, and comes off with another.
+        int stars = 0;
+        System.Action<int, int> count = (n, v) => stars++;
+        TallenorSignals.GenerateStarSingal.AddListener(count);
+        GameMakeupWearItemView lashes = ListItem<GameMakeupWearItemView>("UIPrefabs/MakeupWearItem", AssetCategoryType.Makeup_Eyelash, 0);
+        lashes.OnPointerClick(null);
+        EngineLoop.Run(0.5f);
+        Assert.Equal("eyelash_001_1", girl.GetDressupStatusRef(AssetCategoryType.Makeup_Eyelash).targetAssetId);
+        Assert.True(lashes.mSelectObj.activeSelf);
+        lashes.OnPointerClick(null);
+        EngineLoop.Run(0.5f);
+        TallenorSignals.GenerateStarSingal.RemoveListener(count);
+        Assert.Null(girl.GetDressupStatusRef(AssetCategoryType.Makeup_Eyelash));
+        Assert.Equal(1, stars);
+    }
+
+    [Fact]
+    public void SalonGermCombOpensTheBugPanelAndKillingEveryBugEndsTheStep()
+    {
+        Enter(GameSceneID.HairSalon, 2f);
+        int stars = 0;
+        System.Action<int, int> count = (n, v) => stars++;
+        TallenorSignals.GenerateStarSingal.AddListener(count);
+        GameObject.Find("SalonUI").transform.Find("GermItems").gameObject.SetActive(true);
+        GameSalonBacteriaVombItemView comb = Object.FindObjectOfType<GameSalonBacteriaVombItemView>();
+        System.Action brush = () =>
+        {
+            comb.OnPointerDown(At(Vector3.zero));
+            for (int i = 0; i < 40; i++) comb.OnDrag(At(comb.mCollider.transform.position));
+            EngineLoop.Run(1f);
+        };
+        brush();
+        Assert.True(comb.BacteriaPanel.activeSelf);
+
+        // Closing the panel (the back key) leaves the step unfinished; the comb opens it again.
+        Assert.True(comb.BacteriaPanel.GetComponentInChildren<GameSalonCloseBugPanelView>().HandleBackButtonPress());
+        EngineLoop.Run(1f);
+        Assert.False(comb.BacteriaPanel.activeSelf);
+        Assert.Equal(0, stars);
+        brush();
+        foreach (UnityEngine.EventSystems.IPointerClickHandler bug in comb.BacteriaPanel.GetComponentsInChildren<GameView>().OfType<UnityEngine.EventSystems.IPointerClickHandler>().Where(b => !(b is GameSalonCloseBugPanelView)))
+        {
+            bug.OnPointerClick(null);
+        }
+        EngineLoop.Run(1f);
+        TallenorSignals.GenerateStarSingal.RemoveListener(count);
+        Assert.False(comb.BacteriaPanel.activeSelf);
+        Assert.Equal(1, stars);
+        EngineLoop.Run(5f);
+        Assert.True(Step(1).activeSelf);
+    }
+}
