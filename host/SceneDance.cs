@@ -4,7 +4,6 @@
 using System;
 using System.Linq;
 using System.Reflection;
-using TabTale;
 using TabTale.Zenmenia;
 using UnityEngine;
 using UnityEngine.UI;

@@ -38,7 +38,7 @@ public static partial class Scenes
     // item prefabs of the colour, style and head-dress grids.
     static partial void HairSalonContent(GameHairSalonSceneManager manager)
     {
-        Camera ui = SalonUICamera();
+        SalonUICamera();
         GameObject drop = new GameObject("salon@drop", typeof(Animator));
         SalonNode(drop.transform, "drops", typeof(SkinnedMeshRenderer));
         GameObject hair = new GameObject("salon@hair", typeof(Animator));
@@ -208,7 +208,7 @@ public static partial class Scenes
     }
 
     // The spa: a camera on the character's face, the UI camera holding the tool plates (the
-    // mask brush, the pimple needle and swab, the cucumber slices that lie on the eyes) and the
+    // mask brush, the pimple needle and swab, the cucumber slices, the nose strip) and the
     // water nozzle that rinses the face. The character is the main one, set up by the spa step.
     public static GameObject SpaScene()
     {
@@ -246,6 +246,17 @@ public static partial class Scenes
         GameSpaDropItemView drop = cucumber.AddComponent<GameSpaDropItemView>();
         drop.targetCategoryType = AssetCategoryType.Spa_Mask;
         drop.hideObjs = new[] { SalonNode(cucumber.transform, "shadow") };
+        // The nose strip lies on the nose in its own holder, which hides once it is peeled off.
+        GameObject holder = SalonNode(plate.transform, "NoseStripHolder");
+        holder.transform.localPosition = new Vector3(7.5f, 0, 0);
+        GameObject stripGo = SalonNode(holder.transform, "NoseStrip", typeof(Image), typeof(CanvasGroup));
+        SalonNode(stripGo.transform, "image", typeof(Image));
+        GameSpaDropPaintItemView strip = stripGo.AddComponent<GameSpaDropPaintItemView>();
+        strip.targetCategoryType = AssetCategoryType.Spa_Nosestrip;
+        strip.targetPutPos = new Vector3(-2f, 4f, 0);
+        strip.hideObjs = new GameObject[0];
+        strip.processBarImage = SalonNode(stripGo.transform, "Process", typeof(Image)).GetComponent<Image>();
+        SalonNode(strip.processBarImage.transform, "ProcessBar", typeof(Image));
         GameObject nozzle = new GameObject("Nozzle", typeof(BoxCollider));
         nozzle.SetActive(false);
         GameSpaNozzleItemView spray = nozzle.AddComponent<GameSpaNozzleItemView>();
@@ -268,6 +279,7 @@ public static partial class Scenes
         main.transform.position = new Vector3(0, 1.1f, 0.6f);
         main.transform.rotation = Quaternion.Euler(0, 180f, 0);
         Camera ui = SalonUICamera();
+        new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem));
         GameObject root = new GameObject("MakeupUI");
         root.SetActive(false);
         root.transform.SetParent(ui.transform, false);
@@ -326,7 +338,8 @@ public static partial class Scenes
         root.SetActive(false);
         Transform t = root.transform;
         GameObject shield = SalonNode(t, "Shield", typeof(Image));
-        GameObject patient = SalonNode(t, "Patient");
+        GameObject patient = SalonNode(t, "Patient", typeof(Animation));
+        patient.AddComponent<GameClinicPlayTargetAnimation>();
         GameObject hand = SalonNode(t, "HandTip");
         hand.SetActive(false);
         GameHandTipView handTip = patient.AddComponent<GameHandTipView>();

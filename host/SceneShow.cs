@@ -1,7 +1,6 @@
 // The Show scene (stage design, the performance with its tap rings, the judges' vote, the final
 // score) and the popups the map scenes open about shows: the rank table and the recorded shows.
 using System;
-using TabTale;
 using UnityEngine;
 using UnityEngine.UI;
 

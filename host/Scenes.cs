@@ -41,6 +41,7 @@ public static partial class Scenes
         }
         CommonContent();
         ShowPrefabs();
+        RegisterSalonScenes();
     }
 
     // Prefabs that views of every scene load by path.

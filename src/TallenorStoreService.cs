@@ -1,4 +1,3 @@
-using System;
 using TabTale.Billing;
 
 /// <summary>
@@ -21,24 +20,5 @@ public class TallenorStoreService
     public bool IsPurchasedByProductId(GameProductId pProductId)
     {
         return BillingService.IsPurchased(pProductId.ToString()) || BillingService.IsPurchased(GameProductId.FullVersion.ToString());
-    }
-
-    /// <summary>
-    /// Asks billing for the product; pResult gets whether it was paid. A paid product makes the
-    /// lock badges refresh.
-    /// </summary>
-    public void RequestPurchase(GameProductId pProductId, Action<bool> pResult = null)
-    {
-        BillingService.Purchase(pProductId.ToString(), delegate (bool pPaid)
-        {
-            if (pPaid)
-            {
-                TallenorSignals.refreshButtonRvSignal.Dispatch();
-            }
-            if (pResult != null)
-            {
-                pResult(pPaid);
-            }
-        });
     }
 }

@@ -66,9 +66,6 @@ public class LocksStatusSessionUiTests
         IModalHandle store = modals.OpenModals.Single();
         Assert.Equal("MiniStorePrefab", ((AppModalHandle)store).path);
         Assert.Equal(TallenorStoreType.Mini, GameData.Instance.curTallenorStoreType);
-        bool? paid = null;
-        TallenorStoreService.Instance.RequestPurchase(GameProductId.AllItems, p => paid = p);
-        Assert.False(paid);
         store.Parent.GetComponentInChildren<GameStoreCloseFlurryView>().OnPointerClick(Tap);
         Assert.Contains("Store_Close", Events());
         store.Close();

@@ -21,12 +21,10 @@ public class SalonSpaMakeupClinicTests
     static void Enter(GameSceneID scene, float seconds = 5f, System.Action before = null)
     {
         GameFixture.Boot();
-        Scenes.RegisterSalonScenes();
         if (before != null) before();
-        GameData.Instance.CurSceneID = scene;
-        EngineLoop.Exceptions.Clear();
-        SceneManager.LoadScene(scene.GetSceneName());
-        EngineLoop.Run(seconds);
+        GameFixture.Get<GameLoadLevelSignal>().Dispatch(scene);
+        EngineLoop.Run(5f + seconds);
+        Assert.Equal(scene.GetSceneName(), SceneManager.GetActiveScene().name);
     }
 
     [Fact]
@@ -45,8 +43,9 @@ public class SalonSpaMakeupClinicTests
         injector.OnDrag(At(arm.transform.position));
         Assert.True(data.GetClinicItemState(GameClinicItemId.Injector));
         Assert.False(arm.tipObj.activeSelf);
-        EngineLoop.Run(2f);
+        EngineLoop.Run(1.6f);
         Assert.Equal(0f, injector.TargetGameObject.transform.Find("bar").GetComponent<UnityEngine.UI.Image>().fillAmount);
+        Assert.True(arm.transform.parent.GetComponent<Animation>().isPlaying);
 
         // The X-ray machine finds a broken bone and opens its bone game; five pieces mend it.
         GameClinicMeachinView machine = Object.FindObjectOfType<GameClinicMeachinView>();
@@ -182,9 +181,9 @@ public class SalonSpaMakeupClinicTests
         GameSalonItemView deco = Object.FindObjectsOfType<GameSalonItemView>().First(v => v.type == SalonItemType.HeadDress);
         deco.OnPointerClick(null);
         EngineLoop.Run(1f);
+        TallenorSignals.GenerateStarSingal.RemoveListener(count);
         Assert.Equal(deco.itemData.modelName + "_1", girl.GetDressupStatusRef(AssetCategoryType.HairSalon_HeadDress).targetAssetId);
         Assert.Equal(6, stars);
-        TallenorSignals.GenerateStarSingal.RemoveListener(count);
     }
 
     // The main character, dressed, as the scenes without a manager find it.
@@ -192,6 +191,7 @@ public class SalonSpaMakeupClinicTests
     {
         GamePlayerDressController dress = GameFixture.Get<GamePlayerDressController>();
         dress.mCurCharacterController = dress.CreateMainCharacter();
+        dress.mCurCharacterTrans = dress.mCharacterTrans;
         dress.mCharacterRootTrans.localPosition = Vector3.zero;
         EngineLoop.Run(1f);
         return dress.mCurCharacterController;
@@ -210,7 +210,7 @@ public class SalonSpaMakeupClinicTests
     }
 
     [Fact]
-    public void SpaMaskDropsAndNozzleCleanTheFace()
+    public void SpaMaskCucumberNozzleAndNoseStripTreatTheFace()
     {
         GameCharacterController girl = null;
         Enter(GameSceneID.Spa, 0.5f, () => girl = Girl());
@@ -250,12 +250,27 @@ public class SalonSpaMakeupClinicTests
             TallenorSignals.SpaMoveModelByPosSignal.Dispatch(nozzle.gameObject, (Vector3)Face(head, spot.x, spot.y).position + new Vector3(120f, -50f, 0));
         }
         TallenorSignals.SpaMoveModelByPosSignal.Dispatch(nozzle.gameObject, new Vector3(0, 0, -1f));
-        TallenorSignals.SpaCategoryOverSignal.RemoveListener(done);
         Assert.False(data.spaDropItemInUse);
         Assert.Equal(tray, cucumber.transform.localPosition);
         Assert.Empty(data.listSpaNozzlePos);
-        Assert.Equal(new[] { AssetCategoryType.None, AssetCategoryType.Spa_Mask }, over);
         Assert.Equal(bare, face.GetPixel(face.width * 45 / 100, face.height * 58 / 100));
+
+        // The nose strip is laid on, sets while its bar fills, and is peeled off.
+        GameSpaDropPaintItemView strip = Object.FindObjectOfType<GameSpaDropPaintItemView>();
+        strip.OnPointerDown(At(Vector3.zero));
+        strip.OnPointerUp(null);
+        EngineLoop.Run(0.5f);
+        Assert.Equal(strip.targetPutPos, strip.transform.localPosition);
+        Assert.True(data.spaDropItemInUse);
+        EngineLoop.Run(5.5f);
+        Assert.False(strip.processBarImage.enabled);
+        strip.OnPointerDown(At(Vector3.zero));
+        strip.OnBeginDrag(At(Vector3.zero));
+        strip.OnEndDrag(At(Vector3.zero));
+        TallenorSignals.SpaCategoryOverSignal.RemoveListener(done);
+        Assert.Equal(Vector3.zero, strip.transform.parent.localScale);
+        Assert.False(data.spaDropItemInUse);
+        Assert.Equal(new[] { AssetCategoryType.None, AssetCategoryType.Spa_Mask, AssetCategoryType.Spa_Nosestrip }, over);
     }
 
     // An item of the make-up list, made and given its asset as the category list does.
@@ -345,5 +360,91 @@ public class SalonSpaMakeupClinicTests
         Assert.Equal(1, stars);
         EngineLoop.Run(5f);
         Assert.True(Step(1).activeSelf);
+    }
+
+    [Fact]
+    public void SpaPimplesArePoppedOneByOneAndAnUnfinishedMaskIsTakenBack()
+    {
+        GameCharacterController girl = null;
+        Enter(GameSceneID.Spa, 0.5f, () => girl = Girl());
+        GameData data = GameData.Instance;
+        Transform head = Head(girl);
+        GameFixture.Get<GameSpaSetupSignal>().Dispatch(head);
+        Texture2D face = (Texture2D)head.GetComponent<Renderer>().material.mainTexture;
+        Assert.Equal(2, data.listPimeplePos.Count);
+        Assert.Single(data.listPimepleSwabPos);
+        Vector2 pimple = data.listPimeplePos[0];
+        System.Func<bool> red = () => { Color c = face.GetPixel((int)(pimple.x * face.width), (int)(pimple.y * face.height)); return c.r == 1f && c.g == 0f && c.b == 0f; };
+        Assert.True(red());
+        var over = new System.Collections.Generic.List<AssetCategoryType>();
+        System.Action<AssetCategoryType> done = c => over.Add(c);
+        TallenorSignals.SpaCategoryOverSignal.AddListener(done);
+
+        // The needle pops only where a pimple is; the swab finishes the last one.
+        foreach (AssetCategoryType tool in new[] { AssetCategoryType.Spa_Pimple, AssetCategoryType.Spa_PimpleSwab })
+        {
+            GameSpaPaintItemView view = Object.FindObjectsOfType<GameSpaPaintItemView>().First(v => v.targetCategoryType == tool);
+            var spots = tool == AssetCategoryType.Spa_Pimple ? data.listPimeplePos : data.listPimepleSwabPos;
+            view.OnPointerDown(Face(head, 0.5f, 0.9f));
+            view.OnBeginDrag(Face(head, 0.5f, 0.9f));
+            view.OnDrag(Face(head, 0.5f, 0.9f));
+            Assert.NotEmpty(spots);
+            foreach (Vector2 spot in spots.ToArray()) view.OnDrag(Face(head, spot.x, spot.y));
+            view.OnEndDrag(null);
+            view.OnPointerUp(null);
+            Assert.Empty(spots);
+        }
+        Assert.Equal(new[] { AssetCategoryType.Spa_PimpleSwab }, over);
+        Assert.False(red());
+
+        // A mask left half done is taken off the face when another step is chosen.
+        TallenorSignals.SpaShowOrHidePlateSignal.Dispatch(true, AssetCategoryType.Spa_Mask);
+        Color bare = face.GetPixel(28, 37);
+        GameSpaPaintItemView mask = Object.FindObjectsOfType<GameSpaPaintItemView>().First(v => v.targetCategoryType == AssetCategoryType.Spa_Mask);
+        mask.OnPointerDown(Face(head, 0.45f, 0.58f));
+        mask.OnDrag(Face(head, 0.45f, 0.58f));
+        mask.OnPointerUp(null);
+        Assert.NotEqual(bare, face.GetPixel(28, 37));
+        Assert.Equal(5, data.listSpaPaintPos.Count);
+        TallenorSignals.SpaShowOrHidePlateSignal.Dispatch(true, AssetCategoryType.Spa_Cleanser);
+        TallenorSignals.SpaCategoryOverSignal.RemoveListener(done);
+        Assert.Equal(bare, face.GetPixel(28, 37));
+    }
+
+    [Fact]
+    public void MakeupUpwardDragScrollsTheListAndALockedItemOpensTheStoreWithoutPainting()
+    {
+        GameCharacterController girl = null;
+        Enter(GameSceneID.MakeUp, 0.5f, () => girl = Girl());
+        Transform head = Head(girl);
+        MakeupPaintItemView open = ListItem<MakeupPaintItemView>("UIPrefabs/MakeupPaintItem", AssetCategoryType.Makeup_Cheek, 0);
+        MakeupPaintItemView locked = ListItem<MakeupPaintItemView>("UIPrefabs/MakeupPaintItem", AssetCategoryType.Makeup_Cheek, 4);
+        Assert.False(open.lockUI.activeSelf);
+        Assert.True(locked.lockUI.activeSelf);
+
+        // Upward, the drag moves the list and paints nothing.
+        Transform content = GameObject.Find("Content").transform;
+        float y = content.position.y;
+        open.OnPointerDown(Face(head, 0.5f, 0.5f));
+        Texture2D face = (Texture2D)head.GetComponent<Renderer>().material.mainTexture;
+        Color bare = face.GetPixel(32, 32);
+        open.OnBeginDrag(Face(head, 0.5f, 0.5f));
+        open.OnDrag(Face(head, 0.5f, 0.9f));
+        open.OnDrag(Face(head, 0.5f, 0.4f));
+        Assert.NotEqual(y, content.position.y);
+        EngineLoop.Step();
+        open.OnEndDrag(Face(head, 0.5f, 0.4f));
+        open.OnPointerUp(Face(head, 0.5f, 0.4f));
+        Assert.Equal(bare, face.GetPixel(32, 32));
+
+        // A locked item sends its sideways drag to the store (no ad is ready) and paints nothing.
+        locked.OnPointerDown(Face(head, 0.3f, 0.5f));
+        locked.OnBeginDrag(Face(head, 0.3f, 0.5f));
+        locked.OnDrag(Face(head, 0.4f, 0.5f));
+        locked.OnDrag(Face(head, 0.5f, 0.5f));
+        locked.OnDrag(Face(head, 0.6f, 0.5f));
+        Assert.Equal(bare, face.GetPixel(32, 32));
+        Assert.Contains(((ModalityManager)GameFixture.Get<IModalityManager>()).OpenModals, m => ((AppModalHandle)m).path == "MiniStorePrefab");
+        Assert.DoesNotContain("cheek_005_1", GameData.Instance.listMakupUsedItems);
     }
 }

@@ -1,21 +1,13 @@
 // Stand-in for TabTale's in-app billing plugin, written for this project from the calls of the
-// game's TallenorStoreService: it records every purchase asked of it and answers "not paid" (the
-// buyer cancelled). A product counts as owned only after a test's own MarkPaid call.
-using System;
+// game's TallenorStoreService: nothing is paid. A product counts as owned only after a test's own
+// MarkPaid call.
 using System.Collections.Generic;
 
 namespace TabTale.Billing
 {
     public static class BillingService
     {
-        public static readonly List<string> requests = new List<string>();
         private static readonly HashSet<string> paid = new HashSet<string>();
-
-        public static void Purchase(string productId, Action<bool> result)
-        {
-            requests.Add(productId);
-            if (result != null) result(false);
-        }
 
         public static bool IsPurchased(string productId)
         {

@@ -19,8 +19,6 @@ namespace UnityEngine
         internal static int sceneHandle = 1;
         internal static string sceneName = "";
         internal static string pendingScene;
-        internal static AsyncOperation pendingOp;
-        internal static LoadSceneMode pendingMode;
         internal static string dataFolder = Path.Combine(Path.GetTempPath(), "unity-standin");
         internal static string resourcesFolder;
 
@@ -50,10 +48,7 @@ namespace UnityEngine
             Time.time += Time.deltaTime;
             Time.unscaledTime += deltaTime;
             Time.realtimeSinceStartup += deltaTime;
-            Time.timeSinceLevelLoad += Time.deltaTime;
 
-            RunStarts();
-            foreach (MonoBehaviour b in behaviours.ToArray()) if (b.running && b.started) b.Call("FixedUpdate");
             RunStarts();
             foreach (MonoBehaviour b in behaviours.ToArray()) if (b.running && b.started) b.Call("Update");
             foreach (MonoBehaviour b in invokers.ToArray()) if (!b.RunInvokes()) invokers.Remove(b);
@@ -69,7 +64,7 @@ namespace UnityEngine
                 }
             behaviours.RemoveAll(b => b.destroyed);
             coroutines.RemoveAll(c => c.done);
-            if (pendingScene != null && (pendingOp == null || pendingOp.allowSceneActivation)) LoadPendingScene();
+            if (pendingScene != null) LoadPendingScene();
         }
 
         static void RunStarts()
@@ -84,7 +79,9 @@ namespace UnityEngine
 
         static void RunCoroutines(bool endOfFrame)
         {
-            for (int i = 0; i < coroutines.Count; i++)
+            // A routine started at a frame's end waits for the next frame's end.
+            int count = coroutines.Count;
+            for (int i = 0; i < (endOfFrame ? count : coroutines.Count); i++)
             {
                 Coroutine c = coroutines[i];
                 if (c.Ready(endOfFrame)) c.Advance();
@@ -110,6 +107,7 @@ namespace UnityEngine
             foreach (MonoBehaviour b in behaviours.ToArray()) if (b.running) b.Call(method, value);
         }
 
+        // persistentDataPath = folder/persistent, temporaryCachePath = folder/cache, both created.
         public static void SetDataFolder(string folder)
         {
             dataFolder = Path.GetFullPath(folder);
@@ -151,7 +149,6 @@ namespace UnityEngine
             OpenedUrls.Clear();
             QuitRequested = false;
             pendingScene = null;
-            pendingOp = null;
             sceneName = "";
             sceneHandle++;
             SceneManager.ClearEvents();
@@ -165,28 +162,19 @@ namespace UnityEngine
         static void LoadPendingScene()
         {
             string name = pendingScene;
-            AsyncOperation op = pendingOp;
             pendingScene = null;
-            pendingOp = null;
-            LoadSceneMode mode = pendingMode;
-            if (mode == LoadSceneMode.Single)
-                foreach (GameObject g in SceneObjectsRoots()) Object.DestroyImmediate(g);
+            foreach (GameObject g in SceneObjectsRoots()) Object.DestroyImmediate(g);
             foreach (KeyValuePair<Object, float> d in doomed.ToArray()) if (!d.Key) doomed.Remove(d);
-            if (mode == LoadSceneMode.Single)
-            {
-                sceneHandle++;
-                sceneName = name;
-            }
-            Time.timeSinceLevelLoad = 0;
+            sceneHandle++;
+            sceneName = name;
             Action build = scenes.Find(s => s.Key == name).Value;
             if (build == null) Debug.LogWarning("Scene '" + name + "' has no registered builder; it loads empty.");
             try
             {
                 build?.Invoke();
-                SceneManager.RaiseLoaded(SceneManager.GetActiveScene(), mode);
+                SceneManager.RaiseLoaded(SceneManager.GetActiveScene());
             }
             catch (Exception e) { Debug.LogException(e); }
-            if (op != null) op.Finish();
         }
 
         static List<GameObject> SceneObjectsRoots()
@@ -204,17 +192,12 @@ namespace UnityEngine
         public static float unscaledTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
         public static float realtimeSinceStartup { get; internal set; }
-        public static float timeSinceLevelLoad { get; internal set; }
         public static int frameCount { get; internal set; }
         public static float timeScale { get; set; } = 1f;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime { get { return time; } }
-        public static float smoothDeltaTime { get { return deltaTime; } }
-        public static float maximumDeltaTime { get; set; } = 1f / 3f;
 
         internal static void Reset()
         {
-            time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = timeSinceLevelLoad = 0;
+            time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = 0;
             frameCount = 0;
             timeScale = 1f;
         }

@@ -1,7 +1,6 @@
 // Stand-in for Unity's GameObject (UnityEngine), written for this project: components, active state, Find, tags, messages.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -11,7 +10,6 @@ namespace UnityEngine
         internal bool activeSelfValue = true;
         internal bool dormant;      // a root that is not in the scene: an asset, or a copy being built
         internal bool keepOnLoad;
-        internal int sceneHandle;
         Transform tr;
 
         public GameObject() : this("New Game Object") { }
@@ -25,7 +23,6 @@ namespace UnityEngine
             this.name = name;
             dormant = asDormant;
             tag = "Untagged";
-            sceneHandle = EngineLoop.sceneHandle;
             tr = (Transform)AttachSilently(typeof(Transform));
             EngineLoop.objects.Add(this);
         }
@@ -34,7 +31,6 @@ namespace UnityEngine
         public GameObject gameObject { get { return this; } }
         public string tag { get; set; }
         public int layer { get; set; }
-        public bool isStatic { get; set; }
         public bool activeSelf { get { return activeSelfValue; } }
         public bool activeInHierarchy
         {
@@ -45,8 +41,6 @@ namespace UnityEngine
                 return p != null ? p.gameObject.activeInHierarchy : !dormant;
             }
         }
-        public SceneManagement.Scene scene { get { return new SceneManagement.Scene(keepOnLoad ? -1 : sceneHandle); } }
-        public bool CompareTag(string t) { return tag == t; }
 
         public void SetActive(bool value)
         {
@@ -83,8 +77,7 @@ namespace UnityEngine
             if (type == typeof(RectTransform)) return UseRectTransform();
             if (typeof(Transform).IsAssignableFrom(type)) return tr;
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type need in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (need != null && GetComponent(need) == null) AddComponent(need);
+                if (GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
             Component c = AttachSilently(type);
             c.ActiveChanged();
             return c;
@@ -100,32 +93,17 @@ namespace UnityEngine
             foreach (Component c in components) if (type.IsInstanceOfType(c) && !c.destroyed) return c;
             return null;
         }
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in components) if (c.GetType().Name == type && !c.destroyed) return c;
-            return null;
-        }
         public T[] GetComponents<T>() { List<T> l = new List<T>(); GetComponents(l); return l.ToArray(); }
         public void GetComponents<T>(List<T> results)
         {
             results.Clear();
             foreach (Component c in components) if (c is T t && !c.destroyed) results.Add(t);
         }
-        public Component[] GetComponents(Type type)
-        {
-            return components.FindAll(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray();
-        }
-
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive)
         {
             T[] all = GetComponentsInChildren<T>(includeInactive);
             return all.Length > 0 ? all[0] : default(T);
-        }
-        public Component GetComponentInChildren(Type type, bool includeInactive = false)
-        {
-            Component[] all = GetComponentsInChildren(type, includeInactive);
-            return all.Length > 0 ? all[0] : null;
         }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive)
@@ -139,12 +117,6 @@ namespace UnityEngine
             results.Clear();
             Collect(tr, includeInactive, c => { if (c is T t) results.Add(t); });
         }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            List<Component> l = new List<Component>();
-            Collect(tr, includeInactive, c => { if (type.IsInstanceOfType(c)) l.Add(c); });
-            return l.ToArray();
-        }
         static void Collect(Transform t, bool includeInactive, Action<Component> add)
         {
             if (!includeInactive && !t.gameObject.activeInHierarchy) return;
@@ -156,12 +128,6 @@ namespace UnityEngine
         {
             T[] all = GetComponentsInParent<T>(false);
             return all.Length > 0 ? all[0] : default(T);
-        }
-        public Component GetComponentInParent(Type type)
-        {
-            for (Transform t = tr; t != null; t = t.parent)
-                if (t.gameObject.activeInHierarchy && t.gameObject.GetComponent(type) != null) return t.gameObject.GetComponent(type);
-            return null;
         }
         public T[] GetComponentsInParent<T>(bool includeInactive = false)
         {
@@ -200,19 +166,6 @@ namespace UnityEngine
             }
             return null;
         }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            GameObject[] all = FindGameObjectsWithTag(tag);
-            return all.Length > 0 ? all[0] : null;
-        }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            List<GameObject> l = new List<GameObject>();
-            foreach (GameObject g in EngineLoop.SceneObjects()) if (g.tag == tag && g.activeInHierarchy) l.Add(g);
-            return l.ToArray();
-        }
-
         internal override void DestroyNow()
         {
             if (destroyed) return;

@@ -35,9 +35,11 @@ namespace UnityEngine
         {
             MethodInfo m = Find(method);
             if (m == null) return null;
+            ParameterInfo[] ps = m.GetParameters();
+            if (ps.Length == 1 && arg == null && ps[0].ParameterType.IsValueType) arg = Activator.CreateInstance(ps[0].ParameterType);
             try
             {
-                return m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { arg });
+                return m.Invoke(this, ps.Length == 0 ? null : new[] { arg });
             }
             catch (TargetInvocationException e)
             {
@@ -93,7 +95,7 @@ namespace UnityEngine
             if (routine == null) throw new NullReferenceException("routine is null");
             if (destroyed || !go.activeInHierarchy)
             {
-                Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+                Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
                 return null;
             }
             Coroutine c = new Coroutine(this, routine);
@@ -114,7 +116,7 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine) { routines.FindAll(c => c.routine == routine).ForEach(c => c.Stop()); }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
         public void StopCoroutine(string methodName) { routines.FindAll(c => c.method == methodName).ForEach(c => c.Stop()); }
-        public void StopAllCoroutines() { routines.ToArray().ForEach0(c => c.Stop()); }
+        public void StopAllCoroutines() { foreach (Coroutine c in routines.ToArray()) c.Stop(); }
 
         public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, -1f); }
         public void InvokeRepeating(string methodName, float time, float repeatRate)
@@ -123,7 +125,6 @@ namespace UnityEngine
             if (!EngineLoop.invokers.Contains(this)) EngineLoop.invokers.Add(this);
         }
         public void CancelInvoke() { invokes.Clear(); }
-        public void CancelInvoke(string methodName) { invokes.RemoveAll(i => i.method == methodName); }
 
         // Runs the invokes that are due; false once none is left.
         internal bool RunInvokes()
@@ -148,11 +149,6 @@ namespace UnityEngine
         }
     }
 
-    static class ArrayExt
-    {
-        public static void ForEach0<T>(this T[] a, Action<T> f) { foreach (T x in a) f(x); }
-    }
-
     public class YieldInstruction { }
 
     public sealed class WaitForSeconds : YieldInstruction
@@ -162,7 +158,6 @@ namespace UnityEngine
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -172,58 +167,11 @@ namespace UnityEngine
         public virtual void Reset() { }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return !predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return predicate(); } }
-    }
-
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        float until = -1;
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (until < 0) until = Time.realtimeSinceStartup + waitTime;
-                if (Time.realtimeSinceStartup < until) return true;
-                until = -1;
-                return false;
-            }
-        }
-    }
-
-    public class AsyncOperation : YieldInstruction
-    {
-        internal bool done;
-        internal float progressValue;
-        public bool isDone { get { return done; } }
-        public float progress { get { return done ? 1f : progressValue; } }
-        public int priority { get; set; }
-        public bool allowSceneActivation { get; set; } = true;
-        public event Action<AsyncOperation> completed;
-
-        internal void Finish()
-        {
-            done = true;
-            progressValue = 1f;
-            completed?.Invoke(this);
-        }
-    }
+    public class AsyncOperation : YieldInstruction { }
 
     public sealed class Coroutine : YieldInstruction
     {
-        enum Wait { Frame, Time, EndOfFrame, Routine, Async }
+        enum Wait { Frame, Time, EndOfFrame, Routine }
 
         internal readonly MonoBehaviour owner;
         internal readonly IEnumerator routine;
@@ -257,8 +205,7 @@ namespace UnityEngine
                 case Wait.EndOfFrame: return endOfFrame;
                 case Wait.Frame: return !endOfFrame && Time.frameCount > frame;
                 case Wait.Time: return !endOfFrame && Time.frameCount > frame && Time.time >= until;
-                case Wait.Routine: return ((Coroutine)on).done;
-                default: return ((AsyncOperation)on).isDone;
+                default: return ((Coroutine)on).done;
             }
         }
 
@@ -292,7 +239,6 @@ namespace UnityEngine
                 if (y is WaitForSeconds ws) { wait = Wait.Time; until = Time.time + ws.seconds; }
                 else if (y is WaitForEndOfFrame) wait = Wait.EndOfFrame;
                 else if (y is Coroutine) wait = Wait.Routine;
-                else if (y is AsyncOperation) wait = Wait.Async;
                 else wait = Wait.Frame;
                 return;
             }

@@ -13,7 +13,6 @@ namespace UnityEngine
         internal bool destroyed;
 
         public virtual string name { get { return objName; } set { objName = value; } }
-        public int GetInstanceID() { return id; }
         public override int GetHashCode() { return id; }
         public override bool Equals(object other) { return other is Object o ? this == o : other == null && destroyed; }
         public override string ToString() { return (destroyed ? "null" : name) + " (" + GetType().FullName + ")"; }
@@ -35,33 +34,19 @@ namespace UnityEngine
             return c;
         }
 
-        public static Object Instantiate(Object original) { return Clone(original, null, false, null); }
-        public static Object Instantiate(Object original, Transform parent) { return Clone(original, parent, false, null); }
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-        {
-            return Clone(original, parent, instantiateInWorldSpace, null);
-        }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Clone(original, null, true, new KeyValuePair<Vector3, Quaternion>(position, rotation));
-        }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            return Clone(original, parent, true, new KeyValuePair<Vector3, Quaternion>(position, rotation));
-        }
-        public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
+        public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, false, null); }
+        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent, false, null); }
         public static T Instantiate<T>(T original, Transform parent, bool worldSpace) where T : Object
         {
-            return (T)Instantiate((Object)original, parent, worldSpace);
+            return (T)Clone(original, parent, worldSpace, null);
         }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            return (T)Instantiate((Object)original, position, rotation);
+            return (T)Clone(original, null, true, new KeyValuePair<Vector3, Quaternion>(position, rotation));
         }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
         {
-            return (T)Instantiate((Object)original, position, rotation, parent);
+            return (T)Clone(original, parent, true, new KeyValuePair<Vector3, Quaternion>(position, rotation));
         }
 
         static Object Clone(Object original, Transform parent, bool worldSpace, KeyValuePair<Vector3, Quaternion>? pose)
@@ -74,7 +59,7 @@ namespace UnityEngine
                 c.name = original.name + "(Clone)";
                 return c;
             }
-            GameObject copy = GameObjectCloner.Copy(go, parent, worldSpace, pose, out Dictionary<Object, Object> map);
+            GameObjectCloner.Copy(go, parent, worldSpace, pose, out Dictionary<Object, Object> map);
             return map[original];
         }
 
@@ -84,8 +69,7 @@ namespace UnityEngine
             if (IsNull(obj)) return;
             EngineLoop.ScheduleDestroy(obj, t);
         }
-        public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
+        public static void DestroyImmediate(Object obj)
         {
             if (!IsNull(obj)) obj.DestroyNow();
         }
@@ -98,22 +82,20 @@ namespace UnityEngine
             if (go != null) go.transform.root.gameObject.keepOnLoad = true;
         }
 
-        public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-        public static Object FindObjectOfType(Type type)
+        public static T FindObjectOfType<T>() where T : Object
         {
-            Object[] all = FindObjectsOfType(type);
+            T[] all = FindObjectsOfType<T>();
             return all.Length > 0 ? all[0] : null;
         }
-        public static T[] FindObjectsOfType<T>() where T : Object { return Array.ConvertAll(FindObjectsOfType(typeof(T)), o => (T)o); }
-        public static Object[] FindObjectsOfType(Type type)
+        // Live objects only: what is active in the scene, not assets.
+        public static T[] FindObjectsOfType<T>() where T : Object
         {
-            List<Object> found = new List<Object>();
+            List<T> found = new List<T>();
             foreach (GameObject go in EngineLoop.SceneObjects())
             {
                 if (!go.activeInHierarchy) continue;
-                if (type.IsInstanceOfType(go)) found.Add(go);
-                foreach (Component c in go.components)
-                    if (type.IsInstanceOfType(c)) found.Add(c);
+                if (go is T g) found.Add(g);
+                foreach (Component c in go.components) if (c is T t) found.Add(t);
             }
             return found.ToArray();
         }
@@ -126,24 +108,18 @@ namespace UnityEngine
         public GameObject gameObject { get { return go; } }
         public Transform transform { get { return go.transform; } }
         public override string name { get { return go.name; } set { go.name = value; } }
-        public string tag { get { return go.tag; } set { go.tag = value; } }
         public bool CompareTag(string t) { return go.tag == t; }
 
         public T GetComponent<T>() { return go.GetComponent<T>(); }
         public Component GetComponent(Type type) { return go.GetComponent(type); }
-        public Component GetComponent(string type) { return go.GetComponent(type); }
         public T[] GetComponents<T>() { return go.GetComponents<T>(); }
-        public Component[] GetComponents(Type type) { return go.GetComponents(type); }
         public void GetComponents<T>(List<T> results) { go.GetComponents(results); }
         public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive) { return go.GetComponentInChildren<T>(includeInactive); }
-        public Component GetComponentInChildren(Type t) { return go.GetComponentInChildren(t); }
         public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { go.GetComponentsInChildren(includeInactive, results); }
-        public Component[] GetComponentsInChildren(Type t, bool includeInactive = false) { return go.GetComponentsInChildren(t, includeInactive); }
         public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
-        public Component GetComponentInParent(Type t) { return go.GetComponentInParent(t); }
         public T[] GetComponentsInParent<T>(bool includeInactive = false) { return go.GetComponentsInParent<T>(includeInactive); }
         public void SendMessageUpwards(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {

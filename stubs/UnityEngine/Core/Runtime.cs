@@ -8,25 +8,16 @@ namespace UnityEngine
 {
     public static class Debug
     {
-        public static bool isDebugBuild { get { return true; } }
         static string Text(object m) { return m == null ? "Null" : m.ToString(); }
         public static void Log(object message) { Console.WriteLine(Text(message)); }
-        public static void Log(object message, Object context) { Log(message); }
         public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogWarning(object message) { Console.WriteLine("Warning: " + Text(message)); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
-        public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
         public static void LogError(object message) { Console.WriteLine("Error: " + Text(message)); }
-        public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
         public static void LogException(Exception e)
         {
             EngineLoop.Exceptions.Add(e);
             Console.WriteLine("Exception: " + e);
         }
-        public static void LogException(Exception e, Object context) { LogException(e); }
-        public static void Assert(bool condition) { if (!condition) LogError("Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) LogError("Assertion failed: " + Text(message)); }
         // Nothing is drawn: there is no scene view.
         public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f, bool depthTest = true) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color = default(Color), float duration = 0f, bool depthTest = true) { }
@@ -49,15 +40,11 @@ namespace UnityEngine
     public static class Application
     {
         public static RuntimePlatform platform { get; internal set; } = RuntimePlatform.LinuxPlayer;
-        public static SystemLanguage systemLanguage { get; internal set; } = SystemLanguage.English;
+        public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
         public static string version { get { return "1.0"; } }
-        public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
-        public static string persistentDataPath { get { return Path.Combine(EngineLoop.dataFolder, "persistent"); } }
-        public static string temporaryCachePath { get { return Path.Combine(EngineLoop.dataFolder, "cache"); } }
+        public static string persistentDataPath { get { return Folder("persistent"); } }
+        public static string temporaryCachePath { get { return Folder("cache"); } }
         public static string dataPath { get { return Path.Combine(EngineLoop.dataFolder, "data"); } }
         public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
 
@@ -65,11 +52,9 @@ namespace UnityEngine
         public static void OpenURL(string url) { EngineLoop.OpenedUrls.Add(url); }
         public static void Quit() { EngineLoop.Quit(); }
 
-        internal static void Reset()
-        {
-            platform = RuntimePlatform.LinuxPlayer;
-            systemLanguage = SystemLanguage.English;
-        }
+        internal static void Reset() { platform = RuntimePlatform.LinuxPlayer; }
+        // Like the device's, these folders exist once asked for.
+        static string Folder(string name) { return Directory.CreateDirectory(Path.Combine(EngineLoop.dataFolder, name)).FullName; }
     }
 
     public class TextAsset : Object
@@ -79,13 +64,7 @@ namespace UnityEngine
         public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text ?? ""); }
         internal TextAsset(byte[] bytes) { data = bytes; }
         public string text { get { return Encoding.UTF8.GetString(data); } }
-        public byte[] bytes { get { return data; } }
         public override string ToString() { return text; }
-    }
-
-    public class ResourceRequest : AsyncOperation
-    {
-        public Object asset { get; internal set; }
     }
 
     public static class Resources
@@ -137,34 +116,9 @@ namespace UnityEngine
             return o;
         }
 
-        public static T[] LoadAll<T>(string path) where T : Object { return Array.ConvertAll(LoadAll(path, typeof(T)), o => (T)o); }
-        public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
-        public static Object[] LoadAll(string path, Type type)
-        {
-            List<Object> l = new List<Object>();
-            string prefix = path.TrimEnd('/') + "/";
-            foreach (KeyValuePair<string, Object> kv in EngineLoop.assets)
-                if ((kv.Key == path || kv.Key.StartsWith(prefix) || path == "") && type.IsInstanceOfType(kv.Value) && kv.Value) l.Add(kv.Value);
-            return l.ToArray();
-        }
-
-        public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
-        public static ResourceRequest LoadAsync(string path, Type type)
-        {
-            ResourceRequest r = new ResourceRequest { asset = Load(path, type) };
-            r.Finish();
-            return r;
-        }
-
         // Assets stay until nothing holds them; the stand-in keeps no memory of its own to free.
         public static void UnloadAsset(Object asset) { }
-        public static AsyncOperation UnloadUnusedAssets()
-        {
-            AsyncOperation op = new AsyncOperation();
-            op.Finish();
-            return op;
-        }
+        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
 
         internal static void Reset() { blanks.Clear(); }
     }
@@ -173,7 +127,6 @@ namespace UnityEngine
     {
         static System.Random rng = new System.Random(0);
         internal static void Reset() { rng = new System.Random(0); }
-        public static void InitState(int seed) { rng = new System.Random(seed); }
         public static float value { get { return (float)rng.NextDouble(); } }
         public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
         public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }
@@ -183,23 +136,11 @@ namespace UnityEngine
         }
     }
 
-    public enum KeyCode
-    {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Mouse0 = 323, Mouse1, Mouse2
-    }
-
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum KeyCode { None = 0, A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z }
 
     public struct Touch
     {
         public int fingerId { get; set; }
-        public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
     }
 
     // No keyboard here; touches are what the host or a test feeds with EngineLoop.SetTouches.
@@ -207,17 +148,13 @@ namespace UnityEngine
     {
         internal static Touch[] touches = new Touch[0];
         public static bool multiTouchEnabled { get; set; } = true;
-        public static int touchCount { get { return touches.Length; } }
         public static Touch GetTouch(int index)
         {
             if (index < 0 || index >= touches.Length) throw new ArgumentException("Index out of bounds.");
             return touches[index];
         }
-        public static bool GetKey(KeyCode key) { return false; }
         public static bool GetKey(string name) { return false; }
         public static bool GetKeyDown(KeyCode key) { return false; }
-        public static bool GetKeyDown(string name) { return false; }
-        public static bool GetKeyUp(KeyCode key) { return false; }
         internal static void Reset() { touches = new Touch[0]; multiTouchEnabled = true; }
     }
 
@@ -225,8 +162,8 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; internal set; } = 1136;
-        public static int height { get; internal set; } = 640;
+        public static int width { get { return 1136; } }
+        public static int height { get { return 640; } }
         public static float dpi { get { return 326f; } }
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
     }
@@ -245,9 +182,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1, m_Type2;
+        public Type m_Type0;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
-        public RequireComponent(Type a, Type b, Type c) : this(a, b) { m_Type2 = c; }
     }
 }

@@ -37,6 +37,7 @@ namespace UnityEngine
 
         public Transform parent { get { return parentT; } set { SetParent(value, true); } }
         public Transform root { get { Transform t = this; while (t.parentT != null) t = t.parentT; return t; } }
+        public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
@@ -163,12 +164,14 @@ namespace UnityEngine
             if (relativeTo == Space.Self) localRotation = lrot * q;
             else rotation = q * rotation;
         }
+        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
         public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
         public void Rotate(Vector3 axis, float angle, Space relativeTo)
         {
             Vector3 a = relativeTo == Space.Self ? TransformDirection(axis) : axis;
             rotation = Quaternion.AngleAxis(angle, a) * rotation;
         }
+        public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
         public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
         public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
         public void LookAt(Vector3 worldPosition, Vector3 worldUp)
