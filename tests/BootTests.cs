@@ -19,4 +19,19 @@ public class BootTests
         Assert.Equal("Zoe", GameData.Instance.curCharacterName);
         Assert.NotNull(GameMainController.Instance);
     }
+
+    [Fact]
+    public void StarCapIsTwoUntilTwoShowsAreCompleteThenThree()
+    {
+        string folder = GameFixture.NewDataFolder();
+        GameFixture.Boot(folder);
+        GameFixture.Get<GameRecordStateModel>().ShowCompleteTimes = 1;
+        GameFixture.Boot(folder);
+        var record = GameFixture.Get<GameRecordStateModel>();
+        Assert.Equal(2, record.maxStar);
+
+        record.ShowCompleteTimes = 2;
+        GameFixture.Boot(folder);
+        Assert.Equal(3, GameFixture.Get<GameRecordStateModel>().maxStar);
+    }
 }
