@@ -1,6 +1,5 @@
 // Prefabs that views of any scene load by path: the tip dialog, the alert view and the store
 // popups. Missing art is blank; each prefab holds the objects and fields its views read.
-using System;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -21,19 +20,10 @@ public static partial class Scenes
         root.SetActive(true);
     }
 
-    static GameObject CommonNode(Transform parent, string name, params Type[] components)
-    {
-        GameObject go = new GameObject(name);
-        if (parent != null) go.transform.SetParent(parent);
-        else go.SetActive(false);
-        foreach (Type t in components) go.AddComponent(t);
-        return go;
-    }
-
     // A left and a right panel, each a bubble holding its text, and a hidden hint hand.
     static GameObject TipDialogPrefab()
     {
-        GameObject root = CommonNode(null, "GameTipDialogPrefab", typeof(RectTransform));
+        GameObject root = Node(null, "GameTipDialogPrefab", typeof(RectTransform));
         GameTipDialogUIView view = root.AddComponent<GameTipDialogUIView>();
         view.dialogUiParentLeft = TipPanel(root.transform, "DialogLeft");
         view.dialogUiParentRight = TipPanel(root.transform, "DialogRight");
@@ -42,21 +32,21 @@ public static partial class Scenes
 
     static GameObject TipPanel(Transform parent, string name)
     {
-        GameObject panel = CommonNode(parent, name, typeof(RectTransform));
-        GameObject bubble = CommonNode(panel.transform, "Bubble", typeof(Image));
-        CommonNode(bubble.transform, "Text", typeof(Text));
-        GameObject hands = CommonNode(panel.transform, "TipHandParent");
-        CommonNode(hands.transform, "Hand", typeof(Image)).SetActive(false);
+        GameObject panel = Node(parent, name, typeof(RectTransform));
+        GameObject bubble = Node(panel.transform, "Bubble", typeof(Image));
+        Node(bubble.transform, "Text", typeof(Text));
+        GameObject hands = Node(panel.transform, "TipHandParent");
+        Node(hands.transform, "Hand", typeof(Image)).SetActive(false);
         return panel;
     }
 
     // Title, message and two buttons named as the alert's caller reads them.
     static GameObject AlertViewPrefab()
     {
-        GameObject root = CommonNode(null, "ShowAlertViewUIPrefab", typeof(RectTransform));
+        GameObject root = Node(null, "ShowAlertViewUIPrefab", typeof(RectTransform));
         GameUIAlertViewContentAdjuster adjuster = root.AddComponent<GameUIAlertViewContentAdjuster>();
-        adjuster.title = CommonNode(root.transform, "Title", typeof(Text)).GetComponent<Text>();
-        adjuster.message = CommonNode(root.transform, "Message", typeof(Text)).GetComponent<Text>();
+        adjuster.title = Node(root.transform, "Title", typeof(Text)).GetComponent<Text>();
+        adjuster.message = Node(root.transform, "Message", typeof(Text)).GetComponent<Text>();
         adjuster.buttonOne = AlertButton(root.transform, "ShowAlertViewOne");
         adjuster.buttonTwo = AlertButton(root.transform, "ShowAlertViewTwo");
         return root;
@@ -64,16 +54,16 @@ public static partial class Scenes
 
     static Text AlertButton(Transform parent, string name)
     {
-        GameObject button = CommonNode(parent, name, typeof(Image), typeof(TallenorNameButtonView));
+        GameObject button = Node(parent, name, typeof(Image), typeof(TallenorNameButtonView));
         button.transform.localPosition = new Vector3(0, -120, 0);
-        return CommonNode(button.transform, "Label", typeof(Text)).GetComponent<Text>();
+        return Node(button.transform, "Label", typeof(Text)).GetComponent<Text>();
     }
 
     // The store popup: its close button logs which store was closed.
     static GameObject StorePrefab(string storeType)
     {
-        GameObject root = CommonNode(null, storeType + "StorePrefab", typeof(RectTransform));
-        GameStoreCloseFlurryView close = CommonNode(root.transform, "CloseButton", typeof(Image)).AddComponent<GameStoreCloseFlurryView>();
+        GameObject root = Node(null, storeType + "StorePrefab", typeof(RectTransform));
+        GameStoreCloseFlurryView close = Node(root.transform, "CloseButton", typeof(Image)).AddComponent<GameStoreCloseFlurryView>();
         close.eventName = "Store_Close";
         close.parameterNams = new[] { "Store_Type" };
         close.parameterValues = new[] { storeType };

@@ -30,20 +30,20 @@ public static partial class Scenes
         Transform canvas = GameObject.Find("Canvas").transform;
         Button(canvas, "CoverPageStart");
         Button(canvas, "CoverPageStore");
-        manager.introButton = Button(canvas, "GameIntroButton");
-        manager.skipButton = Button(canvas, "SkipIntro");
+        manager.introButton = Button(canvas, "GameIntroButton").gameObject;
+        manager.skipButton = Button(canvas, "SkipIntro").gameObject;
         manager.introCamera.gameObject.AddComponent<AudioSource>();
     }
 
-    // A UI button that reports its name when clicked.
-    public static GameObject Button(Transform parent, string name)
+    // A UI button that reports its name (and id) when clicked, with an image and image children.
+    public static TallenorUIButtonView Button(Transform parent, string name, int children = 0, TallenorUIButtonId id = TallenorUIButtonId.None)
     {
-        GameObject go = new GameObject(name);
-        go.AddComponent<RectTransform>();
-        go.AddComponent<Image>();
-        go.transform.SetParent(parent);
-        go.AddComponent<TallenorUIButtonView>().selfButtonName = name;
-        return go;
+        GameObject go = UI(parent, name, typeof(Image));
+        for (int i = 0; i < children; i++) UI(go.transform, name + "_" + i, typeof(Image));
+        TallenorUIButtonView button = go.AddComponent<TallenorUIButtonView>();
+        button.selfButtonName = name;
+        button.selfButtonId = id;
+        return button;
     }
 
     // What a finger on a named button does: the pointer's down, up and click on it. False if no

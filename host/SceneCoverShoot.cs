@@ -15,50 +15,50 @@ public static partial class Scenes
         camera.AddComponent<CoverShootCameraPhotoView>();
         manager.mCharacterAnimatorController = PoseController();
 
-        GameObject covers = PsPrefab("UIPrefabs/CoverShoot_SelectCover_Prefab");
+        GameObject covers = Prefab("UIPrefabs/CoverShoot_SelectCover_Prefab");
         covers.AddComponent<RectTransform>();
         GameCoverShootCoverPopupView coverPopup = covers.AddComponent<GameCoverShootCoverPopupView>();
         CoverView[] coverViews = new CoverView[3];
         for (int i = 0; i < 3; i++)
         {
-            coverViews[i] = PsNode(covers.transform, "Cover" + i, typeof(Image), typeof(CoverView)).GetComponent<CoverView>();
+            coverViews[i] = UI(covers.transform, "Cover" + i, typeof(Image), typeof(CoverView)).GetComponent<CoverView>();
             coverViews[i].mCoverIndex = (CoverIndex)i;
             coverViews[i].mPopupView = coverPopup;
-            PsNode(coverViews[i].transform, "Effect", typeof(ParticleSystem));
+            UI(coverViews[i].transform, "Effect", typeof(ParticleSystem));
         }
         coverPopup.mCoverBG1 = coverViews[0].gameObject;
         coverPopup.mCoverBG2 = coverViews[1].gameObject;
         coverPopup.mCoverBG3 = coverViews[2].gameObject;
-        coverPopup.mCharacter = PsNode(covers.transform, "Character", typeof(Image));
-        coverPopup.mTalk = PsNode(covers.transform, "Talk", typeof(Image));
+        coverPopup.mCharacter = UI(covers.transform, "Character", typeof(Image));
+        coverPopup.mTalk = UI(covers.transform, "Talk", typeof(Image));
 
-        GameObject photos = PsPrefab("UIPrefabs/CoverShoot_SelectPhoto_Prefab");
+        GameObject photos = Prefab("UIPrefabs/CoverShoot_SelectPhoto_Prefab");
         photos.AddComponent<RectTransform>();
         GameCoverShootPhotoPopupView photoPopup = photos.AddComponent<GameCoverShootPhotoPopupView>();
         PhotoView[] photoViews = new PhotoView[3];
         for (int i = 0; i < 3; i++)
         {
-            photoViews[i] = PsNode(photos.transform, "Photo" + i, typeof(Image), typeof(PhotoView)).GetComponent<PhotoView>();
+            photoViews[i] = UI(photos.transform, "Photo" + i, typeof(Image), typeof(PhotoView)).GetComponent<PhotoView>();
             photoViews[i].mPhotoIndex = (PhotoIndex)i;
             photoViews[i].mPopupView = photoPopup;
-            photoViews[i].mPhotoContent = PsNode(photoViews[i].transform, "Content", typeof(Image)).GetComponent<Image>();
-            PsNode(photoViews[i].transform, "Effect", typeof(ParticleSystem));
+            photoViews[i].mPhotoContent = UI(photoViews[i].transform, "Content", typeof(Image)).GetComponent<Image>();
+            UI(photoViews[i].transform, "Effect", typeof(ParticleSystem));
         }
         photoPopup.mPhotoView1 = photoViews[0];
         photoPopup.mPhotoView2 = photoViews[1];
         photoPopup.mPhotoView3 = photoViews[2];
-        photoPopup.mCharacter = PsNode(photos.transform, "Character", typeof(Image));
-        photoPopup.mPeopleTalk = PsNode(photos.transform, "Talk", typeof(Image));
-        PsNode(photoPopup.mPeopleTalk.transform, "Text", typeof(Text));
-        photoPopup.mClockText = PsNode(photos.transform, "Clock", typeof(Text)).GetComponent<Text>();
-        photoPopup.mBtnOk = PsNode(photos.transform, "Button_OK", typeof(Image));
-        photoPopup.mBtnSave = PsNode(photos.transform, "Button_Save", typeof(Image), typeof(GameCommonIdButtonView));
+        photoPopup.mCharacter = UI(photos.transform, "Character", typeof(Image));
+        photoPopup.mPeopleTalk = UI(photos.transform, "Talk", typeof(Image));
+        UI(photoPopup.mPeopleTalk.transform, "Text", typeof(Text));
+        photoPopup.mClockText = UI(photos.transform, "Clock", typeof(Text)).GetComponent<Text>();
+        photoPopup.mBtnOk = UI(photos.transform, "Button_OK", typeof(Image));
+        photoPopup.mBtnSave = UI(photos.transform, "Button_Save", typeof(Image), typeof(GameCommonIdButtonView));
         photoPopup.mBtnSave.GetComponent<GameCommonIdButtonView>().selfButtonId = GameButtonID.CoverShoot_SavePhoto;
-        photoPopup.mBtnDone = PsNode(photos.transform, "Button_Done", typeof(Image));
+        photoPopup.mBtnDone = UI(photos.transform, "Button_Done", typeof(Image));
         photoPopup.mBtnOk.SetActive(false);
         photoPopup.mBtnSave.SetActive(false);
         photoPopup.mBtnDone.SetActive(false);
-        PsNode(photos.transform, "ShowPhoto", typeof(Image), typeof(ShowPhotoView));
+        UI(photos.transform, "ShowPhoto", typeof(Image), typeof(ShowPhotoView));
     }
 
     // The cover shoot's animator controller: from idle into the pose "TPoes<n>" while the TPose

@@ -19,41 +19,41 @@ public static partial class Scenes
     {
         m.targetAnimController = DanceKit.DanceController();
         Transform ui = DanceKit.MakeCanvas("DanceUI", m.transform);
-        GameObject dragLayer = DanceKit.UI("DragLayer", ui).gameObject;
+        GameObject dragLayer = UI(ui, "DragLayer");
 
         m.animPlayProcessUI = DanceKit.ProgressBars(ui, GameData.DanceSlotCount, true);
-        m.uiParentTrans = DanceKit.UI("PopupParent", ui);
-        DanceKit.UI("statesIcon", ui, typeof(Image));
+        m.uiParentTrans = UI(ui, "PopupParent").transform;
+        UI(ui, "statesIcon", typeof(Image));
 
-        DesignDanceManagerView view = DanceKit.Replace(m, "designDanceView", DanceKit.UI("DesignDance", ui).gameObject.AddComponent<DesignDanceManagerView>());
-        view.effectParent = DanceKit.UI("Effects", ui).gameObject;
-        view.tipShield = DanceKit.UI("TipShield", ui).gameObject;
-        view.particleEffect = DanceKit.Prefab("ButtonParticle");
-        view.designDancePreviewButtonGo = DanceKit.Button("PlayDancePreivew", ui, 2).gameObject;
-        view.designDanceCompleteButtonGo = DanceKit.Button("DanceComplete", ui, 2).gameObject;
+        DesignDanceManagerView view = DanceKit.Replace(m, "designDanceView", UI(ui, "DesignDance").AddComponent<DesignDanceManagerView>());
+        view.effectParent = UI(ui, "Effects");
+        view.tipShield = UI(ui, "TipShield");
+        view.particleEffect = Node(null, "ButtonParticle");
+        view.designDancePreviewButtonGo = Button(ui, "PlayDancePreivew", 2).gameObject;
+        view.designDanceCompleteButtonGo = Button(ui, "DanceComplete", 2).gameObject;
 
         // The routine: eight slots, each with its delete button.
-        view.danceListParent = DanceKit.UI("DanceList", view.transform).gameObject;
+        view.danceListParent = UI(view.transform, "DanceList");
         for (int i = 0; i < GameData.DanceSlotCount; i++)
         {
-            Transform slot = DanceKit.UI("Slot_" + i, view.danceListParent.transform, typeof(Image));
+            Transform slot = UI(view.danceListParent.transform, "Slot_" + i, typeof(Image)).transform;
             slot.localPosition = new Vector3(-420 + 120 * i, 0, 0);
             slot.GetComponent<Image>().color = Color.clear;
             DesignDanceListItemView item = slot.gameObject.AddComponent<DesignDanceListItemView>();
-            DanceKit.Set(item, "targetIndex", i);
+            Scenes.SetField(item, "targetIndex", i);
             item.neverLocked = i < DanceFreeSlots;
             item.targetDragParent = dragLayer;
-            item.lockEffectObj = DanceKit.UI("Lock", slot).gameObject;
-            item.tipEffectObj = DanceKit.UI("Tip", slot).gameObject;
-            item.selectEffectObj = DanceKit.UI("Select", slot).gameObject;
-            item.deleteButton = DanceKit.UI("Delete", slot).gameObject;
+            item.lockEffectObj = UI(slot, "Lock");
+            item.tipEffectObj = UI(slot, "Tip");
+            item.selectEffectObj = UI(slot, "Select");
+            item.deleteButton = UI(slot, "Delete");
             item.deleteButton.AddComponent<DesignDanceListItemRemoveView>().targetIndex = i;
         }
 
         // The move bar: a scrolled grid of fourteen moves.
-        view.skillListParent = DanceKit.UI("SkillList", view.transform).gameObject;
-        ScrollRect scroll = DanceKit.UI("Scroll", view.skillListParent.transform).gameObject.AddComponent<ScrollRect>();
-        Transform grid = DanceKit.UI("Grid", scroll.transform, typeof(GridLayoutGroup), typeof(Image));
+        view.skillListParent = UI(view.transform, "SkillList");
+        ScrollRect scroll = UI(view.skillListParent.transform, "Scroll").AddComponent<ScrollRect>();
+        Transform grid = UI(scroll.transform, "Grid", typeof(GridLayoutGroup), typeof(Image)).transform;
         scroll.content = (RectTransform)grid;
         m.skillListScrollRect = scroll;
         for (int i = 0; i < 14; i++)
@@ -122,40 +122,16 @@ public static class DanceKit
         return go.transform;
     }
 
-    public static Transform UI(string name, Transform parent, params Type[] components)
-    {
-        GameObject go = new GameObject(name, typeof(RectTransform));
-        go.transform.SetParent(parent, false);
-        foreach (Type t in components)
-        {
-            go.AddComponent(t);
-        }
-        return go.transform;
-    }
-
-    // A button that sends its name when clicked, with an image and the given number of children.
-    public static TallenorUIButtonView Button(string name, Transform parent, int children)
-    {
-        Transform t = UI(name, parent, typeof(Image));
-        for (int i = 0; i < children; i++)
-        {
-            UI(name + "_" + i, t, typeof(Image));
-        }
-        TallenorUIButtonView button = t.gameObject.AddComponent<TallenorUIButtonView>();
-        button.selfButtonName = name;
-        return button;
-    }
-
     // One bar a routine slot; the design scene's bars carry an animated marker.
     public static GameObject ProgressBars(Transform parent, int count, bool marker)
     {
-        Transform bars = UI("Progress", parent);
+        Transform bars = Scenes.UI(parent, "Progress").transform;
         for (int i = 0; i < count; i++)
         {
-            Transform bar = UI("Bar_" + i, bars, typeof(Image));
+            Transform bar = Scenes.UI(bars, "Bar_" + i, typeof(Image)).transform;
             if (marker)
             {
-                UI("Marker", bar, typeof(Image), typeof(Animation));
+                Scenes.UI(bar, "Marker", typeof(Image), typeof(Animation));
             }
         }
         return bars.gameObject;
@@ -164,25 +140,13 @@ public static class DanceKit
     // An object tree kept under a Resources path (an asset: its scripts run only in copies).
     public static GameObject Popup(string path, params Type[] components)
     {
-        GameObject go = new GameObject(path.Substring(path.LastIndexOf('/') + 1), typeof(RectTransform));
-        EngineLoop.RegisterAsset(path, go);
+        GameObject go = Scenes.Prefab(path);
+        go.AddComponent<RectTransform>();
         foreach (Type t in components)
         {
             go.AddComponent(t);
         }
         return go;
-    }
-
-    public static GameObject Prefab(string name)
-    {
-        GameObject go = new GameObject(name);
-        go.SetActive(false);
-        return go;
-    }
-
-    public static void Set(object owner, string field, object value)
-    {
-        owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(owner, value);
     }
 
     public static object Get(object owner, string field)
@@ -199,17 +163,17 @@ public static class DanceKit
         {
             Object.DestroyImmediate(blank);
         }
-        DanceKit.Set(owner, field, value);
+        Scenes.SetField(owner, field, value);
         return value;
     }
 
     // A move of the bar: its holder with the tip hand, the button, its icon and lock marks.
     public static DesignDanceSkillItemView SkillItem(Transform grid, int move, GameObject dragLayer)
     {
-        Transform holder = UI("Skill_" + move, grid);
+        Transform holder = Scenes.UI(grid, "Skill_" + move).transform;
         holder.localPosition = new Vector3(-600 + 100 * move, 0, 0);
-        UI("Tip_Hand", holder);
-        Transform t = UI("Button", holder, typeof(Image));
+        Scenes.UI(holder, "Tip_Hand");
+        Transform t = Scenes.UI(holder, "Button", typeof(Image)).transform;
         t.GetComponent<Image>().sprite = Icon();
         DesignDanceSkillItemView item = t.gameObject.AddComponent<DesignDanceSkillItemView>();
         item.targetAnimIndex = move;
@@ -218,30 +182,30 @@ public static class DanceKit
         item.useRankLock = move == 10 || move == 11;
         item.rankLockLevel = move == 10 ? 3 : 2;
         item.targetDragParent = dragLayer;
-        item.targetMoveObj = UI("Icon", t, typeof(Image)).gameObject;
-        item.selectEffectObj = UI("Select", t, typeof(Image)).gameObject;
-        item.mLockekObj = UI("Lock", t).gameObject;
-        item.getFreeObj = UI("Free", t, typeof(Image)).gameObject;
-        item.rankLockUI = UI("League", t, typeof(Image)).gameObject;
+        item.targetMoveObj = Scenes.UI(t, "Icon", typeof(Image));
+        item.selectEffectObj = Scenes.UI(t, "Select", typeof(Image));
+        item.mLockekObj = Scenes.UI(t, "Lock");
+        item.getFreeObj = Scenes.UI(t, "Free", typeof(Image));
+        item.rankLockUI = Scenes.UI(t, "League", typeof(Image));
         return item;
     }
 
     // The save popup: the moves fly into it, "saving..." turns to "saved", then the saved popup.
     public static DesignDanceSaveView SaveView(Transform parent)
     {
-        Transform t = UI("DanceSave", parent);
+        Transform t = Scenes.UI(parent, "DanceSave").transform;
         DesignDanceSaveView save = t.gameObject.AddComponent<DesignDanceSaveView>();
-        Transform saving = UI("SavingPopup", t);
+        Transform saving = Scenes.UI(t, "SavingPopup").transform;
         saving.gameObject.SetActive(false);
-        Set(save, "m_SavingPopup", saving.gameObject.AddComponent<TallenorUIPopupView>());
-        Set(save, "m_SavingImage", UI("Saving", saving, typeof(Image)));
-        Set(save, "m_SavedImage", UI("Saved", saving, typeof(Image)));
-        Set(save, "m_StepItemTargetTrans", UI("Moves", saving));
-        Set(save, "m_FlashGo", UI("Flash", saving, typeof(Image)).gameObject);
-        Set(save, "savingTxt", UI("SavingText", saving, typeof(Text)).GetComponent<Text>());
-        Transform saved = UI("SavedPopup", t);
+        Scenes.SetField(save, "m_SavingPopup", saving.gameObject.AddComponent<TallenorUIPopupView>());
+        Scenes.SetField(save, "m_SavingImage", Scenes.UI(saving, "Saving", typeof(Image)).transform);
+        Scenes.SetField(save, "m_SavedImage", Scenes.UI(saving, "Saved", typeof(Image)).transform);
+        Scenes.SetField(save, "m_StepItemTargetTrans", Scenes.UI(saving, "Moves").transform);
+        Scenes.SetField(save, "m_FlashGo", Scenes.UI(saving, "Flash", typeof(Image)));
+        Scenes.SetField(save, "savingTxt", Scenes.UI(saving, "SavingText", typeof(Text)).GetComponent<Text>());
+        Transform saved = Scenes.UI(t, "SavedPopup").transform;
         saved.gameObject.SetActive(false);
-        Set(save, "m_SavedPopup", saved.gameObject.AddComponent<TallenorUIPopupView>());
+        Scenes.SetField(save, "m_SavedPopup", saved.gameObject.AddComponent<TallenorUIPopupView>());
         return save;
     }
 }

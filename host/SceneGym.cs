@@ -1,7 +1,6 @@
 // What the gym scene holds: the three stage games and the countdown on the manager's object, the
 // combo, score and perfect labels, the star bar with its flying stars, the grade and description
 // popups, the timed rings (one and double) and the character's gym state machine.
-using System;
 using TabTale;
 using UnityEngine;
 using UnityEngine.Events;
@@ -15,7 +14,7 @@ public static partial class Scenes
         manager.gameObject.AddComponent<GYMBalanceGame>();
         manager.gameObject.AddComponent<GYMRotateGame>();
         GYMJumpGame jump = manager.gameObject.AddComponent<GYMJumpGame>();
-        GameObject countDown = GymNode(t, "CountDown", typeof(Image));
+        GameObject countDown = UI(t, "CountDown", typeof(Image));
         countDown.SetActive(false);
         GYMCountDownView view = countDown.AddComponent<GYMCountDownView>();
         view.countDownSprites = new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite() };
@@ -26,17 +25,17 @@ public static partial class Scenes
         manager.targetAnimatorController = GymAnimator();
 
         GoldScoreBarView bar = GoldBar(t);
-        GymGoldFlyView fly = GymNode(t, "GoldFly").AddComponent<GymGoldFlyView>();
+        GymGoldFlyView fly = UI(t, "GoldFly").AddComponent<GymGoldFlyView>();
         fly.GoldParent = fly.transform;
         fly.flyToTarget = bar.TargetGold;
         // Once the finished star has flown, the bubble tip and the next button show.
-        GameBubbleView bubble = GymNode(t, "Bubble").AddComponent<GameBubbleView>();
+        GameBubbleView bubble = UI(t, "Bubble").AddComponent<GameBubbleView>();
         bubble.next = manager.nextButton;
-        bubble.bubbleTip = GymNode(bubble.transform, "BubbleBg", typeof(Image));
-        CommonPrefab("UIPrefabs/GYMGold", GymNode(null, "GYMGold", typeof(Image)));
+        bubble.bubbleTip = UI(bubble.transform, "BubbleBg", typeof(Image));
+        CommonPrefab("UIPrefabs/GYMGold", UI(null, "GYMGold", typeof(Image)));
         CommonPrefab("UIPrefabs/GYMSelectGradePrefab", GymGradePopup());
-        GameObject desc = GymNode(null, "GYMDescPanel", typeof(Image), typeof(AppModalView));
-        TallenorUIButtonView close = GymNode(desc.transform, "CloseButton", typeof(Image)).AddComponent<TallenorUIButtonView>();
+        GameObject desc = UI(null, "GYMDescPanel", typeof(Image), typeof(AppModalView));
+        TallenorUIButtonView close = UI(desc.transform, "CloseButton", typeof(Image)).AddComponent<TallenorUIButtonView>();
         close.selfButtonName = "GymDescCloseButton";
         close.handleEvents = true;
         close.targetEvent = new UnityEvent();
@@ -45,13 +44,6 @@ public static partial class Scenes
         CommonPrefab("GYMCatwalk_Button_One", GymOneRing());
         CommonPrefab("GYMCatwalk_Button_Double", GymDoubleRing());
         GiftPrefabs();
-    }
-
-    static GameObject GymNode(Transform parent, string name, params Type[] components)
-    {
-        GameObject go = CommonNode(parent, name, components);
-        if (go.GetComponent<RectTransform>() == null) go.AddComponent<RectTransform>();
-        return go;
     }
 
     static AnimationClip GymClip(string name, float length)
@@ -85,10 +77,10 @@ public static partial class Scenes
     static GameObject GymGradePopup()
     {
         // Picking a grade closes the popup.
-        GameObject root = GymNode(null, "GYMSelectGradePrefab", typeof(Image), typeof(AppModalView));
+        GameObject root = UI(null, "GYMSelectGradePrefab", typeof(Image), typeof(AppModalView));
         foreach (GYMGrade grade in new[] { GYMGrade.Easy, GYMGrade.Normal, GYMGrade.Hard })
         {
-            GymGradeBtnView button = GymNode(root.transform, grade.ToString(), typeof(Image)).AddComponent<GymGradeBtnView>();
+            GymGradeBtnView button = UI(root.transform, grade.ToString(), typeof(Image)).AddComponent<GymGradeBtnView>();
             button.grade = grade;
             button.targetEvent = new UnityEvent();
             button.targetEvent.AddListener(root.GetComponent<AppModalView>().Close);
@@ -100,27 +92,27 @@ public static partial class Scenes
     // onButtonShowEnd event; the four score marks wait hidden.
     static GameObject GymOneRing()
     {
-        GameObject root = GymNode(null, "GYMCatwalk_Button_One");
+        GameObject root = UI(null, "GYMCatwalk_Button_One");
         root.AddComponent<Animation>().clip = GymRingClip("GYMDance_ButtonEffect", "Image - Button - BG");
         GYMDanceSceneButton ring = root.AddComponent<GYMDanceSceneButton>();
-        ring.mButtonObj = GymNode(root.transform, "Button", typeof(Image), typeof(CanvasGroup));
-        GymNode(root.transform, "Image - Button - BG", typeof(Image));
+        ring.mButtonObj = UI(root.transform, "Button", typeof(Image), typeof(CanvasGroup));
+        UI(root.transform, "Image - Button - BG", typeof(Image));
         ring.mScorePerfect = GymMark(root.transform, "Perfect");
         ring.mScoreGood = GymMark(root.transform, "Good");
         ring.mScoreCool = GymMark(root.transform, "Cool");
         ring.mScoreMiss = GymMark(root.transform, "Miss");
-        ring.mTralling = GymNode(root.transform, "Tralling", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
-        ring.mBoom = GymNode(root.transform, "Boom", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        ring.mTralling = UI(root.transform, "Tralling", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        ring.mBoom = UI(root.transform, "Boom", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
         ring.mNotCanClickSpr = new Sprite();
         return root;
     }
 
     static GameObject GymDoubleRing()
     {
-        GameObject root = GymNode(null, "GYMCatwalk_Button_Double");
+        GameObject root = UI(null, "GYMCatwalk_Button_Double");
         root.AddComponent<Animation>().clip = GymRingClip("GYMDance_DoubleButtonEffect", "DanceButton1/Image - Button - BG", "DanceButton2/Image - Button - BG");
         GYMDanceSceneDoubleButton pair = root.AddComponent<GYMDanceSceneDoubleButton>();
-        GameObject[] rings = { GymNode(root.transform, "DanceButton1"), GymNode(root.transform, "DanceButton2") };
+        GameObject[] rings = { UI(root.transform, "DanceButton1"), UI(root.transform, "DanceButton2") };
         GameObject[] buttons = new GameObject[2];
         pair.mScorePerfect = new GameObject[2];
         pair.mScoreGood = new GameObject[2];
@@ -131,21 +123,21 @@ public static partial class Scenes
         for (int i = 0; i < 2; i++)
         {
             Transform r = rings[i].transform;
-            buttons[i] = GymNode(r, "Button", typeof(Image), typeof(CanvasGroup));
-            GymNode(r, "Image - Button - BG", typeof(Image));
+            buttons[i] = UI(r, "Button", typeof(Image), typeof(CanvasGroup));
+            UI(r, "Image - Button - BG", typeof(Image));
             pair.mScorePerfect[i] = GymMark(r, "Perfect");
             pair.mScoreGood[i] = GymMark(r, "Good");
             pair.mScoreCool[i] = GymMark(r, "Cool");
             pair.mScoreMiss[i] = GymMark(r, "Miss");
-            pair.mTralling[i] = GymNode(r, "Tralling", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
-            pair.mBoom[i] = GymNode(r, "Boom", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            pair.mTralling[i] = UI(r, "Tralling", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            pair.mBoom[i] = UI(r, "Boom", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
         }
         pair.mButton1Obj = buttons[0];
         pair.mButton2Obj = buttons[1];
         pair.mNotCanClickSpr = new Sprite();
-        GymSet(pair, "mDanceButton1", rings[0]);
-        GymSet(pair, "mDanceButton2", rings[1]);
-        GymSet(pair, "mFlash", GymNode(root.transform, "Flash", typeof(Image)));
+        SetField(pair, "mDanceButton1", rings[0]);
+        SetField(pair, "mDanceButton2", rings[1]);
+        SetField(pair, "mFlash", UI(root.transform, "Flash", typeof(Image)));
         return root;
     }
 
@@ -162,13 +154,9 @@ public static partial class Scenes
 
     static GameObject GymMark(Transform parent, string name)
     {
-        GameObject mark = GymNode(parent, name, typeof(Image), typeof(Animation));
+        GameObject mark = UI(parent, name, typeof(Image), typeof(Animation));
         mark.SetActive(false);
         return mark;
     }
 
-    static void GymSet(object owner, string field, object value)
-    {
-        owner.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(owner, value);
-    }
 }

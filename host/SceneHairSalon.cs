@@ -1,7 +1,5 @@
 // What the hair salon scene holds, and the clinic, spa and make-up scenes, which have no manager
 // in the game's scripts: their scenes are their views, built here.
-using System;
-using System.Reflection;
 using TabTale;
 using UnityEngine;
 using UnityEngine.UI;
@@ -16,33 +14,17 @@ public static partial class Scenes
         EngineLoop.RegisterScene("MakeUp", () => MakeupScene());
     }
 
-    static GameObject SalonNode(Transform parent, string name, params Type[] components)
-    {
-        GameObject go = new GameObject(name, components);
-        go.transform.SetParent(parent, false);
-        return go;
-    }
-
-    static Camera SalonUICamera()
-    {
-        GameObject go = new GameObject("Camera_UI");
-        Camera cam = go.AddComponent<Camera>();
-        cam.orthographic = true;
-        go.transform.position = new Vector3(0, 0, -10);
-        return cam;
-    }
-
     // The salon: the water drops and the moving hair of the wash, and a step object for each
     // tool in the manager's order (shampoo, shower, drier, dye, comb, head dress), the head's
     // hit areas in UI space beside the character, the germ comb with its bug panel, and the
     // item prefabs of the colour, style and head-dress grids.
     static partial void HairSalonContent(GameHairSalonSceneManager manager)
     {
-        SalonUICamera();
+        UICamera();
         GameObject drop = new GameObject("salon@drop", typeof(Animator));
-        SalonNode(drop.transform, "drops", typeof(SkinnedMeshRenderer));
+        Node(drop.transform, "drops", typeof(SkinnedMeshRenderer));
         GameObject hair = new GameObject("salon@hair", typeof(Animator));
-        SalonNode(hair.transform, "hair", typeof(SkinnedMeshRenderer));
+        Node(hair.transform, "hair", typeof(SkinnedMeshRenderer));
         GameObject root = new GameObject("SalonUI");
         root.SetActive(false);
         Transform t = root.transform;
@@ -50,82 +32,82 @@ public static partial class Scenes
         GameObject[] steps = new GameObject[6];
         for (int i = 0; i < 6; i++)
         {
-            steps[i] = SalonNode(t, ((GameSalonItemId)i).ToString() + "Items");
+            steps[i] = Node(t, ((GameSalonItemId)i).ToString() + "Items");
             // The tools rest in the tray at the bottom left.
             steps[i].transform.localPosition = new Vector3(-6f, -4f, 0);
             steps[i].SetActive(i == 0);
             manager.plates[i].SetActive(i == 0);
         }
         manager.SalonGameObjects = steps;
-        GameObject spots = SalonNode(t, "FoamSpots", typeof(Image));
+        GameObject spots = Node(t, "FoamSpots", typeof(Image));
         spots.GetComponent<Image>().enabled = false;
         for (int i = 0; i < 8; i++)
         {
-            GameObject spot = SalonNode(spots.transform, "foam" + i, typeof(Image));
+            GameObject spot = Node(spots.transform, "foam" + i, typeof(Image));
             spot.transform.position = head + new Vector3(-1.4f + i * 0.4f, 0.5f, 0);
             spot.GetComponent<Image>().color = new Color(1, 1, 1, 0);
         }
-        GameObject foam = SalonNode(t, "Foam");
+        GameObject foam = Node(t, "Foam");
         GameObject little = Prefab("UIPrefabs/little_foam");
         little.AddComponent<Image>().color = new Color(1, 1, 1, 0);
         little.AddComponent<Animation>();
         Prefab("UIPrefabs/Water").AddComponent<Image>();
 
-        GameObject shampoo = SalonNode(steps[0].transform, "Shampoo", typeof(Image));
+        GameObject shampoo = Node(steps[0].transform, "Shampoo", typeof(Image));
         shampoo.AddComponent<GameButtonTouchDownUpView>();
         GameSalonShampooItemView wash = shampoo.AddComponent<GameSalonShampooItemView>();
-        wash.Trigger = SalonNode(shampoo.transform, "trigger");
+        wash.Trigger = Node(shampoo.transform, "trigger");
         wash.FoamParent = spots;
         wash.sprites = new[] { SalonSprite("foam") };
 
-        GameSalonShowerItemView shower = SalonNode(steps[1].transform, "Shower", typeof(Image)).AddComponent<GameSalonShowerItemView>();
-        shower.TargetGameObject = SalonNode(shower.transform, "ShowerHead");
+        GameSalonShowerItemView shower = Node(steps[1].transform, "Shower", typeof(Image)).AddComponent<GameSalonShowerItemView>();
+        shower.TargetGameObject = Node(shower.transform, "ShowerHead");
         shower.TargetGameObject.SetActive(false);
-        shower.Trigger = SalonNode(shower.TargetGameObject.transform, "trigger");
+        shower.Trigger = Node(shower.TargetGameObject.transform, "trigger");
         shower.FoamParent = foam;
-        shower.center = SalonNode(t, "HeadCenter");
+        shower.center = Node(t, "HeadCenter");
         shower.center.transform.position = head;
-        shower.rebound = SalonNode(shower.TargetGameObject.transform, "rebound", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        shower.rebound = Node(shower.TargetGameObject.transform, "rebound", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
 
-        GameObject water = SalonNode(t, "Water");
+        GameObject water = Node(t, "Water");
         for (int i = 1; i <= 7; i++)
         {
-            GameObject d = SalonNode(water.transform, "drop" + i, typeof(BoxCollider));
+            GameObject d = Node(water.transform, "drop" + i, typeof(BoxCollider));
             d.transform.position = head + new Vector3(-1.75f + i * 0.5f, -1.5f, -1f);
             d.GetComponent<BoxCollider>().size = new Vector3(0.5f, 1f, 1f);
             GameWaterDropDownView dv = d.AddComponent<GameWaterDropDownView>();
             dv.index = i;
             dv.RangeX = new Vector2(-20f, 20f);
         }
-        GameSalonDrierItemView drier = SalonNode(steps[2].transform, "Drier", typeof(Image)).AddComponent<GameSalonDrierItemView>();
-        drier.TargetGameObject = SalonNode(drier.transform, "DrierHead");
+        GameSalonDrierItemView drier = Node(steps[2].transform, "Drier", typeof(Image)).AddComponent<GameSalonDrierItemView>();
+        drier.TargetGameObject = Node(drier.transform, "DrierHead");
         drier.TargetGameObject.SetActive(false);
-        drier.Trigger = SalonNode(drier.TargetGameObject.transform, "trigger");
+        drier.Trigger = Node(drier.TargetGameObject.transform, "trigger");
         drier.waterParent = water.transform;
 
-        GameSalonDyeItemView dye = SalonNode(steps[3].transform, "Dye", typeof(Image)).AddComponent<GameSalonDyeItemView>();
+        GameSalonDyeItemView dye = Node(steps[3].transform, "Dye", typeof(Image)).AddComponent<GameSalonDyeItemView>();
         dye.hairColor = AssetColorType.Color_Red;
         SalonHeadColliders(t, head, out dye.mCollider, out dye.CompleteCollier);
-        dye.mLockedObj = SalonNode(dye.transform, "lock");
-        dye.mGetFreeObj = SalonNode(dye.transform, "free");
-        dye.progressBarImg = SalonNode(dye.transform, "progress", typeof(Image));
-        Text combDone = SalonNode(t, "CombIsComplete", typeof(Text)).GetComponent<Text>();
+        dye.mLockedObj = Node(dye.transform, "lock");
+        dye.mGetFreeObj = Node(dye.transform, "free");
+        dye.progressBarImg = Node(dye.transform, "progress", typeof(Image));
+        Text combDone = Node(t, "CombIsComplete", typeof(Text)).GetComponent<Text>();
         combDone.text = "0";
         dye.CombIsCompleteValue = combDone;
-        dye.IsChangeValue = SalonNode(dye.transform, "IsChange", typeof(Text)).GetComponent<Text>();
+        dye.IsChangeValue = Node(dye.transform, "IsChange", typeof(Text)).GetComponent<Text>();
 
-        GameSalonCombItemView comb = SalonNode(steps[4].transform, "Comb").AddComponent<GameSalonCombItemView>();
+        GameSalonCombItemView comb = Node(steps[4].transform, "Comb").AddComponent<GameSalonCombItemView>();
         comb.hairType = HairType.Hair_02;
-        comb.selfObj = SalonNode(comb.transform, "icon", typeof(Image));
-        comb.targetGameObject = SalonNode(comb.transform, "CombHead");
+        comb.selfObj = Node(comb.transform, "icon", typeof(Image));
+        comb.targetGameObject = Node(comb.transform, "CombHead");
         comb.targetGameObject.SetActive(false);
-        SalonNode(comb.targetGameObject.transform, "sparkle", typeof(ParticleSystem));
-        comb.valueText = SalonNode(comb.transform, "value", typeof(Text)).GetComponent<Text>();
+        Node(comb.targetGameObject.transform, "sparkle", typeof(ParticleSystem));
+        comb.valueText = Node(comb.transform, "value", typeof(Text)).GetComponent<Text>();
         comb.valueText.text = "0";
         comb.CombIsCompleteValue = combDone;
         SalonHeadColliders(t, head, out comb.mCollider, out comb.CompleteCollier);
-        comb.mLockedObj = SalonNode(comb.transform, "lock");
-        comb.mGetFreeObj = SalonNode(comb.transform, "free");
+        comb.mLockedObj = Node(comb.transform, "lock");
+        comb.mGetFreeObj = Node(comb.transform, "free");
 
         SalonItemPrefab("SalonColorItem", SalonItemType.Color);
         SalonItemPrefab("SalonHairTypeItem", SalonItemType.HairType);
@@ -137,23 +119,23 @@ public static partial class Scenes
     // The germ comb: combing the head opens the bug panel; its four bugs die when tapped.
     static void SalonGerms(Transform t, Vector3 head)
     {
-        GameObject items = SalonNode(t, "GermItems");
+        GameObject items = Node(t, "GermItems");
         items.SetActive(false);
-        GameSalonBacteriaVombItemView germComb = SalonNode(items.transform, "GermComb").AddComponent<GameSalonBacteriaVombItemView>();
-        germComb.Trigger = SalonNode(germComb.transform, "trigger");
-        germComb.mCollider = SalonNode(t, "GermHead", typeof(BoxCollider));
+        GameSalonBacteriaVombItemView germComb = Node(items.transform, "GermComb").AddComponent<GameSalonBacteriaVombItemView>();
+        germComb.Trigger = Node(germComb.transform, "trigger");
+        germComb.mCollider = Node(t, "GermHead", typeof(BoxCollider));
         germComb.mCollider.transform.position = head + Vector3.back;
         germComb.mCollider.GetComponent<BoxCollider>().size = new Vector3(3f, 2f, 1f);
         germComb.mCollider.SetActive(false);
-        GameObject panel = SalonNode(t, "BacteriaPanel", typeof(RectTransform));
+        GameObject panel = Node(t, "BacteriaPanel", typeof(RectTransform));
         panel.SetActive(false);
         germComb.BacteriaPanel = panel;
-        germComb.BacteriaPanelShield = SalonNode(t, "BacteriaShield");
-        SalonNode(panel.transform, "gray", typeof(Image));
+        germComb.BacteriaPanelShield = Node(t, "BacteriaShield");
+        Node(panel.transform, "gray", typeof(Image));
         for (int i = 1; i <= 4; i++)
         {
-            GameObject bug = SalonNode(panel.transform, "bug" + i);
-            GameObject body = SalonNode(bug.transform, "body", typeof(Image));
+            GameObject bug = Node(panel.transform, "bug" + i);
+            GameObject body = Node(bug.transform, "body", typeof(Image));
             if (i % 2 == 0)
             {
                 GameSalonBugMoveView move = bug.AddComponent<GameSalonBugMoveView>();
@@ -171,13 +153,13 @@ public static partial class Scenes
                 ani.targetSpr = SalonSprite("bacteria_dead_" + i);
             }
         }
-        SalonNode(panel.transform, "Close").AddComponent<GameSalonCloseBugPanelView>();
+        Node(panel.transform, "Close").AddComponent<GameSalonCloseBugPanelView>();
     }
 
     static void SalonHeadColliders(Transform t, Vector3 head, out GameObject hair, out GameObject twinTails)
     {
-        hair = SalonNode(t, "HeadHit", typeof(BoxCollider));
-        twinTails = SalonNode(t, "TwinTailsHit", typeof(BoxCollider));
+        hair = Node(t, "HeadHit", typeof(BoxCollider));
+        twinTails = Node(t, "TwinTailsHit", typeof(BoxCollider));
         foreach (GameObject go in new[] { hair, twinTails })
         {
             go.transform.position = head + Vector3.back;
@@ -189,15 +171,15 @@ public static partial class Scenes
     static void SalonItemPrefab(string path, SalonItemType type)
     {
         GameObject prefab = Prefab(path);
-        GameObject item = SalonNode(prefab.transform, "item", typeof(Image));
+        GameObject item = Node(prefab.transform, "item", typeof(Image));
         GameSalonItemView view = item.AddComponent<GameSalonItemView>();
         view.type = type;
-        view.mTargetImage = SalonNode(item.transform, "icon", typeof(Image)).GetComponent<Image>();
-        view.hairHead = SalonNode(item.transform, "head", typeof(Image)).GetComponent<Image>();
-        view.mLockekObj = SalonNode(item.transform, "lock");
-        view.mGetFreeObj = SalonNode(item.transform, "free");
-        view.mSelectObj = SalonNode(item.transform, "select");
-        view.rankLockUI = SalonNode(item.transform, "rank", typeof(Image));
+        view.mTargetImage = Node(item.transform, "icon", typeof(Image)).GetComponent<Image>();
+        view.hairHead = Node(item.transform, "head", typeof(Image)).GetComponent<Image>();
+        view.mLockekObj = Node(item.transform, "lock");
+        view.mGetFreeObj = Node(item.transform, "free");
+        view.mSelectObj = Node(item.transform, "select");
+        view.rankLockUI = Node(item.transform, "rank", typeof(Image));
     }
 
     static Sprite SalonSprite(string name)
@@ -219,48 +201,48 @@ public static partial class Scenes
         main.tag = "MainCamera";
         main.transform.position = new Vector3(0, 1.1f, 0.6f);
         main.transform.rotation = Quaternion.Euler(0, 180f, 0);
-        Camera ui = SalonUICamera();
+        Camera ui = UICamera();
         GameObject root = new GameObject("SpaUI");
         root.SetActive(false);
         root.transform.SetParent(ui.transform, false);
         root.transform.localPosition = new Vector3(0, 0, 10f);
         Transform t = root.transform;
-        SalonNode(t, "Spa_ToolsDragParent", typeof(Image)).GetComponent<Image>().enabled = false;
-        GameObject plate = SalonNode(t, "Plate");
+        Node(t, "Spa_ToolsDragParent", typeof(Image)).GetComponent<Image>().enabled = false;
+        GameObject plate = Node(t, "Plate");
         plate.transform.localPosition = new Vector3(-6f, -4f, 0);
-        SalonNode(plate.transform, "effect", typeof(ParticleSystem));
+        Node(plate.transform, "effect", typeof(ParticleSystem));
         AssetCategoryType[] paints = { AssetCategoryType.Spa_Mask, AssetCategoryType.Spa_Pimple, AssetCategoryType.Spa_PimpleSwab, AssetCategoryType.Spa_Pouch };
         for (int i = 0; i < paints.Length; i++)
         {
-            GameObject go = SalonNode(plate.transform, paints[i].ToString(), typeof(Image), typeof(CanvasGroup), typeof(AudioSource));
+            GameObject go = Node(plate.transform, paints[i].ToString(), typeof(Image), typeof(CanvasGroup), typeof(AudioSource));
             go.transform.localPosition = new Vector3(i * 1.5f, 0, 0);
             GameSpaPaintItemView paint = go.AddComponent<GameSpaPaintItemView>();
             paint.targetCategoryType = paints[i];
-            paint.hideObjs = new[] { SalonNode(go.transform, "shadow") };
+            paint.hideObjs = new[] { Node(go.transform, "shadow") };
             paint.brushMask = SpaMask(8);
             paint.eraseMask = SpaMask(8);
             paint.canvasMask = SpaMask(8);
         }
-        GameObject cucumber = SalonNode(plate.transform, "Cucumber", typeof(Image), typeof(CanvasGroup));
+        GameObject cucumber = Node(plate.transform, "Cucumber", typeof(Image), typeof(CanvasGroup));
         cucumber.transform.localPosition = new Vector3(6f, 0, 0);
         GameSpaDropItemView drop = cucumber.AddComponent<GameSpaDropItemView>();
         drop.targetCategoryType = AssetCategoryType.Spa_Mask;
-        drop.hideObjs = new[] { SalonNode(cucumber.transform, "shadow") };
+        drop.hideObjs = new[] { Node(cucumber.transform, "shadow") };
         // The nose strip lies on the nose in its own holder, which hides once it is peeled off.
-        GameObject holder = SalonNode(plate.transform, "NoseStripHolder");
+        GameObject holder = Node(plate.transform, "NoseStripHolder");
         holder.transform.localPosition = new Vector3(7.5f, 0, 0);
-        GameObject stripGo = SalonNode(holder.transform, "NoseStrip", typeof(Image), typeof(CanvasGroup));
-        SalonNode(stripGo.transform, "image", typeof(Image));
+        GameObject stripGo = Node(holder.transform, "NoseStrip", typeof(Image), typeof(CanvasGroup));
+        Node(stripGo.transform, "image", typeof(Image));
         GameSpaDropPaintItemView strip = stripGo.AddComponent<GameSpaDropPaintItemView>();
         strip.targetCategoryType = AssetCategoryType.Spa_Nosestrip;
         strip.targetPutPos = new Vector3(-2f, 4f, 0);
         strip.hideObjs = new GameObject[0];
-        strip.processBarImage = SalonNode(stripGo.transform, "Process", typeof(Image)).GetComponent<Image>();
-        SalonNode(strip.processBarImage.transform, "ProcessBar", typeof(Image));
+        strip.processBarImage = Node(stripGo.transform, "Process", typeof(Image)).GetComponent<Image>();
+        Node(strip.processBarImage.transform, "ProcessBar", typeof(Image));
         GameObject nozzle = new GameObject("Nozzle", typeof(BoxCollider));
         nozzle.SetActive(false);
         GameSpaNozzleItemView spray = nozzle.AddComponent<GameSpaNozzleItemView>();
-        spray.waterParticle = SalonNode(nozzle.transform, "water", typeof(ParticleSystem), typeof(AudioSource)).GetComponent<ParticleSystem>();
+        spray.waterParticle = Node(nozzle.transform, "water", typeof(ParticleSystem), typeof(AudioSource)).GetComponent<ParticleSystem>();
         spray.brushMask = SpaMask(8);
         spray.eraseMask = SpaMask(8);
         spray.cleanserEraseCanvasMask = SpaMask(8);
@@ -278,32 +260,32 @@ public static partial class Scenes
         main.tag = "MainCamera";
         main.transform.position = new Vector3(0, 1.1f, 0.6f);
         main.transform.rotation = Quaternion.Euler(0, 180f, 0);
-        Camera ui = SalonUICamera();
+        Camera ui = UICamera();
         new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem));
         GameObject root = new GameObject("MakeupUI");
         root.SetActive(false);
         root.transform.SetParent(ui.transform, false);
         root.transform.localPosition = new Vector3(0, 0, 10f);
-        GameObject list = SalonNode(root.transform, "List", typeof(ScrollRect));
+        GameObject list = Node(root.transform, "List", typeof(ScrollRect));
         list.transform.localPosition = new Vector3(-6f, 0, 0);
-        list.GetComponent<ScrollRect>().content = SalonNode(list.transform, "Content", typeof(RectTransform)).GetComponent<RectTransform>();
-        GameMakeupDragToolView tool = SalonNode(root.transform, "MakeupTool").AddComponent<GameMakeupDragToolView>();
-        tool.toolImage = SalonNode(tool.transform, "image", typeof(Image)).GetComponent<Image>();
+        list.GetComponent<ScrollRect>().content = Node(list.transform, "Content", typeof(RectTransform)).GetComponent<RectTransform>();
+        GameMakeupDragToolView tool = Node(root.transform, "MakeupTool").AddComponent<GameMakeupDragToolView>();
+        tool.toolImage = Node(tool.transform, "image", typeof(Image)).GetComponent<Image>();
 
         GameObject paint = Prefab("UIPrefabs/MakeupPaintItem");
         MakeupPaintItemView item = paint.AddComponent<MakeupPaintItemView>();
-        item.lockUI = SalonNode(paint.transform, "lock");
-        item.getfreeUI = SalonNode(paint.transform, "free");
-        item.rankLockUI = SalonNode(paint.transform, "rank", typeof(Image));
-        item.contentImages = new[] { SalonNode(paint.transform, "icon0", typeof(Image)).GetComponent<Image>(), SalonNode(paint.transform, "icon1", typeof(Image)).GetComponent<Image>() };
+        item.lockUI = Node(paint.transform, "lock");
+        item.getfreeUI = Node(paint.transform, "free");
+        item.rankLockUI = Node(paint.transform, "rank", typeof(Image));
+        item.contentImages = new[] { Node(paint.transform, "icon0", typeof(Image)).GetComponent<Image>(), Node(paint.transform, "icon1", typeof(Image)).GetComponent<Image>() };
 
         GameObject wear = Prefab("UIPrefabs/MakeupWearItem");
-        GameMakeupWearItemView worn = SalonNode(wear.transform, "item").AddComponent<GameMakeupWearItemView>();
-        worn.mTargetImage = SalonNode(worn.transform, "icon", typeof(Image)).GetComponent<Image>();
-        worn.mLockekObj = SalonNode(worn.transform, "lock");
-        worn.mGetFreeObj = SalonNode(worn.transform, "free");
-        worn.mSelectObj = SalonNode(worn.transform, "select");
-        worn.rankLockUI = SalonNode(worn.transform, "rank", typeof(Image));
+        GameMakeupWearItemView worn = Node(wear.transform, "item").AddComponent<GameMakeupWearItemView>();
+        worn.mTargetImage = Node(worn.transform, "icon", typeof(Image)).GetComponent<Image>();
+        worn.mLockekObj = Node(worn.transform, "lock");
+        worn.mGetFreeObj = Node(worn.transform, "free");
+        worn.mSelectObj = Node(worn.transform, "select");
+        worn.rankLockUI = Node(worn.transform, "rank", typeof(Image));
         root.SetActive(true);
         return root;
     }
@@ -333,63 +315,63 @@ public static partial class Scenes
     // with its checklist.
     public static GameObject ClinicScene()
     {
-        SalonUICamera();
+        UICamera();
         GameObject root = new GameObject("Clinic");
         root.SetActive(false);
         Transform t = root.transform;
-        GameObject shield = SalonNode(t, "Shield", typeof(Image));
-        GameObject patient = SalonNode(t, "Patient", typeof(Animation));
+        GameObject shield = Node(t, "Shield", typeof(Image));
+        GameObject patient = Node(t, "Patient", typeof(Animation));
         patient.AddComponent<GameClinicPlayTargetAnimation>();
-        GameObject hand = SalonNode(t, "HandTip");
+        GameObject hand = Node(t, "HandTip");
         hand.SetActive(false);
         GameHandTipView handTip = patient.AddComponent<GameHandTipView>();
         handTip.handTip = hand.transform;
-        GameObject finish = SalonNode(t, "FinishPanel");
+        GameObject finish = Node(t, "FinishPanel");
         finish.SetActive(false);
         GameClinicChecklistCtrl checklist = finish.AddComponent<GameClinicChecklistCtrl>();
         var marks = new System.Collections.Generic.List<ClinicCheckListMaping>();
         GameClinicItemId[] tools = { GameClinicItemId.Injector, GameClinicItemId.Termomete, GameClinicItemId.Stethoscope, GameClinicItemId.Pill, GameClinicItemId.Perspective };
         for (int i = 0; i < tools.Length; i++)
         {
-            GameObject mark = SalonNode(finish.transform, "check_" + tools[i]);
+            GameObject mark = Node(finish.transform, "check_" + tools[i]);
             ClinicCheckListMaping map = new ClinicCheckListMaping();
-            SalonSet(map, "key", tools[i]);
-            SalonSet(map, "value", mark.transform);
+            SetField(map, "key", tools[i]);
+            SetField(map, "value", mark.transform);
             marks.Add(map);
             if (tools[i] != GameClinicItemId.Perspective)
             {
-                GameObject spot = SalonNode(patient.transform, "spot_" + tools[i], typeof(BoxCollider));
+                GameObject spot = Node(patient.transform, "spot_" + tools[i], typeof(BoxCollider));
                 spot.transform.position = new Vector3(-6f + i * 3f, 2f, 0);
                 GameClinicSickItemView sick = spot.AddComponent<GameClinicSickItemView>();
                 sick.itemId = tools[i];
-                sick.tipObj = SalonNode(spot.transform, "tip");
+                sick.tipObj = Node(spot.transform, "tip");
                 sick.tipObj.SetActive(false);
                 ClinicTool(t, tools[i], i, shield);
             }
         }
-        SalonSet(checklist, "m_CheckListItem", marks);
+        SetField(checklist, "m_CheckListItem", marks);
         ClinicMachine(t, patient.transform, shield);
-        GameObject monitor = SalonNode(t, "HeartMonitor", typeof(AudioSource));
+        GameObject monitor = Node(t, "HeartMonitor", typeof(AudioSource));
         GameClinicHeartBeatEffectView heart = monitor.AddComponent<GameClinicHeartBeatEffectView>();
-        heart.heartBeatParentObj = SalonNode(monitor.transform, "Stethoscope", typeof(Animation));
-        heart.waveImg = SalonNode(monitor.transform, "Wave", typeof(Image)).GetComponent<Image>();
+        heart.heartBeatParentObj = Node(monitor.transform, "Stethoscope", typeof(Animation));
+        heart.waveImg = Node(monitor.transform, "Wave", typeof(Image)).GetComponent<Image>();
         heart.waveImg.fillAmount = 0f;
         heart.hearts = new GameObject[3];
         for (int i = 0; i < 3; i++)
         {
-            heart.hearts[i] = SalonNode(monitor.transform, "heart" + i);
+            heart.hearts[i] = Node(monitor.transform, "heart" + i);
             heart.hearts[i].transform.localScale = Vector3.zero;
         }
         heart.speed = 4f;
-        GameObject drawer = SalonNode(t, "Drawer");
+        GameObject drawer = Node(t, "Drawer");
         GameLeanTweenPositionView slide = drawer.AddComponent<GameLeanTweenPositionView>();
-        slide.target = SalonNode(drawer.transform, "Tray");
+        slide.target = Node(drawer.transform, "Tray");
         slide.initPosition = new Vector3(0, -400, 0);
         slide.targetPosition = new Vector3(0, 0, 0);
         slide.target.transform.localPosition = slide.initPosition;
         slide.time = 0.3f;
         slide.type = MoveType.Up;
-        GameClinicCloseFinishPanelView close = SalonNode(finish.transform, "Close").AddComponent<GameClinicCloseFinishPanelView>();
+        GameClinicCloseFinishPanelView close = Node(finish.transform, "Close").AddComponent<GameClinicCloseFinishPanelView>();
         close.mFinishPabel = finish;
         root.SetActive(true);
         return root;
@@ -397,87 +379,74 @@ public static partial class Scenes
 
     static void ClinicTool(Transform parent, GameClinicItemId id, int i, GameObject shield)
     {
-        GameObject item = SalonNode(parent, "item");
+        GameObject item = Node(parent, "item");
         item.transform.localPosition = new Vector3(-6f + i * 3f, -4f, 0);
         GameClinicItemView tool = item.AddComponent<GameClinicItemView>();
         tool.itemId = id;
         tool.shiledObj = shield;
-        tool.selfGameObject = SalonNode(item.transform, "icon", typeof(Image));
-        tool.TargetGameObject = SalonNode(item.transform, id.ToString().ToLower());
+        tool.selfGameObject = Node(item.transform, "icon", typeof(Image));
+        tool.TargetGameObject = Node(item.transform, id.ToString().ToLower());
         tool.TargetGameObject.SetActive(false);
-        tool.trigger = SalonNode(tool.TargetGameObject.transform, "trigger");
-        SalonNode(tool.TargetGameObject.transform, "injector_04");
-        GameObject bar = SalonNode(tool.TargetGameObject.transform, "bar", typeof(Image));
+        tool.trigger = Node(tool.TargetGameObject.transform, "trigger");
+        Node(tool.TargetGameObject.transform, "injector_04");
+        GameObject bar = Node(tool.TargetGameObject.transform, "bar", typeof(Image));
         bar.GetComponent<Image>().fillAmount = 1f;
         GameScaleView scale = bar.AddComponent<GameScaleView>();
         scale.ValueFrom = 1f;
         scale.ValueTo = 0f;
         scale.speed = 2f;
-        tool.mLockedObj = SalonNode(item.transform, "lock");
-        tool.mGetFreeObj = SalonNode(item.transform, "free");
-        tool.mCompleteObj = SalonNode(item.transform, "complete");
+        tool.mLockedObj = Node(item.transform, "lock");
+        tool.mGetFreeObj = Node(item.transform, "free");
+        tool.mCompleteObj = Node(item.transform, "complete");
         tool.mCompleteObj.SetActive(false);
     }
 
     static void ClinicMachine(Transform parent, Transform patient, GameObject shield)
     {
-        GameObject item = SalonNode(parent, "Machine");
+        GameObject item = Node(parent, "Machine");
         item.transform.localScale = Vector3.one * 0.01f;
         GameClinicMeachinView machine = item.AddComponent<GameClinicMeachinView>();
         machine.itemId = GameClinicItemId.Perspective;
         machine.shiledObj = shield;
-        machine.selfObj = SalonNode(item.transform, "icon", typeof(Image));
-        machine.TargetGameObject = SalonNode(item.transform, "machine", typeof(Animation));
-        machine.Trriger = SalonNode(machine.TargetGameObject.transform, "trigger");
-        machine.maskObj = SalonNode(machine.TargetGameObject.transform, "mask");
-        machine.mLockedObj = SalonNode(item.transform, "lock");
-        machine.mGetFreeObj = SalonNode(item.transform, "free");
-        machine.mCompleteObj = SalonNode(item.transform, "complete");
+        machine.selfObj = Node(item.transform, "icon", typeof(Image));
+        machine.TargetGameObject = Node(item.transform, "machine", typeof(Animation));
+        machine.Trriger = Node(machine.TargetGameObject.transform, "trigger");
+        machine.maskObj = Node(machine.TargetGameObject.transform, "mask");
+        machine.mLockedObj = Node(item.transform, "lock");
+        machine.mGetFreeObj = Node(item.transform, "free");
+        machine.mCompleteObj = Node(item.transform, "complete");
         machine.mCompleteObj.SetActive(false);
-        GameObject mask = SalonNode(parent, "BoneMask");
+        GameObject mask = Node(parent, "BoneMask");
         mask.SetActive(false);
-        SalonSet(machine, "m_BoneMask", mask);
+        SetField(machine, "m_BoneMask", mask);
         machine.bones = new GameObject[3];
         machine.duanlie = new GameObject[3];
         machine.boneColliders = new GameObject[3];
         for (int b = 0; b < 3; b++)
         {
-            machine.duanlie[b] = SalonNode(patient, "duanlie" + b);
+            machine.duanlie[b] = Node(patient, "duanlie" + b);
             machine.duanlie[b].SetActive(false);
-            GameObject hit = SalonNode(patient, "bone" + b, typeof(BoxCollider));
+            GameObject hit = Node(patient, "bone" + b, typeof(BoxCollider));
             hit.transform.position = new Vector3(6f, 2f, 0);
             hit.AddComponent<GameClinicSickItemView>().itemId = GameClinicItemId.Perspective;
             hit.SetActive(false);
             machine.boneColliders[b] = hit;
-            GameObject game = SalonNode(parent, "BoneGame" + b, typeof(RectTransform));
+            GameObject game = Node(parent, "BoneGame" + b, typeof(RectTransform));
             game.SetActive(false);
             machine.bones[b] = game;
             for (int p = 0; p < 5; p++)
             {
-                GameObject slot = SalonNode(game.transform, "slot" + (p + 1), typeof(BoxCollider));
+                GameObject slot = Node(game.transform, "slot" + (p + 1), typeof(BoxCollider));
                 slot.transform.position = new Vector3(-4f + p * 2f, -2f, 0);
-                GameClinicPieceDragItemView piece = SalonNode(game.transform, "piece" + p).AddComponent<GameClinicPieceDragItemView>();
+                GameClinicPieceDragItemView piece = Node(game.transform, "piece" + p).AddComponent<GameClinicPieceDragItemView>();
                 piece.targetTrans = slot.transform;
                 piece.intScale = 1f;
                 piece.targetScale = 1.2f;
                 piece.startPos = new Vector3(-4f + p * 2f, -4f, 0);
                 piece.tarPos = slot.transform.localPosition;
             }
-            SalonNode(game.transform, "Close").AddComponent<GameClinicCloseBoneGameView>();
+            Node(game.transform, "Close").AddComponent<GameClinicCloseBoneGameView>();
         }
     }
 
-    // Sets a serialized field the scene would hold, private or not.
-    static void SalonSet(object owner, string field, object value)
-    {
-        for (Type t = owner.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null)
-            {
-                f.SetValue(owner, value);
-                return;
-            }
-        }
-    }
 }

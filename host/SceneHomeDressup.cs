@@ -6,21 +6,6 @@ using UnityEngine.UI;
 
 public static partial class Scenes
 {
-    // A private serialized field, as the scene file sets it.
-    static void SetPrivate(object owner, string name, object value)
-    {
-        owner.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(owner, value);
-    }
-
-    static GameObject UI(Transform parent, string name, params System.Type[] components)
-    {
-        GameObject go = new GameObject(name);
-        go.AddComponent<RectTransform>();
-        if (parent != null) go.transform.SetParent(parent);
-        foreach (System.Type t in components) go.AddComponent(t);
-        return go;
-    }
-
     // A scrolling grid of three columns.
     static Transform Grid(Transform parent, string name)
     {
@@ -36,7 +21,7 @@ public static partial class Scenes
         Transform canvas = GameObject.Find("Canvas").transform;
         manager.categoryGrideTrans = Grid(canvas, "CategoryGrideParent");
         manager.itemGrideTrans = Grid(canvas, "ItemGrideParent");
-        manager.nextButton = Button(canvas, "NextButton");
+        manager.nextButton = Button(canvas, "NextButton").gameObject;
         Button(canvas, "HomeEditNameButton");
         // The two spheres beside the face take the skin colour the skin buttons pick.
         new GameObject("Sphere").AddComponent<MeshRenderer>();
@@ -48,8 +33,8 @@ public static partial class Scenes
             skin.SetActive(false);
             ChangeSkin view = skin.AddComponent<ChangeSkin>();
             view.selectEffectObj = UI(skin.transform, "Select");
-            SetPrivate(view, "selfName", skin.name);
-            SetPrivate(view, "targetMorphIndex", i);
+            SetField(view, "selfName", skin.name);
+            SetField(view, "targetMorphIndex", i);
             skin.SetActive(true);
         }
     }
@@ -88,7 +73,7 @@ public static partial class Scenes
         Transform canvas = GameObject.Find("Canvas").transform;
         Grid(canvas, "Gride - BigCategory");
         manager.itemGrideTrans = Grid(canvas, "Gride - Items");
-        manager.nextButton = Button(canvas, "NextButton");
+        manager.nextButton = Button(canvas, "NextButton").gameObject;
         new GameObject("Canvas_SceneBg_Texture");
         // The colour swatches; a click tints the worn item of the chosen category.
         Transform colors = UI(canvas, "ColorPanel").transform;

@@ -17,20 +17,15 @@ public static partial class Scenes
     // On the persistent dialog canvas: the story dialog manager, its mask and the bubbles' parent.
     static void StoryDialogContent(Transform dialogCanvas)
     {
-        GameObject story = MapNode(dialogCanvas, "StoryDialog", typeof(RectTransform));
+        GameObject story = Node(dialogCanvas, "StoryDialog", typeof(RectTransform));
         story.SetActive(false);
         TallenorStoryDialogManager manager = story.AddComponent<TallenorStoryDialogManager>();
         // A tap on the mask closes the line shown.
-        GameObject mask = MapNode(story.transform, "Mask", typeof(Image), typeof(Button));
+        GameObject mask = Node(story.transform, "Mask", typeof(Image), typeof(Button));
         mask.GetComponent<Button>().onClick.AddListener(manager.OnMaskClose);
         SetField(manager, "m_Mask", mask);
-        SetField(manager, "m_ItemParent", MapNode(story.transform, "Items", typeof(RectTransform)).transform);
+        SetField(manager, "m_ItemParent", Node(story.transform, "Items", typeof(RectTransform)).transform);
         story.SetActive(true);
-    }
-
-    static void SetField(object owner, string name, object value)
-    {
-        owner.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(owner, value);
     }
 
     static partial void MainSceneContent(GameMainSceneManager manager)
@@ -38,19 +33,19 @@ public static partial class Scenes
         Transform root = manager.transform;
         Camera.main.transform.position = new Vector3(0.1f, 1f, -6f);
 
-        GameObject ui = MapNode(root, "MainUI", typeof(RectTransform));
+        GameObject ui = Node(root, "MainUI", typeof(RectTransform));
         GameMainSceneUIControl uiControl = ui.AddComponent<GameMainSceneUIControl>();
         SetField(manager, "m_MainSceneUIControl", uiControl);
-        uiControl.tutorialHideObjs = new[] { MapNode(ui.transform, "TopBar", typeof(Image)), MapNode(ui.transform, "StoreButton", typeof(Image)) };
-        uiControl.fingerTip = MapNode(ui.transform, "FingerTip", typeof(Image)).GetComponent<RectTransform>();
+        uiControl.tutorialHideObjs = new[] { Node(ui.transform, "TopBar", typeof(Image)), Node(ui.transform, "StoreButton", typeof(Image)) };
+        uiControl.fingerTip = Node(ui.transform, "FingerTip", typeof(Image)).GetComponent<RectTransform>();
         uiControl.fingerTip.gameObject.SetActive(false);
         uiControl.menuHidePos = new Vector3(800, 0, 0);
         uiControl.menuShowPos = new Vector3(300, 0, 0);
-        uiControl.activityMenu = MapNode(ui.transform, "ActivityMenu", typeof(RectTransform)).GetComponent<RectTransform>();
+        uiControl.activityMenu = Node(ui.transform, "ActivityMenu", typeof(RectTransform)).GetComponent<RectTransform>();
         uiControl.activityMenu.localPosition = uiControl.menuHidePos;
         for (int i = 0; i < menuPlaces.Length; i++)
         {
-            GameObject place = MapNode(uiControl.activityMenu, menuPlaces[i].ToString(), typeof(Image));
+            GameObject place = Node(uiControl.activityMenu, menuPlaces[i].ToString(), typeof(Image));
             place.transform.localPosition = new Vector3(0, 250 - 45 * i, 0);
             place.AddComponent<GameLoadLevelButtonView>().targetSceneId = menuPlaces[i];
             if (menuPlaces[i] == GameSceneID.Dress)
@@ -63,41 +58,41 @@ public static partial class Scenes
             if (System.Enum.TryParse(menuPlaces[i].ToString(), out product))
             {
                 // The paid places carry a lock badge until their product is bought.
-                MapSceneLockView badge = MapNode(place.transform, "Lock", typeof(Image)).AddComponent<MapSceneLockView>();
+                MapSceneLockView badge = Node(place.transform, "Lock", typeof(Image)).AddComponent<MapSceneLockView>();
                 badge.lockType = LockGameObjectType.UI;
                 badge.gameProductId = product;
             }
         }
         uiControl.activityMenu.gameObject.SetActive(false);
 
-        GameObject phone = MapNode(root, "PhoneRoot");
-        SetField(manager, "mPhoneAnimatorControl", MapNode(phone.transform, "Phone", typeof(Animator)).GetComponent<Animator>());
+        GameObject phone = Node(root, "PhoneRoot");
+        SetField(manager, "mPhoneAnimatorControl", Node(phone.transform, "Phone", typeof(Animator)).GetComponent<Animator>());
 
         // The tutorial guide: a mask, the pointing hand and the guide's sliding dialog.
-        MapNode(root, "Camera_UI2", typeof(Camera)).GetComponent<Camera>().orthographic = true;
-        GameObject guide = MapNode(root, "Guide", typeof(RectTransform));
+        Node(root, "Camera_UI2", typeof(Camera)).GetComponent<Camera>().orthographic = true;
+        GameObject guide = Node(root, "Guide", typeof(RectTransform));
         guide.SetActive(false);
         GuideSystemControl guideControl = guide.AddComponent<GuideSystemControl>();
-        SetField(guideControl, "mask", MapNode(guide.transform, "Mask", typeof(Image)));
-        GameObject hand = MapNode(guide.transform, "GuideHand", typeof(RectTransform));
-        MapNode(hand.transform, "halo", typeof(Image));
-        MapNode(hand.transform, "hand", typeof(Image)).transform.localPosition = new Vector3(40, -40, 0);
-        MapNode(hand.transform, "clicktarget", typeof(Image)).AddComponent<TallenorNameButtonView>().buttonName = "guidebut";
+        SetField(guideControl, "mask", Node(guide.transform, "Mask", typeof(Image)));
+        GameObject hand = Node(guide.transform, "GuideHand", typeof(RectTransform));
+        Node(hand.transform, "halo", typeof(Image));
+        Node(hand.transform, "hand", typeof(Image)).transform.localPosition = new Vector3(40, -40, 0);
+        Node(hand.transform, "clicktarget", typeof(Image)).AddComponent<TallenorNameButtonView>().buttonName = "guidebut";
         SetField(guideControl, "GuideHand", hand);
         SetField(guideControl, "guideTouchTarget", hand.GetComponent<RectTransform>());
-        GameObject dialog = MapNode(guide.transform, "GuideDialog", typeof(RectTransform));
-        MapNode(dialog.transform, "npc", typeof(Image));
-        GameObject frame = MapNode(MapNode(dialog.transform, "dialoganchor").transform, "dialog_frame", typeof(Image));
-        MapNode(frame.transform, "dialog_text", typeof(Text));
+        GameObject dialog = Node(guide.transform, "GuideDialog", typeof(RectTransform));
+        Node(dialog.transform, "npc", typeof(Image));
+        GameObject frame = Node(Node(dialog.transform, "dialoganchor").transform, "dialog_frame", typeof(Image));
+        Node(frame.transform, "dialog_text", typeof(Text));
         SetField(guideControl, "guideDialog", dialog.AddComponent<MainSceneGuideDialogControl>());
         guide.SetActive(true);
-        NextGuideControl next = MapNode(ui.transform, "NextGuide", typeof(Image)).AddComponent<NextGuideControl>();
+        NextGuideControl next = Node(ui.transform, "NextGuide", typeof(Image)).AddComponent<NextGuideControl>();
         SetField(next, "showTime", 0.5f);
         SetField(next, "showIntervalTime", 0.5f);
 
         // The town's dress-code sign and the crew head in the corner.
-        MapNode(root, "DressCodeSign", typeof(TextMesh)).AddComponent<MapDressCodeView>();
-        GameMapCharacterChooseView head = MapNode(ui.transform, "CrewHead", typeof(Image)).AddComponent<GameMapCharacterChooseView>();
+        Node(root, "DressCodeSign", typeof(TextMesh)).AddComponent<MapDressCodeView>();
+        GameMapCharacterChooseView head = Node(ui.transform, "CrewHead", typeof(Image)).AddComponent<GameMapCharacterChooseView>();
         head.roleDatas = new RoleHeadData[System.Enum.GetValues(typeof(GameCharacterTypes)).Length];
         int r = 0;
         foreach (GameCharacterTypes type in System.Enum.GetValues(typeof(GameCharacterTypes)))

@@ -13,46 +13,38 @@ public static partial class Scenes
         GameSceneID.Dress, GameSceneID.Clinic, GameSceneID.Photo, GameSceneID.Show, GameSceneID.Home
     };
 
-    static GameObject MapNode(Transform parent, string name, params System.Type[] components)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent);
-        foreach (System.Type t in components) go.AddComponent(t);
-        return go;
-    }
-
     static partial void MapContent(GameImageMapSceneManager manager)
     {
         Transform root = manager.transform;
-        GameObject uiCamera = MapNode(root, "Camera_UI", typeof(Camera));
+        GameObject uiCamera = Node(root, "Camera_UI", typeof(Camera));
         manager.uiCamera = uiCamera.GetComponent<Camera>();
-        MapNode(uiCamera.transform, "Canvas - UI", typeof(RectTransform)).GetComponent<RectTransform>().sizeDelta = new Vector2(1136, 640);
+        Node(uiCamera.transform, "Canvas - UI", typeof(RectTransform)).GetComponent<RectTransform>().sizeDelta = new Vector2(1136, 640);
 
         // The map image is 2048 wide on a 1136 screen: it scrolls 456 each side of the middle.
-        manager.moveParent = MapNode(root, "MapMiddle");
-        manager.topLeft = MapNode(root, "ScreenTopLeft");
+        manager.moveParent = Node(root, "MapMiddle");
+        manager.topLeft = Node(root, "ScreenTopLeft");
         manager.topLeft.transform.position = new Vector3(-568, 320, 0);
-        manager.imageTopLeft = MapNode(root, "MapTopLeft");
+        manager.imageTopLeft = Node(root, "MapTopLeft");
         manager.imageTopLeft.transform.position = new Vector3(-1024, 320, 0);
-        GameObject zoom = MapNode(root, "MapZoom", typeof(RectTransform));
+        GameObject zoom = Node(root, "MapZoom", typeof(RectTransform));
         manager.createPos = zoom.transform;
-        GameObject map = MapNode(zoom.transform, "MapImage", typeof(RectTransform), typeof(Image));
+        GameObject map = Node(zoom.transform, "MapImage", typeof(RectTransform), typeof(Image));
         manager.UIMapMiddleTrans = map.transform;
         manager.mFingerGestureTrans = map.transform;
-        manager.buttonParent = MapNode(map.transform, "Places").transform;
+        manager.buttonParent = Node(map.transform, "Places").transform;
 
-        GameObject bar = MapNode(root, "StarBar", typeof(Image), typeof(Animation));
+        GameObject bar = Node(root, "StarBar", typeof(Image), typeof(Animation));
         manager.starProcessImage = bar.GetComponent<Image>();
         manager.starAnima = bar.GetComponent<Animation>();
-        manager.starText = MapNode(bar.transform, "StarText", typeof(Text)).GetComponent<Text>();
-        manager.targetPos = MapNode(bar.transform, "StarIcon", typeof(Image)).transform;
-        manager.starEnoughPar = MapNode(root, "StarEnough");
+        manager.starText = Node(bar.transform, "StarText", typeof(Text)).GetComponent<Text>();
+        manager.targetPos = Node(bar.transform, "StarIcon", typeof(Image)).transform;
+        manager.starEnoughPar = Node(root, "StarEnough");
         manager.starEnoughPar.SetActive(false);
 
         manager.mapStar = new GameObject[7];
         for (int i = 0; i < mapPlaces.Length; i++)
         {
-            GameObject place = MapNode(manager.buttonParent, mapPlaces[i].ToString(), typeof(Image));
+            GameObject place = Node(manager.buttonParent, mapPlaces[i].ToString(), typeof(Image));
             place.transform.localPosition = new Vector3(-900 + 200 * i, 0, 0);
             place.SetActive(false);
             place.AddComponent<GameLoadLevelMapButtonView>().targetSceneId = mapPlaces[i];
@@ -60,7 +52,7 @@ public static partial class Scenes
             if (i < manager.mapStar.Length)
             {
                 // A finished place's star flies from the place to the star bar.
-                GameObject star = MapNode(place.transform, "Star", typeof(Image));
+                GameObject star = Node(place.transform, "Star", typeof(Image));
                 star.SetActive(false);
                 star.transform.localScale = Vector3.one * 2f;
                 GameMapStarMove move = star.AddComponent<GameMapStarMove>();
@@ -70,11 +62,11 @@ public static partial class Scenes
             }
         }
 
-        manager.phone = MapNode(root, "Phone", typeof(Image));
-        manager.playerIcon = MapNode(manager.phone.transform, "PlayerIcon", typeof(Image)).GetComponent<Image>();
-        manager.videoPos = MapNode(root, "VideoPos", typeof(RectTransform)).transform;
+        manager.phone = Node(root, "Phone", typeof(Image));
+        manager.playerIcon = Node(manager.phone.transform, "PlayerIcon", typeof(Image)).GetComponent<Image>();
+        manager.videoPos = Node(root, "VideoPos", typeof(RectTransform)).transform;
         manager.videoTarget = manager.phone.transform;
-        manager.videoImage = MapNode(root, "VideoImage", typeof(RawImage));
+        manager.videoImage = Node(root, "VideoImage", typeof(RawImage));
 
         GameObject shine = new GameObject("Particle System - Star Shine");
         shine.SetActive(false);

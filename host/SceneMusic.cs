@@ -1,6 +1,5 @@
 // The song list popup of the dance and stage design, as its prefab holds it: a one-column grid, a
 // song row prefab (title, artist, artwork, play icon, a hidden "selected" mark) and the notices.
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -8,7 +7,7 @@ public static partial class Scenes
 {
     public static GameMusicPopupView MusicPopup(Transform parent)
     {
-        GameObject row = PsPrefab("UIPrefabs/GameMusicSongItem");
+        GameObject row = Prefab("UIPrefabs/GameMusicSongItem");
         row.AddComponent<RectTransform>();
         Fill(row.AddComponent<GameMusicSongItem>(), 1);
         row.transform.Find("m_SelectGo").gameObject.SetActive(false);
@@ -18,17 +17,13 @@ public static partial class Scenes
         go.transform.SetParent(parent, false);
         go.AddComponent<RectTransform>();
         GameMusicPopupView popup = go.AddComponent<GameMusicPopupView>();
-        MusicField(popup, "m_SongItemPrefab", row);
-        MusicField(popup, "m_SongGrid", PsNode(go.transform, "SongGrid", typeof(GridLayoutGroup)).GetComponent<GridLayoutGroup>());
-        MusicField(popup, "m_AppleMusicButton", PsNode(go.transform, "Button_AppleMusic", typeof(Image), typeof(TallenorUIButtonView)).GetComponent<TallenorUIButtonView>());
-        MusicField(popup, "closeButtonGo", PsNode(go.transform, "Button_Close", typeof(Image)));
+        SetField(popup, "m_SongItemPrefab", row);
+        SetField(popup, "m_SongGrid", UI(go.transform, "SongGrid", typeof(GridLayoutGroup)).GetComponent<GridLayoutGroup>());
+        SetField(popup, "m_AppleMusicButton", UI(go.transform, "Button_AppleMusic", typeof(Image), typeof(TallenorUIButtonView)).GetComponent<TallenorUIButtonView>());
+        SetField(popup, "closeButtonGo", UI(go.transform, "Button_Close", typeof(Image)));
         Fill(popup, 1);
         go.SetActive(true);
         return popup;
     }
 
-    static void MusicField(Component owner, string name, object value)
-    {
-        owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(owner, value);
-    }
 }

@@ -2,7 +2,6 @@
 // the coins and the scene's value bar, and the character's eating state machine. Below it, the
 // gift, gold and star pieces that several scenes share: the UI camera with the star icon, the
 // star bar, the coin and the finished-star popup.
-using System;
 using System.Collections.Generic;
 using TabTale;
 using UnityEngine;
@@ -15,49 +14,49 @@ public static partial class Scenes
     static partial void RestaurantContent(GameRestaurantSceneManager manager)
     {
         Transform t = manager.transform;
-        GiftUICamera();
+        UICamera();
         manager.targetAnimatorController = RestaurantAnimator();
         manager.NextButton.AddComponent<GameLoadLevelButtonView>();
         manager.BubbleObj.AddComponent<GameLoadLevelButtonView>();
-        GymNode(manager.BubbleObj.transform, "BubbleImage", typeof(Image));
+        UI(manager.BubbleObj.transform, "BubbleImage", typeof(Image));
         manager.photoSprite = new Sprite();
 
         // The table: whatever is dropped over it is eaten.
-        GameObject table = GymNode(t, "TableCollider");
+        GameObject table = UI(t, "TableCollider");
         table.transform.position = new Vector3(0, 1, 0);
         table.AddComponent<BoxCollider>().size = new Vector3(3, 2, 1);
-        GameObject shield = GymNode(t, "Shield", typeof(Image));
-        GameRestaurantTipView tip = GymNode(t, "Tip").AddComponent<GameRestaurantTipView>();
-        tip.TipTrans = GymNode(t, "TipBlink").transform;
-        GymNode(tip.TipTrans, "Blink", typeof(Image));
-        tip.handTrans = GymNode(t, "Hand", typeof(Image)).transform;
+        GameObject shield = UI(t, "Shield", typeof(Image));
+        GameRestaurantTipView tip = UI(t, "Tip").AddComponent<GameRestaurantTipView>();
+        tip.TipTrans = UI(t, "TipBlink").transform;
+        UI(tip.TipTrans, "Blink", typeof(Image));
+        tip.handTrans = UI(t, "Hand", typeof(Image)).transform;
         tip.handTrans.gameObject.SetActive(false);
         tip.targetPos = table.transform.localPosition;
         tip.ItemTrans = new Transform[RestaurantFoods.Length];
         for (int i = 0; i < RestaurantFoods.Length; i++)
         {
-            GameObject food = GymNode(t, RestaurantFoods[i].ToString(), typeof(Image));
+            GameObject food = UI(t, RestaurantFoods[i].ToString(), typeof(Image));
             food.transform.localPosition = new Vector3(-4 + 2 * i, -3, 0);
             GameRestaurantDragItemView item = food.AddComponent<GameRestaurantDragItemView>();
             item.itemId = RestaurantFoods[i];
-            item.mLockedObj = GymNode(food.transform, "Locked", typeof(Image));
-            item.mGetFreeObj = GymNode(food.transform, "GetFree", typeof(Image));
+            item.mLockedObj = UI(food.transform, "Locked", typeof(Image));
+            item.mGetFreeObj = UI(food.transform, "GetFree", typeof(Image));
             item.shiledObj = shield;
             tip.ItemTrans[i] = food.transform;
         }
 
-        GameGenerateStarView coins = GymNode(t, "Coins").AddComponent<GameGenerateStarView>();
+        GameGenerateStarView coins = UI(t, "Coins").AddComponent<GameGenerateStarView>();
         coins.starRange = new Vector2[RestaurantFoods.Length];
         for (int i = 0; i < RestaurantFoods.Length; i++) coins.starRange[i] = new Vector2(-3 + i, -2 + i);
         coins.y = 0;
-        GymSet(coins, "m_ParentTransform", coins.transform);
-        GameAddValueView bar = GymNode(t, "ValueBar").AddComponent<GameAddValueView>();
+        SetField(coins, "m_ParentTransform", coins.transform);
+        GameAddValueView bar = UI(t, "ValueBar").AddComponent<GameAddValueView>();
         bar.sceneId = GameSceneID.Restaurant;
-        bar.BarImage = GymNode(bar.transform, "Fill", typeof(Image)).GetComponent<Image>();
-        bar.scoreText = GymNode(bar.transform, "Score", typeof(Text)).GetComponent<Text>();
-        bar.starAnima = GymNode(bar.transform, "AddStar", typeof(Animation)).GetComponent<Animation>();
-        GymNode(bar.starAnima.transform, "Particle", typeof(ParticleSystem));
-        bar.Effect = GymNode(bar.transform, "Fireworks");
+        bar.BarImage = UI(bar.transform, "Fill", typeof(Image)).GetComponent<Image>();
+        bar.scoreText = UI(bar.transform, "Score", typeof(Text)).GetComponent<Text>();
+        bar.starAnima = UI(bar.transform, "AddStar", typeof(Animation)).GetComponent<Animation>();
+        UI(bar.starAnima.transform, "Particle", typeof(ParticleSystem));
+        bar.Effect = UI(bar.transform, "Fireworks");
         bar.Effect.SetActive(false);
         GiftPrefabs();
         // Here a coin is counted by the scene's value bar: it carries the restaurant's coin view,
@@ -94,14 +93,14 @@ public static partial class Scenes
     }
 
     // The UI camera of a scene, with the star icon that coins and stars fly to.
-    static Camera GiftUICamera()
+    static Camera UICamera()
     {
-        GameObject go = GymNode(null, "Camera_UI");
+        GameObject go = UI(null, "Camera_UI");
         go.SetActive(true);
         Camera cam = go.AddComponent<Camera>();
         cam.orthographic = true;
         go.transform.position = new Vector3(0, 0, -10);
-        GameObject icon = GymNode(go.transform, "statesIcon", typeof(Image));
+        GameObject icon = UI(go.transform, "statesIcon", typeof(Image));
         icon.transform.localPosition = new Vector3(3, 4, 10);
         return cam;
     }
@@ -109,13 +108,13 @@ public static partial class Scenes
     // The star bar the coins fill, on the UI camera; returns the icon the stars fly to.
     public static GoldScoreBarView GoldBar(Transform parent)
     {
-        Camera ui = GiftUICamera();
-        GoldScoreBarView bar = GymNode(parent, "GoldScoreBar").AddComponent<GoldScoreBarView>();
+        Camera ui = UICamera();
+        GoldScoreBarView bar = UI(parent, "GoldScoreBar").AddComponent<GoldScoreBarView>();
         bar.transform.position = ui.transform.position + new Vector3(0, 4, 10);
-        bar.Progress = GymNode(bar.transform, "Progress", typeof(Image));
-        bar.TextScore = GymNode(bar.transform, "Score", typeof(Text)).GetComponent<Text>();
-        bar.TargetGold = GymNode(bar.transform, "TargetGold", typeof(Image));
-        GymNode(bar.TargetGold.transform, "Shine", typeof(ParticleSystem));
+        bar.Progress = UI(bar.transform, "Progress", typeof(Image));
+        bar.TextScore = UI(bar.transform, "Score", typeof(Text)).GetComponent<Text>();
+        bar.TargetGold = UI(bar.transform, "TargetGold", typeof(Image));
+        UI(bar.TargetGold.transform, "Shine", typeof(ParticleSystem));
         bar.iconSprites = new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite() };
         return bar;
     }
@@ -129,11 +128,11 @@ public static partial class Scenes
 
     static GameObject GoldCoinPrefab()
     {
-        GameObject root = GymNode(null, "Gold");
-        GameObject gold = GymNode(root.transform, "Gold", typeof(Image), typeof(Animation));
+        GameObject root = UI(null, "Gold");
+        GameObject gold = UI(root.transform, "Gold", typeof(Image), typeof(Animation));
         GameGoldMoveView view = gold.AddComponent<GameGoldMoveView>();
-        view.starPar = GymNode(gold.transform, "Star", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
-        GymSet(view, "iconSprites", new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite() });
+        view.starPar = UI(gold.transform, "Star", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        SetField(view, "iconSprites", new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite() });
         return root;
     }
 
@@ -141,19 +140,19 @@ public static partial class Scenes
     // profile meter (style, fitness, dance), which fills and levels up.
     static GameObject FinishedStarPrefab()
     {
-        GameObject root = GymNode(null, "FinishedStarPrefab", typeof(Camera));
+        GameObject root = UI(null, "FinishedStarPrefab", typeof(Camera));
         GameFinishedStarView view = root.AddComponent<GameFinishedStarView>();
         Transform t = root.transform;
-        view.flyStarUI = GymNode(t, "FlyStar");
-        GymNode(view.flyStarUI.transform, "Particle System - Star", typeof(ParticleSystem));
-        GymNode(view.flyStarUI.transform, "GiftLighting", typeof(Image));
-        GymNode(view.flyStarUI.transform, "Image_Star", typeof(Image));
-        view.progressBarUI = GymNode(t, "ProgressBar");
+        view.flyStarUI = UI(t, "FlyStar");
+        UI(view.flyStarUI.transform, "Particle System - Star", typeof(ParticleSystem));
+        UI(view.flyStarUI.transform, "GiftLighting", typeof(Image));
+        UI(view.flyStarUI.transform, "Image_Star", typeof(Image));
+        view.progressBarUI = UI(t, "ProgressBar");
         ProgressBarControl control = view.progressBarUI.AddComponent<ProgressBarControl>();
-        control.fillImage = GymNode(view.progressBarUI.transform, "Fill", typeof(Image)).GetComponent<Image>();
+        control.fillImage = UI(view.progressBarUI.transform, "Fill", typeof(Image)).GetComponent<Image>();
         control.starMarks = new GameObject[0];
-        GymNode(view.progressBarUI.transform, "star", typeof(Image), typeof(ParticleSystem), typeof(Animation));
-        view.profileUI = GymNode(t, "Profile");
+        UI(view.progressBarUI.transform, "star", typeof(Image), typeof(ParticleSystem), typeof(Animation));
+        view.profileUI = UI(t, "Profile");
         view.profileIcons = new GameObject[3];
         view.profileFillUIs = new GameObject[3];
         view.flyIconUIs = new GameObject[3];
@@ -162,16 +161,16 @@ public static partial class Scenes
         for (int i = 0; i < 3; i++)
         {
             Transform p = view.profileUI.transform;
-            view.profileIcons[i] = GymNode(p, skills[i] + "Icon", typeof(Animation));
-            GymNode(view.profileIcons[i].transform, "Face", typeof(Image));
-            GameObject circle = GymNode(p, skills[i] + "Progress_Circle_BG", typeof(Image));
-            view.profileFillUIs[i] = GymNode(circle.transform, "Fill", typeof(Image));
-            view.levelTexts[i] = GymNode(p, skills[i] + "Level", typeof(Text)).GetComponent<Text>();
-            view.flyIconUIs[i] = GymNode(t, skills[i] + "FlyIcon", typeof(Image));
-            GymNode(view.flyIconUIs[i].transform, "GiftLighting", typeof(Image));
+            view.profileIcons[i] = UI(p, skills[i] + "Icon", typeof(Animation));
+            UI(view.profileIcons[i].transform, "Face", typeof(Image));
+            GameObject circle = UI(p, skills[i] + "Progress_Circle_BG", typeof(Image));
+            view.profileFillUIs[i] = UI(circle.transform, "Fill", typeof(Image));
+            view.levelTexts[i] = UI(p, skills[i] + "Level", typeof(Text)).GetComponent<Text>();
+            view.flyIconUIs[i] = UI(t, skills[i] + "FlyIcon", typeof(Image));
+            UI(view.flyIconUIs[i].transform, "GiftLighting", typeof(Image));
         }
-        view.profileParticles = new[] { GymNode(t, "FlyParticle", typeof(ParticleSystem)).GetComponent<ParticleSystem>(), GymNode(t, "EndParticle", typeof(ParticleSystem)).GetComponent<ParticleSystem>() };
-        view.shiledImage = GymNode(t, "Shield", typeof(Image));
+        view.profileParticles = new[] { UI(t, "FlyParticle", typeof(ParticleSystem)).GetComponent<ParticleSystem>(), UI(t, "EndParticle", typeof(ParticleSystem)).GetComponent<ParticleSystem>() };
+        view.shiledImage = UI(t, "Shield", typeof(Image));
         view.changeColor = Color.gray;
         return root;
     }
@@ -179,16 +178,16 @@ public static partial class Scenes
     // A gift box: its lid, the star coin inside, the backdrop and the light around it.
     public static GameObject GiftPrefab()
     {
-        GameObject root = GymNode(null, "Gift", typeof(Image), typeof(Animation));
-        GymNode(root.transform, "Gift_Top", typeof(Image));
-        GymNode(root.transform, "Gift_Bg", typeof(Image));
-        GymNode(root.transform, "GiftLighting", typeof(Image));
-        GameObject star = GymNode(root.transform, "Gift_Star", typeof(Image), typeof(Animation));
+        GameObject root = UI(null, "Gift", typeof(Image), typeof(Animation));
+        UI(root.transform, "Gift_Top", typeof(Image));
+        UI(root.transform, "Gift_Bg", typeof(Image));
+        UI(root.transform, "GiftLighting", typeof(Image));
+        GameObject star = UI(root.transform, "Gift_Star", typeof(Image), typeof(Animation));
         GameGoldMoveView coin = star.AddComponent<GameGoldMoveView>();
-        coin.starPar = GymNode(star.transform, "Star", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
-        GymSet(coin, "iconSprites", new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite() });
+        coin.starPar = UI(star.transform, "Star", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        SetField(coin, "iconSprites", new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite() });
         GameGiftView gift = root.AddComponent<GameGiftView>();
-        gift.starPar = GymNode(root.transform, "StarParticle", typeof(ParticleSystem));
+        gift.starPar = UI(root.transform, "StarParticle", typeof(ParticleSystem));
         gift.starPar.SetActive(false);
         return root;
     }

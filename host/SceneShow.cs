@@ -1,6 +1,5 @@
 // The Show scene (stage design, the performance with its tap rings, the judges' vote, the final
 // score) and the popups the map scenes open about shows: the rank table and the recorded shows.
-using System;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -25,9 +24,9 @@ public static partial class Scenes
     {
         GameObject root = DanceKit.Popup("UIPrefabs/VideoBackground");
         ShowRecordVideoManagerView view = root.AddComponent<ShowRecordVideoManagerView>();
-        view.transitionParent = DanceKit.UI("Transition", root.transform).gameObject;
-        DanceKit.Set(view, "mPauseBtn", DanceKit.Button("VideoPause", root.transform, 0));
-        DanceKit.Button("VideoBack", root.transform, 0);
+        view.transitionParent = UI(root.transform, "Transition");
+        SetField(view, "mPauseBtn", Button(root.transform, "VideoPause"));
+        Button(root.transform, "VideoBack");
         Fill(view, 0);
         VideoPopup(root.transform);
         ShowStagePrefabs();
@@ -41,29 +40,29 @@ public static partial class Scenes
         ShowStagePrefabs();
         ShowPopups();
         Transform ui = DanceKit.MakeCanvas("ShowUI", m.transform);
-        DanceKit.UI("statesIcon", ui, typeof(Image));
-        m.uiParentTrans = DanceKit.UI("PopupParent", ui);
+        UI(ui, "statesIcon", typeof(Image));
+        m.uiParentTrans = UI(ui, "PopupParent").transform;
         m.animPlayProcessUI = DanceKit.ProgressBars(ui, GameData.DanceSlotCount, false);
-        m.touchParticleParent = DanceKit.UI("Touch", ui).gameObject;
+        m.touchParticleParent = UI(ui, "Touch");
         m.designDacneAudio.AddComponent<AudioSource>();
         DanceKit.Replace(m, "cameraAnimParent", CameraRig().gameObject).transform.SetParent(m.transform);
 
         // The judges' panel: a speech bubble, the judge's talk (text, countdown, name), the judge.
-        Transform judges = DanceKit.UI("VotingJudge", ui);
-        DanceKit.UI("Text", DanceKit.UI("Bubble", judges, typeof(Image)), typeof(Text));
-        Transform talk = DanceKit.UI("Talk", judges);
-        DanceKit.UI("Bg", talk, typeof(Image));
-        foreach (string n in new[] { "Text", "Count", "Name" }) DanceKit.UI(n, talk, typeof(Text));
-        DanceKit.UI("Image_UI", judges, typeof(Image));
+        Transform judges = UI(ui, "VotingJudge").transform;
+        UI(UI(judges, "Bubble", typeof(Image)).transform, "Text", typeof(Text));
+        Transform talk = UI(judges, "Talk").transform;
+        UI(talk, "Bg", typeof(Image));
+        foreach (string n in new[] { "Text", "Count", "Name" }) UI(talk, n, typeof(Text));
+        UI(judges, "Image_UI", typeof(Image));
         DanceKit.Replace(m, "votingJudgeUIParent", judges.gameObject);
-        DanceKit.UI("TextParent", m.mentorDialogUI.transform);
-        DanceKit.UI("TextParent", m.judgeDialogUI.transform);
+        UI(m.mentorDialogUI.transform, "TextParent");
+        UI(m.judgeDialogUI.transform, "TextParent");
         m.bgButton.AddComponent<Button>();
 
         // The tap game's combo and perfect counters; the rings spawn in CombooButPanel.
-        DanceKit.UI("Text", ((GameObject)DanceKit.Get(m, "CombooPanel")).transform, typeof(Text));
-        DanceKit.UI("Text", ((GameObject)DanceKit.Get(m, "PerfectPanel")).transform, typeof(Text));
-        TallenorUIButtonView pause = DanceKit.Button("MusicPause", ui, 0);
+        UI(((GameObject)DanceKit.Get(m, "CombooPanel")).transform, "Text", typeof(Text));
+        UI(((GameObject)DanceKit.Get(m, "PerfectPanel")).transform, "Text", typeof(Text));
+        TallenorUIButtonView pause = Button(ui, "MusicPause");
         pause.handleImage = true;
         DanceKit.Replace(m, "m_MusicPauseButton", pause);
 
@@ -74,42 +73,42 @@ public static partial class Scenes
             GameObject holder = new GameObject(category);
             holder.transform.SetParent(m.environmentModelsParent.transform);
             StageModel(category + "_01").transform.SetParent(holder.transform);
-            DanceKit.Set(holder.AddComponent<DesignStageModelView>(), "selfCategoryName", category);
-            DanceKit.Set(holder.GetComponent<DesignStageModelView>(), "targetDanceStep", DanceStep.DesignStage);
+            SetField(holder.AddComponent<DesignStageModelView>(), "selfCategoryName", category);
+            SetField(holder.GetComponent<DesignStageModelView>(), "targetDanceStep", DanceStep.DesignStage);
         }
 
-        DesignStageManagerView stage = DanceKit.UI("DesignStage", ui).gameObject.AddComponent<DesignStageManagerView>();
-        stage.targetHomeButton = DanceKit.Button("ShowBackToMap", ui, 0).gameObject;
-        stage.targetNextButton = DanceKit.Button("SwitchToDesignDance", ui, 2).gameObject;
-        stage.particleEffect = DanceKit.Prefab("NextParticle");
+        DesignStageManagerView stage = UI(ui, "DesignStage").AddComponent<DesignStageManagerView>();
+        stage.targetHomeButton = Button(ui, "ShowBackToMap").gameObject;
+        stage.targetNextButton = Button(ui, "SwitchToDesignDance", 2).gameObject;
+        stage.particleEffect = Node(null, "NextParticle");
         stage.m_MusicControl = (GameMusicControl)DanceKit.Get(m, "m_MusicControl");
-        stage.categoryUIParent = DanceKit.UI("Categories", stage.transform);
+        stage.categoryUIParent = UI(stage.transform, "Categories").transform;
         foreach (string tab in new[] { "Stages", "Musics", "Backgrounds", "Lights" })
         {
-            Transform t = DanceKit.UI("Category_" + tab, stage.categoryUIParent, typeof(Image));
+            Transform t = UI(stage.categoryUIParent, "Category_" + tab, typeof(Image)).transform;
             DanceUICategoryView view = t.gameObject.AddComponent<DanceUICategoryView>();
-            DanceKit.Set(view, "targetDanceStep", DanceStep.DesignStage);
-            DanceKit.Set(view, "selfName", "UIPrefabs/Show_Items_" + tab);
+            SetField(view, "targetDanceStep", DanceStep.DesignStage);
+            SetField(view, "selfName", "UIPrefabs/Show_Items_" + tab);
         }
 
         DanceMusicManager(ui, stage.m_MusicControl);
-        PlayDanceManagerView play = DanceKit.UI("PlayDance", ui).gameObject.AddComponent<PlayDanceManagerView>();
-        play.pauseButtonObj = DanceKit.Button("DancePause", ui, 0).gameObject;
-        play.secondTipObj = DanceKit.UI("SecondTip", play.transform).gameObject;
-        play.handParent = DanceKit.UI("Hand", play.transform).gameObject;
+        PlayDanceManagerView play = UI(ui, "PlayDance").AddComponent<PlayDanceManagerView>();
+        play.pauseButtonObj = Button(ui, "DancePause").gameObject;
+        play.secondTipObj = UI(play.transform, "SecondTip");
+        play.handParent = UI(play.transform, "Hand");
         VideoPopup(ui);
     }
 
     // The music list that slides in beside the stage, the song upload item last.
     static void DanceMusicManager(Transform ui, GameMusicControl control)
     {
-        Transform t = DanceKit.UI("MusicManager", ui);
+        Transform t = UI(ui, "MusicManager").transform;
         var view = t.gameObject.AddComponent<TabTale.Zenmenia.DanceMusicManagerView>();
-        DanceKit.Set(view, "m_MusicControl", control);
-        GameObject list = DanceKit.UI("MusicList", t).gameObject;
-        DanceKit.Set(view, "m_MusicItemList", list);
-        Transform grid = DanceKit.UI("Grid", list.transform, typeof(GridLayoutGroup));
-        DanceKit.Set(view, "m_MusicPluginItem", DanceKit.UI("Image_MusicPlugin", grid, typeof(Image)).gameObject);
+        SetField(view, "m_MusicControl", control);
+        GameObject list = UI(t, "MusicList");
+        SetField(view, "m_MusicItemList", list);
+        Transform grid = UI(list.transform, "Grid", typeof(GridLayoutGroup)).transform;
+        SetField(view, "m_MusicPluginItem", UI(grid, "Image_MusicPlugin", typeof(Image)));
     }
 
     // A prefab popup made of name buttons.
@@ -118,7 +117,7 @@ public static partial class Scenes
         GameObject popup = DanceKit.Popup(path);
         foreach (string b in buttons)
         {
-            DanceKit.Button(b, popup.transform, 0);
+            Button(popup.transform, b);
         }
         return popup;
     }
@@ -130,44 +129,44 @@ public static partial class Scenes
         ButtonsPopup("UIPrefabs/MiniGameTips", "OnTipClose");
         // The store offer scales its content in.
         GameObject store = ButtonsPopup("UIPrefabs/ShowFinalStorePopup", "ShowStoreClose", "FinalStoreFullVersion");
-        DanceKit.UI("PopupContent", store.transform, typeof(Image));
+        UI(store.transform, "PopupContent", typeof(Image));
         store.AddComponent<GameTShowTalkPopupsView>().isScale = true;
 
         // The stage-design tip: a panel that slides in with the captain's line.
         ShowFinalUIPopupViw tip = FinalPopup("UIPrefabs/ShowDesignStageTIpPopup", DanceStep.DesignStage);
-        tip.designStageTipUI = DanceKit.UI("TipPanel", tip.transform).gameObject;
-        tip.dialogUIParent = DanceKit.UI("Dialog", tip.designStageTipUI.transform).gameObject;
-        DanceKit.UI("Text", tip.dialogUIParent.transform, typeof(Text));
+        tip.designStageTipUI = UI(tip.transform, "TipPanel");
+        tip.dialogUIParent = UI(tip.designStageTipUI.transform, "Dialog");
+        UI(tip.dialogUIParent.transform, "Text", typeof(Text));
         Fill(tip, 0);
 
         // The show's snapshot flies to the corner, then the vote begins.
         ShowFinalUIPopupViw video = FinalPopup("UIPrefabs/ShowViewVideoUIPrefab", DanceStep.Finished);
-        video.videoCaptureImage = DanceKit.UI("Capture", video.transform, typeof(RawImage)).gameObject;
-        video.videoCaptureFlyImage = DanceKit.UI("CaptureFly", video.transform, typeof(RawImage)).gameObject;
-        video.topLeftParent = DanceKit.UI("Corner", video.transform, typeof(Animation)).gameObject;
-        video.closeButton = DanceKit.Button("ViewVideoClose", video.transform, 0).gameObject;
+        video.videoCaptureImage = UI(video.transform, "Capture", typeof(RawImage));
+        video.videoCaptureFlyImage = UI(video.transform, "CaptureFly", typeof(RawImage));
+        video.topLeftParent = UI(video.transform, "Corner", typeof(Animation));
+        video.closeButton = Button(video.transform, "ViewVideoClose").gameObject;
         video.closeButton.SetActive(false);
         Fill(video, 0);
 
         // The final score: three skill bars, the total and the fans, up to three cups, next/replay.
         ShowFinalUIPopupViw score = FinalPopup("UIPrefabs/ShowFinalScoreUIPrefab", DanceStep.ShowFinalScore);
         Transform t = score.transform;
-        score.storeUIParent = DanceKit.UI("Store", t).gameObject;
-        DanceKit.UI("RightPoint", score.storeUIParent.transform);
-        score.judgeDialogUI = DanceKit.UI("JudgeDialog", t).gameObject;
-        DanceKit.UI("TextParent", score.judgeDialogUI.transform);
-        score.scoreTextParent = DanceKit.UI("Scores", t).gameObject;
-        foreach (string n in new[] { "Total_FansScore", "Total_Score" }) DanceKit.UI(n, score.scoreTextParent.transform, typeof(Text));
+        score.storeUIParent = UI(t, "Store");
+        UI(score.storeUIParent.transform, "RightPoint");
+        score.judgeDialogUI = UI(t, "JudgeDialog");
+        UI(score.judgeDialogUI.transform, "TextParent");
+        score.scoreTextParent = UI(t, "Scores");
+        foreach (string n in new[] { "Total_FansScore", "Total_Score" }) UI(score.scoreTextParent.transform, n, typeof(Text));
         foreach (string n in new[] { "Look_Score", "Shape_Score", "Dance_Score" })
         {
-            DanceKit.UI("Text", DanceKit.UI(n, DanceKit.UI(n + "_Bar", score.scoreTextParent.transform), typeof(Image)), typeof(Text));
+            UI(UI(UI(score.scoreTextParent.transform, n + "_Bar").transform, n, typeof(Image)).transform, "Text", typeof(Text));
         }
         score.yellowStars = new GameObject[3];
         for (int i = 0; i < 3; i++)
         {
-            Transform cup = DanceKit.UI("Cup_" + i, t, typeof(Image));
-            DanceKit.UI("Shine", cup, typeof(ParticleSystem));
-            score.yellowStars[i] = DanceKit.UI("Star", cup, typeof(Image)).gameObject;
+            Transform cup = UI(t, "Cup_" + i, typeof(Image)).transform;
+            UI(cup, "Shine", typeof(ParticleSystem));
+            score.yellowStars[i] = UI(cup, "Star", typeof(Image));
         }
         score.cupSprites = new Sprite[5];
         score.cupSpriteBgs = new Sprite[5];
@@ -176,10 +175,10 @@ public static partial class Scenes
             score.cupSprites[i] = DanceKit.Icon();
             score.cupSpriteBgs[i] = DanceKit.Icon();
         }
-        score.effectButtons = new[] { DanceKit.Button("ShowFinalScoreNext", t, 0).gameObject, DanceKit.Button("ShowFinalScoreReplay", t, 0).gameObject };
-        score.particleParent = DanceKit.UI("Particles", t, typeof(ParticleSystem)).gameObject;
+        score.effectButtons = new[] { Button(t, "ShowFinalScoreNext").gameObject, Button(t, "ShowFinalScoreReplay").gameObject };
+        score.particleParent = UI(t, "Particles", typeof(ParticleSystem));
         // The judge shows one of her faces.
-        DanceKit.UI("JudgeFace", score.judgeDialogUI.transform, typeof(Image)).gameObject.AddComponent<GameTShowRandomFace>().sprites = new[] { DanceKit.Icon(), DanceKit.Icon(), DanceKit.Icon() };
+        UI(score.judgeDialogUI.transform, "JudgeFace", typeof(Image)).AddComponent<GameTShowRandomFace>().sprites = new[] { DanceKit.Icon(), DanceKit.Icon(), DanceKit.Icon() };
         Fill(score, 0);
 
         // The effect packs: two free, one for a rank league, one with a watched ad.
@@ -188,21 +187,21 @@ public static partial class Scenes
         GameObject[] items = new GameObject[4];
         for (int i = 0; i < 4; i++)
         {
-            Transform item = DanceKit.UI("EffectPack_" + i, packs.transform, typeof(Image));
+            Transform item = UI(packs.transform, "EffectPack_" + i, typeof(Image)).transform;
             item.localPosition = new Vector3(-375 + 250 * i, 0, 0);
             EffectPackItemView pack = item.gameObject.AddComponent<EffectPackItemView>();
-            DanceKit.Set(pack, "packIndex", i);
+            SetField(pack, "packIndex", i);
             pack.neverLocked = i < 2;
             pack.useRankLock = i == 2;
             pack.rankLockLevel = 3;
             pack.useRvLock = i == 3;
-            pack.mLockekObj = DanceKit.UI("Lock", item).gameObject;
-            pack.getFreeObj = DanceKit.UI("Free", item).gameObject;
-            pack.rankLockUI = DanceKit.UI("League", item, typeof(Image)).gameObject;
+            pack.mLockekObj = UI(item, "Lock");
+            pack.getFreeObj = UI(item, "Free");
+            pack.rankLockUI = UI(item, "League", typeof(Image));
             items[i] = item.gameObject;
         }
-        DanceKit.Set(select, "items", items);
-        DanceKit.Set(select, "backButton", DanceKit.UI("Back", packs.transform).gameObject);
+        SetField(select, "items", items);
+        SetField(select, "backButton", UI(packs.transform, "Back"));
         RingPrefab("UIPrefabs/show_effect_button_one", 1);
         RingPrefab("UIPrefabs/show_effect_button_double", 2);
     }
@@ -215,7 +214,7 @@ public static partial class Scenes
         AnimationClip clip = new AnimationClip { name = "ring", length = 2.5f };
         clip.AddEvent(new AnimationEvent { time = 2.4f, functionName = "onButtonShowEnd" });
         root.AddComponent<Animation>().clip = clip;
-        DanceKit.Set(root.AddComponent<ShowEffectButtonView>(), "needChangeSprites", new Image[0]);
+        SetField(root.AddComponent<ShowEffectButtonView>(), "needChangeSprites", new Image[0]);
         DanceSceneButton button = rings == 1 ? root.AddComponent<DanceSceneButton>() : root.AddComponent<DanceSceneDoubleButton>();
         button.mButtonObjs = new GameObject[rings];
         button.mScorePerfect = new GameObject[rings];
@@ -223,9 +222,9 @@ public static partial class Scenes
         button.mScoreMiss = new GameObject[rings];
         for (int i = 0; i < rings; i++)
         {
-            Transform ring = rings == 1 ? root.transform : DanceKit.UI("Ring" + i, root.transform);
-            DanceKit.UI("Image - Button - BG", ring, typeof(Image)).localScale = Vector3.one * 0.5f;
-            button.mButtonObjs[i] = DanceKit.UI("Button", ring, typeof(Image), typeof(CanvasGroup)).gameObject;
+            Transform ring = rings == 1 ? root.transform : UI(root.transform, "Ring" + i).transform;
+            UI(ring, "Image - Button - BG", typeof(Image)).transform.localScale = Vector3.one * 0.5f;
+            button.mButtonObjs[i] = UI(ring, "Button", typeof(Image), typeof(CanvasGroup));
             button.mScorePerfect[i] = Mark("Perfect", ring);
             button.mScoreHit[i] = Mark("Hit", ring);
             button.mScoreMiss[i] = Mark("Miss", ring);
@@ -234,13 +233,13 @@ public static partial class Scenes
         {
             two.mDanceButton1 = root.transform.GetChild(0);
             two.mDanceButton2 = root.transform.GetChild(1);
-            two.mFlash = DanceKit.UI("Flash", root.transform, typeof(Image));
+            two.mFlash = UI(root.transform, "Flash", typeof(Image)).transform;
         }
     }
 
     static GameObject Mark(string name, Transform ring)
     {
-        GameObject mark = DanceKit.UI(name, ring, typeof(Animation)).gameObject;
+        GameObject mark = UI(ring, name, typeof(Animation));
         mark.SetActive(false);
         return mark;
     }
@@ -248,18 +247,18 @@ public static partial class Scenes
     // The vote: the show replayed on a render texture, three stars to vote with.
     static void VideoPopup(Transform parent)
     {
-        Transform t = DanceKit.UI("VideoPopup", parent);
+        Transform t = UI(parent, "VideoPopup").transform;
         ShowRecordVideoPopupView view = t.gameObject.AddComponent<ShowRecordVideoPopupView>();
         view.videoRenderTexture = new RenderTexture(512, 512, 16);
-        view.videoImage = DanceKit.UI("Video", t, typeof(RawImage)).GetComponent<RawImage>();
-        view.transitionParent = DanceKit.UI("Transition", t).gameObject;
-        DanceKit.UI("Fade", view.transitionParent.transform);
+        view.videoImage = UI(t, "Video", typeof(RawImage)).GetComponent<RawImage>();
+        view.transitionParent = UI(t, "Transition");
+        UI(view.transitionParent.transform, "Fade");
         view.votingStars = new GameObject[3];
         for (int i = 0; i < 3; i++)
         {
-            view.votingStars[i] = DanceKit.Button("VotingStar" + i, t, 1).gameObject;
+            view.votingStars[i] = Button(t, "VotingStar" + i, 1).gameObject;
         }
-        DanceKit.Button("VotingStarFinished", t, 0);
+        Button(t, "VotingStarFinished");
         Fill(view, 0);
     }
 
@@ -281,21 +280,21 @@ public static partial class Scenes
     {
         GameObject root = DanceKit.Popup(path);
         bool music = category.Contains("music");
-        Transform grid = DanceKit.UI("Grid", music ? DanceKit.UI("ScrollRectParent", root.transform) : root.transform, typeof(GridLayoutGroup));
+        Transform grid = UI(music ? UI(root.transform, "ScrollRectParent").transform : root.transform, "Grid", typeof(GridLayoutGroup)).transform;
         for (int i = 1; i <= 4; i++)
         {
-            Transform t = DanceKit.UI(category + "_0" + i, grid, typeof(Image));
+            Transform t = UI(grid, category + "_0" + i, typeof(Image)).transform;
             DanceUIItemView item = t.gameObject.AddComponent<DanceUIItemView>();
-            DanceKit.Set(item, "targetDanceStep", DanceStep.DesignStage);
-            DanceKit.Set(item, "selfName", category + "_0" + i);
+            SetField(item, "targetDanceStep", DanceStep.DesignStage);
+            SetField(item, "selfName", category + "_0" + i);
             item.isDesignStage = true;
             item.neverLocked = i <= 2;
-            item.selectBgObj = DanceKit.UI("SelectBg", t).gameObject;
-            item.selectEffectObj = DanceKit.UI("Select", t).gameObject;
-            item.lockEffectObj = DanceKit.UI("Lock", t, typeof(Image)).gameObject;
-            item.getFreeObj = DanceKit.UI("Free", t, typeof(Image)).gameObject;
+            item.selectBgObj = UI(t, "SelectBg");
+            item.selectEffectObj = UI(t, "Select");
+            item.lockEffectObj = UI(t, "Lock", typeof(Image));
+            item.getFreeObj = UI(t, "Free", typeof(Image));
         }
-        DanceKit.UI(music ? "Image_MusicPlugin" : "More", grid, typeof(Image));
+        UI(grid, music ? "Image_MusicPlugin" : "More", typeof(Image));
     }
 
     // The camera rig the show's camera follows: its animator drives "camera" and "cameratarget".
@@ -361,12 +360,12 @@ public static partial class Scenes
                 GameObject spot = new GameObject(name);
                 spot.transform.SetParent(effects.transform);
                 PlayDanceShadowEffectView shadow = spot.AddComponent<PlayDanceShadowEffectView>();
-                DanceKit.Set(shadow, "targetDanceStep", DanceStep.PlayDance);
+                SetField(shadow, "targetDanceStep", DanceStep.PlayDance);
                 shadow.isFollowPlayer = true;
-                DanceKit.Set(shadow, "targetFollowName", "Bip001 Head");
+                SetField(shadow, "targetFollowName", "Bip001 Head");
             }
             PlayDanceParticleEffectView view = effect.AddComponent<PlayDanceParticleEffectView>();
-            DanceKit.Set(view, "targetDanceStep", DanceStep.PlayDance);
+            SetField(view, "targetDanceStep", DanceStep.PlayDance);
             view.workTime = 2f;
         }
         Transform cheers = new GameObject("Cheers").transform;
@@ -374,11 +373,11 @@ public static partial class Scenes
         GameObject cheer = new GameObject("Viewer_Effect_1", typeof(AudioSource));
         cheer.transform.SetParent(new GameObject("Crowd").transform);
         cheer.transform.parent.SetParent(cheers);
-        DanceKit.Set(cheer.AddComponent<PlayDanceAudioEffectView>(), "targetDanceStep", DanceStep.PlayDance);
+        SetField(cheer.AddComponent<PlayDanceAudioEffectView>(), "targetDanceStep", DanceStep.PlayDance);
         GameObject roses = new GameObject("RosePartile");
         roses.transform.SetParent(new GameObject("Roses").transform);
         roses.transform.parent.SetParent(effects.transform);
-        roses.AddComponent<ShowDropRoseView>().rosePrefabs = new[] { DanceKit.Prefab("Rose") };
+        roses.AddComponent<ShowDropRoseView>().rosePrefabs = new[] { Node(null, "Rose") };
         roses.GetComponent<ShowDropRoseView>().rosePrefabs[0].transform.SetParent(effects.transform);
     }
 
@@ -387,15 +386,15 @@ public static partial class Scenes
     {
         GameObject root = DanceKit.Popup("UIPrefabs/RankBackground");
         Transform canvas = DanceKit.AsCanvas(root);
-        RankPrefabView view = DanceKit.UI("Rank", canvas).gameObject.AddComponent<RankPrefabView>();
-        view.bgImage = DanceKit.UI("Bg", view.transform, typeof(Image)).gameObject;
-        view.uiParent = DanceKit.UI("Panel", view.transform).gameObject;
-        view.startTrans = DanceKit.UI("Start", view.transform).gameObject;
+        RankPrefabView view = UI(canvas, "Rank").AddComponent<RankPrefabView>();
+        view.bgImage = UI(view.transform, "Bg", typeof(Image));
+        view.uiParent = UI(view.transform, "Panel");
+        view.startTrans = UI(view.transform, "Start");
         view.startTrans.transform.localPosition = new Vector3(-500, 300, 0);
-        ScrollRect scroll = DanceKit.UI("Scroll", view.uiParent.transform).gameObject.AddComponent<ScrollRect>();
-        view.rankGride = DanceKit.UI("Grid", scroll.transform).gameObject;
+        ScrollRect scroll = UI(view.uiParent.transform, "Scroll").AddComponent<ScrollRect>();
+        view.rankGride = UI(scroll.transform, "Grid");
         scroll.content = (RectTransform)view.rankGride.transform;
-        view.scrollRolerTrans = DanceKit.UI("Roller", view.rankGride.transform);
+        view.scrollRolerTrans = UI(view.rankGride.transform, "Roller").transform;
         view.rankLines = new GameObject[20];
         for (int i = 0; i < view.rankLines.Length; i++)
         {
@@ -404,31 +403,31 @@ public static partial class Scenes
         view.tempRankListLine = RankLine("MyLine", view.rankGride.transform);
         for (int i = 0; i < 5; i++)
         {
-            DanceKit.Button("table" + i, view.uiParent.transform, 0);
+            Button(view.uiParent.transform, "table" + i);
         }
-        view.rankPar = DanceKit.UI("RankParticle", view.transform).gameObject;
+        view.rankPar = UI(view.transform, "RankParticle");
         view.rankPar.SetActive(false);
-        view.particlParent = DanceKit.UI("UpParticle", view.transform).gameObject;
+        view.particlParent = UI(view.transform, "UpParticle");
         view.particlParent.SetActive(false);
-        view.handTip = DanceKit.UI("HandTip", view.transform).gameObject;
-        view.shieldUIForEffect = DanceKit.UI("Shield", view.transform).gameObject;
-        view.moveParent = DanceKit.UI("Move", view.transform).gameObject;
-        view.bgButton = DanceKit.UI("BgButton", view.transform, typeof(Image), typeof(Button)).GetComponent<Button>();
+        view.handTip = UI(view.transform, "HandTip");
+        view.shieldUIForEffect = UI(view.transform, "Shield");
+        view.moveParent = UI(view.transform, "Move");
+        view.bgButton = UI(view.transform, "BgButton", typeof(Image), typeof(Button)).GetComponent<Button>();
         VideoPopup(canvas);
     }
 
     // A row: name, fans and shows, the video button with its "new" badge, the avatar.
     static GameObject RankLine(string name, Transform parent)
     {
-        Transform line = DanceKit.UI(name, parent, typeof(Image), typeof(Button));
+        Transform line = UI(parent, name, typeof(Image), typeof(Button)).transform;
         RankItemView item = line.gameObject.AddComponent<RankItemView>();
-        item.mPlayerName = DanceKit.UI("Name", line, typeof(Text)).GetComponent<Text>();
-        item.mPlayerFans = DanceKit.UI("Fans", line, typeof(Text)).GetComponent<Text>();
-        item.mPlayerShows = DanceKit.UI("Shows", line, typeof(Text)).GetComponent<Text>();
-        item.videoButton = DanceKit.UI("Image_Video", line, typeof(Image), typeof(Button)).gameObject;
-        DanceKit.UI("New", item.videoButton.transform, typeof(Image));
-        item.avatarButton = DanceKit.UI("Image_Avatar_BG", line, typeof(Image)).gameObject;
-        DanceKit.UI("Avatar", item.avatarButton.transform, typeof(Image));
+        item.mPlayerName = UI(line, "Name", typeof(Text)).GetComponent<Text>();
+        item.mPlayerFans = UI(line, "Fans", typeof(Text)).GetComponent<Text>();
+        item.mPlayerShows = UI(line, "Shows", typeof(Text)).GetComponent<Text>();
+        item.videoButton = UI(line, "Image_Video", typeof(Image), typeof(Button));
+        UI(item.videoButton.transform, "New", typeof(Image));
+        item.avatarButton = UI(line, "Image_Avatar_BG", typeof(Image));
+        UI(item.avatarButton.transform, "Avatar", typeof(Image));
         item.mMyRankItemBG = DanceKit.Icon();
         return line.gameObject;
     }

@@ -1,9 +1,7 @@
 using System;
 using TabTale;
 
-/// <summary>
-/// Notes when the player leaves the app, which is how long-away rewarded-ad unlocks expire.
-/// </summary>
+// Notes when the player leaves the app, which is how long-away rewarded-ad unlocks expire.
 public class CCBehavior : GameView
 {
 	[Inject]

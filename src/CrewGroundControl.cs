@@ -2,10 +2,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using TabTale;
 
-/// <summary>
-/// The lock badge over a crew group, kept over the group's ground as the camera moves. A locked
-/// group opens when everything is bought; a click on its badge opens the store.
-/// </summary>
+// A crew group's lock badge, kept over its ground; a click on a locked one opens the store.
 public class CrewGroundControl : MonoBehaviour, IPointerClickHandler
 {
 	public Transform flowTransform;

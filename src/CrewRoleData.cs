@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 
-/// <summary>
-/// One crew member: clothes, make-up, skin bar position (0..2), fat level (0..5), girl or boy.
-/// </summary>
+// One crew member: clothes, make-up, skin bar position (0..2), fat level (0..5), girl or boy.
 public class CrewRoleData
 {
     public List<string> allCloths = new List<string>();

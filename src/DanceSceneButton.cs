@@ -3,11 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using TabTale;
 
-/// <summary>
-/// A timed ring of the show's tap game. A tap while the shrinking ring ("Image - Button - BG")
-/// is between 0.3 and 0.7 of its size is perfect, any other tap still hits; each hit reports the
-/// button's effect name, and a ring left untapped when the show animation ends is a miss.
-/// </summary>
+// A timed ring of the show's tap game: perfect while the shrinking ring is at 0.3..0.7, a miss if never tapped.
 public class DanceSceneButton : GameView
 {
 	[Inject]
@@ -80,9 +76,7 @@ public class DanceSceneButton : GameView
 		}
 	}
 
-	/// <summary>
-	/// Animation event at the end of the show.
-	/// </summary>
+	// Animation event at the end of the show.
 	void onButtonShowEnd()
 	{
 		for (int i = 0; i < tapped.Length; i++)
@@ -97,9 +91,7 @@ public class DanceSceneButton : GameView
 		StartCoroutine(DestroyLater());
 	}
 
-	/// <summary>
-	/// The ring of the i-th button, which holds its shrinking "Image - Button - BG".
-	/// </summary>
+	// The ring of the i-th button, which holds its shrinking "Image - Button - BG".
 	protected virtual Transform Ring(int i)
 	{
 		return transform;

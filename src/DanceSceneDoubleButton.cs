@@ -1,16 +1,12 @@
 using UnityEngine;
 
-/// <summary>
-/// Two linked rings of the show's tap game, joined by a flash bar; each is tapped on its own.
-/// </summary>
+// Two linked rings of the show's tap game, joined by a flash bar; each is tapped on its own.
 public class DanceSceneDoubleButton : DanceSceneButton
 {
 	public Transform mDanceButton1;
 	public Transform mDanceButton2;
 	public Transform mFlash;
-	/// <summary>
-	/// The flash sprite's unscaled width.
-	/// </summary>
+	// The flash sprite's unscaled width.
 	public float mFlashWidth = 479f;
 
 	protected override Transform Ring(int i)

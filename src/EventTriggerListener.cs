@@ -1,9 +1,7 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 
-/// <summary>
-/// Hands an object's pointer presses to a callback: EventTriggerListener.Get(go).onDown = ...
-/// </summary>
+// Hands an object's pointer presses to onDown.
 public class EventTriggerListener : MonoBehaviour, IPointerDownHandler
 {
 	public delegate void VoidDelegate(GameObject go);

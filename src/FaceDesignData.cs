@@ -4,9 +4,6 @@ using UnityEngine;
 
 namespace FaceDesign
 {
-    /// <summary>
-    /// One face-design item: selecting it sets morph index morphIndex on step faceStep.
-    /// </summary>
     public class FaceDesignItem
     {
         public string itemId;
@@ -17,10 +14,7 @@ namespace FaceDesign
         public bool useRvLock;
     }
 
-    /// <summary>
-    /// A Home category tab with its items and grid layout. Eye colour and eyebrow tabs list make-up
-    /// assets instead, so their item list is empty.
-    /// </summary>
+    // A Home tab; eye colour and eyebrow tabs list make-up assets, so have no items here.
     public class FaceDesignCategory
     {
         public DesignFaceStep faceStep;
@@ -30,16 +24,13 @@ namespace FaceDesign
         public float itemGrideX;
     }
 
-    /// <summary>
-    /// The Home screen's face-design table and the signals its buttons use. The newest instance is
-    /// the one items listen to.
-    /// </summary>
+    // The Home screen's face-design table and the signals its buttons use.
     public class FaceDesignData
     {
         public static FaceDesignData instance;
 
         // Six morph shapes (or skin colours) a step; the last two are unlocked by an ad.
-        public const int ItemsPerStep = 6;
+        const int ItemsPerStep = 6;
         static readonly DesignFaceStep[] itemSteps = { DesignFaceStep.Face, DesignFaceStep.Eye, DesignFaceStep.Nose, DesignFaceStep.Mouth, DesignFaceStep.Skin };
 
         public List<FaceDesignCategory> designFaceCategoryList = new List<FaceDesignCategory>();

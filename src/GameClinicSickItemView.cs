@@ -2,10 +2,7 @@ using UnityEngine;
 using TabTale;
 using strange.extensions.signal.impl;
 
-/// <summary>
-/// A sore spot on the patient that the clinic tool with the same id treats. It lights its tip
-/// while such a tool is held, and holds the hand tip when one is given to it.
-/// </summary>
+// A sore spot the clinic tool of the same id treats; it lights its tip while that tool is held.
 public class GameClinicSickItemView : GameView
 {
 	[Inject]
@@ -15,9 +12,7 @@ public class GameClinicSickItemView : GameView
 	public GameObject tipObj;
 
 	Transform hand;
-	/// <summary>
-	/// Set, the hand moves onto this spot and shows; cleared, the hand it held hides.
-	/// </summary>
+	// Set, the hand moves onto this spot and shows; cleared, the hand it held hides.
 	public Transform handTrans
 	{
 		get { return hand; }
@@ -57,16 +52,12 @@ public class GameClinicSickItemView : GameView
 	}
 }
 
-/// <summary>
-/// Whether the clinic tools may be dragged; false while the bone game is open.
-/// </summary>
+// Whether the clinic tools may be dragged; false while the bone game is open.
 public class IsClinicCanDragSignal : Signal<bool>
 {
 }
 
-/// <summary>
-/// A clinic tool's id and whether the spots it treats show their tip.
-/// </summary>
+// A clinic tool's id and whether the spots it treats show their tip.
 public class ClinicTipSignal : Signal<GameClinicItemId, bool>
 {
 }

@@ -6,11 +6,7 @@ using TabTale;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// The running game's shared state: current scene and selections, scores, flags, the signals views
-/// send each other, and the lookups over the tables in GameDataTables.cs. One instance, bound as a
-/// value by GameContext.
-/// </summary>
+// The running game's shared state, signals and lookups over GameDataTables.cs.
 public partial class GameData
 {
     private static GameData instance;
@@ -230,9 +226,6 @@ public partial class GameData
         characterDic[pType] = pData;
     }
 
-    /// <summary>
-    /// Records what the character wears now, with the current face design.
-    /// </summary>
     public void AddCharacterRecord(GameCharacterTypes pType, List<string> pDressList)
     {
         var data = new TallenorCharacterRecordData { selfCharacterType = pType, dressList = new List<string>(pDressList) };
@@ -258,9 +251,6 @@ public partial class GameData
         DesignFaceDataDic[pStep] = pIndex;
     }
 
-    /// <summary>
-    /// Marks the Home items that match the stored face design as selected.
-    /// </summary>
     public void InitDesignFaceDataByRecord()
     {
         designFaceDataList.Clear();
@@ -394,23 +384,28 @@ public partial class GameData
         clinicItemStates[pId] = pDone;
     }
 
-    /// <summary>
-    /// The spa step after pType; None after the last one. The swab shares the needle's step.
-    /// </summary>
+    // The spa step after pType; None after the last one.
     public AssetCategoryType GetNextSpaCategoryName(AssetCategoryType pType)
     {
         int index = System.Array.IndexOf(spaCategoryOrder, pType == AssetCategoryType.Spa_PimpleSwab ? AssetCategoryType.Spa_Pimple : pType);
         return index >= 0 && index < spaCategoryOrder.Length - 1 ? spaCategoryOrder[index + 1] : AssetCategoryType.None;
     }
 
+    // Eye and lip make-up are framed closer, at their feature's height; the rest shows the face.
     public Vector3 GetCategoryTypeCamPos(AssetCategoryType pType)
     {
-        return makeupCameraPos;
+        return makeupCameraPos + Vector3.up * FeatureHeight(pType);
     }
 
     public float GetCategoryTypeCamView(AssetCategoryType pType)
     {
-        return makeupCameraView;
+        return FeatureHeight(pType) == 0 ? makeupCameraView : makeupCameraView * 0.7f;
+    }
+
+    static float FeatureHeight(AssetCategoryType pType)
+    {
+        string name = pType.ToString();
+        return name.StartsWith("Makeup_Eye") ? 0.03f : name.StartsWith("Makeup_Lip") ? -0.04f : 0f;
     }
     #endregion
 
@@ -421,9 +416,6 @@ public partial class GameData
         return new GYMDanceOneButtonClickData(pos.x, pos.y);
     }
 
-    /// <summary>
-    /// Two different places from the same table.
-    /// </summary>
     public GYMDanceTwoButtonClickData getDanceTwoButtonData()
     {
         int first = Random.Range(0, buttonPositions.Length);
@@ -454,19 +446,13 @@ public partial class GameData
         return effects[Random.Range(0, effects.Length)];
     }
 
-    /// <summary>
-    /// An effect of a level the chosen pack holds: pack 0 levels 1-2, pack 1 levels 0 and 2,
-    /// pack 2 levels 0-1, pack 3 all.
-    /// </summary>
+    // An effect of a level the chosen effect pack holds.
     public string GetRandomEffectCurPack()
     {
         int[] levels = effectPackLevels[Mathf.Clamp(selectEffectPackIndex, 0, effectPackLevels.Length - 1)];
         return GetRandomEffect(levels[Random.Range(0, levels.Length)]);
     }
 
-    /// <summary>
-    /// Empties the routine being designed: all slots free, no slot known yet.
-    /// </summary>
     public void ResetDanceData()
     {
         designDanceDataArray = Enumerable.Repeat(-1, DanceSlotCount).ToArray();
@@ -480,10 +466,7 @@ public partial class GameData
         mDanceAnimaType = DanceAnimationType.TypeA;
     }
 
-    /// <summary>
-    /// A move dropped from the skill list flies into the slot it was dropped on; a locked slot
-    /// sends it to the store offer instead. Dropped away from every slot, nothing happens.
-    /// </summary>
+    // A dropped move flies into the slot under it (a locked slot offers the store).
     public void CheckDanceListItemInitDis(Camera pUICamera, Transform pMoveTrans, Texture2D pTexture, int pAnimIndex, bool pIsAdvanced)
     {
         int slot = NearestDanceSlot(pUICamera, pMoveTrans.position, -1);
@@ -493,10 +476,7 @@ public partial class GameData
         }
     }
 
-    /// <summary>
-    /// A tapped move goes to the first free unlocked slot, else to the first locked one (store
-    /// offer), else it replaces the move in the selected slot.
-    /// </summary>
+    // A tapped move goes to the first free slot, else the first locked one, else the selected one.
     public void CheckDanceListItemInitDisByPress(Transform pMoveTrans, Texture2D pTexture, int pAnimIndex, bool pIsAdvanced)
     {
         int slot = listAvailableDanceItem.Where(i => designDanceDataArray[i] < 0).DefaultIfEmpty(-1).Min();
@@ -507,9 +487,7 @@ public partial class GameData
         SendMoveToSlot(pMoveTrans, slot, pTexture, pAnimIndex, pIsAdvanced);
     }
 
-    /// <summary>
-    /// A filled slot dragged onto another unlocked slot swaps the two moves.
-    /// </summary>
+    // A filled slot dragged onto another unlocked slot swaps the two moves.
     public void CheckChangeDanceListItemData(Camera pUICamera, int pTargetIndex, Transform pTrans)
     {
         int other = NearestDanceSlot(pUICamera, pTrans.position, pTargetIndex);
@@ -585,9 +563,7 @@ public partial class GameData
         return GetRankPlayerNames.Length;
     }
 
-    /// <summary>
-    /// Fans needed to pass rival n; past the fan table each rival has 2000 more.
-    /// </summary>
+    // Fans needed to pass rival n; past the fan table each rival has 2000 more.
     public int getLevelNum(int pLevel)
     {
         int id = Mathf.Min(pLevel, GetRankFansLevelsNum.Length - 1);

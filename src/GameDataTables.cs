@@ -2,10 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-/// <summary>
-/// The game's fixed tables: outfits, colours, salon items, crews, dance moves and effects, button
-/// layouts, rivals, guide steps and dress-up categories.
-/// </summary>
+// The game's fixed tables.
 public partial class GameData
 {
     // Every character's design outfit, the one "taking off" falls back to.
@@ -46,8 +43,7 @@ public partial class GameData
         new Color(0.95f, 0.5f, 0.7f), new Color(0.3f, 0.5f, 0.9f), new Color(0.6f, 0.35f, 0.8f) };
     const int HairStyleCount = 9, HeadDressCount = 6;
 
-    // Colours 1..7 (1 is light brown), styles hair_001..009, headdresses 001..006; later ones are
-    // unlocked by an ad.
+    // Hair colours, styles and headdresses; the later ones are unlocked by an ad.
     static readonly List<SalonItemData> salonItems =
         Enumerable.Range(1, hairColors.Length).Select(i => new SalonItemData { type = SalonItemType.Color, colorIndex = i, color = hairColors[i - 1], iconName = "hair_color_" + i, Islock = i > 4, useRvLock = i > 4 })
         .Concat(Enumerable.Range(2, HairStyleCount - 1).Select(i => new SalonItemData { type = SalonItemType.HairType, modelName = "hair_" + i.ToString("000"), iconName = "girl_hair_" + i.ToString("000"), Islock = i > 5, useRvLock = i > 5 }))
@@ -68,8 +64,7 @@ public partial class GameData
     #region crews
     const int CrewGroupCount = 11, CrewSize = 5;
 
-    // Eleven crews of five (girl, boy, girl, boy, girl). Crews 3..9 start locked; the last, the
-    // record's default (no crew chosen), is open.
+    // Eleven crews of five; crews 3..9 start locked, the last (the default) is open.
     public List<List<CrewRoleData>> crewGroupsList = Enumerable.Range(0, CrewGroupCount).Select(g => Enumerable.Range(0, CrewSize).Select(r => new CrewRoleData
     {
         isGirl = r % 2 == 0,

@@ -2,9 +2,7 @@ using System.Collections.Generic;
 
 public static class GameExtensions
 {
-	/// <summary>
-	/// One item picked at random; the default value when there is none.
-	/// </summary>
+	// One item picked at random; the default value when there is none.
 	public static T GetRandomItem<T>(this IList<T> pList)
 	{
 		return pList == null || pList.Count == 0 ? default(T) : pList[UnityEngine.Random.Range(0, pList.Count)];

@@ -1,10 +1,6 @@
 using System;
 
-/// <summary>
-/// Steps of the first-time flow, stored as GameRecordStateModel.curGuideIndex: the first star
-/// gives 1, the saved first dance 2, the first show GameGuideIndex.Dance_EnterStore (3). Steps
-/// only move forward, so each compares by number.
-/// </summary>
+// Steps of the first-time flow (GameRecordStateModel.curGuideIndex); they only move forward.
 public enum GuideProcessType
 {
 	StartChat = 0,
@@ -16,18 +12,13 @@ public enum GuideProcessType
 	GotoKJAnimation = 6,
 }
 
-/// <summary>
-/// The guide step set when the first show is finished; the main scene then runs the rank
-/// tutorial (GuideProcessType.RankRunningMan).
-/// </summary>
+// The guide step set when the first show is finished.
 public enum GameGuideIndex
 {
 	Dance_EnterStore = 3,
 }
 
-/// <summary>
-/// The story told in the main scene after the show completed that many times.
-/// </summary>
+// The story told in the main scene after the show completed that many times.
 public enum CharacterShowType
 {
 	Basketball = 2,
@@ -37,9 +28,7 @@ public enum CharacterShowType
 	Judge = 6,
 }
 
-/// <summary>
-/// Bits of GameRecordStateModel.PermissionRequestFlag: the permissions asked for before.
-/// </summary>
+// Bits of GameRecordStateModel.PermissionRequestFlag: the permissions asked for before.
 [Flags]
 public enum RecordReqCheckFlags
 {

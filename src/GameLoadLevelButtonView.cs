@@ -1,10 +1,7 @@
-using UnityEngine;
 using UnityEngine.EventSystems;
 using TabTale;
 
-/// <summary>
-/// A UI button that loads targetSceneId when clicked.
-/// </summary>
+// A UI button that loads targetSceneId when clicked.
 public class GameLoadLevelButtonView : GameView, IPointerClickHandler
 {
 	public GameSceneID targetSceneId;

@@ -1,11 +1,7 @@
-using UnityEngine;
 using UnityEngine.EventSystems;
 using TabTale;
 
-/// <summary>
-/// A place on the town map: while touch is allowed, a click hands targetSceneId to the map scene
-/// above it (GetSceneId), which zooms to the place and loads its scene.
-/// </summary>
+// A place on the town map: a click hands targetSceneId to the map scene (GetSceneId).
 public class GameLoadLevelMapButtonView : GameView, IPointerClickHandler
 {
 	public GameSceneID targetSceneId;

@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-/// <summary>
-/// The game's texts by key, in the language the game runs in. Only English ships; a key that the
-/// table lacks reads as the key itself. Keys match whatever their case (the code writes both
-/// "txt_tutorial_11_1_Judge" and "txt_tutorial_11_1_judge").
-/// </summary>
+// The game's English texts by key, any case; an unknown key reads as itself.
 public static class GameLocalization
 {
     public static GameLanguage gameLanguage = GameLanguage.English;

@@ -1,10 +1,7 @@
 using System.Collections;
 using UnityEngine;
 
-/// <summary>
-/// The main scene's UI: the activity menu that slides in beside the character when it is shown,
-/// the parts hidden during the tutorial, and the finger that points the player on.
-/// </summary>
+// The main scene's UI: the activity menu, the parts hidden in the tutorial and the finger tip.
 public class GameMainSceneUIControl : MonoBehaviour
 {
 	public GameObject[] tutorialHideObjs;
@@ -21,9 +18,7 @@ public class GameMainSceneUIControl : MonoBehaviour
 		}
 	}
 
-	/// <summary>
-	/// With pTap the finger keeps tapping until it is hidden.
-	/// </summary>
+	// With pTap the finger keeps tapping until it is hidden.
 	public void ShowFingerTip(Vector2 pPos, bool pTap = false)
 	{
 		LeanTween.cancel(fingerTip.gameObject);

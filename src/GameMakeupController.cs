@@ -1,11 +1,7 @@
 using UnityEngine;
 using TabTale;
 
-/// <summary>
-/// Holds the paint kits of the make-up and spa scenes and the meshes they paint on: the face kit
-/// (lips, cheek, painting, and the blemish layers the spa tools erase), the eye shadow kit (eye
-/// shadow and eyeline), the eyelash kit and the spa kit, which shares the face's canvas.
-/// </summary>
+// The paint kits of the make-up and spa scenes and the meshes they paint on.
 public class GameMakeupController : GameView
 {
 	public TallenorMakeupPaintKit mMainMakeupKit = new TallenorMakeupPaintKit();
@@ -13,8 +9,6 @@ public class GameMakeupController : GameView
 	public TallenorMakeupPaintKit mMakeupEyeLashKit = new TallenorMakeupPaintKit();
 	public TallenorMakeupPaintKit mSpaKit = new TallenorMakeupPaintKit();
 
-	public MakeupStepData mCurrMakeupStepData;
-	public MakeupStepData mCurrEyeShadowMakeupStepData;
 	public MakeupStepData mCurrEyeLashMakeupStepData;
 
 	public Transform MakeupTarget { get; private set; }
@@ -22,9 +16,7 @@ public class GameMakeupController : GameView
 	public Transform MakeupEyeLashTarget { get; private set; }
 
 	Transform spaTargetTrans;
-	/// <summary>
-	/// The face mesh of the spa; setting it makes the face and spa kits paint on its texture.
-	/// </summary>
+	// The face mesh of the spa; setting it makes the face and spa kits paint on its texture.
 	public Transform SpaTargetTrans
 	{
 		get { return spaTargetTrans; }
@@ -36,10 +28,7 @@ public class GameMakeupController : GameView
 		}
 	}
 
-	/// <summary>
-	/// Finds the head and eye shadow meshes of a character (by the names its renderers carry)
-	/// and, once, its eyelash mesh, and paints on them from now on.
-	/// </summary>
+	// Finds a character's head, eye shadow and eyelash meshes by name and paints on them.
 	public void SetMakeupTarget(Transform pCharacter)
 	{
 		foreach (SkinnedMeshRenderer render in pCharacter.GetComponentsInChildren<SkinnedMeshRenderer>())
@@ -61,18 +50,14 @@ public class GameMakeupController : GameView
 		}
 	}
 
-	/// <summary>
-	/// pTexture, or the mesh's own texture when null, is what the eyelash kit paints over.
-	/// </summary>
+	// pTexture, or the mesh's own texture when null, is what the eyelash kit paints over.
 	public void SetMakeupEyeLashTarget(Transform pTarget, Texture2D pTexture)
 	{
 		MakeupEyeLashTarget = pTarget;
 		BindKit(mMakeupEyeLashKit, pTarget, pTexture);
 	}
 
-	/// <summary>
-	/// The kit and mesh that a make-up category paints with and on.
-	/// </summary>
+	// The kit and mesh that a make-up category paints with and on.
 	public TallenorMakeupPaintKit GetKit(AssetCategoryType pType)
 	{
 		if (pType == AssetCategoryType.Makeup_Eyelash)
@@ -91,10 +76,7 @@ public class GameMakeupController : GameView
 		return pType == AssetCategoryType.Makeup_EyeShadow || pType == AssetCategoryType.Makeup_Eyeline ? MakeupEyeShadowTarget : MakeupTarget;
 	}
 
-	/// <summary>
-	/// The kit paints on a copy of the mesh's texture that takes its place in the material, so
-	/// the shared asset is left as it was. A mesh already bound keeps its canvas.
-	/// </summary>
+	// The kit paints on a copy of the mesh's texture, leaving the shared asset as it was.
 	void BindKit(TallenorMakeupPaintKit pKit, Transform pTarget, Texture2D pTexture)
 	{
 		Renderer render = pTarget == null ? null : pTarget.GetComponent<Renderer>();
@@ -117,13 +99,9 @@ public class GameMakeupController : GameView
 
 	public void SetMakeupData(MakeupStepData pData)
 	{
-		mCurrMakeupStepData = pData;
 		ApplyStep(mMainMakeupKit, pData);
 	}
 
-	/// <summary>
-	/// Face painting goes on the face like lips and cheek.
-	/// </summary>
 	public void SetMakeupPaintingData(MakeupStepData pData)
 	{
 		SetMakeupData(pData);
@@ -131,7 +109,6 @@ public class GameMakeupController : GameView
 
 	public void SetMakeupEyeShadowData(MakeupStepData pData)
 	{
-		mCurrEyeShadowMakeupStepData = pData;
 		ApplyStep(mMakeupEyeShadowKit, pData);
 	}
 
@@ -185,9 +162,7 @@ public class GameMakeupController : GameView
 		mSpaKit.CurrentStepType = MakeupStepType.None;
 	}
 
-	/// <summary>
-	/// Puts the face and spa kits' tools down; what they painted stays on the face.
-	/// </summary>
+	// Puts the face and spa kits' tools down; what they painted stays on the face.
 	public void ResetSpa()
 	{
 		foreach (TallenorMakeupPaintKit kit in new TallenorMakeupPaintKit[] { mMainMakeupKit, mSpaKit })
@@ -201,13 +176,8 @@ public class GameMakeupController : GameView
 		}
 	}
 
-	/// <summary>
-	/// Lets go of the step textures so that unused ones can be unloaded.
-	/// </summary>
 	public void ClearMakupDataAssets()
 	{
-		mCurrMakeupStepData = null;
-		mCurrEyeShadowMakeupStepData = null;
 		mCurrEyeLashMakeupStepData = null;
 		Resources.UnloadUnusedAssets();
 	}

@@ -3,11 +3,7 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using TabTale;
 
-/// <summary>
-/// The one make-up tool of the scene, which the list items hand their pointer to: it shows under
-/// the finger and, where its tip is over the face, paints the item's make-up with the kit of the
-/// item's category.
-/// </summary>
+// The scene's make-up tool: the list items hand it their pointer and it paints where its tip is.
 public class GameMakeupDragToolView : GameView
 {
 	[Inject]
@@ -23,9 +19,7 @@ public class GameMakeupDragToolView : GameView
 	public GameData gameData { get; set; }
 
 	public Image toolImage;
-	/// <summary>
-	/// Where the tool's tip is, in screen pixels from the finger.
-	/// </summary>
+	// Where the tool's tip is, in screen pixels from the finger.
 	public Vector2 tipOffset;
 
 	TallenorAssetData assetData;
@@ -45,9 +39,7 @@ public class GameMakeupDragToolView : GameView
 		base.OnUnRegister();
 	}
 
-	/// <summary>
-	/// The item's material texture is the pattern; the set-up command readies its category's kit.
-	/// </summary>
+	// The item's material texture is the pattern; the set-up command readies its category's kit.
 	void InitTool(TallenorAssetData pData)
 	{
 		assetData = pData;
@@ -114,9 +106,7 @@ public class GameMakeupDragToolView : GameView
 		}
 	}
 
-	/// <summary>
-	/// A stroke that painted marks the item as used and its category as made up.
-	/// </summary>
+	// A stroke that painted marks the item as used and its category as made up.
 	public void OnEndDrag(PointerEventData eventData)
 	{
 		HideTool();

@@ -1,11 +1,7 @@
 using UnityEngine;
 using TabTale;
 
-/// <summary>
-/// The dance music of a scene: the song the player picked through the music plugin when there
-/// is one, else the AudioSource of the stage's music model (named GameData.currMusicModelName).
-/// Nothing plays while the Music layer is muted.
-/// </summary>
+// The dance music: the player's picked song, else the stage music model's AudioSource.
 public class GameMusicControl : GameView
 {
 	[Inject]
@@ -22,9 +18,7 @@ public class GameMusicControl : GameView
 
 	bool pickedSongStopped;
 
-	/// <summary>
-	/// The plugin that plays the device's songs runs on iOS only.
-	/// </summary>
+	// The plugin that plays the device's songs runs on iOS only.
 	public bool MusicPluginIsAvailable
 	{
 		get { return Application.platform == RuntimePlatform.IPhonePlayer; }
@@ -44,10 +38,7 @@ public class GameMusicControl : GameView
 		}
 	}
 
-	/// <summary>
-	/// Plays the music the dance was recorded with: the picked song from its start, else the
-	/// stage's music.
-	/// </summary>
+	// Plays the music the dance was recorded with.
 	public void PlayRecordMusic()
 	{
 		if (PickedSongAvailable && !soundManager.IsLayerMuted(SoundLayer.Music))
@@ -81,9 +72,7 @@ public class GameMusicControl : GameView
 		}
 	}
 
-	/// <summary>
-	/// Pauses the Main layer's sounds too; a stopped picked song is not restarted by unpausing.
-	/// </summary>
+	// Pauses the Main layer's sounds too; a stopped picked song is not restarted by unpausing.
 	public void PauseAnimBgMusic(bool pPause)
 	{
 		if (pPause)
@@ -125,9 +114,7 @@ public class GameMusicControl : GameView
 		}
 	}
 
-	/// <summary>
-	/// Without pAtOnce the stage music fades out over one second; a picked song stops at once.
-	/// </summary>
+	// Without pAtOnce the stage music fades out over one second; a picked song stops at once.
 	public void StopAnimBgMusic(bool pAtOnce)
 	{
 		mainController.StopSound();
@@ -150,9 +137,7 @@ public class GameMusicControl : GameView
 		}
 	}
 
-	/// <summary>
-	/// Sets the stage music's volume; at 0 it stops.
-	/// </summary>
+	// Sets the stage music's volume; at 0 it stops.
 	public void ChangeAudioVolume(float pVolume)
 	{
 		AudioSource music = StageMusic;

@@ -4,10 +4,7 @@ using System.Collections.Generic;
 using LitJson;
 using TabTale;
 
-/// <summary>
-/// The songs offered for the player's dances, as the list of a JSON array of GameMusicSongData,
-/// the player's country and what the music checks found.
-/// </summary>
+// The songs offered for the dances, the player's country and what the music checks found.
 public class GameMusicData
 {
 	static GameMusicData instance;
@@ -35,11 +32,7 @@ public class GameMusicData
 		return (statusFlags & pFlag) == pFlag;
 	}
 
-	/// <summary>
-	/// Asks the music plugin (pRequest) on the next frame; an answer that is not valid is
-	/// replaced by pFallback. A valid one sets pFlag and is handed on, else pFlag is cleared and
-	/// pFailed is handed on; pFinished learns which.
-	/// </summary>
+	// Asks the plugin next frame; a valid answer (or pFallback) sets pFlag, else pFailed is handed on.
 	public IEnumerator CheckMusicStatus<T>(GameMusicStatusFlags pFlag, Func<T> pRequest, Func<T, bool> pIsValid, T pFallback, T pFailed, Action<T> pResult, Action<bool> pFinished)
 	{
 		yield return null;
@@ -55,9 +48,7 @@ public class GameMusicData
 	}
 }
 
-/// <summary>
-/// One song of the list; countryIds holds its catalogue id in each country that offers it.
-/// </summary>
+// One song of the list; countryIds holds its catalogue id in each country that offers it.
 public class GameMusicSongData
 {
 	public string trackName = string.Empty;
@@ -70,9 +61,7 @@ public class GameMusicSongData
 		return pCountryCode != null && countryIds.ContainsKey(pCountryCode);
 	}
 
-	/// <summary>
-	/// The song as the music plugin plays it in that country; null where it is not offered.
-	/// </summary>
+	// The song as the music plugin plays it in that country; null where it is not offered.
 	public MusicSongInfo ToSongInfo(string pCountryCode)
 	{
 		if (!isAvaliableInCountry(pCountryCode))

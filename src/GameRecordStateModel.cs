@@ -4,10 +4,7 @@ using System.IO;
 using TabTale;
 using UnityEngine;
 
-/// <summary>
-/// The saved player record over GameRecordData. Every change is saved at once; assigning a list
-/// property (even to itself) saves the changes made to it in place.
-/// </summary>
+// The saved player record; every change (or list property assignment) is saved at once.
 public class GameRecordStateModel : StateModel<GameRecordData>
 {
     // True on the run that finds no saved record.

@@ -1,42 +1,29 @@
 using strange.extensions.signal.impl;
 
-// Signals bound in GameContext. Those with a payload carry what their dispatchers pass; the
-// others are bound for listeners and dispatchers to come.
+// Signals bound in GameContext.
 
-/// <summary>
-/// Index of the camera position and angle the cover shoot camera goes back to.
-/// </summary>
+// Index of the camera position and angle the cover shoot camera goes back to.
 public class CameraResetSignal : Signal<int> { }
 
-/// <summary>
-/// The map's entry sequence is over and its buttons take input.
-/// </summary>
+// The map's entry sequence is over and its buttons take input.
 public class CanClickButtonSignal : Signal { }
 
 public class CloseRankAndVideoSignal : Signal { }
 
-/// <summary>
-/// GameData's master and deputy properties have changed.
-/// </summary>
+// GameData's master and deputy properties have changed.
 public class DressCodesChangeSignal : Signal { }
 
 public class RequestDressCodesSignal : Signal { }
 
-/// <summary>
-/// Index of the rank table page shown.
-/// </summary>
+// Index of the rank table page shown.
 public class RankTableSelectSignal : Signal<int> { }
 
-/// <summary>
-/// The button pressed or released, which plays its touch animation.
-/// </summary>
+// The button pressed or released, which plays its touch animation.
 public class GameUITouchDownAnimationSignal : Signal<UnityEngine.Transform> { }
 
 public class GameUITouchUpAnimationSignal : Signal<UnityEngine.Transform> { }
 
-/// <summary>
-/// True while the UI buttons must ignore touches.
-/// </summary>
+// True while the UI buttons must ignore touches.
 public class ForbidButtonUITouchSignal : Signal<bool> { }
 
 public class CloseOrOpenDoor : Signal { }

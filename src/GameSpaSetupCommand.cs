@@ -1,21 +1,14 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 using strange.extensions.command.impl;
 using strange.extensions.signal.impl;
 
-/// <summary>
-/// Carries the face mesh that the spa tools treat.
-/// </summary>
+// Carries the face mesh that the spa tools treat.
 public class GameSpaSetupSignal : Signal<Transform>
 {
 }
 
-/// <summary>
-/// Starts a spa on a face: the face and spa kits paint on its texture, the blemishes the tools
-/// remove are laid on the face kit's layers (each on the layer of its MakeupStepType) and the
-/// pimples are found on them, and the spa's progress lists start empty.
-/// </summary>
+// Starts a spa on a face: binds the kits, lays the blemishes on and finds the pimples.
 public class GameSpaSetupCommand : Command
 {
 	[Inject]
@@ -38,9 +31,7 @@ public class GameSpaSetupCommand : Command
 		gameData.listSpaTipCategoryDatas.Clear();
 	}
 
-	/// <summary>
-	/// Returns the texture coordinates of the centres of the texture's opaque spots.
-	/// </summary>
+	// Returns the texture coordinates of the centres of the texture's opaque spots.
 	List<Vector2> LayBlemish(MakeupStepType pLayer, string pPath)
 	{
 		List<Vector2> spots = new List<Vector2>();

@@ -1,11 +1,7 @@
-using UnityEngine;
 using UnityEngine.EventSystems;
 using TabTale;
 
-/// <summary>
-/// Base of the UI buttons: a press plays the touch animation, a click goes to the button kind.
-/// While button touches are forbidden, it ignores them.
-/// </summary>
+// Base of the UI buttons: a press animates, a click goes to the subclass, unless touch is forbidden.
 public class GameUIButtonView : GameView, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler
 {
 	[Inject]

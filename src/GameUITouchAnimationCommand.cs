@@ -1,9 +1,7 @@
 using UnityEngine;
 using strange.extensions.command.impl;
 
-/// <summary>
-/// A pressed button shrinks a little.
-/// </summary>
+// A pressed button shrinks a little.
 public class GameUITouchDownAnimationCommand : Command
 {
 	[Inject]
@@ -16,9 +14,7 @@ public class GameUITouchDownAnimationCommand : Command
 	}
 }
 
-/// <summary>
-/// A released button springs back to its size.
-/// </summary>
+// A released button springs back to its size.
 public class GameUITouchUpAnimationCommand : Command
 {
 	[Inject]

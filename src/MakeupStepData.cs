@@ -1,9 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// One make-up step: the canvas layer it paints on, its brush, erase brush, canvas mask and the
-/// pattern painted inside it.
-/// </summary>
+// One make-up step: its canvas layer, brushes, canvas mask and pattern.
 public class MakeupStepData
 {
 	public MakeupStepType stepType;

@@ -3,10 +3,7 @@ using System.IO;
 using UnityEngine;
 using strange.extensions.command.impl;
 
-/// <summary>
-/// Copies the photo file at the injected path into the game's album folder once the storage
-/// permission is granted, then clears the plugin manager's saving flag whatever the answer.
-/// </summary>
+// Copies the photo into the album folder once storage permission is granted.
 public class PhotoAlbumSaveImageCommand : Command
 {
 	[Inject]

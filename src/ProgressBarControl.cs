@@ -1,9 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// The star bar: filled by the share of stars won, with a mark lit for each.
-/// </summary>
+// The star bar: filled by the share of stars won, with a mark lit for each.
 public class ProgressBarControl : MonoBehaviour
 {
 	public Image fillImage;

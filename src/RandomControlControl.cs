@@ -1,8 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// While allowed, a character standing idle strikes one of its poses every 5 to 15 seconds.
-/// </summary>
+// While allowed, a character standing idle strikes one of its poses every 5 to 15 seconds.
 public class RandomControlControl : MonoBehaviour
 {
 	public Animator mAnimator;
@@ -28,9 +26,7 @@ public class RandomControlControl : MonoBehaviour
 		}
 	}
 
-	/// <summary>
-	/// "Blend" picks the pose of the "Pose" state.
-	/// </summary>
+	// "Blend" picks the pose of the "Pose" state.
 	public void ShowPose()
 	{
 		nextPoseTime = Time.time + Random.Range(5f, 15f);

@@ -1,6 +1,4 @@
-/// <summary>
-/// One row of the rank table; videoIndex is the rival's place in the saved rank video list.
-/// </summary>
+// One row of the rank table; videoIndex is the rival's place in the saved rank video list.
 public class RankList
 {
     public string playerName;

@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using strange.extensions.command.impl;
 
-/// <summary>
-/// Draws a new dress code: the master and deputy properties are two different tags of the
-/// dress-up assets. Without tags they stay as they were. The change is announced either way.
-/// </summary>
+// Draws a new dress code: two different tags of the dress-up assets.
 public class RequestDressCodesCommand : Command
 {
 	[Inject]

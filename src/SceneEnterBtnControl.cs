@@ -1,10 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// The dress entry button of the main scene: it greys out once the guide sends the player on to
-/// the dance scene instead.
-/// </summary>
+// The main scene's dress entry button; it greys out while the guide points to the dance.
 public class SceneEnterBtnControl : MonoBehaviour
 {
 	public bool delayShowDance;

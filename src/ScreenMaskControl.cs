@@ -1,8 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// A full-screen mask that catches every touch while it is shown.
-/// </summary>
+// A full-screen mask that catches every touch while it is shown.
 public class ScreenMaskControl : MonoBehaviour
 {
 	public bool IsMaskPresent

@@ -1,8 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// Fades a stage model's renderers in when it is placed and out when it is swapped away.
-/// </summary>
+// Fades a stage model's renderers in when it is placed and out when it is swapped away.
 public class ShowModelFadeView : MonoBehaviour
 {
 	public float fadeTime = 1f;

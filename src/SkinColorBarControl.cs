@@ -1,8 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// The skin colour bar under a crew member: the mark of the chosen colour (0..2) is shown.
-/// </summary>
+// The skin colour bar under a crew member: the mark of the chosen colour (0..2) is shown.
 public class SkinColorBarControl : MonoBehaviour
 {
 	public GameObject[] selectMarks;

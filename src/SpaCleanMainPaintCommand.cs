@@ -2,18 +2,12 @@ using System;
 using strange.extensions.command.impl;
 using strange.extensions.signal.impl;
 
-/// <summary>
-/// Carries a spa category and whether it was finished.
-/// </summary>
+// Carries a spa category and whether it was finished.
 public class SpaCleanMainPaintSignal : Signal<AssetCategoryType, bool>
 {
 }
 
-/// <summary>
-/// A finished spa step takes what it treats off the face: the face kit's layer of the category's
-/// MakeupStepType (Spa_Pouch: Pouch, layer 5) is cleared. A step left unfinished takes back what
-/// its tool had laid on with the spa kit.
-/// </summary>
+// Clears a spa step's layer: off the face when finished, else what its tool laid on.
 public class SpaCleanMainPaintCommand : Command
 {
 	[Inject]

@@ -2,10 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-/// <summary>
-/// An asset as one character wears it or one view shows it: its holder's id, category and index,
-/// plus the objects, renderers and materials made for it in the scene.
-/// </summary>
+// An asset as a character wears it or a view shows it, with what was made for it in the scene.
 public class TallenorAssetData
 {
     public TallenorAssetsHolder AssetsHolder;
@@ -13,9 +10,7 @@ public class TallenorAssetData
     public AssetCategoryType targetCategoryType;
     public AssetColorType targetColorType;
     public int targetIndex;
-    /// <summary>
-    /// Locked until bought, as the holder says.
-    /// </summary>
+    // Locked until bought, as the holder says.
     public bool lockDefault;
     public string[] targetIconPaths = new string[1];
     public string targetCharacterName;
@@ -35,9 +30,7 @@ public class TallenorAssetData
         targetIconPaths = pHolder.imageHolderList.Select(item => item.imagePath).ToArray();
     }
 
-    /// <summary>
-    /// Destroys the objects and material copies made for this asset.
-    /// </summary>
+    // Destroys the objects and material copies made for this asset.
     public void CleanModelsAsset()
     {
         foreach (GameObject tObj in targetGameObjs)
@@ -53,9 +46,7 @@ public class TallenorAssetData
         targetMats.Clear();
     }
 
-    /// <summary>
-    /// CleanModelsAsset, and the asset is forgotten.
-    /// </summary>
+    // CleanModelsAsset, and the asset is forgotten.
     public void CleanAll()
     {
         CleanModelsAsset();

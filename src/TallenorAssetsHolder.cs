@@ -1,28 +1,19 @@
 using System.Collections.Generic;
 
-/// <summary>
-/// One entry of the asset table: what the asset is, where it is listed, how it is locked and the
-/// Resources paths of its models, materials and images.
-/// </summary>
+// One entry of the asset table, with the Resources paths of its parts.
 public class TallenorAssetsHolder
 {
     public string id;
     public AssetCategoryType categoryType;
-    /// <summary>
-    /// The GameSceneID name of the scene that lists it.
-    /// </summary>
+    // The GameSceneID name of the scene that lists it.
     public string scene;
     public int index;
-    /// <summary>
-    /// Locked until bought.
-    /// </summary>
+    // Locked until bought.
     public bool isLock;
     public bool useRvLock;
     public bool useRankLock;
     public int rankLevel;
-    /// <summary>
-    /// The icon path names a Material rather than a texture.
-    /// </summary>
+    // The icon path names a Material rather than a texture.
     public bool iconChangeColor;
     public List<string> tags = new List<string>();
     public List<TallenorModelHolder> modelHolderList = new List<TallenorModelHolder>();
@@ -46,9 +37,7 @@ public class TallenorImageHolder
     public string imagePath;
 }
 
-/// <summary>
-/// The assets of one category, in table order.
-/// </summary>
+// The assets of one category, in table order.
 public class TallenorDressCategoryConfigHolder
 {
     public AssetCategoryType categoryType;

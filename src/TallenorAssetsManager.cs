@@ -2,12 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-/// <summary>
-/// Serves the asset table (TallenorAssetsTable) by id and by category. Paths follow the
-/// Resources folders named after the categories: "Category/Icons/id" and "Category/Icons/id_1"
-/// for the two images, "Category/Materials/id" for the material and "Category/Models/id" for the
-/// model of every asset that is not make-up (a material) or a photo background (an image).
-/// </summary>
+// Serves TallenorAssetsTable by id and category; paths are "Category/Icons|Materials|Models/id".
 public class TallenorAssetsManager
 {
     private static TallenorAssetsManager mInstance;
@@ -16,14 +11,13 @@ public class TallenorAssetsManager
         get { return mInstance ?? (mInstance = new TallenorAssetsManager()); }
     }
 
-    public bool GlobalConfigInit { get; private set; }
+    public bool GlobalConfigInit { get { return mHolders.Count > 0; } }
 
     private readonly Dictionary<string, TallenorAssetsHolder> mHolders = new Dictionary<string, TallenorAssetsHolder>();
     private readonly Dictionary<AssetCategoryType, TallenorDressCategoryConfigHolder> mCategories = new Dictionary<AssetCategoryType, TallenorDressCategoryConfigHolder>();
 
     public TallenorAssetsManager()
     {
-        mInstance = this;
         foreach (string tLine in TallenorAssetsTable.Items.Split('\n'))
         {
             string[] tWords = tLine.Split(new[] { ' ', '\t', '\r' }, StringSplitOptions.RemoveEmptyEntries);
@@ -46,7 +40,6 @@ public class TallenorAssetsManager
                 mHolders[tHolder.id] = tHolder;
             }
         }
-        GlobalConfigInit = true;
     }
 
     public TallenorAssetsHolder GetTallenorAssetsHolderById(string pId)
@@ -59,9 +52,7 @@ public class TallenorAssetsManager
         return tHolder;
     }
 
-    /// <summary>
-    /// The category's first asset, or null.
-    /// </summary>
+    // The category's first asset, or null.
     public TallenorAssetsHolder GetTallenorAssetsHolderByType(AssetCategoryType pType)
     {
         TallenorDressCategoryConfigHolder tCategory = GetTargetCategoryHolder(pType);

@@ -1,8 +1,4 @@
-/// <summary>
-/// The asset table: lines of "category scene id id ...", where scene is the GameSceneID name of
-/// the scene that lists the assets, and an id's place in its category is its index.
-/// An id ending in "*" is locked until bought; "*^n" instead locks it while the rank level is above n.
-/// </summary>
+// Lines of "category scene id..."; "id*" is locked until bought, "id*^n" by rank level n.
 public static class TallenorAssetsTable
 {
     public const string Items = @"

@@ -1,8 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// What a new doll is told when it is made: its name, index, person type and root transform.
-/// </summary>
+// What a new doll is told when it is made.
 public class TallenorCharacterData
 {
     public string targetPersonName;

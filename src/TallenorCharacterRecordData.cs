@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using LitJson;
 
-/// <summary>
-/// One character's saved look: worn asset ids and face steps ("Step,value"), stored as JSON.
-/// </summary>
+// One character's saved look: worn asset ids and face steps ("Step,value"), stored as JSON.
 public class TallenorCharacterRecordData
 {
     public GameCharacterTypes selfCharacterType;

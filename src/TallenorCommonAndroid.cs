@@ -1,13 +1,8 @@
 using UnityEngine;
 
-/// <summary>
-/// Android helpers.
-/// </summary>
 public static class TallenorCommonAndroid
 {
-    /// <summary>
-    /// The device language as an Android locale code ("zh_CN", "ja", "ko", "ru"; "en" otherwise).
-    /// </summary>
+    // The device language as an Android locale code ("zh_CN", "ja", "ko", "ru"; "en" otherwise).
     public static string GetCurrentLanguage()
     {
         switch (Application.systemLanguage)

@@ -1,9 +1,4 @@
-using UnityEngine;
-
-/// <summary>
-/// Shared state of the story dialogs. timeCount is the time until which a shown line holds the
-/// back key: a back press before then only sets it to 0, which closes that line.
-/// </summary>
+// Story dialog state: until timeCount a back press only closes the shown line (sets it to 0).
 public class TallenorDialogManager
 {
     private static TallenorDialogManager instance;
@@ -13,9 +8,4 @@ public class TallenorDialogManager
     }
 
     public float timeCount;
-
-    public TallenorDialogManager()
-    {
-        instance = this;
-    }
 }

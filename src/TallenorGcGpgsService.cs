@@ -1,10 +1,7 @@
 using System;
 using UnityEngine;
 
-/// <summary>
-/// Game Center / Google Play Games through Unity's Social API. Achievements and leaderboards are
-/// named as in GPGS (Android) and GPGSCS (iOS), which give each name its platform id.
-/// </summary>
+// Game Center / Google Play Games through Unity's Social API; GPGS/GPGSCS map names to ids.
 public class TallenorGcGpgsService
 {
     private static TallenorGcGpgsService instance;
@@ -13,9 +10,7 @@ public class TallenorGcGpgsService
         get { return instance ?? (instance = new TallenorGcGpgsService()); }
     }
 
-    /// <summary>
-    /// The age gate comes before the sign-in; the platform's answer is logged.
-    /// </summary>
+    // The age gate comes before the sign-in; the platform's answer is logged.
     public void ShowAgeGatePopup()
     {
         Social.localUser.Authenticate(delegate (bool pSuccess)

@@ -1,9 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// A texture read by 0..1 coordinates: the canvas mask that sets where paint may land. Its pixels
-/// are read once, when it is made.
-/// </summary>
+// A texture read by 0..1 coordinates: where paint may land.
 public class TallenorMakeupMask
 {
 	public Texture2D texture;
@@ -18,9 +15,7 @@ public class TallenorMakeupMask
 		}
 	}
 
-	/// <summary>
-	/// The nearest pixel at (u, v); white everywhere without a texture, clear outside it.
-	/// </summary>
+	// The nearest pixel at (u, v); white everywhere without a texture, clear outside it.
 	public Color Sample(float u, float v)
 	{
 		if (pixels == null)
@@ -35,15 +30,10 @@ public class TallenorMakeupMask
 	}
 }
 
-/// <summary>
-/// The brush: its texture's alpha is the stroke's shape and strength over a square 2 * Size
-/// canvas pixels wide.
-/// </summary>
+// The brush: its alpha is the stamp's shape over 2 * Size canvas pixels.
 public class TallenorMakeupBrush : TallenorMakeupMask
 {
-	/// <summary>
-	/// Half the stamp's width in canvas pixels; a new brush takes half its texture's width.
-	/// </summary>
+	// Half the stamp's width in canvas pixels; a new brush takes half its texture's width.
 	public float Size { get; set; }
 
 	public TallenorMakeupBrush(Texture2D pTexture) : base(pTexture)
@@ -52,10 +42,7 @@ public class TallenorMakeupBrush : TallenorMakeupMask
 	}
 }
 
-/// <summary>
-/// The colour laid down: read across the whole canvas (CanvasArea) or across each brush stamp
-/// (BrushArea).
-/// </summary>
+// The colour laid down, across the canvas or across each brush stamp.
 public class TallenorMakeupPattern : TallenorMakeupMask
 {
 	public enum FillMode

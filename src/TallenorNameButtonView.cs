@@ -1,11 +1,7 @@
-using UnityEngine;
 using UnityEngine.EventSystems;
 using TabTale;
 
-/// <summary>
-/// A button that sends its name (the GameObject's name unless buttonName is set) through
-/// GameCommonNameButtonSignal when clicked while enabled.
-/// </summary>
+// A button that sends its name (or buttonName) through GameCommonNameButtonSignal.
 public class TallenorNameButtonView : GameView, IPointerClickHandler
 {
     public string buttonName = string.Empty;

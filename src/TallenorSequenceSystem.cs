@@ -1,12 +1,6 @@
-/// <summary>
-/// The tutorial sequence's names.
-/// </summary>
 public class TallenorSequenceSystem
 {
-    /// <summary>
-    /// Tip hands by the index that showFeedTipHandSignal and hideFeedTipHandSignal carry; the salon
-    /// shows its step tips, the dryer's among them, on hand 1.
-    /// </summary>
+    // Tip hand index of showFeedTipHandSignal.
     public enum HandType
     {
         DRYBTN = 1,

@@ -1,6 +1,4 @@
-/// <summary>
-/// The game's switches. isRvTestMode is handed with every rewarded-ad request; it stays off.
-/// </summary>
+// The game's switches. isRvTestMode is handed with every rewarded-ad request; it stays off.
 public class TallenorSettings
 {
     private static TallenorSettings instance;

@@ -1,20 +1,12 @@
 using TabTale.Billing;
 
-/// <summary>
-/// The game's store over the billing plugin: a product is owned only when billing says it was
-/// paid. The full version holds every other product.
-/// </summary>
+// A product is owned when billing says it (or the full version) was paid.
 public class TallenorStoreService
 {
     private static TallenorStoreService instance;
     public static TallenorStoreService Instance
     {
         get { return instance ?? (instance = new TallenorStoreService()); }
-    }
-
-    public TallenorStoreService()
-    {
-        instance = this;
     }
 
     public bool IsPurchasedByProductId(GameProductId pProductId)

@@ -1,7 +1,4 @@
-/// <summary>
-/// The story's speakers: each call gives a new dialog model with the speaker's bubble prefab, name
-/// and the keys of its lines.
-/// </summary>
+// The story's speakers, each a new dialog model.
 public static class TallenorStoryDialogDB
 {
     public static TallenorStoryDialogDataModel CaptainData(StoryPerfabType pType, params string[] pTexts)

@@ -3,10 +3,7 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// One speaker's bubble, driven by TallenorStoryDialogManager: Init, then ControlShow for each line
-/// in turn, then OutAnimation. Show does all three for a dialog alone.
-/// </summary>
+// One speaker's bubble: Init, ControlShow each line, OutAnimation (Show does all three).
 public class TallenorStoryDialogItemControl : MonoBehaviour
 {
     [SerializeField] Text m_NameText;
@@ -18,8 +15,6 @@ public class TallenorStoryDialogItemControl : MonoBehaviour
     private TallenorStoryDialogDataModel mData;
     private bool mLineClosed;
     private bool mButtonClicked;
-
-    public Text contentText { get { return m_ContentText; } }
 
     public IEnumerator Show(TallenorStoryDialogDataModel pData, Action pButtonClose)
     {
@@ -54,10 +49,7 @@ public class TallenorStoryDialogItemControl : MonoBehaviour
         yield return Scale(0f, 1f);
     }
 
-    /// <summary>
-    /// Shows line pIndex until it closes, then hides it. A missing or empty line is this speaker's
-    /// silent turn.
-    /// </summary>
+    // Shows line pIndex until it closes; an empty line is a silent turn.
     public IEnumerator ControlShow(TallenorStoryDialogDataModel pData, int pIndex)
     {
         if (pIndex >= pData.contentTexts.Length || string.IsNullOrEmpty(pData.contentTexts[pIndex]))
@@ -103,9 +95,7 @@ public class TallenorStoryDialogItemControl : MonoBehaviour
         yield return Scale(1f, 0f);
     }
 
-    /// <summary>
-    /// A tap on the mask closes the shown line, unless the line waits for its button.
-    /// </summary>
+    // A tap on the mask closes the shown line, unless the line waits for its button.
     public void OnMaskClick()
     {
         if (mData != null && mData.canClickMaskClose && !mData.buttonEnable)

@@ -1,9 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// A category tab of a dressing scene: its button and item prefabs, the asset categories it
-/// lists, where camera and character go, and the item grid's layout.
-/// </summary>
+// A category tab of a dressing scene.
 public class TallenorUICategoryData
 {
     public string categoryName;

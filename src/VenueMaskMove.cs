@@ -1,9 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// The curtain over a new venue model: it slides by moveOffset and goes, showing the venue. The
-/// replays and the stage designer remove it to show the venue at once.
-/// </summary>
+// The curtain over a new venue model: it slides away and goes.
 public class VenueMaskMove : MonoBehaviour
 {
 	public Vector3 moveOffset = new Vector3(0, 10, 0);

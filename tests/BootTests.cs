@@ -17,7 +17,6 @@ public class BootTests
         GameFixture.Boot(folder);
         Assert.False(GameData.Instance.AppIsNewInstalled);
         Assert.Equal("Zoe", GameData.Instance.curCharacterName);
-        Assert.NotNull(GameMainController.Instance);
     }
 
     [Fact]

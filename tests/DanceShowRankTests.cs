@@ -20,17 +20,12 @@ public class DanceShowRankTests
         EngineLoop.Run(0.5f);
     }
 
-    static void Click(GameObject go)
-    {
-        foreach (var h in go.GetComponents<UnityEngine.EventSystems.IPointerClickHandler>()) h.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
-    }
-
     static void Press(GameObject go)
     {
         var e = new UnityEngine.EventSystems.PointerEventData(null);
         foreach (var h in go.GetComponents<UnityEngine.EventSystems.IPointerDownHandler>()) h.OnPointerDown(e);
         foreach (var h in go.GetComponents<UnityEngine.EventSystems.IPointerUpHandler>()) h.OnPointerUp(e);
-        Click(go);
+        GameFixture.Click(go);
     }
 
     static GameObject Move(int i)
@@ -62,7 +57,7 @@ public class DanceShowRankTests
         }
         Assert.True(data.designDanceIsFull);
         Assert.Equal(new[] { 0, 1, 2, 3, 4, 5, -1, -1 }, data.designDanceDataArray);
-        Click(GameObject.Find("Slot_2").transform.Find("Delete").gameObject);
+        GameFixture.Click(GameObject.Find("Slot_2").transform.Find("Delete").gameObject);
         Assert.False(data.designDanceIsFull);
         Press(Move(4));
         EngineLoop.Run(0.5f);
@@ -139,7 +134,7 @@ public class DanceShowRankTests
         GameFixture.Get<BackButtonService>().PressBack();
         Assert.Equal(0f, Time.timeScale);
         EngineLoop.Run(0.5f);
-        Click(GameObject.Find("ShowConfirmOk"));
+        GameFixture.Click(GameObject.Find("ShowConfirmOk"));
         EngineLoop.Run(3f);
         PrintExceptions();
         Assert.Equal(1f, Time.timeScale);
@@ -159,14 +154,14 @@ public class DanceShowRankTests
         GameFixture.Get<GameLoadLevelSignal>().Dispatch(GameSceneID.Show);
         EngineLoop.Run(8f);
         Assert.Equal(DanceStep.DesignStage, data.curDanceStep);
-        Click(GameObject.Find("Category_Backgrounds"));
+        GameFixture.Click(GameObject.Find("Category_Backgrounds"));
         EngineLoop.Run(1f);
-        Click(GameObject.Find("dance_background_02"));
+        GameFixture.Click(GameObject.Find("dance_background_02"));
         EngineLoop.Run(1f);
         Assert.Contains("dance_background_02", data.listDesignStageData);
-        Click(GameObject.Find("SwitchToDesignDance"));
+        GameFixture.Click(GameObject.Find("SwitchToDesignDance"));
         EngineLoop.Run(1f);
-        Click(GameObject.Find("OnTipClose"));
+        GameFixture.Click(GameObject.Find("OnTipClose"));
         EngineLoop.Run(0.5f);
         Assert.Equal(DanceStep.PlayDance, data.curDanceStep);
         int taps = 0;
@@ -188,14 +183,14 @@ public class DanceShowRankTests
             ClickDialogButtons();
         }
         EngineLoop.Run(1f);
-        Click(GameObject.Find("VotingStar2"));
+        GameFixture.Click(GameObject.Find("VotingStar2"));
         Assert.Equal(Vector3.one, GameObject.Find("VotingStar2").transform.GetChild(0).localScale);
         EngineLoop.Run(28f);
         Assert.Equal(DanceStep.ShowFinalScore, data.curDanceStep);
         Assert.Equal(80 + 20 + 75, data.styleScore + data.fitnessScore + data.danceScore);
-        Click(GameObject.Find("ShowFinalScoreNext"));
+        GameFixture.Click(GameObject.Find("ShowFinalScoreNext"));
         EngineLoop.Run(1f);
-        Click(GameObject.Find("ShowStoreClose"));
+        GameFixture.Click(GameObject.Find("ShowStoreClose"));
         EngineLoop.Run(0.5f);
         // The player closes the store offer and the rate-us prompt.
         foreach (var popup in Object.FindObjectsOfType<AppModalView>()) popup.Close();
@@ -225,11 +220,11 @@ public class DanceShowRankTests
         GameFixture.Get<GameLoadLevelSignal>().Dispatch(GameSceneID.Show);
         EngineLoop.Run(6f);
         Assert.Equal(DanceStep.PlayDance, data.curDanceStep);
-        Click(GameObject.Find("DancePause"));
+        GameFixture.Click(GameObject.Find("DancePause"));
         Assert.Equal(0f, Time.timeScale);
         Assert.Equal("UIPrefabs/ShowPauseUIPrefab", LastModal());
         EngineLoop.Run(0.5f);
-        Click(GameObject.Find("ShowPauseClose"));
+        GameFixture.Click(GameObject.Find("ShowPauseClose"));
         Assert.Equal(1f, Time.timeScale);
         for (int i = 0; i < 120 && data.curDanceStep == DanceStep.PlayDance; i++) EngineLoop.Run(0.5f);
         Assert.Equal(0, data.CombooNum);
@@ -242,17 +237,17 @@ public class DanceShowRankTests
             ClickDialogButtons();
         }
         EngineLoop.Run(1f);
-        Click(GameObject.Find("VotingStarFinished"));
+        GameFixture.Click(GameObject.Find("VotingStarFinished"));
         EngineLoop.Run(8f);
         Assert.Equal(DanceStep.ShowFinalScore, data.curDanceStep);
-        Click(GameObject.Find("ShowFinalScoreReplay"));
+        GameFixture.Click(GameObject.Find("ShowFinalScoreReplay"));
         EngineLoop.Run(1.5f);
         Assert.Equal(DanceStep.DesignDance, data.curDanceStep);
-        Click(GameObject.Find("EffectPack_2"));
+        GameFixture.Click(GameObject.Find("EffectPack_2"));
         Assert.Equal("UIPrefabs/RankStorePrefab", LastModal());
-        Click(GameObject.Find("EffectPack_1"));
+        GameFixture.Click(GameObject.Find("EffectPack_1"));
         EngineLoop.Run(4f);
-        Click(GameObject.Find("OnTipClose"));
+        GameFixture.Click(GameObject.Find("OnTipClose"));
         EngineLoop.Run(0.5f);
         PrintExceptions();
         Assert.Equal(1, data.selectEffectPackIndex);
@@ -303,12 +298,14 @@ public class DanceShowRankTests
         RankItemView[] rows = Object.FindObjectOfType<RankPrefabView>().rankLines.Select(l => l.GetComponent<RankItemView>()).ToArray();
         Assert.Equal(95, record.rankValue);
         Assert.Equal("337", rows.Single(r => r.isMy).mPlayerFans.text);
+        // Only the player's own row lets its avatar take taps.
+        Assert.Equal(new[] { true }, rows.Where(r => r.avatarButton.GetComponent<Image>().raycastTarget).Select(r => r.isMy));
         Assert.Equal(15, System.Array.FindIndex(rows, r => r.isMy));
 
         // The top league lists the best rivals; tapping the first one's video opens it, no longer new.
         RecordVideoData shown = null;
         GameData.Instance.showVideoPopupSignal.AddListener(v => shown = v);
-        Click(GameObject.Find("table4"));
+        GameFixture.Click(GameObject.Find("table4"));
         Assert.Equal("179200", rows[0].mPlayerFans.text);
         Assert.DoesNotContain(rows, r => r.isMy);
         rows[0].videoButton.GetComponent<Button>().onClick.Invoke();

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -50,6 +51,13 @@ public static class GameFixture
         SceneManager.LoadScene(scene);
         EngineLoop.Run(seconds);
         return UnityEngine.Object.FindObjectOfType<T>();
+    }
+
+    // A finger's click on the object, then the loop run for the given time.
+    public static void Click(GameObject go, float seconds = 0f)
+    {
+        ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+        EngineLoop.Run(seconds);
     }
 
     public static T Get<T>()

@@ -8,12 +8,6 @@ using Xunit;
 
 public class HomeAndDressupTests
 {
-    static void Click(Component target)
-    {
-        ExecuteEvents.Execute(target.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-        EngineLoop.Run(0.5f);
-    }
-
     static T Item<T>(string name) where T : Component
     {
         return Object.FindObjectsOfType<T>().First(v => v.name == name || v.transform.parent.name == name);
@@ -35,7 +29,7 @@ public class HomeAndDressupTests
         Assert.Equal("Home", SceneManager.GetActiveScene().name);
         SkinnedMeshRenderer head = doll.GetDressupStatusRef(AssetCategoryType.Basic_Head).targetSMRs[0];
 
-        Click(Item<HomeUIItemView>("face_3"));
+        GameFixture.Click(Item<HomeUIItemView>("face_3").gameObject, 0.5f);
         Assert.Equal(new float[] { 0, 0, 100, 0, 0, 0 }, Enumerable.Range(6, 6).Select(head.GetBlendShapeWeight));
         Assert.Contains("face_3", GameData.Instance.designFaceDataList);
         Assert.DoesNotContain("face_1", GameData.Instance.designFaceDataList);
@@ -43,13 +37,13 @@ public class HomeAndDressupTests
         FaceDesignData faces = FaceDesignData.instance;
         faces.curSelectedFaceCategorySignal.Dispatch(faces.designFaceCategoryList.First(c => c.faceStep == DesignFaceStep.Skin));
         EngineLoop.Step();
-        Click(Item<HomeUIItemView>("skin_4"));
+        GameFixture.Click(Item<HomeUIItemView>("skin_4").gameObject, 0.5f);
         Assert.Equal(GameData.Instance.GetColorByIndex(3), head.materials[0].color);
-        Click(Item<ChangeSkin>("skinother_3"));
+        GameFixture.Click(Item<ChangeSkin>("skinother_3").gameObject, 0.5f);
         Assert.Equal(GameData.Instance.GetColorByIndex(2), GameObject.Find("Sphere").GetComponent<MeshRenderer>().material.color);
         faces.curSelectedFaceCategorySignal.Dispatch(faces.designFaceCategoryList.First(c => c.faceStep == DesignFaceStep.Eyecolor));
         EngineLoop.Step();
-        Click(Item<GameMakeupWearItemView>("eyecolor_003_1"));
+        GameFixture.Click(Item<GameMakeupWearItemView>("eyecolor_003_1").gameObject, 0.5f);
         Assert.Equal("eyecolor_003_1", doll.GetDressupStatusRef(AssetCategoryType.Makeup_Eyecolor).targetAssetId);
 
         Assert.True(Scenes.Tap("NextButton"));
@@ -75,27 +69,27 @@ public class HomeAndDressupTests
         TallenorSignals.GenerateStarSingal.AddListener(count);
 
         GameDressupItemView leotard = Item<GameDressupItemView>("leotards_003_1");
-        Click(leotard);
+        GameFixture.Click(leotard.gameObject, 0.5f);
         TallenorAssetData worn = doll.GetDressupStatusRef(AssetCategoryType.Dressup_Leotards);
         Assert.Equal("leotards_003_1", worn.targetAssetId);
         Assert.True(worn.targetSMRs[0].bones[0].IsChildOf(doll.transform));
         Assert.True(leotard.mSelectObj.activeSelf);
         Assert.Equal(3, stars);
-        Click(leotard);
+        GameFixture.Click(leotard.gameObject, 0.5f);
         Assert.Null(doll.GetDressupStatusRef(AssetCategoryType.Dressup_Leotards));
-        Click(leotard);
+        GameFixture.Click(leotard.gameObject, 0.5f);
         Assert.NotNull(doll.GetDressupStatusRef(AssetCategoryType.Dressup_Leotards));
         Assert.Equal(3, stars);
 
-        Click(Item<GameDressupCategoryView>("Dressup_Top"));
+        GameFixture.Click(Item<GameDressupCategoryView>("Dressup_Top").gameObject, 0.5f);
         Assert.Equal(13, Object.FindObjectsOfType<GameDressupItemView>().Length);
         GameDressupItemView locked = Item<GameDressupItemView>("top_010_1");
         Assert.True(locked.mLockekObj.activeSelf);
-        Click(locked);
+        GameFixture.Click(locked.gameObject, 0.5f);
         Assert.Null(doll.GetDressupStatusRef(AssetCategoryType.Dressup_Top));
-        Click(Item<GameDressupItemView>("top_002_1"));
+        GameFixture.Click(Item<GameDressupItemView>("top_002_1").gameObject, 0.5f);
         Assert.Equal(6, stars);
-        Click(Item<GameDressupChangeColorView>("Red"));
+        GameFixture.Click(Item<GameDressupChangeColorView>("Red").gameObject, 0.5f);
         Assert.Equal(Color.red, doll.GetDressupStatusRef(AssetCategoryType.Dressup_Top).targetSMRs[0].materials[0].color);
         TallenorSignals.GenerateStarSingal.RemoveListener(count);
         Assert.Empty(EngineLoop.Exceptions);
@@ -107,20 +101,20 @@ public class HomeAndDressupTests
         GameCharacterController doll = Enter(null, GameSceneID.Dress);
         ModalityManager modals = (ModalityManager)GameFixture.Get<IModalityManager>();
         GameFixture.Get<GameRecordStateModel>().rankValue = 99;
-        Click(Item<GameDressupCategoryView>("Dressup_Top"));
+        GameFixture.Click(Item<GameDressupCategoryView>("Dressup_Top").gameObject, 0.5f);
         // Below the rank it needs, an item opens the rank store.
-        Click(Item<GameDressupItemView>("top_012_1"));
+        GameFixture.Click(Item<GameDressupItemView>("top_012_1").gameObject, 0.5f);
         Assert.Contains(modals.OpenModals, m => ((AppModalHandle)m).path == "UIPrefabs/RankStorePrefab");
         Assert.Null(doll.GetDressupStatusRef(AssetCategoryType.Dressup_Top));
         modals.CloseAllModals();
 
         // A top and skirt of one number make that suit.
-        Click(Item<GameDressupItemView>("top_002_1"));
-        Click(Item<GameDressupCategoryView>("Dressup_Skirts"));
-        Click(Item<GameDressupItemView>("skirts_002_1"));
+        GameFixture.Click(Item<GameDressupItemView>("top_002_1").gameObject, 0.5f);
+        GameFixture.Click(Item<GameDressupCategoryView>("Dressup_Skirts").gameObject, 0.5f);
+        GameFixture.Click(Item<GameDressupItemView>("skirts_002_1").gameObject, 0.5f);
         Assert.Equal("suits_002_1", doll.GetDressupStatusRef(AssetCategoryType.Dressup_Suits).targetAssetId);
         // Taking off a skirt puts the design outfit's skirt back.
-        Click(Item<GameDressupItemView>("skirts_002_1"));
+        GameFixture.Click(Item<GameDressupItemView>("skirts_002_1").gameObject, 0.5f);
         Assert.Equal("skirts_001_1", doll.GetDressupStatusRef(AssetCategoryType.Dressup_Skirts).targetAssetId);
         Assert.Null(doll.GetDressupStatusRef(AssetCategoryType.Dressup_Suits));
         // What is worn is the saved outfit.
@@ -137,7 +131,7 @@ public class HomeAndDressupTests
         HomeUIItemView locked = Item<HomeUIItemView>("face_5");
         Assert.True(locked.isLocked);
         Assert.True(locked.lockEffectObj.activeSelf);
-        Click(locked);
+        GameFixture.Click(locked.gameObject, 0.5f);
         Assert.Contains(((ModalityManager)GameFixture.Get<IModalityManager>()).OpenModals, m => ((AppModalHandle)m).path == "MiniStorePrefab");
         Assert.Equal(0, head.GetBlendShapeWeight(10));
         Assert.Equal(0, GameData.Instance.DesignFaceDataDic[DesignFaceStep.Face]);

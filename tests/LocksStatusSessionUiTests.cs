@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using TabTale;
 using TabTale.Analytics;
 using TabTale.Billing;
@@ -25,18 +24,6 @@ public class LocksStatusSessionUiTests
         return view;
     }
 
-    static GameObject Child(Component parent, string name)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent.transform);
-        return go;
-    }
-
-    static void SetField(object target, string field, object value)
-    {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
-    }
-
     static string[] Events()
     {
         return GameFixture.Get<AnalyticsService>().events.Select(e => e.name).ToArray();
@@ -54,9 +41,9 @@ public class LocksStatusSessionUiTests
         GameButtonLockView item = View<GameButtonLockView>("Hat_3", v =>
         {
             v.isNeverLock = false;
-            SetField(v, "id", "Hat_3");
-            v.mLockedObj = locked = Child(v, "Locked");
-            v.mGetFreeObj = free = Child(v, "GetFree");
+            Scenes.SetField(v, "id", "Hat_3");
+            v.mLockedObj = locked = Scenes.Node(v.transform, "Locked");
+            v.mGetFreeObj = free = Scenes.Node(v.transform, "GetFree");
         });
         Assert.True(locked.activeSelf);
         Assert.False(free.activeSelf);
@@ -201,7 +188,7 @@ public class LocksStatusSessionUiTests
                 b.selfButtonName = "Play";
                 b.handleImage = true;
                 b.toSprite = on;
-                SetField(b, "handleBackButton", true);
+                Scenes.SetField(b, "handleBackButton", true);
             });
             play.OnPointerClick(Tap);
             Assert.Empty(names);
@@ -429,7 +416,7 @@ public class LocksStatusSessionUiTests
         target.transform.position = new Vector3(1.5f, 2f, 8f);
         ArrowAnimControl arrow = View<ArrowAnimControl>("ArrowBar", v =>
         {
-            Child(v, "arrow");
+            Scenes.Node(v.transform, "arrow");
             v.transform.position = new Vector3(0, 3, 0);
             v.mUICamera = v.mModelCamera = modelCamera;
             v.FlowTransform = target.transform;
@@ -437,7 +424,7 @@ public class LocksStatusSessionUiTests
         CharacterLookCamera look = View<CharacterLookCamera>("Face");
         look.transform.position = new Vector3(0, 0, 10);
         GameObject doll = new GameObject("Doll");
-        Child(doll.transform, "Bip001").transform.position = new Vector3(0.4f, 0.55f, 0.2f);
+        Scenes.Node(doll.transform, "Bip001").transform.position = new Vector3(0.4f, 0.55f, 0.2f);
         GamePlayerShadowController shadow = doll.AddComponent<GamePlayerShadowController>();
         EngineLoop.Run(1.5f);
         Assert.True(burst == null);
@@ -455,9 +442,9 @@ public class LocksStatusSessionUiTests
 
         TextEditView editor = View<TextEditView>("NameEditor", v =>
         {
-            v.targetEditText = Child(v, "Input").AddComponent<Text>();
-            v.targetEditText.gameObject.AddComponent<InputField>().placeholder = Child(v, "Placeholder").AddComponent<Text>();
-            v.targetText = Child(v, "Hint").AddComponent<Text>();
+            v.targetEditText = Scenes.Node(v.transform, "Input").AddComponent<Text>();
+            v.targetEditText.gameObject.AddComponent<InputField>().placeholder = Scenes.Node(v.transform, "Placeholder").AddComponent<Text>();
+            v.targetText = Scenes.Node(v.transform, "Hint").AddComponent<Text>();
         });
         EngineLoop.Step();
         Assert.Equal(GameData.Instance.curCharacterName, editor.targetEditText.GetComponent<InputField>().text);
@@ -490,9 +477,9 @@ public class LocksStatusSessionUiTests
             GameButtonLockView item = View<GameButtonLockView>("Hat_4", v =>
             {
                 v.isNeverLock = false;
-                SetField(v, "id", "Hat_4");
-                v.mLockedObj = locked = Child(v, "Locked");
-                v.mGetFreeObj = Child(v, "GetFree");
+                Scenes.SetField(v, "id", "Hat_4");
+                v.mLockedObj = locked = Scenes.Node(v.transform, "Locked");
+                v.mGetFreeObj = Scenes.Node(v.transform, "GetFree");
             });
             BillingService.MarkPaid(GameProductId.NoAds.ToString());
             ads.SetAdReady(true);

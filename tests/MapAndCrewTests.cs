@@ -8,11 +8,6 @@ using Xunit;
 
 public class MapAndCrewTests
 {
-    static void Click(GameObject target)
-    {
-        ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-    }
-
     static void Drag(ContinuousGesturePhase phase, float dx)
     {
         TallenorSignals.DragGestureSignal.Dispatch(new DragGesture { Phase = phase, DeltaMove = new Vector2(dx, 0) });
@@ -33,7 +28,7 @@ public class MapAndCrewTests
         Assert.Equal("Mia", bubbles.GetChild(1).Find("Name").GetComponent<UnityEngine.UI.Text>().text);
         for (int i = 0; i < 6; i++)
         {
-            Click(story.transform.Find("Mask").gameObject);
+            GameFixture.Click(story.transform.Find("Mask").gameObject);
             EngineLoop.Run(0.5f);
         }
         Assert.False(story.isUseMask);
@@ -44,7 +39,7 @@ public class MapAndCrewTests
         Assert.True(GameObject.Find("FingerTip").activeSelf);
         Assert.True(menu.transform.Find("Spa/Lock").gameObject.activeSelf);
 
-        Click(menu.transform.Find("Dress").gameObject);
+        GameFixture.Click(menu.transform.Find("Dress").gameObject);
         EngineLoop.Run(5f);
         Assert.Equal(GameSceneID.Dress, GameData.Instance.CurSceneID);
         Assert.Equal(GameSceneID.MainScene, GameData.Instance.lastSceneId);
@@ -76,7 +71,7 @@ public class MapAndCrewTests
         Drag(ContinuousGesturePhase.Ended, 0);
         Assert.Equal(-456f, map.mFingerGestureTrans.position.x, 1);
 
-        Click(map.buttonParent.Find("Photo").gameObject);
+        GameFixture.Click(map.buttonParent.Find("Photo").gameObject);
         EngineLoop.Run(1.6f);
         Assert.Equal(1.5f, map.createPos.localScale.x, 2);
         Assert.Equal(-330.7f, map.createPos.GetComponent<RectTransform>().anchoredPosition.x, 1);
@@ -90,7 +85,7 @@ public class MapAndCrewTests
     {
         GameFixture.Boot();
         var map = GameFixture.Load<GameImageMapSceneManager>("Map", 0.3f);
-        Click(map.buttonParent.Find("Photo").gameObject);
+        GameFixture.Click(map.buttonParent.Find("Photo").gameObject);
         Drag(ContinuousGesturePhase.Started, 0);
         Drag(ContinuousGesturePhase.Updated, 3000);
         EngineLoop.Run(2.5f);
@@ -98,7 +93,7 @@ public class MapAndCrewTests
         Assert.Equal(456f, map.mFingerGestureTrans.position.x, 1);
         Assert.True(map.buttonParent.Find("Photo").GetComponent<GameLoadLevelMapButtonView>().allowTouch);
 
-        Click(map.buttonParent.Find("Home").gameObject);
+        GameFixture.Click(map.buttonParent.Find("Home").gameObject);
         Assert.Equal(GameSceneID.Home, GameData.Instance.CurSceneID);
         Assert.Equal(1f, map.createPos.localScale.x);
     }
@@ -226,7 +221,7 @@ public class MapAndCrewTests
         TallenorStoryDialogManager.Instance.OnMaskClose();
         EngineLoop.Run(0.5f);
         Assert.Equal(1, bubbles.childCount);
-        Click(bubbles.GetChild(0).Find("Button").gameObject);
+        GameFixture.Click(bubbles.GetChild(0).Find("Button").gameObject);
         EngineLoop.Run(0.5f);
         Assert.Equal(GameSceneID.Gym, GameData.Instance.CurSceneID);
         Assert.Equal(EnteySceneClickType.From_Phone_Click, GameData.Instance.ClickEnteySceneType);
@@ -246,7 +241,7 @@ public class MapAndCrewTests
         record.curGuideIndex = 0;
         guide.ShowGuide();
         Assert.True(hand.gameObject.activeSelf && guide.MaskUI.activeSelf);
-        Click(hand.Find("clicktarget").gameObject);
+        GameFixture.Click(hand.Find("clicktarget").gameObject);
         Assert.True(touched);
         Assert.False(hand.gameObject.activeSelf);
         // The last step tells the guide is over, mirrors the hand and never shows it.
@@ -325,7 +320,7 @@ public class MapAndCrewTests
             EngineLoop.Run(1f);
             CrewGroundControl badge = System.Array.Find(Object.FindObjectsOfType<CrewGroundControl>(), b => b.crewIndex == 9);
             Assert.True(badge.lockObj.activeSelf);
-            Click(badge.gameObject);
+            GameFixture.Click(badge.gameObject);
             Assert.True(GameFixture.Get<IModalityManager>().IsModalPresent);
             Assert.Equal(TallenorStoreType.Mini, GameData.Instance.curTallenorStoreType);
             // Closing the store unpaid changes nothing; paid, the crew opens.

@@ -9,12 +9,6 @@ using Xunit;
 
 public class PhotoCoverMusicTests
 {
-    static void Click(GameObject go)
-    {
-        ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-        EngineLoop.Run(1f);
-    }
-
     // Goes to the scene as a map button does, and waits for the transition to finish.
     static void Enter(GameSceneID scene)
     {
@@ -51,7 +45,7 @@ public class PhotoCoverMusicTests
         WithDevice(picked, () =>
         {
             Enter(GameSceneID.Photo);
-            Click(GameObject.Find("Button_PickImageFromAlbum"));
+            GameFixture.Click(GameObject.Find("Button_PickImageFromAlbum"), 1f);
 
             GameData data = GameData.Instance;
             Assert.Equal(4, data.listPhotoImageData.Count);
@@ -61,7 +55,7 @@ public class PhotoCoverMusicTests
             RawImage center = Array.Find(UnityEngine.Object.FindObjectsOfType<GamePhotoBgImageView>(), v => v.transform.localPosition.x == 0).GetComponent<RawImage>();
             Assert.Equal(6, center.texture.width);
 
-            Click(GameObject.Find("Button_ScreenShot"));
+            GameFixture.Click(GameObject.Find("Button_ScreenShot"), 1f);
             PhotoStudioPhotoPrefabView popup = UnityEngine.Object.FindObjectOfType<PhotoStudioPhotoPrefabView>();
             Assert.Equal(Screen.width / 2, popup.mPhotoImage.texture.width);
             string shot = GameFixture.Get<GamePluginManager>().ScreenshotPath("ZenmeNia_SuperModel_PhotoStudio_ZenmeNia.png");
@@ -69,7 +63,7 @@ public class PhotoCoverMusicTests
             written.LoadImage(File.ReadAllBytes(shot));
             Assert.Equal(Screen.height / 2, written.height);
 
-            Click(popup.transform.Find("Button_Save").gameObject);
+            GameFixture.Click(popup.transform.Find("Button_Save").gameObject, 1f);
             Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Album", Path.GetFileName(shot))));
         }, GamePluginManager.PERMISSION_READ_EXTERNAL_STORAGE, GamePluginManager.PERMISSION_WRITE_EXTERNAL_STORAGE);
     }
@@ -117,7 +111,7 @@ public class PhotoCoverMusicTests
         Assert.Equal(80f, photos.mPhotoView2.transform.localPosition.y, 1);
         Assert.True(photos.mBtnSave.activeSelf);
 
-        WithDevice(null, () => Click(photos.mBtnSave), GamePluginManager.PERMISSION_WRITE_EXTERNAL_STORAGE);
+        WithDevice(null, () => GameFixture.Click(photos.mBtnSave, 1f), GamePluginManager.PERMISSION_WRITE_EXTERNAL_STORAGE);
         Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Album", Path.GetFileName(photo))));
     }
 
@@ -138,14 +132,14 @@ public class PhotoCoverMusicTests
         Assert.Equal("Spin", rows[0].SongData.trackName);
 
         // Without a subscription a tap sends the player to the music app.
-        Click(rows[0].gameObject);
+        GameFixture.Click(rows[0].gameObject, 1f);
         Assert.Contains("music://", EngineLoop.OpenedUrls);
         Assert.False(GameData.Instance.havePickedSong);
 
         IEnumerator check = GameMusicData.Instance.CheckMusicStatus<bool>(GameMusicStatusFlags.AppleMusicSubscription,
             () => true, b => b, false, false, b => { }, ok => { });
         while (check.MoveNext()) { }
-        Click(rows[0].gameObject);
+        GameFixture.Click(rows[0].gameObject, 1f);
         Assert.True(GameData.Instance.havePickedSong);
         Assert.Equal("111", GameData.Instance.pickedSongInfo.songId);
         Assert.Contains("PlayBySongInfo 111", music.requests);
@@ -154,10 +148,10 @@ public class PhotoCoverMusicTests
         GameObject button = new GameObject("MusicButton", typeof(RectTransform), typeof(Image));
         button.AddComponent<GameMusicSettingButtonView>().switchSprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
         SoundManager sound = GameFixture.Get<SoundManager>();
-        Click(button);
+        GameFixture.Click(button, 1f);
         Assert.False(GameFixture.Get<GamePluginManager>().MusicIsOn);
         Assert.True(sound.IsLayerMuted(SoundLayer.Music));
-        Click(button);
+        GameFixture.Click(button, 1f);
         Assert.False(sound.IsLayerMuted(SoundLayer.Music));
         Assert.Contains(CustomSoundMapping.Map.CoverBgMusic[0], sound.PlayingSounds(SoundLayer.Music));
 
@@ -178,9 +172,9 @@ public class PhotoCoverMusicTests
         {
             GameFixture.Load<GamePhotoSceneManager>("Photo", 1f);
             AndroidPermissionsWrapper.Instance.Granted.Add(GamePluginManager.PERMISSION_READ_EXTERNAL_STORAGE);
-            Click(GameObject.Find("Button_PickImageFromAlbum"));
+            GameFixture.Click(GameObject.Find("Button_PickImageFromAlbum"), 1f);
             AndroidPermissionsWrapper.Instance.Granted.Clear();
-            Click(GameObject.Find("Button_PickImageFromAlbum"));
+            GameFixture.Click(GameObject.Find("Button_PickImageFromAlbum"), 1f);
             Assert.Equal(3, GameData.Instance.listPhotoImageData.Count);
 
             // A swipe brings the next background to the centre.
@@ -188,16 +182,16 @@ public class PhotoCoverMusicTests
             EngineLoop.Run(1f);
             Assert.Equal(2, GameData.Instance.PhotoStudioCenterImageIndex);
 
-            Click(GameObject.Find("Button_SwitchToCameraImageBg"));
+            GameFixture.Click(GameObject.Find("Button_SwitchToCameraImageBg"), 1f);
             Assert.NotNull(GameObject.Find("Button_PickImageFromAlbum"));
             AndroidPermissionsWrapper.Instance.Granted.Add(GamePluginManager.PERMISSION_CAMERA);
-            Click(GameObject.Find("Button_SwitchToCameraImageBg"));
+            GameFixture.Click(GameObject.Find("Button_SwitchToCameraImageBg"), 1f);
             Assert.Null(GameObject.Find("Button_PickImageFromAlbum"));
             Assert.NotNull(GameObject.Find("Button_ChangeFrontOrBackCamera"));
             Assert.All(UnityEngine.Object.FindObjectsOfType<GamePhotoBgImageView>(), v => Assert.Equal(1000f, v.transform.localPosition.y));
 
-            Click(GameObject.Find("Button_ScreenShot"));
-            Click(UnityEngine.Object.FindObjectOfType<PhotoStudioPhotoPrefabView>().transform.Find("Button_Save").gameObject);
+            GameFixture.Click(GameObject.Find("Button_ScreenShot"), 1f);
+            GameFixture.Click(UnityEngine.Object.FindObjectOfType<PhotoStudioPhotoPrefabView>().transform.Find("Button_Save").gameObject, 1f);
             Assert.False(Directory.Exists(Path.Combine(Application.persistentDataPath, "Album")));
             Assert.False(GameFixture.Get<GamePluginManager>().processSaveImage);
         });

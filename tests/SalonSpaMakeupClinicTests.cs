@@ -197,8 +197,12 @@ public class SalonSpaMakeupClinicTests
         return dress.mCurCharacterController;
     }
 
-    static Transform Head(GameCharacterController girl)
+    // Enters a scene that has no manager, with the main character in it; returns her head.
+    static Transform EnterWithGirl(GameSceneID scene, out GameCharacterController girl)
     {
+        GameCharacterController g = null;
+        Enter(scene, 0.5f, () => g = Girl());
+        girl = g;
         return girl.GetComponentsInChildren<SkinnedMeshRenderer>().First(r => r.name.Contains("_head_")).transform;
     }
 
@@ -212,10 +216,8 @@ public class SalonSpaMakeupClinicTests
     [Fact]
     public void SpaMaskCucumberNozzleAndNoseStripTreatTheFace()
     {
-        GameCharacterController girl = null;
-        Enter(GameSceneID.Spa, 0.5f, () => girl = Girl());
         GameData data = GameData.Instance;
-        Transform head = Head(girl);
+        Transform head = EnterWithGirl(GameSceneID.Spa, out _);
         GameFixture.Get<GameSpaSetupSignal>().Dispatch(head);
         Texture2D face = (Texture2D)head.GetComponent<Renderer>().material.mainTexture;
         Color bare = face.GetPixel(face.width * 45 / 100, face.height * 58 / 100);
@@ -287,9 +289,7 @@ public class SalonSpaMakeupClinicTests
     [Fact]
     public void MakeupPaintsLipstickOnTheFaceAndWearsAndRemovesEyelashes()
     {
-        GameCharacterController girl = null;
-        Enter(GameSceneID.MakeUp, 0.5f, () => girl = Girl());
-        Transform head = Head(girl);
+        Transform head = EnterWithGirl(GameSceneID.MakeUp, out GameCharacterController girl);
         var over = new System.Collections.Generic.List<string>();
         System.Action<AssetCategoryType, string> done = (c, id) => over.Add(c + " " + id);
         TallenorSignals.MakeupCategoryOverSignal.AddListener(done);
@@ -365,10 +365,8 @@ public class SalonSpaMakeupClinicTests
     [Fact]
     public void SpaPimplesArePoppedOneByOneAndAnUnfinishedMaskIsTakenBack()
     {
-        GameCharacterController girl = null;
-        Enter(GameSceneID.Spa, 0.5f, () => girl = Girl());
         GameData data = GameData.Instance;
-        Transform head = Head(girl);
+        Transform head = EnterWithGirl(GameSceneID.Spa, out _);
         GameFixture.Get<GameSpaSetupSignal>().Dispatch(head);
         Texture2D face = (Texture2D)head.GetComponent<Renderer>().material.mainTexture;
         Assert.Equal(2, data.listPimeplePos.Count);
@@ -414,9 +412,7 @@ public class SalonSpaMakeupClinicTests
     [Fact]
     public void MakeupUpwardDragScrollsTheListAndALockedItemOpensTheStoreWithoutPainting()
     {
-        GameCharacterController girl = null;
-        Enter(GameSceneID.MakeUp, 0.5f, () => girl = Girl());
-        Transform head = Head(girl);
+        Transform head = EnterWithGirl(GameSceneID.MakeUp, out _);
         MakeupPaintItemView open = ListItem<MakeupPaintItemView>("UIPrefabs/MakeupPaintItem", AssetCategoryType.Makeup_Cheek, 0);
         MakeupPaintItemView locked = ListItem<MakeupPaintItemView>("UIPrefabs/MakeupPaintItem", AssetCategoryType.Makeup_Cheek, 4);
         Assert.False(open.lockUI.activeSelf);

@@ -1,13 +1,8 @@
 using strange.extensions.context.impl;
-using UnityEngine;
 
 namespace TabTale
 {
-    /// <summary>
-    /// The first scene's root object. Its Awake creates the game's context, then binds the
-    /// persistent controllers that sit on this object and the game's own singletons, so every view
-    /// injects the same ones.
-    /// </summary>
+    // The first scene's root: creates the context and binds the persistent controllers and singletons.
     public class GameRoot : ContextView
     {
         void Awake()

@@ -9,9 +9,7 @@ public class FingerGestures
     {
         None,
         Right,
-        Left,
-        Up,
-        Down
+        Left
     }
 }
 

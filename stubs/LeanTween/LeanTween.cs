@@ -134,11 +134,6 @@ public class LeanTween
                 Remove(d);
     }
 
-    public static bool isTweening(GameObject go)
-    {
-        return tweens.Exists(d => d.target == go);
-    }
-
     public static void pause(GameObject go)
     {
         tweens.ForEach(d => { if (d.target == go) d.paused = true; });

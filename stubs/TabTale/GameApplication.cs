@@ -7,7 +7,6 @@ namespace TabTale
 {
     public interface IGameApplication
     {
-        SceneSwitcher SceneManager { get; }
     }
 
     public class GameApplication : IGameApplication

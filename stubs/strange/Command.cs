@@ -8,12 +8,9 @@ namespace strange.extensions.command.impl
 {
     public class Command
     {
-        public InjectionBinder injectionBinder { get; set; }
-        public CommandBinder commandBinder { get; set; }
         internal CommandSequence sequence;
         internal bool executing;
         private bool retained;
-        private bool failed;
 
         public virtual void Execute()
         {
@@ -30,19 +27,13 @@ namespace strange.extensions.command.impl
             if (!retained)
                 return;
             retained = false;
-            if (!executing && !failed && sequence != null)
+            if (!executing && sequence != null)
                 sequence.Next();
-        }
-
-        // Stops the commands after this one.
-        public void Fail()
-        {
-            failed = true;
         }
 
         internal bool holdsSequence
         {
-            get { return retained || failed; }
+            get { return retained; }
         }
     }
 
@@ -68,8 +59,6 @@ namespace strange.extensions.command.impl
             while (index < commands.Length)
             {
                 Command command = (Command)Activator.CreateInstance(commands[index++], true);
-                command.injectionBinder = binder.injectionBinder;
-                command.commandBinder = binder;
                 command.sequence = this;
                 binder.injectionBinder.Inject(command, argTypes, args);
                 command.executing = true;

@@ -5,20 +5,10 @@ using System.Reflection;
 using strange.extensions.injector.api;
 using UnityEngine;
 
-// Marks a property or field filled by the injection binder, by type and optional name.
+// Marks a property or field filled by the injection binder, by type.
 [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
 public class InjectAttribute : Attribute
 {
-    public object name;
-
-    public InjectAttribute()
-    {
-    }
-
-    public InjectAttribute(object name)
-    {
-        this.name = name;
-    }
 }
 
 // Marks a method called once the instance's [Inject] members are filled.
@@ -42,8 +32,6 @@ namespace strange.extensions.injector.impl
     public class InjectionBinding
     {
         public readonly Type key;
-        public object name { get; private set; }
-        public Type concrete { get; private set; }
         public object value { get; internal set; }
         public bool isSingleton { get; private set; }
         public bool isCrossContext { get; private set; }
@@ -53,21 +41,6 @@ namespace strange.extensions.injector.impl
         {
             this.binder = binder;
             this.key = key;
-        }
-
-        public InjectionBinding To<T>()
-        {
-            return To(typeof(T));
-        }
-
-        // A Type sets the class made; anything else is the value handed out.
-        public InjectionBinding To(object o)
-        {
-            if (o is Type)
-                concrete = (Type)o;
-            else
-                ToValue(o);
-            return this;
         }
 
         public InjectionBinding ToSingleton()
@@ -80,14 +53,6 @@ namespace strange.extensions.injector.impl
         {
             value = v;
             isSingleton = true;
-            return this;
-        }
-
-        public InjectionBinding ToName(object n)
-        {
-            binder.Remove(this);
-            name = n;
-            binder.Add(this);
             return this;
         }
 
@@ -109,7 +74,7 @@ namespace strange.extensions.injector.impl
         private static InjectionBinder cross;
         private static readonly Dictionary<Type, List<MemberInfo>> injectMembers = new Dictionary<Type, List<MemberInfo>>();
         private static readonly Dictionary<Type, List<MethodInfo>> postConstructs = new Dictionary<Type, List<MethodInfo>>();
-        private readonly Dictionary<(Type, object), InjectionBinding> bindings = new Dictionary<(Type, object), InjectionBinding>();
+        private readonly Dictionary<Type, InjectionBinding> bindings = new Dictionary<Type, InjectionBinding>();
 
         public static InjectionBinder crossContextBinder
         {
@@ -124,14 +89,14 @@ namespace strange.extensions.injector.impl
 
         internal void Add(InjectionBinding b)
         {
-            bindings[(b.key, b.name)] = b;
+            bindings[b.key] = b;
         }
 
         internal void Remove(InjectionBinding b)
         {
             InjectionBinding found;
-            if (bindings.TryGetValue((b.key, b.name), out found) && found == b)
-                bindings.Remove((b.key, b.name));
+            if (bindings.TryGetValue(b.key, out found) && found == b)
+                bindings.Remove(b.key);
         }
 
         // Hands back the existing binding of the type (this context's or a cross-context one) to change it.
@@ -162,45 +127,35 @@ namespace strange.extensions.injector.impl
             return Bind(type);
         }
 
-        public void Unbind<T>(object name = null)
+        public void Unbind(Type type)
         {
-            Unbind(typeof(T), name);
+            if (!bindings.Remove(type) && this != crossContextBinder)
+                crossContextBinder.bindings.Remove(type);
         }
 
-        public void Unbind(Type type, object name = null)
-        {
-            if (!bindings.Remove((type, name)) && this != crossContextBinder)
-                crossContextBinder.bindings.Remove((type, name));
-        }
-
-        public InjectionBinding GetBinding<T>(object name = null)
-        {
-            return GetBinding(typeof(T), name);
-        }
-
-        public InjectionBinding GetBinding(Type type, object name = null)
+        public InjectionBinding GetBinding(Type type)
         {
             InjectionBinding b;
-            if (bindings.TryGetValue((type, name), out b))
+            if (bindings.TryGetValue(type, out b))
                 return b;
-            if (this != crossContextBinder && crossContextBinder.bindings.TryGetValue((type, name), out b))
+            if (this != crossContextBinder && crossContextBinder.bindings.TryGetValue(type, out b))
                 return b;
             return null;
         }
 
-        public T GetInstance<T>(object name = null)
+        public T GetInstance<T>()
         {
-            return (T)GetInstance(typeof(T), name);
+            return (T)GetInstance(typeof(T));
         }
 
-        public object GetInstance(Type type, object name = null)
+        public object GetInstance(Type type)
         {
-            InjectionBinding b = GetBinding(type, name);
+            InjectionBinding b = GetBinding(type);
             if (b == null)
-                throw new InjectionException("No binding for " + type.FullName + (name == null ? "" : " named " + name));
+                throw new InjectionException("No binding for " + type.FullName);
             if (b.value != null)
                 return b.value;
-            Type c = b.concrete ?? b.key;
+            Type c = b.key;
             if (c.IsAbstract || c.IsInterface)
                 throw new InjectionException("Binding of " + type.FullName + " names no class to make");
             object o;
@@ -234,10 +189,9 @@ namespace strange.extensions.injector.impl
             {
                 PropertyInfo p = m as PropertyInfo;
                 Type memberType = p != null ? p.PropertyType : ((FieldInfo)m).FieldType;
-                object name = m.GetCustomAttribute<InjectAttribute>().name;
                 object value = null;
                 bool found = false;
-                for (int i = 0; name == null && used != null && i < argTypes.Length && !found; i++)
+                for (int i = 0; used != null && i < argTypes.Length && !found; i++)
                 {
                     if (!used[i] && memberType.IsAssignableFrom(argTypes[i]))
                     {
@@ -245,10 +199,10 @@ namespace strange.extensions.injector.impl
                         value = args[i];
                     }
                 }
-                if (!found && GetBinding(memberType, name) == null)
-                    throw new InjectionException("No binding for " + memberType.FullName + (name == null ? "" : " named " + name) + ", which " + type.FullName + "." + m.Name + " needs");
+                if (!found && GetBinding(memberType) == null)
+                    throw new InjectionException("No binding for " + memberType.FullName + ", which " + type.FullName + "." + m.Name + " needs");
                 if (!found)
-                    value = GetInstance(memberType, name);
+                    value = GetInstance(memberType);
                 if (p != null)
                     p.SetValue(target, value);
                 else

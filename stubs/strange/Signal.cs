@@ -9,7 +9,6 @@ namespace strange.extensions.signal.api
     public interface IBaseSignal
     {
         Type[] GetTypes();
-        void Dispatch(object[] args);
         void AddRawListener(Action<object[]> callback);
         void RemoveRawListener(Action<object[]> callback);
     }
@@ -63,11 +62,6 @@ namespace strange.extensions.signal.impl
                 else
                     Call(l.callback, args);
             }
-        }
-
-        void IBaseSignal.Dispatch(object[] args)
-        {
-            Fire(args);
         }
 
         public void AddRawListener(Action<object[]> callback)

@@ -7,17 +7,15 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+    public enum WrapMode { Default = 0, Loop = 2, PingPong = 4, ClampForever = 8 }
 
     public class AnimationClip : Object
     {
         public float length = 1f;
-        public float frameRate = 30f;
         public WrapMode wrapMode;
         internal readonly List<AnimationEvent> evts = new List<AnimationEvent>();
         internal readonly List<KeyValuePair<string, KeyValuePair<string, AnimationCurve>>> curves = new List<KeyValuePair<string, KeyValuePair<string, AnimationCurve>>>();
         public AnimationClip() { name = ""; }
-        public AnimationEvent[] events { get { return evts.ToArray(); } }
         public void AddEvent(AnimationEvent evt) { evts.Add(evt); }
         // Only a Transform's m_LocalPosition.x/y/z and m_LocalScale.x/y/z are animated.
         public void SetCurve(string relativePath, System.Type type, string propertyName, AnimationCurve curve)
@@ -90,7 +88,6 @@ namespace UnityEngine
     {
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
     public struct AnimatorStateInfo
@@ -98,8 +95,6 @@ namespace UnityEngine
         internal string state;
         public float normalizedTime { get; internal set; }
         public float length { get; internal set; }
-        public float speed { get; internal set; }
-        public int shortNameHash { get { return Animator.StringToHash(state ?? ""); } }
         public int fullPathHash { get { return Animator.StringToHash("Base Layer." + state); } }
         public bool IsName(string name) { return state != null && (name == state || name == "Base Layer." + state); }
     }
@@ -107,14 +102,12 @@ namespace UnityEngine
     public struct AnimatorClipInfo
     {
         public AnimationClip clip { get; internal set; }
-        public float weight { get; internal set; }
     }
 
     public class Animator : Behaviour
     {
         public RuntimeAnimatorController runtimeAnimatorController;
         public Avatar avatar;
-        public bool applyRootMotion;
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         readonly Dictionary<string, int> ints = new Dictionary<string, int>();
         readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
@@ -122,14 +115,13 @@ namespace UnityEngine
         [System.NonSerialized] float stateTime, last;
         [System.NonSerialized] bool running;
         [System.NonSerialized] RuntimeAnimatorController seen;
-        float rate = 1f;
 
         // Brings stateTime up to now (time counts only while active and enabled), then follows the
         // controller's transitions; a new controller starts at its default state.
         void Sample()
         {
             float now = Time.time;
-            if (running) stateTime += (now - last) * rate;
+            if (running) stateTime += now - last;
             last = now;
             running = isActiveAndEnabled;
             RuntimeAnimatorController c = runtimeAnimatorController;
@@ -148,8 +140,6 @@ namespace UnityEngine
             }
         }
         internal override void ActiveChanged() { Sample(); }
-
-        public float speed { get { return rate; } set { Sample(); rate = value; } }
 
         float StateLength()
         {
@@ -172,14 +162,14 @@ namespace UnityEngine
         {
             Sample();
             float len = StateLength();
-            return new AnimatorStateInfo { state = state, length = len, normalizedTime = stateTime / len, speed = rate };
+            return new AnimatorStateInfo { state = state, length = len, normalizedTime = stateTime / len };
         }
 
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
         {
             Sample();
             AnimationClip c = runtimeAnimatorController != null ? runtimeAnimatorController.Clip(state) : null;
-            return c == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo { clip = c, weight = 1f } };
+            return c == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo { clip = c } };
         }
 
         public static int StringToHash(string name)
@@ -212,9 +202,6 @@ namespace UnityEngine
         public float speed = 1f;
         public WrapMode wrapMode;
         public float length { get { return clip.length; } }
-        public bool enabled { get { owner.Sample(); return playing; } }
-        public float time { get { owner.Sample(); return t; } set { owner.Sample(); t = value; } }
-        public float normalizedTime { get { return time / length; } set { time = value * length; } }
 
         internal void Advance(float dt)
         {
@@ -312,7 +299,6 @@ namespace UnityEngine
         public int GetClipCount() { return states.Count; }
 
         public bool isPlaying { get { Sample(); return states.Exists(s => s.playing); } }
-        public bool IsPlaying(string name) { Sample(); AnimationState s = GetState(name); return s != null && s.playing; }
 
         public bool Play() { return Play(clip.name); }
         // Stops the others; a clip already playing is not rewound.
@@ -330,12 +316,6 @@ namespace UnityEngine
         {
             Sample();
             foreach (AnimationState s in states) { s.playing = false; s.t = 0f; }
-        }
-        public void Stop(string name)
-        {
-            Sample();
-            AnimationState s = GetState(name);
-            if (s != null) { s.playing = false; s.t = 0f; }
         }
     }
 

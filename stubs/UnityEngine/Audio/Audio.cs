@@ -11,20 +11,8 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         public float length { get; private set; }
-        public int frequency { get; private set; }
-        public int channels { get; private set; }
 
-        public AudioClip() : this(1f, 44100, 1) { name = ""; }
-        AudioClip(float length, int frequency, int channels)
-        {
-            this.length = length;
-            this.frequency = frequency;
-            this.channels = channels;
-        }
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-        {
-            return new AudioClip((float)lengthSamples / frequency, frequency, channels) { name = name };
-        }
+        public AudioClip() { name = ""; length = 1f; }
     }
 
     public class AudioSource : Behaviour
@@ -91,7 +79,6 @@ namespace UnityEngine.Audio
 {
     public class AudioMixerGroup : Object
     {
-        public AudioMixer audioMixer { get; internal set; }
     }
 
     // A blank mixer has a Master group, and makes under it any group asked for by name.
@@ -102,7 +89,7 @@ namespace UnityEngine.Audio
         public AudioMixer() { Group("Master"); }
         AudioMixerGroup Group(string path)
         {
-            AudioMixerGroup g = new AudioMixerGroup { name = path, audioMixer = this };
+            AudioMixerGroup g = new AudioMixerGroup { name = path };
             groups.Add(g);
             return g;
         }

@@ -94,7 +94,6 @@ namespace UnityEngine
         public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
 
         public byte[] bytes { get { return data ?? new byte[0]; } }
-        public string text { get { return Encoding.UTF8.GetString(bytes); } }
         // Like Unity, data that is not an image gives an 8x8 placeholder.
         public Texture2D texture
         {
@@ -109,17 +108,14 @@ namespace UnityEngine
         public void Dispose() { data = null; }
     }
 
-    public enum AndroidActivityIndicatorStyle { DontShow = -1, Large = 0, InversedLarge = 1, Small = 2, InversedSmall = 3 }
+    public enum AndroidActivityIndicatorStyle { Small = 2 }
 
+    // No screen: the indicator is never drawn.
     public static class Handheld
     {
-        static AndroidActivityIndicatorStyle style = AndroidActivityIndicatorStyle.DontShow;
-        // Not in Unity: whether the indicator is up, for tests.
-        public static bool activityIndicatorShown { get; private set; }
-
-        public static void SetActivityIndicatorStyle(AndroidActivityIndicatorStyle s) { style = s; }
-        public static void StartActivityIndicator() { activityIndicatorShown = style != AndroidActivityIndicatorStyle.DontShow; }
-        public static void StopActivityIndicator() { activityIndicatorShown = false; }
+        public static void SetActivityIndicatorStyle(AndroidActivityIndicatorStyle s) { }
+        public static void StartActivityIndicator() { }
+        public static void StopActivityIndicator() { }
     }
 
     // No Java here: each call is recorded (AndroidJavaObject.calls) and answers default(T).
@@ -140,7 +136,6 @@ namespace UnityEngine
 
         public void Call(string methodName, params object[] args) { Record(methodName, args); }
         public T Call<T>(string methodName, params object[] args) { return Record<T>(methodName, args); }
-        public void CallStatic(string methodName, params object[] args) { Record(methodName, args); }
         public T CallStatic<T>(string methodName, params object[] args) { return Record<T>(methodName, args); }
         public T GetStatic<T>(string fieldName) { return Record<T>(fieldName, null); }
         public override string ToString() { return className; }

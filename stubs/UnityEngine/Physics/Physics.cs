@@ -18,8 +18,6 @@ namespace UnityEngine
 
     public struct RaycastHit
     {
-        public Vector3 point;
-        public Vector3 normal;
         public float distance;
         public Vector2 textureCoord;
         public Collider collider { get; internal set; }
@@ -31,10 +29,10 @@ namespace UnityEngine
         public bool enabled = true;
         public bool isTrigger;
 
-        // Ray (local space, unit direction) against the shape: distance along it, local normal, uv.
-        internal virtual bool LocalHit(Vector3 o, Vector3 d, out float t, out Vector3 n, out Vector2 uv)
+        // Ray (local space, unit direction) against the shape: distance along it, uv.
+        internal virtual bool LocalHit(Vector3 o, Vector3 d, out float t, out Vector2 uv)
         {
-            t = 0; n = Vector3.zero; uv = Vector2.zero;
+            t = 0; uv = Vector2.zero;
             return false;
         }
 
@@ -45,13 +43,10 @@ namespace UnityEngine
             Transform tr = transform;
             Vector3 o = tr.InverseTransformPoint(ray.origin), d = tr.InverseTransformPoint(ray.origin + ray.direction) - o;
             float scale = d.magnitude, t;
-            Vector3 n;
             Vector2 uv;
-            if (scale < 1e-9f || !LocalHit(o, d / scale, out t, out n, out uv)) return false;
+            if (scale < 1e-9f || !LocalHit(o, d / scale, out t, out uv)) return false;
             t /= scale;
             if (t > maxDistance) return false;
-            hitInfo.point = ray.GetPoint(t);
-            hitInfo.normal = (tr.rotation * n).normalized;
             hitInfo.distance = t;
             hitInfo.textureCoord = uv;
             hitInfo.collider = this;
@@ -64,10 +59,9 @@ namespace UnityEngine
         public Vector3 center = Vector3.zero;
         public Vector3 size = Vector3.one;
 
-        internal override bool LocalHit(Vector3 o, Vector3 d, out float t, out Vector3 n, out Vector2 uv)
+        internal override bool LocalHit(Vector3 o, Vector3 d, out float t, out Vector2 uv)
         {
             uv = Vector2.zero;
-            n = Vector3.zero;
             t = float.NegativeInfinity;
             float far = float.PositiveInfinity;
             for (int i = 0; i < 3; i++)
@@ -80,7 +74,7 @@ namespace UnityEngine
                 }
                 float t1 = (lo - o[i]) / d[i], t2 = (hi - o[i]) / d[i];
                 if (t1 > t2) { float s = t1; t1 = t2; t2 = s; }
-                if (t1 > t) { t = t1; n = Vector3.zero; n[i] = d[i] > 0 ? -1f : 1f; }
+                if (t1 > t) t = t1;
                 far = Mathf.Min(far, t2);
             }
             return t >= 0 && t <= far;
@@ -94,7 +88,7 @@ namespace UnityEngine
         public float height = 2f;
         public int direction = 1;
 
-        internal override bool LocalHit(Vector3 o, Vector3 d, out float t, out Vector3 n, out Vector2 uv)
+        internal override bool LocalHit(Vector3 o, Vector3 d, out float t, out Vector2 uv)
         {
             uv = Vector2.zero;
             Vector3 axis = Vector3.zero;
@@ -116,11 +110,7 @@ namespace UnityEngine
             }
             Sphere(o, d, a, ref t);
             Sphere(o, d, a + ba, ref t);
-            if (t == float.MaxValue) { n = Vector3.zero; return false; }
-            Vector3 p = o + d * t;
-            float k = baba > 0 ? Mathf.Clamp01(Vector3.Dot(p - a, ba) / baba) : 0f;
-            n = (p - (a + ba * k)).normalized;
-            return true;
+            return t < float.MaxValue;
         }
 
         void Sphere(Vector3 o, Vector3 d, Vector3 c, ref float t)
@@ -136,14 +126,12 @@ namespace UnityEngine
     public class MeshCollider : Collider
     {
         public Mesh sharedMesh;
-        public bool convex;
 
-        internal override bool LocalHit(Vector3 o, Vector3 d, out float t, out Vector3 n, out Vector2 uv)
+        internal override bool LocalHit(Vector3 o, Vector3 d, out float t, out Vector2 uv)
         {
             t = 0;
             uv = Vector2.zero;
-            n = Vector3.zero;
-            return sharedMesh != null && sharedMesh.Raycast(o, d, out t, out uv, out n);
+            return sharedMesh != null && sharedMesh.Raycast(o, d, out t, out uv);
         }
     }
 
@@ -173,11 +161,6 @@ namespace UnityEngine
             RaycastHit[] hits = RaycastAll(ray, maxDistance, layerMask);
             hitInfo = hits.Length > 0 ? hits[0] : new RaycastHit();
             return hits.Length > 0;
-        }
-        public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-        {
-            RaycastHit hit;
-            return Raycast(ray, out hit, maxDistance, layerMask);
         }
 
         public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers)

@@ -23,8 +23,6 @@ namespace UnityEngine
         public void SetColor(string property, Color value) { props[property] = value; }
         public Texture GetTexture(string property) { return Get<Texture>(property); }
         public void SetTexture(string property, Texture value) { props[property] = value; }
-        public float GetFloat(string property) { return Get<float>(property); }
-        public void SetFloat(string property, float value) { props[property] = value; }
         public void CopyPropertiesFromMaterial(Material mat) { props = new Dictionary<string, object>(mat.props); }
 
         internal override Object CloneAsset()
@@ -52,12 +50,11 @@ namespace UnityEngine
             if (!shapes.Contains(shapeName)) shapes.Add(shapeName);
         }
 
-        // Nearest triangle the local-space ray crosses: distance along dir, uv and normal there.
-        internal bool Raycast(Vector3 o, Vector3 dir, out float t, out Vector2 uvAt, out Vector3 normal)
+        // Nearest triangle the local-space ray crosses: distance along dir and uv there.
+        internal bool Raycast(Vector3 o, Vector3 dir, out float t, out Vector2 uvAt)
         {
             t = float.MaxValue;
             uvAt = Vector2.zero;
-            normal = Vector3.zero;
             for (int i = 0; i + 2 < tris.Length; i += 3)
             {
                 Vector3 a = verts[tris[i]], e1 = verts[tris[i + 1]] - a, e2 = verts[tris[i + 2]] - a;
@@ -71,7 +68,6 @@ namespace UnityEngine
                 float v = Vector3.Dot(dir, q) / det, d = Vector3.Dot(e2, q) / det;
                 if (v < 0 || u + v > 1 || d < 0 || d >= t) continue;
                 t = d;
-                normal = Vector3.Cross(e1, e2).normalized;
                 if (uvs.Length == verts.Length)
                     uvAt = uvs[tris[i]] * (1 - u - v) + uvs[tris[i + 1]] * u + uvs[tris[i + 2]] * v;
             }
@@ -119,7 +115,7 @@ namespace UnityEngine
 
     public class MeshRenderer : Renderer { }
 
-    public enum SkinQuality { Auto = 0, Bone1 = 1, Bone2 = 2, Bone4 = 4 }
+    public enum SkinQuality { Bone4 = 4 }
 
     public class SkinnedMeshRenderer : Renderer
     {
@@ -153,7 +149,7 @@ namespace UnityEngine
         public string text = "";
     }
 
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+    public enum CameraClearFlags { Skybox = 1, Nothing = 4 }
 
     // Unity's camera looks down its local +z; screen (0,0) is bottom-left.
     public class Camera : Behaviour

@@ -8,16 +8,14 @@ using StbImageWriteSharp;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, BGRA32 = 14 }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
+    public enum TextureFormat { RGB24 = 3, RGBA32 = 4, RGB565 = 7 }
+    public enum TextureWrapMode { Repeat, Clamp }
 
     public class Texture : Object
     {
         protected int w = 1, h = 1;
         public int width { get { return w; } }
         public int height { get { return h; } }
-        public FilterMode filterMode = FilterMode.Bilinear;
         public TextureWrapMode wrapMode = TextureWrapMode.Repeat;
     }
 
@@ -66,29 +64,9 @@ namespace UnityEngine
                 for (int i = 0; i < blockWidth; i++)
                     pixels[(y + j) * w + x + i] = colors[j * blockWidth + i];
         }
-        public Color32[] GetPixels32() { return (Color32[])pixels.Clone(); }
-        public void SetPixels32(Color32[] colors)
-        {
-            if (colors.Length != pixels.Length) throw new ArgumentException("Array size must match the texture size");
-            Array.Copy(colors, pixels, pixels.Length);
-        }
 
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
-        public bool Resize(int width, int height)
-        {
-            w = width;
-            h = height;
-            pixels = new Color32[w * h];
-            return true;
-        }
-        public bool Resize(int width, int height, TextureFormat format, bool hasMipMap)
-        {
-            this.format = format;
-            return Resize(width, height);
-        }
 
         // Copies a block of the screen or active RenderTexture: nothing is drawn, so it is black.
         public void ReadPixels(Rect source, int destX, int destY) { ReadPixels(source, destX, destY, true); }
@@ -129,15 +107,6 @@ namespace UnityEngine
                 return ms.ToArray();
             }
         }
-        public byte[] EncodeToJPG() { return EncodeToJPG(75); }
-        public byte[] EncodeToJPG(int quality)
-        {
-            using (MemoryStream ms = new MemoryStream())
-            {
-                new ImageWriter().WriteJpg(Bytes(false), w, h, StbImageWriteSharp.ColorComponents.RedGreenBlue, ms, quality);
-                return ms.ToArray();
-            }
-        }
 
         // Replaces size and pixels with a decoded PNG/JPG; false (texture unchanged) if it isn't one.
         public bool LoadImage(byte[] data) { return LoadImage(data, false); }
@@ -171,7 +140,6 @@ namespace UnityEngine
     public class RenderTexture : Texture
     {
         public static RenderTexture active;
-        public int depth;
         public bool useMipMap;
         public bool generateMips;
         public bool isCubemap;
@@ -180,7 +148,6 @@ namespace UnityEngine
         {
             w = width;
             h = height;
-            this.depth = depth;
         }
         // No GPU memory to free.
         public void Release() { }
@@ -190,24 +157,20 @@ namespace UnityEngine
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; }
 
         // A blank placeholder: a 1x1 white sprite.
-        public Sprite() : this(new Texture2D(), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f), 100f) { }
-        Sprite(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+        public Sprite() : this(new Texture2D(), new Rect(0, 0, 1, 1)) { }
+        Sprite(Texture2D texture, Rect rect)
         {
             this.texture = texture;
             this.rect = rect;
-            this.pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height);
-            this.pixelsPerUnit = pixelsPerUnit;
             name = "";
         }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
         {
-            return new Sprite(texture, rect, pivot, pixelsPerUnit);
+            return new Sprite(texture, rect);
         }
     }
 
@@ -229,7 +192,6 @@ namespace UnityEngine
             w = 16;
             h = 16;
         }
-        public bool isPlaying { get { return false; } }
         public void Play() { Debug.LogWarning("WebCamTexture: no camera device " + deviceName); }
         public void Stop() { }
     }

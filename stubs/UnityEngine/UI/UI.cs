@@ -24,7 +24,6 @@ namespace UnityEngine.UI
 {
     public class CanvasScaler : UIBehaviour
     {
-        public Vector2 referenceResolution = new Vector2(800, 600);
     }
 
     public class GridLayoutGroup : UIBehaviour
@@ -49,7 +48,6 @@ namespace UnityEngine.UI
         public virtual Material material { get { return m_Material ?? defaultGraphicMaterial; } set { m_Material = value; } }
         public virtual Texture mainTexture { get { return s_WhiteTexture; } }
         public RectTransform rectTransform { get { return (RectTransform)transform; } }
-        public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
         public virtual void SetNativeSize() { }
 
         protected void SetSize(float w, float h)
@@ -66,12 +64,9 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-
         public Sprite sprite;
         [SerializeField] Sprite m_OverrideSprite;
         [SerializeField] float m_FillAmount = 1f;
-        public Type type;
 
         public Sprite overrideSprite { get { return m_OverrideSprite ?? sprite; } set { m_OverrideSprite = value; } }
         public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
@@ -111,11 +106,10 @@ namespace UnityEngine.UI
 
     public class Selectable : UIBehaviour
     {
-        public enum Transition { None, ColorTint, SpriteSwap, Animation }
+        public enum Transition { None, ColorTint }
 
         public Transition transition = Transition.ColorTint;
         public bool interactable = true;
-        public Graphic targetGraphic;
 
         // Off when it or a CanvasGroup above it (up to one ignoring its parents) is not interactable.
         public virtual bool IsInteractable()
@@ -185,16 +179,6 @@ namespace UnityEngine.UI
         {
             get { float h = Hidden().x; return content == null || h <= 0 ? 0f : -content.anchoredPosition.x / h; }
             set { float h = Hidden().x; if (h > 0) content.anchoredPosition = new Vector2(-value * h, content.anchoredPosition.y); }
-        }
-        public float verticalNormalizedPosition
-        {
-            get { float h = Hidden().y; return content == null || h <= 0 ? 1f : 1f - content.anchoredPosition.y / h; }
-            set { float h = Hidden().y; if (h > 0) content.anchoredPosition = new Vector2(content.anchoredPosition.x, (1f - value) * h); }
-        }
-        public Vector2 normalizedPosition
-        {
-            get { return new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition); }
-            set { horizontalNormalizedPosition = value.x; verticalNormalizedPosition = value.y; }
         }
 
         // Inertia: the content moves by velocity and slows by decelerationRate per second; out of
