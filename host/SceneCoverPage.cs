@@ -9,8 +9,7 @@ public static partial class Scenes
     static void RegisterSceneChange()
     {
         EngineLoop.RegisterScene("Empty", () => { });
-        GameObject transition = Prefab("UISceneTransition");
-        transition.AddComponent<RectTransform>();
+        GameObject transition = UIPrefab("UISceneTransition");
         transition.AddComponent<Animator>();
         transition.AddComponent<Image>();
     }

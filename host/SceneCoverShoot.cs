@@ -15,8 +15,7 @@ public static partial class Scenes
         camera.AddComponent<CoverShootCameraPhotoView>();
         manager.mCharacterAnimatorController = PoseController();
 
-        GameObject covers = Prefab("UIPrefabs/CoverShoot_SelectCover_Prefab");
-        covers.AddComponent<RectTransform>();
+        GameObject covers = UIPrefab("UIPrefabs/CoverShoot_SelectCover_Prefab");
         GameCoverShootCoverPopupView coverPopup = covers.AddComponent<GameCoverShootCoverPopupView>();
         CoverView[] coverViews = new CoverView[3];
         for (int i = 0; i < 3; i++)
@@ -32,8 +31,7 @@ public static partial class Scenes
         coverPopup.mCharacter = UI(covers.transform, "Character", typeof(Image));
         coverPopup.mTalk = UI(covers.transform, "Talk", typeof(Image));
 
-        GameObject photos = Prefab("UIPrefabs/CoverShoot_SelectPhoto_Prefab");
-        photos.AddComponent<RectTransform>();
+        GameObject photos = UIPrefab("UIPrefabs/CoverShoot_SelectPhoto_Prefab");
         GameCoverShootPhotoPopupView photoPopup = photos.AddComponent<GameCoverShootPhotoPopupView>();
         PhotoView[] photoViews = new PhotoView[3];
         for (int i = 0; i < 3; i++)

@@ -3,7 +3,6 @@
 // that the Dance and Show scenes share.
 using System;
 using System.Linq;
-using System.Reflection;
 using TabTale.Zenmenia;
 using UnityEngine;
 using UnityEngine.UI;
@@ -63,13 +62,12 @@ public static partial class Scenes
 
         DanceKit.Replace(m, "m_DanceSave", DanceKit.SaveView(ui));
         // No story dialogs sit in this scene; the tutorial's lines come from the story dialog manager.
-        FieldInfo dialogs = typeof(GameDanceSceneManager).GetField("m_DialogDatas", BindingFlags.Instance | BindingFlags.NonPublic);
-        dialogs.SetValue(m, Array.CreateInstance(dialogs.FieldType.GetElementType(), 0));
+        SetField(m, "m_DialogDatas", Array.CreateInstance(Field(m, "m_DialogDatas").FieldType.GetElementType(), 0));
 
         // The saved routine earns the scene's star in the finished-star popup.
         GiftPrefabs();
         ButtonsPopup("UIPrefabs/ShowLeaveConfirmPopup", "ShowConfirmOk", "ShowConfirmClose");
-        DanceKit.Popup("UIPrefabs/DanceMusicPauseUIPrefab", typeof(TallenorUIPopupView));
+        UIPrefab("UIPrefabs/DanceMusicPauseUIPrefab", typeof(TallenorUIPopupView));
     }
 }
 
@@ -137,27 +135,10 @@ public static class DanceKit
         return bars.gameObject;
     }
 
-    // An object tree kept under a Resources path (an asset: its scripts run only in copies).
-    public static GameObject Popup(string path, params Type[] components)
-    {
-        GameObject go = Scenes.Prefab(path);
-        go.AddComponent<RectTransform>();
-        foreach (Type t in components)
-        {
-            go.AddComponent(t);
-        }
-        return go;
-    }
-
-    public static object Get(object owner, string field)
-    {
-        return owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(owner);
-    }
-
     // Puts a built object or view in place of the blank one the scene filler made.
     public static T Replace<T>(object owner, string field, T value) where T : Object
     {
-        object old = Get(owner, field);
+        object old = Scenes.GetField(owner, field);
         GameObject blank = old is Component c && c != null ? c.gameObject : old as GameObject;
         if (blank != null)
         {

@@ -97,10 +97,10 @@ public static partial class Scenes
         GYMDanceSceneButton ring = root.AddComponent<GYMDanceSceneButton>();
         ring.mButtonObj = UI(root.transform, "Button", typeof(Image), typeof(CanvasGroup));
         UI(root.transform, "Image - Button - BG", typeof(Image));
-        ring.mScorePerfect = GymMark(root.transform, "Perfect");
-        ring.mScoreGood = GymMark(root.transform, "Good");
-        ring.mScoreCool = GymMark(root.transform, "Cool");
-        ring.mScoreMiss = GymMark(root.transform, "Miss");
+        ring.mScorePerfect = ScoreMark(root.transform, "Perfect");
+        ring.mScoreGood = ScoreMark(root.transform, "Good");
+        ring.mScoreCool = ScoreMark(root.transform, "Cool");
+        ring.mScoreMiss = ScoreMark(root.transform, "Miss");
         ring.mTralling = UI(root.transform, "Tralling", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
         ring.mBoom = UI(root.transform, "Boom", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
         ring.mNotCanClickSpr = new Sprite();
@@ -125,10 +125,10 @@ public static partial class Scenes
             Transform r = rings[i].transform;
             buttons[i] = UI(r, "Button", typeof(Image), typeof(CanvasGroup));
             UI(r, "Image - Button - BG", typeof(Image));
-            pair.mScorePerfect[i] = GymMark(r, "Perfect");
-            pair.mScoreGood[i] = GymMark(r, "Good");
-            pair.mScoreCool[i] = GymMark(r, "Cool");
-            pair.mScoreMiss[i] = GymMark(r, "Miss");
+            pair.mScorePerfect[i] = ScoreMark(r, "Perfect");
+            pair.mScoreGood[i] = ScoreMark(r, "Good");
+            pair.mScoreCool[i] = ScoreMark(r, "Cool");
+            pair.mScoreMiss[i] = ScoreMark(r, "Miss");
             pair.mTralling[i] = UI(r, "Tralling", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
             pair.mBoom[i] = UI(r, "Boom", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
         }
@@ -152,7 +152,8 @@ public static partial class Scenes
         return clip;
     }
 
-    static GameObject GymMark(Transform parent, string name)
+    // A hidden score mark of a ring (Perfect, Good, Miss...), animated when shown.
+    static GameObject ScoreMark(Transform parent, string name)
     {
         GameObject mark = UI(parent, name, typeof(Image), typeof(Animation));
         mark.SetActive(false);

@@ -41,12 +41,10 @@ public static partial class Scenes
 
     static void RegisterHomePrefabs()
     {
-        GameObject category = Prefab("Home_Category_Button");
-        category.AddComponent<RectTransform>();
+        GameObject category = UIPrefab("Home_Category_Button");
         category.AddComponent<Image>();
 
-        GameObject face = Prefab("Home_FaceDesign_Item");
-        face.AddComponent<RectTransform>();
+        GameObject face = UIPrefab("Home_FaceDesign_Item");
         face.AddComponent<Image>();
         HomeUIItemView item = face.AddComponent<HomeUIItemView>();
         item.selectEffectObj = UI(face.transform, "Select");
@@ -55,8 +53,7 @@ public static partial class Scenes
         item.getFreeEffect = UI(face.transform, "GetFreeEffect");
 
         // The eye colour and eyebrow items: a cell whose "changeImage" is the wear button.
-        GameObject makeup = Prefab("Home_Makeup_Item");
-        makeup.AddComponent<RectTransform>();
+        GameObject makeup = UIPrefab("Home_Makeup_Item");
         GameObject image = UI(makeup.transform, "changeImage", typeof(Image));
         GameMakeupWearItemView wear = image.AddComponent<GameMakeupWearItemView>();
         wear.mTargetImage = image.GetComponent<Image>();
@@ -92,13 +89,11 @@ public static partial class Scenes
 
     static void RegisterDressupPrefabs()
     {
-        GameObject category = Prefab("Dressup_Category_Button");
-        category.AddComponent<RectTransform>();
+        GameObject category = UIPrefab("Dressup_Category_Button");
         category.AddComponent<Image>();
         category.AddComponent<GameDressupCategoryView>().contentImage = UI(category.transform, "Content", typeof(Image)).GetComponent<Image>();
 
-        GameObject item = Prefab("Dressup_Item");
-        item.AddComponent<RectTransform>();
+        GameObject item = UIPrefab("Dressup_Item");
         GameDressupItemView view = item.AddComponent<GameDressupItemView>();
         view.mTargetImage = UI(item.transform, "Icon", typeof(Image)).GetComponent<Image>();
         view.mLockekObj = UI(item.transform, "Lock");

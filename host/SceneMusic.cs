@@ -7,8 +7,7 @@ public static partial class Scenes
 {
     public static GameMusicPopupView MusicPopup(Transform parent)
     {
-        GameObject row = Prefab("UIPrefabs/GameMusicSongItem");
-        row.AddComponent<RectTransform>();
+        GameObject row = UIPrefab("UIPrefabs/GameMusicSongItem");
         Fill(row.AddComponent<GameMusicSongItem>(), 1);
         row.transform.Find("m_SelectGo").gameObject.SetActive(false);
 

@@ -32,8 +32,8 @@ public static partial class Scenes
         GameObject cube = Prefab("Cube");
         cube.AddComponent<MeshRenderer>();
 
-        GameObject popup = Prefab("UIPrefabs/PhotoStudio_Photo_Prefab");
-        popup.AddComponent<RectTransform>().sizeDelta = new Vector2(800, 500);
+        GameObject popup = UIPrefab("UIPrefabs/PhotoStudio_Photo_Prefab");
+        popup.GetComponent<RectTransform>().sizeDelta = new Vector2(800, 500);
         Image bg = UI(popup.transform, "PhotoBG", typeof(Image)).GetComponent<Image>();
         bg.rectTransform.sizeDelta = new Vector2(700, 420);
         RawImage photo = UI(bg.transform, "Photo", typeof(RawImage)).GetComponent<RawImage>();

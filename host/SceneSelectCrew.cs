@@ -32,8 +32,7 @@ public static partial class Scenes
         SetField(manager, "selectBtnState", new[] { new Sprite { name = "select_on" }, new Sprite { name = "select_off" } });
 
         // A crew's lock badge follows its crew on screen; its lock shows while the crew is locked.
-        GameObject badge = Prefab("SelectCrew/CrewLockItem");
-        badge.AddComponent<RectTransform>();
+        GameObject badge = UIPrefab("SelectCrew/CrewLockItem");
         badge.AddComponent<Image>();
         CrewGroundControl ground = badge.AddComponent<CrewGroundControl>();
         ground.lockObj = Node(badge.transform, "Lock", typeof(Image));

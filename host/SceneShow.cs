@@ -22,7 +22,7 @@ public static partial class Scenes
     // rivals' clips. The replays load the show's stage and dancers.
     static void VideoPrefab()
     {
-        GameObject root = DanceKit.Popup("UIPrefabs/VideoBackground");
+        GameObject root = UIPrefab("UIPrefabs/VideoBackground");
         ShowRecordVideoManagerView view = root.AddComponent<ShowRecordVideoManagerView>();
         view.transitionParent = UI(root.transform, "Transition");
         SetField(view, "mPauseBtn", Button(root.transform, "VideoPause"));
@@ -60,8 +60,8 @@ public static partial class Scenes
         m.bgButton.AddComponent<Button>();
 
         // The tap game's combo and perfect counters; the rings spawn in CombooButPanel.
-        UI(((GameObject)DanceKit.Get(m, "CombooPanel")).transform, "Text", typeof(Text));
-        UI(((GameObject)DanceKit.Get(m, "PerfectPanel")).transform, "Text", typeof(Text));
+        UI(((GameObject)GetField(m, "CombooPanel")).transform, "Text", typeof(Text));
+        UI(((GameObject)GetField(m, "PerfectPanel")).transform, "Text", typeof(Text));
         TallenorUIButtonView pause = Button(ui, "MusicPause");
         pause.handleImage = true;
         DanceKit.Replace(m, "m_MusicPauseButton", pause);
@@ -81,7 +81,7 @@ public static partial class Scenes
         stage.targetHomeButton = Button(ui, "ShowBackToMap").gameObject;
         stage.targetNextButton = Button(ui, "SwitchToDesignDance", 2).gameObject;
         stage.particleEffect = Node(null, "NextParticle");
-        stage.m_MusicControl = (GameMusicControl)DanceKit.Get(m, "m_MusicControl");
+        stage.m_MusicControl = (GameMusicControl)GetField(m, "m_MusicControl");
         stage.categoryUIParent = UI(stage.transform, "Categories").transform;
         foreach (string tab in new[] { "Stages", "Musics", "Backgrounds", "Lights" })
         {
@@ -114,7 +114,7 @@ public static partial class Scenes
     // A prefab popup made of name buttons.
     static GameObject ButtonsPopup(string path, params string[] buttons)
     {
-        GameObject popup = DanceKit.Popup(path);
+        GameObject popup = UIPrefab(path);
         foreach (string b in buttons)
         {
             Button(popup.transform, b);
@@ -182,7 +182,7 @@ public static partial class Scenes
         Fill(score, 0);
 
         // The effect packs: two free, one for a rank league, one with a watched ad.
-        GameObject packs = DanceKit.Popup("UIPrefabs/selectEffectPopup");
+        GameObject packs = UIPrefab("UIPrefabs/selectEffectPopup");
         SelectEffectPopupView select = packs.AddComponent<SelectEffectPopupView>();
         GameObject[] items = new GameObject[4];
         for (int i = 0; i < 4; i++)
@@ -210,7 +210,7 @@ public static partial class Scenes
     // counts untapped rings as missed.
     static void RingPrefab(string path, int rings)
     {
-        GameObject root = DanceKit.Popup(path);
+        GameObject root = UIPrefab(path);
         AnimationClip clip = new AnimationClip { name = "ring", length = 2.5f };
         clip.AddEvent(new AnimationEvent { time = 2.4f, functionName = "onButtonShowEnd" });
         root.AddComponent<Animation>().clip = clip;
@@ -225,9 +225,9 @@ public static partial class Scenes
             Transform ring = rings == 1 ? root.transform : UI(root.transform, "Ring" + i).transform;
             UI(ring, "Image - Button - BG", typeof(Image)).transform.localScale = Vector3.one * 0.5f;
             button.mButtonObjs[i] = UI(ring, "Button", typeof(Image), typeof(CanvasGroup));
-            button.mScorePerfect[i] = Mark("Perfect", ring);
-            button.mScoreHit[i] = Mark("Hit", ring);
-            button.mScoreMiss[i] = Mark("Miss", ring);
+            button.mScorePerfect[i] = ScoreMark(ring, "Perfect");
+            button.mScoreHit[i] = ScoreMark(ring, "Hit");
+            button.mScoreMiss[i] = ScoreMark(ring, "Miss");
         }
         if (button is DanceSceneDoubleButton two)
         {
@@ -235,13 +235,6 @@ public static partial class Scenes
             two.mDanceButton2 = root.transform.GetChild(1);
             two.mFlash = UI(root.transform, "Flash", typeof(Image)).transform;
         }
-    }
-
-    static GameObject Mark(string name, Transform ring)
-    {
-        GameObject mark = UI(ring, name, typeof(Animation));
-        mark.SetActive(false);
-        return mark;
     }
 
     // The vote: the show replayed on a render texture, three stars to vote with.
@@ -265,7 +258,7 @@ public static partial class Scenes
     // The show's popups share one view; its arrays start empty, as a prefab's do.
     static ShowFinalUIPopupViw FinalPopup(string path, DanceStep step)
     {
-        ShowFinalUIPopupViw view = DanceKit.Popup(path).AddComponent<ShowFinalUIPopupViw>();
+        ShowFinalUIPopupViw view = UIPrefab(path).AddComponent<ShowFinalUIPopupViw>();
         view.targetDanceStep = step;
         view.yellowStars = new GameObject[0];
         view.effectButtons = new GameObject[0];
@@ -278,7 +271,7 @@ public static partial class Scenes
     // ending with the song upload item.
     static void StageItems(string path, string category)
     {
-        GameObject root = DanceKit.Popup(path);
+        GameObject root = UIPrefab(path);
         bool music = category.Contains("music");
         Transform grid = UI(music ? UI(root.transform, "ScrollRectParent").transform : root.transform, "Grid", typeof(GridLayoutGroup)).transform;
         for (int i = 1; i <= 4; i++)
@@ -338,18 +331,18 @@ public static partial class Scenes
         {
             StageItems("UIPrefabs/Show_Items_" + tabs[c], stageCategories[c]);
         }
-        GameObject lineup = DanceKit.Popup("Show/lineup", typeof(Animation));
+        GameObject lineup = UIPrefab("Show/lineup", typeof(Animation));
         for (int i = 1; i <= 6; i++)
         {
             new GameObject("Dummy00" + i).transform.SetParent(lineup.transform);
         }
-        GameObject camera = DanceKit.Popup("UIPrefabs/ShowRecordCamera");
+        GameObject camera = UIPrefab("UIPrefabs/ShowRecordCamera");
         new GameObject("CameraParent").transform.SetParent(camera.transform);
         camera.transform.GetChild(0).gameObject.AddComponent<Camera>();
         EngineLoop.RegisterAsset("UIPrefabs/ShowCameraAnimParent", CameraRig().gameObject);
 
         // Each effect is a particle system that plays on its name; the lights also follow a dancer.
-        GameObject effects = DanceKit.Popup("UIPrefabs/ShowPlayDanceEffects");
+        GameObject effects = UIPrefab("UIPrefabs/ShowPlayDanceEffects");
         foreach (string name in showEffects)
         {
             GameObject effect = new GameObject(name);
@@ -384,7 +377,7 @@ public static partial class Scenes
     // The rank table: a league of twenty rows scrolled in its own canvas, five league tabs.
     static void RankPrefab()
     {
-        GameObject root = DanceKit.Popup("UIPrefabs/RankBackground");
+        GameObject root = UIPrefab("UIPrefabs/RankBackground");
         Transform canvas = DanceKit.AsCanvas(root);
         RankPrefabView view = UI(canvas, "Rank").AddComponent<RankPrefabView>();
         view.bgImage = UI(view.transform, "Bg", typeof(Image));

@@ -64,8 +64,8 @@ public class HomeAndDressupTests
     {
         GameCharacterController doll = Enter(null, GameSceneID.Dress);
         Assert.Equal(8, Object.FindObjectsOfType<GameDressupCategoryView>().Length);
-        int stars = 0;
-        System.Action<int, int> count = (n, score) => stars += n;
+        var stars = new System.Collections.Generic.List<string>();
+        System.Action<int, int> count = (n, score) => stars.Add(n + " stars " + score);
         TallenorSignals.GenerateStarSingal.AddListener(count);
 
         GameDressupItemView leotard = Item<GameDressupItemView>("leotards_003_1");
@@ -74,12 +74,12 @@ public class HomeAndDressupTests
         Assert.Equal("leotards_003_1", worn.targetAssetId);
         Assert.True(worn.targetSMRs[0].bones[0].IsChildOf(doll.transform));
         Assert.True(leotard.mSelectObj.activeSelf);
-        Assert.Equal(3, stars);
+        Assert.Equal(new[] { "3 stars 35" }, stars);
         GameFixture.Click(leotard.gameObject, 0.5f);
         Assert.Null(doll.GetDressupStatusRef(AssetCategoryType.Dressup_Leotards));
         GameFixture.Click(leotard.gameObject, 0.5f);
         Assert.NotNull(doll.GetDressupStatusRef(AssetCategoryType.Dressup_Leotards));
-        Assert.Equal(3, stars);
+        Assert.Single(stars);
 
         GameFixture.Click(Item<GameDressupCategoryView>("Dressup_Top").gameObject, 0.5f);
         Assert.Equal(13, Object.FindObjectsOfType<GameDressupItemView>().Length);
@@ -88,7 +88,7 @@ public class HomeAndDressupTests
         GameFixture.Click(locked.gameObject, 0.5f);
         Assert.Null(doll.GetDressupStatusRef(AssetCategoryType.Dressup_Top));
         GameFixture.Click(Item<GameDressupItemView>("top_002_1").gameObject, 0.5f);
-        Assert.Equal(6, stars);
+        Assert.Equal(new[] { "3 stars 35", "3 stars 35" }, stars);
         GameFixture.Click(Item<GameDressupChangeColorView>("Red").gameObject, 0.5f);
         Assert.Equal(Color.red, doll.GetDressupStatusRef(AssetCategoryType.Dressup_Top).targetSMRs[0].materials[0].color);
         TallenorSignals.GenerateStarSingal.RemoveListener(count);

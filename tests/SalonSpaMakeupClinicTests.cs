@@ -131,7 +131,7 @@ public class SalonSpaMakeupClinicTests
         System.Action<int, int> count = (n, v) => stars++;
         TallenorSignals.GenerateStarSingal.AddListener(count);
         GameCharacterController girl = GameFixture.Get<GamePlayerDressController>().mCharacterController;
-        GameObject drop = ((Transform)typeof(GameHairSalonSceneManager).GetField("dropObj", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Object.FindObjectOfType<GameHairSalonSceneManager>())).gameObject;
+        GameObject drop = ((Transform)Scenes.GetField(Object.FindObjectOfType<GameHairSalonSceneManager>(), "dropObj")).gameObject;
         Assert.False(drop.activeSelf);
 
         // Shampoo: foam rises where the bottle passes over the hair.
@@ -216,8 +216,8 @@ public class SalonSpaMakeupClinicTests
     [Fact]
     public void SpaMaskCucumberNozzleAndNoseStripTreatTheFace()
     {
-        GameData data = GameData.Instance;
         Transform head = EnterWithGirl(GameSceneID.Spa, out _);
+        GameData data = GameData.Instance;
         GameFixture.Get<GameSpaSetupSignal>().Dispatch(head);
         Texture2D face = (Texture2D)head.GetComponent<Renderer>().material.mainTexture;
         Color bare = face.GetPixel(face.width * 45 / 100, face.height * 58 / 100);
@@ -365,8 +365,8 @@ public class SalonSpaMakeupClinicTests
     [Fact]
     public void SpaPimplesArePoppedOneByOneAndAnUnfinishedMaskIsTakenBack()
     {
-        GameData data = GameData.Instance;
         Transform head = EnterWithGirl(GameSceneID.Spa, out _);
+        GameData data = GameData.Instance;
         GameFixture.Get<GameSpaSetupSignal>().Dispatch(head);
         Texture2D face = (Texture2D)head.GetComponent<Renderer>().material.mainTexture;
         Assert.Equal(2, data.listPimeplePos.Count);

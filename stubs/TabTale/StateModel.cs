@@ -10,8 +10,6 @@ namespace TabTale.Plugins
     public interface IStateData
     {
         string GetStateName();
-        string ToLogString();
-        IStateData Clone();
     }
 }
 

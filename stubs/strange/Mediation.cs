@@ -80,11 +80,6 @@ namespace strange.extensions.mediation.impl
             context.AddView(this);
         }
 
-        internal static bool hasPending
-        {
-            get { return pending.Count > 0; }
-        }
-
         internal static void RegisterPending()
         {
             foreach (View v in pending.ToArray())

@@ -1,6 +1,6 @@
 // Stand-in for Unity's Texture, Texture2D, RenderTexture, Sprite and WebCamTexture (UnityEngine),
-// written for this project: Texture2D keeps real RGBA pixels; PNG/JPG through StbImageSharp and
-// StbImageWriteSharp. There is no renderer: ReadPixels reads the active RenderTexture, which stays blank.
+// written for this project: Texture2D keeps real RGBA pixels; PNG/JPG read through StbImageSharp,
+// PNG written through StbImageWriteSharp. There is no renderer: ReadPixels reads the active RenderTexture, which stays blank.
 using System;
 using System.IO;
 using StbImageSharp;
@@ -167,11 +167,7 @@ namespace UnityEngine
             name = "";
         }
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
-        {
-            return new Sprite(texture, rect);
-        }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite(texture, rect); }
     }
 
     public struct WebCamDevice
