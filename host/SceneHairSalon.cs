@@ -21,6 +21,7 @@ public static partial class Scenes
     static partial void HairSalonContent(GameHairSalonSceneManager manager)
     {
         UICamera();
+        SceneButtons(manager);
         GameObject drop = new GameObject("salon@drop", typeof(Animator));
         Node(drop.transform, "drops", typeof(SkinnedMeshRenderer));
         GameObject hair = new GameObject("salon@hair", typeof(Animator));

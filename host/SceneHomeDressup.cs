@@ -70,7 +70,7 @@ public static partial class Scenes
         Transform canvas = GameObject.Find("Canvas").transform;
         Grid(canvas, "Gride - BigCategory");
         manager.itemGrideTrans = Grid(canvas, "Gride - Items");
-        manager.nextButton = Button(canvas, "NextButton").gameObject;
+        SceneButtons(manager);
         new GameObject("Canvas_SceneBg_Texture");
         // The colour swatches; a click tints the worn item of the chosen category.
         Transform colors = UI(canvas, "ColorPanel").transform;

@@ -23,6 +23,7 @@ public static partial class Scenes
         Button(ui, "Button_ScreenShot", 0, TallenorUIButtonId.Photo_ScreenShot);
         Button(ui, "Button_ParticleEffect", 0, TallenorUIButtonId.Photo_ParticleEffect);
         ui.gameObject.SetActive(true);
+        SceneButtons(manager);
 
         // The character's controller: idle, and a random pose of the blend tree played once.
         manager.targetAnimController = new RuntimeAnimatorController { name = "PhotoPoses", defaultState = "Idle" };

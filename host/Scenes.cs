@@ -153,6 +153,18 @@ public static partial class Scenes
         }
     }
 
+    // The way out that GameSceneManagerBase routes: the Home button (logged by HomeButtonFlurry),
+    // the Next button and the bubble, both hidden until the scene's end pops them in.
+    public static void SceneButtons(GameSceneManagerBase manager)
+    {
+        Transform canvas = GameObject.Find("Canvas").transform;
+        Button(canvas, "HomeButton", 0, TallenorUIButtonId.BackHome).gameObject.AddComponent<HomeButtonFlurry>();
+        manager.nextButton = Button(canvas, "NextButton", 0, TallenorUIButtonId.NextScene).gameObject;
+        manager.nextButton.SetActive(false);
+        manager.bubble = Button(canvas, "Bubble", 0, TallenorUIButtonId.BubbleButton).gameObject;
+        manager.bubble.SetActive(false);
+    }
+
     static bool Blankable(Type t)
     {
         return typeof(UnityEngine.Object).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(UnityEngine.Object);
