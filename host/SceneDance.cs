@@ -30,6 +30,7 @@ public static partial class Scenes
         view.particleEffect = Node(null, "ButtonParticle");
         view.designDancePreviewButtonGo = Button(ui, "PlayDancePreivew", 2).gameObject;
         view.designDanceCompleteButtonGo = Button(ui, "DanceComplete", 2).gameObject;
+        Button(ui, "ShowBackToMap").gameObject.AddComponent<HomeButtonFlurry>();
 
         // The routine: eight slots, each with its delete button.
         view.danceListParent = UI(view.transform, "DanceList");

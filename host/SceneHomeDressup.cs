@@ -71,6 +71,7 @@ public static partial class Scenes
         Grid(canvas, "Gride - BigCategory");
         manager.itemGrideTrans = Grid(canvas, "Gride - Items");
         SceneButtons(manager);
+        StarBar(manager.transform);
         new GameObject("Canvas_SceneBg_Texture");
         // The colour swatches; a click tints the worn item of the chosen category.
         Transform colors = UI(canvas, "ColorPanel").transform;

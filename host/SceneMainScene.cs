@@ -36,7 +36,13 @@ public static partial class Scenes
         GameObject ui = Node(root, "MainUI", typeof(RectTransform));
         GameMainSceneUIControl uiControl = ui.AddComponent<GameMainSceneUIControl>();
         SetField(manager, "m_MainSceneUIControl", uiControl);
-        uiControl.tutorialHideObjs = new[] { Node(ui.transform, "TopBar", typeof(Image)), Node(ui.transform, "StoreButton", typeof(Image)) };
+        GameObject store = Node(ui.transform, "StoreButton", typeof(Image));
+        store.AddComponent<GameLoadLevelButtonView>().targetSceneId = GameSceneID.Store;
+        uiControl.tutorialHideObjs = new[] { Node(ui.transform, "TopBar", typeof(Image)), store };
+        // The stage in the town, where the guide's finger points once the routine is made.
+        GameObject stage = Node(ui.transform, "ShowStage", typeof(Image));
+        stage.transform.localPosition = new Vector3(-355, 30, 0);
+        stage.AddComponent<GameLoadLevelButtonView>().targetSceneId = GameSceneID.Show;
         uiControl.fingerTip = Node(ui.transform, "FingerTip", typeof(Image)).GetComponent<RectTransform>();
         uiControl.fingerTip.gameObject.SetActive(false);
         uiControl.menuHidePos = new Vector3(800, 0, 0);

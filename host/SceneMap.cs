@@ -62,6 +62,9 @@ public static partial class Scenes
             }
         }
 
+        GameObject back = Node(root, "MapBack", typeof(Image), typeof(HomeButtonFlurry));
+        back.AddComponent<TallenorNameButtonView>().buttonName = "MapBackButtonEvent";
+
         manager.phone = Node(root, "Phone", typeof(Image));
         manager.playerIcon = Node(manager.phone.transform, "PlayerIcon", typeof(Image)).GetComponent<Image>();
         manager.videoPos = Node(root, "VideoPos", typeof(RectTransform)).transform;

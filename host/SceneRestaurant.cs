@@ -45,11 +45,7 @@ public static partial class Scenes
             tip.ItemTrans[i] = food.transform;
         }
 
-        GameGenerateStarView coins = UI(t, "Coins").AddComponent<GameGenerateStarView>();
-        coins.starRange = new Vector2[RestaurantFoods.Length];
-        for (int i = 0; i < RestaurantFoods.Length; i++) coins.starRange[i] = new Vector2(-3 + i, -2 + i);
-        coins.y = 0;
-        SetField(coins, "m_ParentTransform", coins.transform);
+        CoinSpawner(t, RestaurantFoods.Length);
         GameAddValueView bar = UI(t, "ValueBar").AddComponent<GameAddValueView>();
         bar.sceneId = GameSceneID.Restaurant;
         bar.BarImage = UI(bar.transform, "Fill", typeof(Image)).GetComponent<Image>();
@@ -59,6 +55,8 @@ public static partial class Scenes
         bar.Effect = UI(bar.transform, "Fireworks");
         bar.Effect.SetActive(false);
         GiftPrefabs();
+        // The full bar's gift request opens the finished star and marks the place for the map.
+        UI(t, "ShowGift").AddComponent<GameShowGift>();
         // Here a coin is counted by the scene's value bar: it carries the restaurant's coin view,
         // worth 4 (five coins a food, five foods fill the bar), and its star coin view is off.
         GameObject coin = GoldCoinPrefab();
@@ -117,6 +115,25 @@ public static partial class Scenes
         UI(bar.TargetGold.transform, "Shine", typeof(ParticleSystem));
         bar.iconSprites = new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite() };
         return bar;
+    }
+
+    // What a scene whose items give stars holds: the star bar, the coins' spawner (as many slots
+    // as the most coins one award gives) and the prefabs they load.
+    public static GoldScoreBarView StarBar(Transform parent)
+    {
+        GoldScoreBarView bar = GoldBar(parent);
+        CoinSpawner(parent, 8);
+        GiftPrefabs();
+        return bar;
+    }
+
+    static GameGenerateStarView CoinSpawner(Transform parent, int slots)
+    {
+        GameGenerateStarView coins = UI(parent, "Coins").AddComponent<GameGenerateStarView>();
+        coins.starRange = new Vector2[slots];
+        for (int i = 0; i < slots; i++) coins.starRange[i] = new Vector2(-3 + i, -2 + i);
+        SetField(coins, "m_ParentTransform", coins.transform);
+        return coins;
     }
 
     // The coin prefab, the finished-star popup: what any scene that gives stars loads by path.

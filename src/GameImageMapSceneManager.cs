@@ -117,12 +117,14 @@ public class GameImageMapSceneManager : GameView
         // destroyed view is never called back.
         TallenorSignals.DragGestureSignal.AddListener(ProcessDragGesture);
         starFinish.AddListener(AddStarCount);
+        nameButtonSignal.AddListener(ProcessBackButtonEvent);
     }
 
     protected override void OnUnRegister()
     {
         TallenorSignals.DragGestureSignal.RemoveListener(ProcessDragGesture);
         starFinish.RemoveListener(AddStarCount);
+        nameButtonSignal.RemoveListener(ProcessBackButtonEvent);
         if (pObj != null)
         {
             Destroy(pObj);
@@ -249,7 +251,7 @@ public class GameImageMapSceneManager : GameView
     }
 
     /// <summary>
-    /// Runs on MapStarFlyFinishSignal after a star reaches the bar; restarting the animation lets
+    /// Runs on MapStarFlyFinishSignal after a star reaches the bar, which counts it; restarting the animation lets
     /// back-to-back stars each replay it from the start.
     /// </summary>
     void AddStarCount()
@@ -258,6 +260,7 @@ public class GameImageMapSceneManager : GameView
             starAnima.Stop();
 
         starAnima.Play();
+        gameData.lastStarCount++;
 
         if (gameData.lastStarCount >= recordStateModel.maxStar && recordStateModel.maxStar > 1)
         {

@@ -75,20 +75,19 @@ public class CoverAndSceneTests
         Assert.True(main.SceneTranstionFinished);
         Assert.Null(GameObject.Find("UISceneTransition(Clone)"));
 
-        // The Store target opens the store popup and stays in the scene.
-        load.Dispatch(GameSceneID.Store);
-        EngineLoop.Run(1f);
-        Assert.Contains(((ModalityManager)GameFixture.Get<IModalityManager>()).OpenModals, m => ((AppModalHandle)m).path == "NormalStorePrefab");
-        Assert.Equal(GameSceneID.Dress, data.CurSceneID);
-        GameFixture.Get<IModalityManager>().CloseAllModals();
-
         // A 3D building that loads a level.
+        GameFixture.Get<GameRecordStateModel>().curGuideIndex = data.GuideNum;
         GameObject building = new GameObject("Building");
         building.AddComponent<GameLoadLevelModelView>().bulidSceneId = GameSceneID.MainScene;
         building.GetComponent<GameLoadLevelModelView>().LoadLevel();
         EngineLoop.Run(7f);
         Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
         Assert.Equal(GameSceneID.Dress, data.lastSceneId);
+
+        // The main scene's store button sends the Store target: the store opens over the scene.
+        GameFixture.Click(GameObject.Find("StoreButton"), 1f);
+        Assert.Contains(((ModalityManager)GameFixture.Get<IModalityManager>()).OpenModals, m => ((AppModalHandle)m).path == "NormalStorePrefab");
+        Assert.Equal(GameSceneID.MainScene, data.CurSceneID);
         Assert.Empty(EngineLoop.Exceptions);
     }
 

@@ -1,10 +1,12 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Xunit;
+using Object = UnityEngine.Object;
 
 // The game's statics (the loop, GameData, the signal hub) are shared, so tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -51,6 +53,54 @@ public static class GameFixture
         SceneManager.LoadScene(scene);
         EngineLoop.Run(seconds);
         return UnityEngine.Object.FindObjectOfType<T>();
+    }
+
+    /// <summary>
+    /// Starts as a new player: Start on the title, Skip in the intro, then taps on the captain's
+    /// chat until it closes and the activity menu slides in.
+    /// </summary>
+    public static void NewPlayer(string dataFolder = null)
+    {
+        Boot(dataFolder, 3f);
+        Scenes.Tap("CoverPageStart");
+        EngineLoop.Run(2f);
+        Scenes.Tap("SkipIntro");
+        EngineLoop.Run(6f);
+        TallenorStoryDialogManager story = TallenorStoryDialogManager.Instance;
+        for (int i = 0; i < 8 && story.isUseMask; i++) Click(story.transform.Find("Mask").gameObject, 0.5f);
+        EngineLoop.Run(1f);
+    }
+
+    /// <summary>Taps a place in the main scene's activity menu and waits for its scene.</summary>
+    public static void EnterPlace(GameSceneID place)
+    {
+        Click(GameObject.Find("ActivityMenu").transform.Find(place.ToString()).gameObject, 7f);
+    }
+
+    /// <summary>In Dress-up, opens each item's category and taps the item.</summary>
+    public static void Wear(params string[] items)
+    {
+        foreach (string item in items)
+        {
+            string category = "Dressup_" + char.ToUpper(item[0]) + item.Substring(1, item.IndexOf('_') - 1);
+            Click(Object.FindObjectsOfType<GameDressupCategoryView>().First(v => v.name == category).gameObject, 0.5f);
+            Click(Object.FindObjectsOfType<GameDressupItemView>().First(v => v.name == item).gameObject, 0.5f);
+        }
+    }
+
+    /// <summary>
+    /// A new player's first Dress-up: a top, a skirt and shoes, whose coins fly into the star bar
+    /// and fill it; once the finished star has flown, Next, back to the main scene.
+    /// </summary>
+    public static void FirstDressUp(string dataFolder = null)
+    {
+        NewPlayer(dataFolder);
+        EnterPlace(GameSceneID.Dress);
+        Wear("top_002_1", "skirts_003_1", "shoes_002_1");
+        for (int i = 0; i < 30 * 20 && Object.FindObjectOfType<GameFinishedStarView>() == null; i++) EngineLoop.Step();
+        EngineLoop.Run(8f);
+        Scenes.Tap("NextButton");
+        EngineLoop.Run(8f);
     }
 
     // A finger's click on the object, then the loop run for the given time.

@@ -10,13 +10,11 @@ public class GymRestaurantGiftTests
 {
     static PointerEventData Pointer() { return new PointerEventData(EventSystem.current); }
 
-    // Boots and enters a scene the way the game does, through the load-level signal.
+    // A new player taps the place in the main scene's activity menu.
     static T Enter<T>(GameSceneID scene) where T : Component
     {
-        GameFixture.Boot();
-        GameFixture.Get<GameLoadLevelSignal>().Dispatch(scene);
-        for (int i = 0; i < 300 && Object.FindObjectOfType<T>() == null; i++) EngineLoop.Step();
-        EngineLoop.Run(0.5f);
+        GameFixture.NewPlayer();
+        GameFixture.EnterPlace(scene);
         return Object.FindObjectOfType<T>();
     }
 
@@ -135,33 +133,9 @@ public class GymRestaurantGiftTests
         Assert.True(won);
         Assert.Equal(100f, GameData.Instance.GetSceneValue(GameSceneID.Restaurant));
         Assert.Equal(times + 1, record.restaurantSceneTimes);
-    }
-
-    [Fact]
-    public void OpenedGiftsCoinFliesToTheStarBarWhichGivesTheFinishedStarAndTheBubble()
-    {
-        GYMSceneManager gym = Enter<GYMSceneManager>(GameSceneID.Gym);
-        var record = GameFixture.Get<GameRecordStateModel>();
-        int stars = record.currentStar;
-        float fitness = record.fitnessProgress;
-        GameObject gift = Scenes.GiftPrefab();
-        gift.transform.SetParent(gym.transform);
-        gift.GetComponentInChildren<GameGoldMoveView>(true).value = 100;
-        gift.SetActive(true);
-        EngineLoop.Run(1f);
-        gift.GetComponent<GameGiftView>().OnPointerClick(Pointer());
-        Assert.True(gift.GetComponentInChildren<GameGoldMoveView>().enabled);
-        gift.GetComponentInChildren<GameGoldMoveView>().OnPointerClick(Pointer());
-        EngineLoop.Run(3f);
-        Assert.Equal("100/100", GameObject.Find("GoldScoreBar").GetComponent<GoldScoreBarView>().TextScore.text);
-        Assert.True(gift == null);
-        Assert.NotNull(Object.FindObjectOfType<GameFinishedStarView>());
-        Assert.Equal(stars + 1, record.currentStar);
-        EngineLoop.Run(8f);
-        Assert.Null(Object.FindObjectOfType<GameFinishedStarView>());
-        Assert.True(record.fitnessProgress > fitness || record.fitnessLevel > 1);
-        Assert.True(gym.nextButton.activeSelf);
-        Assert.True(Object.FindObjectOfType<GameBubbleView>().bubbleTip.activeSelf);
+        // The full bar's gift gives the finished star and marks the place for the map's star.
+        Assert.Equal(1, record.currentStar);
+        Assert.Contains(GameSceneID.Restaurant, GameData.Instance.sceneIdList);
     }
 
     [Fact]
@@ -217,36 +191,30 @@ public class GymRestaurantGiftTests
         Assert.False(restaurant.ItemCompleteState[GameRestaurantItemId.Cake]);
     }
 
+    // Job 22: Dress-up's coins share an item's value, fly into the star bar, which stops at 100
+    // and gives the scene's star; then Next pops in.
     [Fact]
-    public void CoinsSplitTheirValueAGiftRequestShowsTheStarOnceAndTheStarBarStopsAtOneHundred()
+    public void DressUpCoinsSplitTheirValueFillTheStarBarAndItsStarBringsNext()
     {
-        Enter<GameRestaurantSceneManager>(GameSceneID.Restaurant);
-        // 10 over three coins: two of 10 / 2 and the remainder 10 % 2.
-        TallenorSignals.GenerateStarSingal.Dispatch(3, 10);
-        EngineLoop.Run(2f);
-        int[] values = Object.FindObjectsOfType<GameGoldMoveView>().Select(c => c.value).OrderBy(v => v).ToArray();
-        Assert.Equal(new[] { 0, 5, 5 }, values);
-
-        GYMSceneManager gym = Enter<GYMSceneManager>(GameSceneID.Gym);
+        GameFixture.NewPlayer();
+        GameFixture.EnterPlace(GameSceneID.Dress);
+        var record = GameFixture.Get<GameRecordStateModel>();
+        GameFixture.Wear("top_002_1");
+        EngineLoop.Run(1.5f);
+        // A first wear's 35 over three coins: two of 35 / 2 and the remainder 35 % 2.
+        Assert.Equal(new[] { 1, 17, 17 }, Object.FindObjectsOfType<GameGoldMoveView>().Select(c => c.value).OrderBy(v => v));
+        GameFixture.Wear("skirts_003_1", "shoes_002_1");
         GoldScoreBarView bar = Object.FindObjectOfType<GoldScoreBarView>();
-        TallenorSignals.GoldFlyToScoreBarFinishSignal.Dispatch(95);
-        TallenorSignals.GoldFlyToScoreBarFinishSignal.Dispatch(10);
-        TallenorSignals.GoldFlyToScoreBarFinishSignal.Dispatch(10);
+        for (int i = 0; i < 30 * 15 && Object.FindObjectOfType<GameFinishedStarView>() == null; i++) EngineLoop.Step();
+        Assert.Empty(Object.FindObjectsOfType<GameGoldMoveView>());
         Assert.Equal("100/100", bar.TextScore.text);
-        EngineLoop.Run(2f);
-        Assert.Equal(1f, bar.Progress.GetComponent<Image>().fillAmount);
-        Assert.Single(Object.FindObjectsOfType<GameFinishedStarView>());
-
-        // A gift request opens the star once; the view stops listening after it.
-        GameObject show = new GameObject("ShowGift");
-        show.SetActive(false);
-        show.transform.SetParent(gym.transform);
-        show.AddComponent<GameShowGift>();
-        show.SetActive(true);
-        EngineLoop.Step();
-        GameFixture.Get<GameRequestGiftSignal>().Dispatch(GameSceneID.Gym);
-        GameFixture.Get<GameRequestGiftSignal>().Dispatch(GameSceneID.Gym);
-        Assert.Equal(2, Object.FindObjectsOfType<GameFinishedStarView>().Length);
-        Assert.Equal(1, GameData.Instance.sceneIdList.Count(id => id == GameSceneID.Gym));
+        Assert.Equal(1, record.currentStar);
+        Assert.Equal((int)GuideProcessType.Exchange1, record.curGuideIndex);
+        EngineLoop.Run(8f);
+        Assert.Null(Object.FindObjectOfType<GameFinishedStarView>());
+        Assert.True(Scenes.Tap("NextButton"));
+        EngineLoop.Run(7f);
+        Assert.Equal(GameSceneID.MainScene, GameData.Instance.CurSceneID);
+        Assert.Empty(EngineLoop.Exceptions);
     }
 }

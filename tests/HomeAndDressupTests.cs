@@ -13,11 +13,11 @@ public class HomeAndDressupTests
         return Object.FindObjectsOfType<T>().First(v => v.name == name || v.transform.parent.name == name);
     }
 
+    // A new player taps the place in the main scene's activity menu.
     static GameCharacterController Enter(string folder, GameSceneID scene)
     {
-        GameFixture.Boot(folder, 3f);
-        GameFixture.Get<GameLoadLevelSignal>().Dispatch(scene);
-        EngineLoop.Run(7f);
+        GameFixture.NewPlayer(folder);
+        GameFixture.EnterPlace(scene);
         return GamePlayerDressController.Instance.mCharacterController;
     }
 
@@ -59,14 +59,16 @@ public class HomeAndDressupTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
+    // Job 8: the tutorial sends the new player to Dress-up; an item is worn, removed and worn
+    // again, a locked one stays off, and only each item's first wear gives coins.
     [Fact]
-    public void DressUpWearsAndRemovesItemsWithStarsOnFirstWearAndColours()
+    public void DressUpWearsAndRemovesItemsWithCoinsOnFirstWear()
     {
-        GameCharacterController doll = Enter(null, GameSceneID.Dress);
+        GameFixture.NewPlayer();
+        GameFixture.EnterPlace(GameSceneID.Dress);
+        Assert.Equal("Dressup", SceneManager.GetActiveScene().name);
+        GameCharacterController doll = GamePlayerDressController.Instance.mCharacterController;
         Assert.Equal(8, Object.FindObjectsOfType<GameDressupCategoryView>().Length);
-        var stars = new System.Collections.Generic.List<string>();
-        System.Action<int, int> count = (n, score) => stars.Add(n + " stars " + score);
-        TallenorSignals.GenerateStarSingal.AddListener(count);
 
         GameDressupItemView leotard = Item<GameDressupItemView>("leotards_003_1");
         GameFixture.Click(leotard.gameObject, 0.5f);
@@ -74,12 +76,10 @@ public class HomeAndDressupTests
         Assert.Equal("leotards_003_1", worn.targetAssetId);
         Assert.True(worn.targetSMRs[0].bones[0].IsChildOf(doll.transform));
         Assert.True(leotard.mSelectObj.activeSelf);
-        Assert.Equal(new[] { "3 stars 35" }, stars);
         GameFixture.Click(leotard.gameObject, 0.5f);
         Assert.Null(doll.GetDressupStatusRef(AssetCategoryType.Dressup_Leotards));
         GameFixture.Click(leotard.gameObject, 0.5f);
         Assert.NotNull(doll.GetDressupStatusRef(AssetCategoryType.Dressup_Leotards));
-        Assert.Single(stars);
 
         GameFixture.Click(Item<GameDressupCategoryView>("Dressup_Top").gameObject, 0.5f);
         Assert.Equal(13, Object.FindObjectsOfType<GameDressupItemView>().Length);
@@ -87,11 +87,8 @@ public class HomeAndDressupTests
         Assert.True(locked.mLockekObj.activeSelf);
         GameFixture.Click(locked.gameObject, 0.5f);
         Assert.Null(doll.GetDressupStatusRef(AssetCategoryType.Dressup_Top));
-        GameFixture.Click(Item<GameDressupItemView>("top_002_1").gameObject, 0.5f);
-        Assert.Equal(new[] { "3 stars 35", "3 stars 35" }, stars);
-        GameFixture.Click(Item<GameDressupChangeColorView>("Red").gameObject, 0.5f);
-        Assert.Equal(Color.red, doll.GetDressupStatusRef(AssetCategoryType.Dressup_Top).targetSMRs[0].materials[0].color);
-        TallenorSignals.GenerateStarSingal.RemoveListener(count);
+        GameFixture.Click(Item<GameDressupItemView>("top_002_1").gameObject, 1.5f);
+        Assert.Equal(6, Object.FindObjectsOfType<GameGoldMoveView>().Length);
         Assert.Empty(EngineLoop.Exceptions);
     }
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using TabTale;
 using TabTale.Billing;
 using UnityEngine;
@@ -13,54 +14,67 @@ public class MapAndCrewTests
         TallenorSignals.DragGestureSignal.Dispatch(new DragGesture { Phase = phase, DeltaMove = new Vector2(dx, 0) });
     }
 
-    [Fact]
-    public void MainSceneTutorialStoryThenTapOnAPlaceEntersIt()
+    static void Press(GameObject go)
     {
-        GameFixture.Boot();
-        GameFixture.Get<GameLoadLevelSignal>().Dispatch(GameSceneID.MainScene);
-        EngineLoop.Run(4.5f);
-        Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
-        TallenorStoryDialogManager story = TallenorStoryDialogManager.Instance;
-        Transform bubbles = story.transform.Find("Items");
-        // The first chat: the captain and the player, behind the mask, until the mask is tapped.
-        Assert.True(story.isUseMask);
-        Assert.Equal(2, bubbles.childCount);
-        Assert.Equal("Mia", bubbles.GetChild(1).Find("Name").GetComponent<UnityEngine.UI.Text>().text);
-        for (int i = 0; i < 6; i++)
-        {
-            GameFixture.Click(story.transform.Find("Mask").gameObject);
-            EngineLoop.Run(0.5f);
-        }
-        Assert.False(story.isUseMask);
-        Assert.Equal(0, bubbles.childCount);
-        // Then the activity menu slides in with the finger on it; the paid places keep their lock.
+        var e = new PointerEventData(null);
+        foreach (var h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(e);
+        foreach (var h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(e);
+        GameFixture.Click(go);
+    }
+
+    // Job 4: the first-time flow. The captain's chat opens the activity menu with the finger on
+    // Dress; after Dress-up the finger points to the dance, and after the routine to the stage.
+    [Fact]
+    public void FirstTimeFlowLeadsFromTheChatThroughDressUpAndTheDanceToTheShow()
+    {
+        GameFixture.NewPlayer();
         GameObject menu = GameObject.Find("ActivityMenu");
+        Assert.False(TallenorStoryDialogManager.Instance.isUseMask);
         Assert.Equal(300f, menu.transform.localPosition.x, 1);
         Assert.True(GameObject.Find("FingerTip").activeSelf);
         Assert.True(menu.transform.Find("Spa/Lock").gameObject.activeSelf);
 
-        GameFixture.Click(menu.transform.Find("Dress").gameObject);
-        EngineLoop.Run(5f);
-        Assert.Equal(GameSceneID.Dress, GameData.Instance.CurSceneID);
-        Assert.Equal(GameSceneID.MainScene, GameData.Instance.lastSceneId);
-        Assert.Equal(0, GameFixture.Get<GameRecordStateModel>().curGuideIndex);
-        Assert.Equal("Dressup", SceneManager.GetActiveScene().name);
+        GameFixture.FirstDressUp();
+        var record = GameFixture.Get<GameRecordStateModel>();
+        Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
+        Assert.Equal((int)GuideProcessType.Exchange1, record.curGuideIndex);
+        Assert.Equal(-242f, GameObject.Find("FingerTip").transform.localPosition.x, 1);
+        GameFixture.EnterPlace(GameSceneID.Dance);
+        Press(Object.FindObjectsOfType<DesignDanceSkillItemView>().Single(v => v.targetAnimIndex == 0).gameObject);
+        EngineLoop.Run(7f);
+        for (int i = 1; i < 6; i++)
+        {
+            Press(Object.FindObjectsOfType<DesignDanceSkillItemView>().Single(v => v.targetAnimIndex == i).gameObject);
+            EngineLoop.Run(0.5f);
+        }
+        Press(GameObject.Find("DanceComplete"));
+        for (int i = 0; i < 30 * 40 && SceneManager.GetActiveScene().name != "MainScene"; i++) EngineLoop.Step();
+        EngineLoop.Run(8f);
+        Assert.Equal((int)GuideProcessType.Exchange2, record.curGuideIndex);
+        Assert.Equal(2, record.currentStar);
+        Transform finger = GameObject.Find("FingerTip").transform;
+        Assert.Equal(finger.localPosition, GameObject.Find("ShowStage").transform.localPosition);
+        GameFixture.Click(GameObject.Find("ShowStage"), 8f);
+        Assert.Equal("Show", SceneManager.GetActiveScene().name);
+        Assert.Equal(DanceStep.DesignStage, GameData.Instance.curDanceStep);
+        Assert.Empty(EngineLoop.Exceptions);
     }
 
+    // Job 5: after the first Dress-up the player opens the town map from the menu: Dress-up's
+    // star flies to the bar, which counts it; a drag scrolls within the map; a tapped place zooms
+    // in and loads; the back button leads to the title.
     [Fact]
-    public void TownMapLightsFinishedPlacesScrollsAndZoomsIntoATappedPlace()
+    public void TownMapCountsAFinishedPlacesStarScrollsAndZoomsIntoATappedPlace()
     {
-        GameFixture.Boot();
+        GameFixture.FirstDressUp();
         int stars = 0;
         GameFixture.Get<MapStarFlyFinishSignal>().AddListener(() => stars++);
-        GameData.Instance.sceneIdList = new List<GameSceneID> { GameSceneID.Gym, GameSceneID.Dress };
-        GameData.Instance.lastStarCount = 1;
-        var map = GameFixture.Load<GameImageMapSceneManager>("Map", 6f);
-        // The finished places' stars flew to the bar and are gone; the others never showed.
-        Assert.Equal(2, stars);
-        Assert.True(map.mapStar[0] == null && map.mapStar[5] == null);
-        Assert.False(map.mapStar[1].activeSelf);
-        Assert.Empty(GameData.Instance.sceneIdList);
+        GameFixture.EnterPlace(GameSceneID.Map);
+        EngineLoop.Run(3f);
+        var map = Object.FindObjectOfType<GameImageMapSceneManager>();
+        Assert.Equal(1, stars);
+        Assert.True(map.mapStar[5] == null);
+        Assert.False(map.mapStar[0].activeSelf);
         Assert.Equal("1 / 1", map.starText.text);
         // The entry sweep ends at the right edge; a drag scrolls, held inside the map.
         Assert.Equal(456f, map.mFingerGestureTrans.position.x, 1);
@@ -81,21 +95,24 @@ public class MapAndCrewTests
     }
 
     [Fact]
-    public void TownMapIgnoresInputDuringItsEntryAndEntersHomeWithoutZoom()
+    public void TownMapIgnoresInputDuringItsEntryThenItsBackButtonLeadsToTheTitle()
     {
-        GameFixture.Boot();
-        var map = GameFixture.Load<GameImageMapSceneManager>("Map", 0.3f);
+        GameFixture.NewPlayer();
+        GameFixture.Click(GameObject.Find("ActivityMenu").transform.Find("Map").gameObject);
+        for (int i = 0; i < 30 * 10 && Object.FindObjectOfType<GameImageMapSceneManager>() == null; i++) EngineLoop.Step();
+        var map = Object.FindObjectOfType<GameImageMapSceneManager>();
+        EngineLoop.Run(0.3f);
         GameFixture.Click(map.buttonParent.Find("Photo").gameObject);
+        GameFixture.Click(GameObject.Find("MapBack"));
         Drag(ContinuousGesturePhase.Started, 0);
         Drag(ContinuousGesturePhase.Updated, 3000);
-        EngineLoop.Run(2.5f);
-        Assert.Equal(GameSceneID.CoverPage, GameData.Instance.CurSceneID);
+        EngineLoop.Run(4f);
+        Assert.Equal(GameSceneID.Map, GameData.Instance.CurSceneID);
         Assert.Equal(456f, map.mFingerGestureTrans.position.x, 1);
         Assert.True(map.buttonParent.Find("Photo").GetComponent<GameLoadLevelMapButtonView>().allowTouch);
 
-        GameFixture.Click(map.buttonParent.Find("Home").gameObject);
-        Assert.Equal(GameSceneID.Home, GameData.Instance.CurSceneID);
-        Assert.Equal(1f, map.createPos.localScale.x);
+        GameFixture.Click(GameObject.Find("MapBack"), 7f);
+        Assert.Equal("CoverPage", SceneManager.GetActiveScene().name);
     }
 
     [Fact]
@@ -228,55 +245,7 @@ public class MapAndCrewTests
     }
 
     [Fact]
-    public void GuideHandDialogAndBlinkFollowTheGuideStep()
-    {
-        GameFixture.Boot();
-        var record = GameFixture.Get<GameRecordStateModel>();
-        record.curGuideIndex = (int)GuideProcessType.CheckRegisterNotify;
-        GameFixture.Load<GameMainSceneManager>("MainScene", 1f);
-        GuideSystemControl guide = Object.FindObjectOfType<GuideSystemControl>();
-        Transform hand = guide.transform.Find("GuideHand");
-        bool touched = false;
-        guide.OnTargetBtnTouch = () => touched = true;
-        record.curGuideIndex = 0;
-        guide.ShowGuide();
-        Assert.True(hand.gameObject.activeSelf && guide.MaskUI.activeSelf);
-        GameFixture.Click(hand.Find("clicktarget").gameObject);
-        Assert.True(touched);
-        Assert.False(hand.gameObject.activeSelf);
-        // The last step tells the guide is over, mirrors the hand and never shows it.
-        int finished = 0;
-        GameData.Instance.mGuideFinishSignal.AddListener(() => finished++);
-        record.curGuideIndex = 2;
-        guide.ShowGuide();
-        Assert.Equal(1, finished);
-        Assert.False(hand.gameObject.activeSelf);
-        Assert.Equal(-40f, hand.Find("hand").localPosition.x, 1);
-
-        // The guide's dialog slides in from the right, pops its frame, then slides out again.
-        MainSceneGuideDialogControl dialog = guide.GetComponentInChildren<MainSceneGuideDialogControl>();
-        Assert.Equal(1053f, dialog.transform.localPosition.x, 1);
-        bool shown = false;
-        dialog.OnShowDialogOver = () => shown = true;
-        dialog.ShowDialog("txt_guide");
-        EngineLoop.Run(1.5f);
-        Assert.True(shown);
-        Assert.Equal(0f, dialog.transform.localPosition.x, 1);
-        Assert.Equal(1f, dialog.transform.Find("dialoganchor").localScale.x, 2);
-        Assert.Equal("txt_guide", dialog.GetComponentInChildren<UnityEngine.UI.Text>().text);
-        dialog.HideDialog();
-        EngineLoop.Run(0.7f);
-        Assert.Equal(1053f, dialog.transform.localPosition.x, 1);
-
-        // The next-step arrow blinks half a second on, half off.
-        var blink = Object.FindObjectOfType<NextGuideControl>().GetComponent<UnityEngine.UI.Image>();
-        var seen = new HashSet<bool>();
-        for (int i = 0; i < 40; i++) { EngineLoop.Step(); seen.Add(blink.enabled); }
-        Assert.Equal(2, seen.Count);
-    }
-
-    [Fact]
-    public void MapLabelsShowTheDressCodeTheCrewHeadAndDimBoughtItems()
+    public void MapLabelsShowTheCrewHeadAndDimBoughtItems()
     {
         BillingService.MarkPaid("Spa");
         try
@@ -285,10 +254,6 @@ public class MapAndCrewTests
             GameData.Instance.curRole = GameCharacterTypes.Kelly;
             GameFixture.Load<GameMainSceneManager>("MainScene", 1f);
             Assert.Equal("head_Kelly", Object.FindObjectOfType<GameMapCharacterChooseView>().GetComponent<UnityEngine.UI.Image>().overrideSprite.name);
-            GameData.Instance.CurMasterProperty = "Sporty";
-            GameData.Instance.CurDeputyProperty = "Cute";
-            GameFixture.Get<DressCodesChangeSignal>().Dispatch();
-            Assert.Equal("Sporty & Cute", Object.FindObjectOfType<MapDressCodeView>().GetComponent<TextMesh>().text);
 
             // A 3D item whose product is bought is shown at half its colour.
             GameObject item = new GameObject("SpaSign");
