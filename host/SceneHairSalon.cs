@@ -16,8 +16,9 @@ public static partial class Scenes
 
     // The salon: the water drops and the moving hair of the wash, and a step object for each
     // tool in the manager's order (shampoo, shower, drier, dye, comb, head dress), the head's
-    // hit areas in UI space beside the character, the germ comb with its bug panel, and the
-    // item prefabs of the colour, style and head-dress grids.
+    // hit areas in UI space beside the character, the item prefabs of the colour, style and
+    // head-dress grids, a dye bottle for each colour the dress controller dyes in, and the germ
+    // comb with its bug panel as the tool of the last step, whose head dresses are in the grid.
     static partial void HairSalonContent(GameHairSalonSceneManager manager)
     {
         UICamera();
@@ -86,16 +87,27 @@ public static partial class Scenes
         drier.Trigger = Node(drier.TargetGameObject.transform, "trigger");
         drier.waterParent = water.transform;
 
-        GameSalonDyeItemView dye = Node(steps[3].transform, "Dye", typeof(Image)).AddComponent<GameSalonDyeItemView>();
-        dye.hairColor = AssetColorType.Color_Red;
-        SalonHeadColliders(t, head, out dye.mCollider, out dye.CompleteCollier);
-        dye.mLockedObj = Node(dye.transform, "lock");
-        dye.mGetFreeObj = Node(dye.transform, "free");
-        dye.progressBarImg = Node(dye.transform, "progress", typeof(Image));
+        // The bottles share the head's hit areas and the flag that stops a second dye.
+        AssetColorType[] dyes = { AssetColorType.Color_LightBrown, AssetColorType.Color_Brown, AssetColorType.Color_Red, AssetColorType.Color_Mauve, AssetColorType.Color_Purple,
+            AssetColorType.Color_Blue, AssetColorType.Color_Cyan, AssetColorType.Color_Green, AssetColorType.Color_Lime, AssetColorType.Color_Yellow };
+        GameObject dyeHit, dyeTwinTails;
+        SalonHeadColliders(t, head, out dyeHit, out dyeTwinTails);
         Text combDone = Node(t, "CombIsComplete", typeof(Text)).GetComponent<Text>();
         combDone.text = "0";
-        dye.CombIsCompleteValue = combDone;
-        dye.IsChangeValue = Node(dye.transform, "IsChange", typeof(Text)).GetComponent<Text>();
+        Text dyed = Node(steps[3].transform, "IsChange", typeof(Text)).GetComponent<Text>();
+        for (int i = 0; i < dyes.Length; i++)
+        {
+            GameSalonDyeItemView dye = Node(steps[3].transform, dyes[i].ToString(), typeof(Image)).AddComponent<GameSalonDyeItemView>();
+            dye.transform.localPosition = new Vector3(i * 0.8f, 0, 0);
+            dye.hairColor = dyes[i];
+            dye.mCollider = dyeHit;
+            dye.CompleteCollier = dyeTwinTails;
+            dye.mLockedObj = Node(dye.transform, "lock");
+            dye.mGetFreeObj = Node(dye.transform, "free");
+            dye.progressBarImg = Node(dye.transform, "progress", typeof(Image));
+            dye.CombIsCompleteValue = combDone;
+            dye.IsChangeValue = dyed;
+        }
 
         GameSalonCombItemView comb = Node(steps[4].transform, "Comb").AddComponent<GameSalonCombItemView>();
         comb.hairType = HairType.Hair_02;
@@ -113,15 +125,30 @@ public static partial class Scenes
         SalonItemPrefab("SalonColorItem", SalonItemType.Color);
         SalonItemPrefab("SalonHairTypeItem", SalonItemType.HairType);
         SalonItemPrefab("SalonHeadDressItem", SalonItemType.HeadDress);
-        SalonGerms(t, head);
+        manager.mColorGrid = SalonGrid(manager.allItemGrid.transform, "ColorGrid", 120f);
+        manager.mHairTypeGrid = SalonGrid(manager.allItemGrid.transform, "HairTypeGrid", 0f);
+        manager.mHeadDressGrid = SalonGrid(manager.allItemGrid.transform, "HeadDressGrid", -120f);
+        SalonGerms(steps[5].transform, t, head);
         root.SetActive(true);
     }
 
-    // The germ comb: combing the head opens the bug panel; its four bugs die when tapped.
-    static void SalonGerms(Transform t, Vector3 head)
+    // A grid is the content of a scroll view, which keeps it within its range, in the item
+    // panel that waits off the right edge until the dye step slides it in.
+    static GameObject SalonGrid(Transform panel, string name, float y)
     {
-        GameObject items = Node(t, "GermItems");
-        items.SetActive(false);
+        GameObject view = UI(panel, name + "View", typeof(ScrollRect));
+        view.transform.localPosition = new Vector3(0, y, 0);
+        GameObject grid = UI(view.transform, name);
+        view.GetComponent<ScrollRect>().content = grid.GetComponent<RectTransform>();
+        return grid;
+    }
+
+    // The germ comb, a tool of its step: combing the head opens the bug panel; its four bugs die
+    // when tapped.
+    static void SalonGerms(Transform step, Transform t, Vector3 head)
+    {
+        GameObject items = Node(step, "GermItems");
+        items.transform.localPosition = new Vector3(3f, 0, 0);
         GameSalonBacteriaVombItemView germComb = Node(items.transform, "GermComb").AddComponent<GameSalonBacteriaVombItemView>();
         germComb.Trigger = Node(germComb.transform, "trigger");
         germComb.mCollider = Node(t, "GermHead", typeof(BoxCollider));

@@ -124,15 +124,18 @@ public class SalonSpaMakeupClinicTests
     }
 
     [Fact]
-    public void HairSalonWashesDriesDyesCombsAndDecoratesTheHair()
+    public void HairSalonWashesDriesDyesCombsCombsOutTheGermsAndDecoratesTheHair()
     {
         Enter(GameSceneID.HairSalon, 2f);
+        GameHairSalonSceneManager salon = Object.FindObjectOfType<GameHairSalonSceneManager>();
         int stars = 0;
         System.Action<int, int> count = (n, v) => stars++;
         TallenorSignals.GenerateStarSingal.AddListener(count);
         GameCharacterController girl = GameFixture.Get<GamePlayerDressController>().mCharacterController;
-        GameObject drop = ((Transform)Scenes.GetField(Object.FindObjectOfType<GameHairSalonSceneManager>(), "dropObj")).gameObject;
+        System.Func<AssetCategoryType, TallenorAssetData> worn = girl.GetDressupStatusRef;
+        GameObject drop = ((Transform)Scenes.GetField(salon, "dropObj")).gameObject;
         Assert.False(drop.activeSelf);
+        Assert.Equal(0f, salon.allItemGrid.transform.localPosition.x);
 
         // Shampoo: foam rises where the bottle passes over the hair.
         GameSalonShampooItemView shampoo = Object.FindObjectOfType<GameSalonShampooItemView>();
@@ -160,30 +163,67 @@ public class SalonSpaMakeupClinicTests
         EngineLoop.Run(5f);
         Assert.True(Step(3).activeSelf);
 
-        // Dye: brushing the head turns the hair red.
-        GameSalonDyeItemView dye = Object.FindObjectOfType<GameSalonDyeItemView>();
-        dye.OnBeginDrag(At(Vector3.zero));
-        for (int i = 0; i < 80; i++) dye.OnDrag(At(dye.mCollider.transform.position));
-        Material hair = girl.GetDressupStatusRef(AssetCategoryType.HairSalon_Hair).targetMats[0];
-        Assert.Equal(Color.red, hair.GetColor("_Discolor"));
+        // Dye: the item panel has slid in with its grids back in their scroll views; a bottle of
+        // each colour, and brushing the head with the blue one turns the hair blue.
+        Assert.Equal(-227f, salon.allItemGrid.transform.localPosition.x, 1);
+        Assert.All(new[] { salon.mColorGrid, salon.mHairTypeGrid, salon.mHeadDressGrid }, g => Assert.Equal(0f, g.transform.localPosition.y, 1));
+        GameSalonDyeItemView[] dyes = Object.FindObjectsOfType<GameSalonDyeItemView>();
+        Assert.Equal(10, dyes.Select(d => d.hairColor).Distinct().Count());
+        GameSalonDyeItemView blue = dyes.First(d => d.hairColor == AssetColorType.Color_Blue);
+        blue.OnBeginDrag(At(Vector3.zero));
+        for (int i = 0; i < 200; i++) blue.OnDrag(At(blue.mCollider.transform.position));
+        Color dyed = GameFixture.Get<GamePlayerDressController>().GetTargetColorByColorType(AssetColorType.Color_Blue);
+        Assert.Equal(dyed, worn(AssetCategoryType.HairSalon_Hair).targetMats[0].GetColor("_Discolor"));
         EngineLoop.Run(5f);
         Assert.True(Step(4).activeSelf);
 
-        // Comb: combing long enough gives the comb's hair style.
+        // Style: a tap on a style in the grid puts it on; combing gives the comb's style, still blue.
+        GameSalonItemView style = Object.FindObjectsOfType<GameSalonItemView>().First(v => v.type == SalonItemType.HairType && v.itemData.modelName == "hair_003");
+        GameFixture.Click(style.gameObject, 1f);
+        Assert.Equal("hair_003_1", worn(AssetCategoryType.HairSalon_Hair).targetAssetId);
+        Assert.True(style.mSelectObj.activeSelf);
         GameSalonCombItemView comb = Object.FindObjectOfType<GameSalonCombItemView>();
         comb.OnBeginDrag(At(Vector3.zero));
         for (int i = 0; i < 40; i++) comb.OnDrag(At(comb.mCollider.transform.position));
         EngineLoop.Run(5f);
         Assert.True(Step(5).activeSelf);
-        Assert.StartsWith("hair_002", girl.GetDressupStatusRef(AssetCategoryType.HairSalon_Hair).targetAssetId);
+        Assert.Equal("hair_002_1", worn(AssetCategoryType.HairSalon_Hair).targetAssetId);
+        Assert.Equal(dyed, worn(AssetCategoryType.HairSalon_Hair).targetMats[0].GetColor("_Discolor"));
 
-        // Head dress: a tap puts it on; each of the six steps gave stars once.
-        GameSalonItemView deco = Object.FindObjectsOfType<GameSalonItemView>().First(v => v.type == SalonItemType.HeadDress);
-        deco.OnPointerClick(null);
+        // Germs: combing the head opens the bug panel; closed, it leaves the step open, and the
+        // comb opens it again; killing its four bugs ends the step.
+        GameSalonBacteriaVombItemView germs = Object.FindObjectOfType<GameSalonBacteriaVombItemView>();
+        System.Action brush = () =>
+        {
+            germs.OnPointerDown(At(Vector3.zero));
+            for (int i = 0; i < 40; i++) germs.OnDrag(At(germs.mCollider.transform.position));
+            germs.OnPointerUp(null);
+            EngineLoop.Run(1f);
+        };
+        brush();
+        Assert.True(germs.BacteriaPanel.activeSelf);
+        GameFixture.Click(germs.BacteriaPanel.GetComponentInChildren<GameSalonCloseBugPanelView>().gameObject, 1f);
+        Assert.False(germs.BacteriaPanel.activeSelf);
+        Assert.Equal(5, stars);
+        brush();
+        foreach (Transform bug in germs.BacteriaPanel.transform.Cast<Transform>().Where(b => b.name.StartsWith("bug")).ToList()) GameFixture.Click(bug.gameObject);
         EngineLoop.Run(1f);
-        TallenorSignals.GenerateStarSingal.RemoveListener(count);
-        Assert.Equal(deco.itemData.modelName + "_1", girl.GetDressupStatusRef(AssetCategoryType.HairSalon_HeadDress).targetAssetId);
+        Assert.False(germs.BacteriaPanel.activeSelf);
         Assert.Equal(6, stars);
+
+        // Head dress: a tap on one in its grid puts it on; each of the six steps gave stars once.
+        GameSalonItemView deco = Object.FindObjectsOfType<GameSalonItemView>().First(v => v.type == SalonItemType.HeadDress);
+        GameFixture.Click(deco.gameObject, 1f);
+        TallenorSignals.GenerateStarSingal.RemoveListener(count);
+        Assert.Equal(deco.itemData.modelName + "_1", worn(AssetCategoryType.HairSalon_HeadDress).targetAssetId);
+        Assert.Equal(6, stars);
+
+        // Home leaves the salon; the girl keeps the style picked in the grid.
+        Assert.True(Scenes.Tap("HomeButton"));
+        EngineLoop.Run(7f);
+        Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
+        Assert.Equal("hair_003_1", worn(AssetCategoryType.HairSalon_Hair).targetAssetId);
+        Assert.Empty(EngineLoop.Exceptions);
     }
 
     // The main character, dressed, as the scenes without a manager find it.
@@ -324,42 +364,6 @@ public class SalonSpaMakeupClinicTests
         TallenorSignals.GenerateStarSingal.RemoveListener(count);
         Assert.Null(girl.GetDressupStatusRef(AssetCategoryType.Makeup_Eyelash));
         Assert.Equal(1, stars);
-    }
-
-    [Fact]
-    public void SalonGermCombOpensTheBugPanelAndKillingEveryBugEndsTheStep()
-    {
-        Enter(GameSceneID.HairSalon, 2f);
-        int stars = 0;
-        System.Action<int, int> count = (n, v) => stars++;
-        TallenorSignals.GenerateStarSingal.AddListener(count);
-        GameObject.Find("SalonUI").transform.Find("GermItems").gameObject.SetActive(true);
-        GameSalonBacteriaVombItemView comb = Object.FindObjectOfType<GameSalonBacteriaVombItemView>();
-        System.Action brush = () =>
-        {
-            comb.OnPointerDown(At(Vector3.zero));
-            for (int i = 0; i < 40; i++) comb.OnDrag(At(comb.mCollider.transform.position));
-            EngineLoop.Run(1f);
-        };
-        brush();
-        Assert.True(comb.BacteriaPanel.activeSelf);
-
-        // Closing the panel (the back key) leaves the step unfinished; the comb opens it again.
-        Assert.True(comb.BacteriaPanel.GetComponentInChildren<GameSalonCloseBugPanelView>().HandleBackButtonPress());
-        EngineLoop.Run(1f);
-        Assert.False(comb.BacteriaPanel.activeSelf);
-        Assert.Equal(0, stars);
-        brush();
-        foreach (UnityEngine.EventSystems.IPointerClickHandler bug in comb.BacteriaPanel.GetComponentsInChildren<GameView>().OfType<UnityEngine.EventSystems.IPointerClickHandler>().Where(b => !(b is GameSalonCloseBugPanelView)))
-        {
-            bug.OnPointerClick(null);
-        }
-        EngineLoop.Run(1f);
-        TallenorSignals.GenerateStarSingal.RemoveListener(count);
-        Assert.False(comb.BacteriaPanel.activeSelf);
-        Assert.Equal(1, stars);
-        EngineLoop.Run(5f);
-        Assert.True(Step(1).activeSelf);
     }
 
     [Fact]

@@ -197,8 +197,8 @@ namespace TabTale
                     mIconView_1.Init(data);
                     onIndex++;
                 }
-                // The grids are filled and then parked far off screen at y = -10000 until they are
-                // shown.
+                // Each grid is the content of its scroll view: set far below its range, the view
+                // brings it back to the start of the list.
                 mColorGrid.transform.localPosition = new Vector3(mColorGrid.transform.localPosition.x, -10000, mColorGrid.transform.localPosition.z);
             }
             dataList = gameData.GetSalonItemDatas(SalonItemType.HairType);
@@ -563,8 +563,8 @@ namespace TabTale
                 {
                     currentIndex = currentIndex + index;
                 }                
-                // Arriving at steps 3 to 5 slides the grid in, swaps the item and slides the grid
-                // out to -227 again.
+                // Arriving at steps 3 to 5 slides the item panel out to 0, swaps the item and slides
+                // the panel back in at -227.
                 if (currentIndex == 3 || currentIndex == 4 || currentIndex == 5)
                 {
                     LeanTween.moveLocalX(allItemGrid, 0, 0.15f);
@@ -668,10 +668,12 @@ namespace TabTale
         void ChangeHairType(HairType type)
         {
             // The id is looked up by type and hairColor. hairColor is never reassigned in this
-            // class, so the light brown entry is the one used.
+            // class, so the light brown entry is the one used; the dye kept in the record is put
+            // back on the new hair once it is worn.
             string typeid = gameData.HairTypeID[type][hairColor];
             characterController.RequestNewClothByDesign(typeid);
             hairId = typeid;
+            StartCoroutine(keepDye());
             // The default type changes the worn hair but leaves hairType unchanged and does not
             // re-request the headdress.
             if (type == HairType.Default)
@@ -680,6 +682,14 @@ namespace TabTale
             }
             this.hairType = type;
             ChangeHeadDress();
+        }
+        IEnumerator keepDye()
+        {
+            while (!characterController.IsAllClothReady)
+            {
+                yield return new WaitForEndOfFrame();
+            }
+            characterController.SetHairColorByString(recordStateModel.GirlHairColor);
         }
         void ChangeHair()
         {
