@@ -14,6 +14,7 @@ public static class Program
         string folder = args.Length > 0 ? args[0] : Path.Combine(Directory.GetCurrentDirectory(), "data");
         float seconds = args.Length > 1 ? float.Parse(args[1], CultureInfo.InvariantCulture) : 20f;
         EngineLoop.SetDataFolder(folder);
+        EngineLoop.SetPlatform(RuntimePlatform.Android);
         Scenes.RegisterAll();
         SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine("[host] scene loaded: " + scene.name);
         Console.WriteLine("[host] data folder: " + folder);

@@ -1,7 +1,9 @@
 // The cover shoot scene: the drifting camera, the pose state machine of the character's
-// controller, and the popups (covers to pick, photos to pick) with the objects their views move.
+// controller, and the popups (covers to pick, photos to pick) with the objects their views move
+// and the buttons that call them.
 using TabTale;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 public static partial class Scenes
@@ -23,6 +25,7 @@ public static partial class Scenes
             coverViews[i] = UI(covers.transform, "Cover" + i, typeof(Image), typeof(CoverView)).GetComponent<CoverView>();
             coverViews[i].mCoverIndex = (CoverIndex)i;
             coverViews[i].mPopupView = coverPopup;
+            OnTap(coverViews[i].gameObject, coverViews[i].CoverClicked);
             UI(coverViews[i].transform, "Effect", typeof(ParticleSystem));
         }
         coverPopup.mCoverBG1 = coverViews[0].gameObject;
@@ -30,15 +33,19 @@ public static partial class Scenes
         coverPopup.mCoverBG3 = coverViews[2].gameObject;
         coverPopup.mCharacter = UI(covers.transform, "Character", typeof(Image));
         coverPopup.mTalk = UI(covers.transform, "Talk", typeof(Image));
+        OnTap(UI(covers.transform, "Button_OK", typeof(Image)), coverPopup.selectCoverShoot);
 
         GameObject photos = UIPrefab("UIPrefabs/CoverShoot_SelectPhoto_Prefab");
         GameCoverShootPhotoPopupView photoPopup = photos.AddComponent<GameCoverShootPhotoPopupView>();
+        Camera uiCamera = UI(photos.transform, "UICamera", typeof(Camera)).GetComponent<Camera>();
         PhotoView[] photoViews = new PhotoView[3];
         for (int i = 0; i < 3; i++)
         {
             photoViews[i] = UI(photos.transform, "Photo" + i, typeof(Image), typeof(PhotoView)).GetComponent<PhotoView>();
             photoViews[i].mPhotoIndex = (PhotoIndex)i;
             photoViews[i].mPopupView = photoPopup;
+            photoViews[i].UICamera = uiCamera;
+            OnTap(photoViews[i].gameObject, photoViews[i].PhotoClicked);
             photoViews[i].mPhotoContent = UI(photoViews[i].transform, "Content", typeof(Image)).GetComponent<Image>();
             UI(photoViews[i].transform, "Effect", typeof(ParticleSystem));
         }
@@ -50,13 +57,27 @@ public static partial class Scenes
         UI(photoPopup.mPeopleTalk.transform, "Text", typeof(Text));
         photoPopup.mClockText = UI(photos.transform, "Clock", typeof(Text)).GetComponent<Text>();
         photoPopup.mBtnOk = UI(photos.transform, "Button_OK", typeof(Image));
+        OnTap(photoPopup.mBtnOk, photoPopup.BtnSelectShotOKClick);
         photoPopup.mBtnSave = UI(photos.transform, "Button_Save", typeof(Image), typeof(GameCommonIdButtonView));
         photoPopup.mBtnSave.GetComponent<GameCommonIdButtonView>().selfButtonId = GameButtonID.CoverShoot_SavePhoto;
         photoPopup.mBtnDone = UI(photos.transform, "Button_Done", typeof(Image));
+        OnTap(photoPopup.mBtnDone, photoPopup.popupViewDisAppear);
         photoPopup.mBtnOk.SetActive(false);
         photoPopup.mBtnSave.SetActive(false);
         photoPopup.mBtnDone.SetActive(false);
         UI(photos.transform, "ShowPhoto", typeof(Image), typeof(ShowPhotoView));
+    }
+
+    // The prefab's button: a tap calls the given method of its views (a persistent call, which the
+    // copy makes on its own views).
+    static void OnTap(GameObject go, UnityAction call)
+    {
+        TallenorUIButtonView button = go.AddComponent<TallenorUIButtonView>();
+        button.selfButtonName = go.name;
+        button.handleButtonSignal = false;
+        button.handleEvents = true;
+        button.targetEvent = new UnityEvent();
+        button.targetEvent.AddListener(call);
     }
 
     // The cover shoot's animator controller: from idle into the pose "TPoes<n>" while the TPose

@@ -34,14 +34,15 @@ public static partial class Scenes
         cube.AddComponent<MeshRenderer>();
 
         GameObject popup = UIPrefab("UIPrefabs/PhotoStudio_Photo_Prefab");
+        PhotoStudioPhotoPrefabView view = popup.AddComponent<PhotoStudioPhotoPrefabView>();
         popup.GetComponent<RectTransform>().sizeDelta = new Vector2(800, 500);
         Image bg = UI(popup.transform, "PhotoBG", typeof(Image)).GetComponent<Image>();
         bg.rectTransform.sizeDelta = new Vector2(700, 420);
         RawImage photo = UI(bg.transform, "Photo", typeof(RawImage)).GetComponent<RawImage>();
         photo.rectTransform.sizeDelta = new Vector2(660, 380);
         Image close = UI(popup.transform, "Button_Close", typeof(Image)).GetComponent<Image>();
+        OnTap(close.gameObject, view.prefabViewDisAppear);
         UI(popup.transform, "Button_Save", typeof(Image), typeof(GameCommonIdButtonView)).GetComponent<GameCommonIdButtonView>().selfButtonId = GameButtonID.Photo_SavePhoto;
-        PhotoStudioPhotoPrefabView view = popup.AddComponent<PhotoStudioPhotoPrefabView>();
         view.mPhotoImageBG = bg;
         view.mPhotoImage = photo;
         view.mCloseBtnImage = close;

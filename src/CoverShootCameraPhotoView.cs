@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 using TabTale;
 
@@ -11,6 +12,9 @@ public class CoverShootCameraPhotoView : GameView
 
 	[Inject]
 	public GameData gameData {get; set;}
+
+	[Inject]
+	public PhotoSpriteChangeSingnal photoSpriteChangeSingnal {get; set;}
 
 
 	protected override void Awake()
@@ -32,6 +36,20 @@ public class CoverShootCameraPhotoView : GameView
 	protected override void OnUnRegister()
 	{
 		base.OnUnRegister();
+	}
+
+	/// <summary>
+	/// The shoot: a second apart, a photo of the posing character into each of GameData's photo
+	/// slots, each shown as it is taken.
+	/// </summary>
+	public IEnumerator TakePhotos()
+	{
+		foreach (PhotoIndex tIndex in new PhotoIndex[] { PhotoIndex.Photo0_ID, PhotoIndex.Photo1_ID, PhotoIndex.Photo2_ID })
+		{
+			yield return new WaitForSeconds(1.0f);
+			System.IO.File.WriteAllBytes(gameData.PhotoPath(tIndex), CaptureScreen(GetComponent<Camera>(), Screen.width, Screen.height).EncodeToPNG());
+			photoSpriteChangeSingnal.Dispatch(tIndex, gameData.getPhotoSprite(tIndex));
+		}
 	}
 
 	/// <summary>

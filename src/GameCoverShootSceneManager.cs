@@ -171,6 +171,9 @@ public class GameCoverShootSceneManager : GameView
 
     private void SelectCoverFinished()
     {
+        // The shoot: the photo popup opens and the camera's photos fly into it as they are taken.
+        modalityManager.Add(new AppModalHandle("UIPrefabs/CoverShoot_SelectPhoto_Prefab"));
+        StartCoroutine(mMainCamera.GetComponent<CoverShootCameraPhotoView>().TakePhotos());
     }
 
 

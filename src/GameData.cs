@@ -578,7 +578,7 @@ public partial class GameData
 
     #region photos and covers
     // Cover-shoot photos are PNG files in the cache folder, one a photo slot.
-    private string PhotoPath(PhotoIndex pIndex)
+    public string PhotoPath(PhotoIndex pIndex)
     {
         return Path.Combine(Application.temporaryCachePath, "CoverShoot_Photo_" + (int)pIndex + ".png");
     }

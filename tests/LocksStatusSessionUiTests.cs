@@ -120,7 +120,7 @@ public class LocksStatusSessionUiTests
         Assert.False(main.TipDialogIsShow);
 
         var permissions = AndroidPermissionsWrapper.Instance;
-        permissions.Granted.Remove(GamePluginManager.PERMISSION_CAMERA);
+        permissions.Refused.Add(GamePluginManager.PERMISSION_CAMERA);
         permissions.RequestPermissions(new[] { GamePluginManager.PERMISSION_CAMERA });
         bool? granted = null;
         GamePluginManager plugin = GamePluginManager.Instance;

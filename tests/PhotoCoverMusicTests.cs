@@ -17,102 +17,78 @@ public class PhotoCoverMusicTests
         for (int i = 0; i < 600 && !GameMainController.Instance.SceneTranstionFinished; i++) EngineLoop.Step();
     }
 
-    // Grants the permissions and the album answer for the test only: both are static.
-    static void WithDevice(string albumPick, Action body, params string[] granted)
-    {
-        AndroidPermissionsWrapper.Instance.Requested.Clear();
-        AndroidPermissionsWrapper.Instance.Granted.AddRange(granted);
-        EtceteraAndroid.albumPickPath = albumPick;
-        try
-        {
-            body();
-        }
-        finally
-        {
-            AndroidPermissionsWrapper.Instance.Granted.Clear();
-            AndroidPermissionsWrapper.Instance.Requested.Clear();
-            EtceteraAndroid.albumPickPath = null;
-        }
-    }
-
     [Fact]
-    public void PhotoStudioPicksAnAlbumBackgroundCapturesAPngAndSavesItToTheAlbum()
+    public void PhotoStudioSavesAPhotoToTheAlbumAndPicksItBackAsABackground()
     {
         GameFixture.Boot();
         EngineLoop.SetPlatform(RuntimePlatform.Android);
-        string picked = Path.Combine(Application.temporaryCachePath, "picked.png");
-        File.WriteAllBytes(picked, new Texture2D(6, 4).EncodeToPNG());
-        WithDevice(picked, () =>
-        {
-            Enter(GameSceneID.Photo);
-            GameFixture.Click(GameObject.Find("Button_PickImageFromAlbum"), 1f);
+        Enter(GameSceneID.Photo);
+        GameFixture.Click(GameObject.Find("Button_ScreenShot"), 1f);
+        PhotoStudioPhotoPrefabView popup = UnityEngine.Object.FindObjectOfType<PhotoStudioPhotoPrefabView>();
+        Assert.Equal(Screen.width / 2, popup.mPhotoImage.texture.width);
+        GameFixture.Click(popup.transform.Find("Button_Save").gameObject, 1f);
+        string shot = GameFixture.Get<GamePluginManager>().ScreenshotPath("ZenmeNia_SuperModel_PhotoStudio_ZenmeNia.png");
+        Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Album", Path.GetFileName(shot))));
+        GameFixture.Click(popup.mCloseBtnImage.gameObject, 1f);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<PhotoStudioPhotoPrefabView>());
 
-            GameData data = GameData.Instance;
-            Assert.Equal(4, data.listPhotoImageData.Count);
-            TallenorAssetData album = data.listPhotoImageData[data.PhotoStudioCenterImageIndex];
-            Assert.Equal(AssetCategoryType.Photo_AlbumImage, album.targetCategoryType);
-            Assert.True(File.Exists(album.targetIconPaths[0]));
-            RawImage center = Array.Find(UnityEngine.Object.FindObjectsOfType<GamePhotoBgImageView>(), v => v.transform.localPosition.x == 0).GetComponent<RawImage>();
-            Assert.Equal(6, center.texture.width);
+        GameFixture.Click(GameObject.Find("Button_PickImageFromAlbum"), 1f);
+        GameData data = GameData.Instance;
+        Assert.Equal(4, data.listPhotoImageData.Count);
+        TallenorAssetData album = data.listPhotoImageData[data.PhotoStudioCenterImageIndex];
+        Assert.Equal(AssetCategoryType.Photo_AlbumImage, album.targetCategoryType);
+        RawImage center = Array.Find(UnityEngine.Object.FindObjectsOfType<GamePhotoBgImageView>(), v => v.transform.localPosition.x == 0).GetComponent<RawImage>();
+        Assert.Equal(Screen.height / 2, center.texture.height);
+    }
 
-            GameFixture.Click(GameObject.Find("Button_ScreenShot"), 1f);
-            PhotoStudioPhotoPrefabView popup = UnityEngine.Object.FindObjectOfType<PhotoStudioPhotoPrefabView>();
-            Assert.Equal(Screen.width / 2, popup.mPhotoImage.texture.width);
-            string shot = GameFixture.Get<GamePluginManager>().ScreenshotPath("ZenmeNia_SuperModel_PhotoStudio_ZenmeNia.png");
-            Texture2D written = new Texture2D(2, 2);
-            written.LoadImage(File.ReadAllBytes(shot));
-            Assert.Equal(Screen.height / 2, written.height);
-
-            GameFixture.Click(popup.transform.Find("Button_Save").gameObject, 1f);
-            Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Album", Path.GetFileName(shot))));
-        }, GamePluginManager.PERMISSION_READ_EXTERNAL_STORAGE, GamePluginManager.PERMISSION_WRITE_EXTERNAL_STORAGE);
+    // Taps a button of a popup by its name.
+    static void Tap(Component popup, string name, float seconds)
+    {
+        GameFixture.Click(popup.transform.Find(name).gameObject, seconds);
     }
 
     [Fact]
-    public void CoverShootPosesThenPicksACoverAndAPhotoAndSavesThePhoto()
+    public void CoverShootPosesThenPicksACoverTakesPhotosAndSavesThePickedOne()
     {
         GameFixture.Boot();
         EngineLoop.SetPlatform(RuntimePlatform.Android);
         Enter(GameSceneID.CoverShoot);
-        EngineLoop.Run(0.5f);
-
         Animator animator = GameFixture.Get<GamePlayerDressController>().mCharacterTrans.GetComponent<Animator>();
-        int pose = animator.GetInteger("TPose");
-        Assert.InRange(pose, 1, 4);
-        Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("TPoes" + pose));
-        EngineLoop.Run(1.5f);
+        // Pose, idle, pose...: the pose number changes as the animator follows it.
+        int changes = 0, pose = 0;
+        for (int i = 0; i < 300; i++)
+        {
+            EngineLoop.Step();
+            if (animator.GetInteger("TPose") != pose) changes++;
+            pose = animator.GetInteger("TPose");
+        }
+        Assert.True(changes >= 5);
+        Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName(pose == 0 ? "Idle" : "TPoes" + pose));
 
         GameCoverShootCoverPopupView covers = UnityEngine.Object.FindObjectOfType<GameCoverShootCoverPopupView>();
-        covers.GetComponentsInChildren<CoverView>()[2].CoverClicked();
+        Tap(covers, "Cover2", 0f);
         Assert.Equal(CoverIndex.TallenorBook_ID, GameData.Instance.CurSelectCoverIndex);
         var events = ((TabTale.Analytics.AnalyticsService)GameFixture.Get<TabTale.Analytics.IAnalyticsService>()).events;
         Assert.Contains(events, e => e.name == "Cover_Shoot_Selection" && (string)e.parameters["Selected"] == "TallenorBook");
-        bool selected = false;
-        GameFixture.Get<CoverShootSelectCoverSignal>().AddListener(() => selected = true);
-        covers.selectCoverShoot();
-        EngineLoop.Run(1.5f);
-        Assert.True(covers == null && selected);
+        Tap(covers, "Button_OK", 1.5f);
+        Assert.True(covers == null);
 
-        // The shoot's second photo is on disk; the player picks it, confirms, and saves it.
-        GameData.Instance.CurSelectPhotoIndex = PhotoIndex.Photo1_ID;
-        string photo = GameData.Instance.getCurPhotoPath();
-        File.WriteAllBytes(photo, new Texture2D(8, 6).EncodeToPNG());
-        GameData.Instance.CurSelectPhotoIndex = PhotoIndex.None;
-        GameFixture.Get<IModalityManager>().Add(new AppModalHandle("UIPrefabs/CoverShoot_SelectPhoto_Prefab"));
-        EngineLoop.Run(2f);
+        // The photo popup opens and the three photos come in as the camera takes them.
         GameCoverShootPhotoPopupView photos = UnityEngine.Object.FindObjectOfType<GameCoverShootPhotoPopupView>();
-        Assert.True(photos.mPhotoView2.mPhotoContent.gameObject.activeSelf);
-        Assert.False(photos.mPhotoView1.mPhotoContent.gameObject.activeSelf);
-        photos.mPhotoView2.PhotoClicked();
-        photos.BtnSelectShotOKClick();
-        EngineLoop.Run(2f);
+        Assert.False(photos.mPhotoView3.mPhotoContent.gameObject.activeSelf);
+        EngineLoop.Run(3f);
+        Assert.True(photos.mPhotoView3.mPhotoContent.gameObject.activeSelf);
+        Assert.Equal(Screen.width, photos.mPhotoView2.mPhotoContent.sprite.texture.width);
+        Tap(photos, "Photo1", 0f);
+        Tap(photos, "Button_OK", 2f);
         Assert.Equal(PhotoIndex.Photo1_ID, GameData.Instance.CurSelectPhotoIndex);
         Assert.Equal(768f, photos.mPhotoView1.transform.localPosition.y, 1);
         Assert.Equal(80f, photos.mPhotoView2.transform.localPosition.y, 1);
-        Assert.True(photos.mBtnSave.activeSelf);
 
-        WithDevice(null, () => GameFixture.Click(photos.mBtnSave, 1f), GamePluginManager.PERMISSION_WRITE_EXTERNAL_STORAGE);
-        Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Album", Path.GetFileName(photo))));
+        Tap(photos, "Button_Save", 1f);
+        Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Album", Path.GetFileName(GameData.Instance.getCurPhotoPath()))));
+        Tap(photos, "Button_Done", 1f);
+        Assert.True(photos == null);
     }
 
     [Fact]
@@ -163,38 +139,45 @@ public class PhotoCoverMusicTests
         Assert.Equal("Main:2.07", sound.playedSounds[sound.playedSounds.Count - 1]);
     }
 
+    // Refused, a save writes nothing and a pick adds nothing; asked again, the player reads the
+    // reason first; an empty album answers "cancelled"; the camera mode needs the camera's permission.
     [Fact]
     public void PhotoStudioChangesNothingOnACancelOrARefusalAndSwapsModesOnlyWithTheCamera()
     {
         GameFixture.Boot();
         EngineLoop.SetPlatform(RuntimePlatform.Android);
-        WithDevice(null, () =>
-        {
-            GameFixture.Load<GamePhotoSceneManager>("Photo", 1f);
-            AndroidPermissionsWrapper.Instance.Granted.Add(GamePluginManager.PERMISSION_READ_EXTERNAL_STORAGE);
-            GameFixture.Click(GameObject.Find("Button_PickImageFromAlbum"), 1f);
-            AndroidPermissionsWrapper.Instance.Granted.Clear();
-            GameFixture.Click(GameObject.Find("Button_PickImageFromAlbum"), 1f);
-            Assert.Equal(3, GameData.Instance.listPhotoImageData.Count);
+        AndroidPermissionsWrapper permissions = AndroidPermissionsWrapper.Instance;
+        permissions.Refused.AddRange(new[] { GamePluginManager.PERMISSION_READ_EXTERNAL_STORAGE, GamePluginManager.PERMISSION_WRITE_EXTERNAL_STORAGE, GamePluginManager.PERMISSION_CAMERA });
+        GameFixture.Load<GamePhotoSceneManager>("Photo", 1f);
+        GameFixture.Click(GameObject.Find("Button_ScreenShot"), 1f);
+        PhotoStudioPhotoPrefabView popup = UnityEngine.Object.FindObjectOfType<PhotoStudioPhotoPrefabView>();
+        GameFixture.Click(popup.transform.Find("Button_Save").gameObject, 1f);
+        Assert.False(Directory.Exists(Path.Combine(Application.persistentDataPath, "Album")));
+        Assert.False(GameFixture.Get<GamePluginManager>().processSaveImage);
+        GameFixture.Click(popup.mCloseBtnImage.gameObject, 1f);
 
-            // A swipe brings the next background to the centre.
-            TallenorSignals.SwipeGestureSignal.Dispatch(new SwipeGesture { Direction = FingerGestures.SwipeDirection.Left });
-            EngineLoop.Run(1f);
-            Assert.Equal(2, GameData.Instance.PhotoStudioCenterImageIndex);
+        GameFixture.Click(GameObject.Find("Button_PickImageFromAlbum"), 1f);
+        Assert.Equal(3, GameData.Instance.listPhotoImageData.Count);
+        permissions.Refused.Clear();
+        GameFixture.Click(GameObject.Find("Button_PickImageFromAlbum"), 1f);
+        GameFixture.Click(UnityEngine.Object.FindObjectOfType<GameUIAlertViewContentAdjuster>().buttonOne.transform.parent.gameObject, 1f);
+        Assert.Contains(GamePluginManager.PERMISSION_READ_EXTERNAL_STORAGE, permissions.Granted);
+        Assert.Equal(3, GameData.Instance.listPhotoImageData.Count);
 
-            GameFixture.Click(GameObject.Find("Button_SwitchToCameraImageBg"), 1f);
-            Assert.NotNull(GameObject.Find("Button_PickImageFromAlbum"));
-            AndroidPermissionsWrapper.Instance.Granted.Add(GamePluginManager.PERMISSION_CAMERA);
-            GameFixture.Click(GameObject.Find("Button_SwitchToCameraImageBg"), 1f);
-            Assert.Null(GameObject.Find("Button_PickImageFromAlbum"));
-            Assert.NotNull(GameObject.Find("Button_ChangeFrontOrBackCamera"));
-            Assert.All(UnityEngine.Object.FindObjectsOfType<GamePhotoBgImageView>(), v => Assert.Equal(1000f, v.transform.localPosition.y));
+        // A swipe brings the next background to the centre.
+        TallenorSignals.SwipeGestureSignal.Dispatch(new SwipeGesture { Direction = FingerGestures.SwipeDirection.Left });
+        EngineLoop.Run(1f);
+        Assert.Equal(2, GameData.Instance.PhotoStudioCenterImageIndex);
 
-            GameFixture.Click(GameObject.Find("Button_ScreenShot"), 1f);
-            GameFixture.Click(UnityEngine.Object.FindObjectOfType<PhotoStudioPhotoPrefabView>().transform.Find("Button_Save").gameObject, 1f);
-            Assert.False(Directory.Exists(Path.Combine(Application.persistentDataPath, "Album")));
-            Assert.False(GameFixture.Get<GamePluginManager>().processSaveImage);
-        });
+        permissions.Refused.Add(GamePluginManager.PERMISSION_CAMERA);
+        GameFixture.Click(GameObject.Find("Button_SwitchToCameraImageBg"), 1f);
+        Assert.NotNull(GameObject.Find("Button_PickImageFromAlbum"));
+        permissions.Refused.Clear();
+        GameFixture.Click(GameObject.Find("Button_SwitchToCameraImageBg"), 1f);
+        GameFixture.Click(UnityEngine.Object.FindObjectOfType<GameUIAlertViewContentAdjuster>().buttonOne.transform.parent.gameObject, 1f);
+        Assert.Null(GameObject.Find("Button_PickImageFromAlbum"));
+        Assert.NotNull(GameObject.Find("Button_ChangeFrontOrBackCamera"));
+        Assert.All(UnityEngine.Object.FindObjectsOfType<GamePhotoBgImageView>(), v => Assert.Equal(1000f, v.transform.localPosition.y));
     }
 
     [Fact]
@@ -203,22 +186,21 @@ public class PhotoCoverMusicTests
         GameFixture.Boot();
         Enter(GameSceneID.CoverShoot);
         EngineLoop.Step();
-        CoverView cover = UnityEngine.Object.FindObjectOfType<CoverView>();
-        cover.CoverClicked();
+        GameCoverShootCoverPopupView covers = UnityEngine.Object.FindObjectOfType<GameCoverShootCoverPopupView>();
+        Tap(covers, "Cover0", 0f);
         Assert.Equal(CoverIndex.None, GameData.Instance.CurSelectCoverIndex);
         EngineLoop.Run(2f);
-        cover.CoverClicked();
-        Assert.Equal(cover.mCoverIndex, GameData.Instance.CurSelectCoverIndex);
+        Tap(covers, "Cover0", 0f);
+        Assert.Equal(CoverIndex.Obsalin_ID, GameData.Instance.CurSelectCoverIndex);
 
-        GameFixture.Get<IModalityManager>().Add(new AppModalHandle("UIPrefabs/CoverShoot_SelectPhoto_Prefab"));
-        EngineLoop.Run(0.5f);
+        Tap(covers, "Button_OK", 1.5f);
         GameCoverShootPhotoPopupView photos = UnityEngine.Object.FindObjectOfType<GameCoverShootPhotoPopupView>();
-        photos.mPhotoView3.PhotoClicked();
+        Tap(photos, "Photo2", 0f);
         Assert.Equal(PhotoIndex.None, GameData.Instance.CurSelectPhotoIndex);
         Assert.False(photos.mBtnOk.activeSelf);
         EngineLoop.Run(1.5f);
         Assert.True(photos.mBtnOk.activeSelf);
-        photos.mPhotoView3.PhotoClicked();
+        Tap(photos, "Photo2", 0f);
         Assert.Equal(PhotoIndex.Photo2_ID, GameData.Instance.CurSelectPhotoIndex);
     }
 

@@ -1,22 +1,24 @@
 // Stand-in for Prime31's Etcetera Android plugin (album picker, web view, texture loading),
-// written for this project from its callers: it records what it was asked; the album picker
-// answers "cancelled" on the next frame unless a test sets albumPickPath.
+// written for this project from its callers: it records what it was asked. The device's album is
+// the folder Album under the app's data, where the game saves its photos; on the next frame the
+// album picker hands back the newest picture there, or answers "cancelled" when there is none.
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 public static class EtceteraAndroid
 {
-    // The file the player picks from the album; null: the player cancels.
-    public static string albumPickPath;
     public static string lastPictureName;
     public static string lastWebViewUrl;
 
     public static void promptForPictureFromAlbum(string name)
     {
         lastPictureName = name;
+        string album = Path.Combine(Application.persistentDataPath, "Album");
         GameObject go = new GameObject("~EtceteraAlbumChooser");
-        go.AddComponent<EtceteraAlbumAnswer>().path = albumPickPath;
+        go.AddComponent<EtceteraAlbumAnswer>().path = !Directory.Exists(album) ? null
+            : Directory.GetFiles(album).OrderBy(File.GetLastWriteTimeUtc).ThenBy(f => f, StringComparer.Ordinal).LastOrDefault();
     }
 
     public static void showWebView(string url)

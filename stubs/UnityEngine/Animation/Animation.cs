@@ -1,8 +1,9 @@
 // Stand-in for Unity's Animator, Animation and their clip and state types (UnityEngine), written for
 // this project: no skinned poses, only which state or clip plays and for how long, the controller's
-// transitions, clip events and Transform position/scale curves. Time is read from Time.time when
-// asked; a state or clip lasts 1 s unless a clip of that name says otherwise
-// (RuntimeAnimatorController.animationClips, Animation.AddClip).
+// transitions, clip events and Transform position/scale curves. Time is read from Time.time; an
+// active Animator follows its transitions each frame, after the scripts' Update; a state or clip
+// lasts 1 s unless a clip of that name says otherwise (RuntimeAnimatorController.animationClips,
+// Animation.AddClip).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -118,7 +119,7 @@ namespace UnityEngine
 
         // Brings stateTime up to now (time counts only while active and enabled), then follows the
         // controller's transitions; a new controller starts at its default state.
-        void Sample()
+        internal void Sample()
         {
             float now = Time.time;
             if (running) stateTime += now - last;
@@ -139,7 +140,11 @@ namespace UnityEngine
                 state = t.to;
             }
         }
-        internal override void ActiveChanged() { Sample(); }
+        internal override void ActiveChanged()
+        {
+            Sample();
+            if (running) AnimationEventRunner.Watch(this);
+        }
 
         float StateLength()
         {
@@ -319,22 +324,34 @@ namespace UnityEngine
         }
     }
 
-    // The hidden object's behaviour: samples each frame the animations whose clips have events or curves.
+    // The hidden object's behaviour: samples each frame the animations whose clips have events or
+    // curves, and the active animators.
     public class AnimationEventRunner : MonoBehaviour
     {
         static readonly List<Animation> watched = new List<Animation>();
+        static readonly List<Animator> animators = new List<Animator>();
         static AnimationEventRunner runner;
+
+        static void Run()
+        {
+            if (runner != null) return;
+            watched.Clear();
+            animators.Clear();
+            GameObject host = new GameObject("~AnimationEvents");
+            DontDestroyOnLoad(host);
+            runner = host.AddComponent<AnimationEventRunner>();
+        }
 
         internal static void Watch(Animation a)
         {
-            if (runner == null)
-            {
-                watched.Clear();
-                GameObject host = new GameObject("~AnimationEvents");
-                DontDestroyOnLoad(host);
-                runner = host.AddComponent<AnimationEventRunner>();
-            }
+            Run();
             if (!watched.Contains(a)) watched.Add(a);
+        }
+
+        internal static void Watch(Animator a)
+        {
+            Run();
+            if (!animators.Contains(a)) animators.Add(a);
         }
 
         void Update()
@@ -342,6 +359,15 @@ namespace UnityEngine
             foreach (Animation a in watched.ToArray())
             {
                 if (a == null || !a.isPlaying) watched.Remove(a);
+            }
+        }
+
+        void LateUpdate()
+        {
+            foreach (Animator a in animators.ToArray())
+            {
+                if (a == null || !a.isActiveAndEnabled) animators.Remove(a);
+                else a.Sample();
             }
         }
     }
