@@ -29,6 +29,7 @@ public static partial class Scenes
         Transform canvas = GameObject.Find("Canvas").transform;
         Button(canvas, "CoverPageStart");
         Button(canvas, "CoverPageStore");
+        MusicSwitch(canvas);
         manager.introButton = Button(canvas, "GameIntroButton").gameObject;
         manager.skipButton = Button(canvas, "SkipIntro").gameObject;
         manager.introCamera.gameObject.AddComponent<AudioSource>();

@@ -109,6 +109,7 @@ public static partial class Scenes
         SetField(view, "m_MusicItemList", list);
         Transform grid = UI(list.transform, "Grid", typeof(GridLayoutGroup)).transform;
         SetField(view, "m_MusicPluginItem", UI(grid, "Image_MusicPlugin", typeof(Image)));
+        SongList(ui, grid.Find("Image_MusicPlugin").gameObject);
     }
 
     // A prefab popup made of name buttons.

@@ -209,6 +209,10 @@ public class GameMusicPopupView : GameView
                     if (success)
                     {
                         InitSongList();
+                        // A song's tap previews it only for a subscriber.
+                        StartCoroutine(GameMusicData.Instance.CheckMusicStatus<bool>(GameMusicStatusFlags.AppleMusicSubscription,
+                            musicManager.MusicCheckAppleMusicSubscription, (bool subscribed) => subscribed, false, false,
+                            (bool subscribed) => { }, (bool subscribed) => { }));
                     }
                 }
              )

@@ -13,7 +13,7 @@ public class DanceShowRankTests
     }
 
     // The player has dressed up (as in the Dressup scene): top, skirt and shoes instead of the intro dress.
-    static void Dress()
+    internal static void Dress()
     {
         GameCharacterController player = GamePlayerDressController.Instance.mCharacterController;
         foreach (string id in new[] { "top_001_1", "skirts_001_1", "shoes_001_1" }) player.RequestNewClothByDesign(id, false);

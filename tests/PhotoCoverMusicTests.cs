@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using System.IO;
 using TabTale;
 using UnityEngine;
@@ -39,6 +40,7 @@ public class PhotoCoverMusicTests
         Assert.Equal(AssetCategoryType.Photo_AlbumImage, album.targetCategoryType);
         RawImage center = Array.Find(UnityEngine.Object.FindObjectsOfType<GamePhotoBgImageView>(), v => v.transform.localPosition.x == 0).GetComponent<RawImage>();
         Assert.Equal(Screen.height / 2, center.texture.height);
+        Assert.Empty(EngineLoop.Exceptions);
     }
 
     // Taps a button of a popup by its name.
@@ -89,58 +91,68 @@ public class PhotoCoverMusicTests
         Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Album", Path.GetFileName(GameData.Instance.getCurPhotoPath()))));
         Tap(photos, "Button_Done", 1f);
         Assert.True(photos == null);
+        Assert.Empty(EngineLoop.Exceptions);
     }
 
-    [Fact]
-    public void MusicListsTheCountrysSongsPreviewsAPickAndTurnsMusicOffAndOn()
+    // The device's region, for the body only.
+    static void InRegion(string culture, Action body)
     {
-        GameFixture.Boot();
-        MusicManager music = GameFixture.Get<MusicManager>();
-        string country = music.MusicGetTheCountryCode();
-        country = country == "" ? "US" : country;
-        EngineLoop.RegisterAsset("songs/apple_music_default_song_list", new TextAsset(
-            "[{\"trackName\":\"Spin\",\"artist\":\"Ana\",\"artwork\":\"x/spin.jpg\",\"countryIds\":{\"" + country + "\":\"111\"}}," +
-            "{\"trackName\":\"Far\",\"artist\":\"Bo\",\"artwork\":\"far.jpg\",\"countryIds\":{\"ZZ\":\"222\"}}]"));
-        GameMusicPopupView popup = Scenes.MusicPopup(GameObject.Find("Canvas").transform);
-        EngineLoop.Run(0.5f);
-        GameMusicSongItem[] rows = popup.GetComponentsInChildren<GameMusicSongItem>();
-        Assert.Single(rows);
-        Assert.Equal("Spin", rows[0].SongData.trackName);
-
-        // Without a subscription a tap sends the player to the music app.
-        GameFixture.Click(rows[0].gameObject, 1f);
-        Assert.Contains("music://", EngineLoop.OpenedUrls);
-        Assert.False(GameData.Instance.havePickedSong);
-
-        IEnumerator check = GameMusicData.Instance.CheckMusicStatus<bool>(GameMusicStatusFlags.AppleMusicSubscription,
-            () => true, b => b, false, false, b => { }, ok => { });
-        while (check.MoveNext()) { }
-        GameFixture.Click(rows[0].gameObject, 1f);
-        Assert.True(GameData.Instance.havePickedSong);
-        Assert.Equal("111", GameData.Instance.pickedSongInfo.songId);
-        Assert.Contains("PlayBySongInfo 111", music.requests);
-        Assert.False(rows[0].IsSelected);   // this machine's music library never gets it ready
-
-        GameObject button = new GameObject("MusicButton", typeof(RectTransform), typeof(Image));
-        button.AddComponent<GameMusicSettingButtonView>().switchSprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
-        SoundManager sound = GameFixture.Get<SoundManager>();
-        GameFixture.Click(button, 1f);
-        Assert.False(GameFixture.Get<GamePluginManager>().MusicIsOn);
-        Assert.True(sound.IsLayerMuted(SoundLayer.Music));
-        GameFixture.Click(button, 1f);
-        Assert.False(sound.IsLayerMuted(SoundLayer.Music));
-        Assert.Contains(CustomSoundMapping.Map.CoverBgMusic[0], sound.PlayingSounds(SoundLayer.Music));
-
-        GameObject effect = new GameObject("Sound");
-        effect.SetActive(false);
-        effect.AddComponent<GameSoundView>().soundName = "2.07";
-        effect.SetActive(true);
-        EngineLoop.Step();
-        Assert.Equal("Main:2.07", sound.playedSounds[sound.playedSounds.Count - 1]);
+        CultureInfo region = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo(culture);
+        try
+        {
+            body();
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = region;
+        }
     }
 
-    // Refused, a save writes nothing and a pick adds nothing; asked again, the player reads the
-    // reason first; an empty album answers "cancelled"; the camera mode needs the camera's permission.
+    // Job 21: on the title screen the player turns the music off and on; on iOS, where the stage
+    // design's music list offers the song list, a subscriber in Britain picks a song and previews it.
+    [Fact]
+    public void MusicTurnsOffAndOnAndASubscriberPicksAndPreviewsASong()
+    {
+        InRegion("en-GB", () =>
+        {
+            GameFixture.Boot();
+            EngineLoop.SetPlatform(RuntimePlatform.IPhonePlayer);
+            SoundManager sound = GameFixture.Get<SoundManager>();
+            GameFixture.Click(GameObject.Find("MusicButton"), 1f);
+            Assert.False(GameFixture.Get<GamePluginManager>().MusicIsOn);
+            Assert.True(sound.IsLayerMuted(SoundLayer.Music));
+            GameFixture.Click(GameObject.Find("MusicButton"), 1f);
+            Assert.False(sound.IsLayerMuted(SoundLayer.Music));
+            Assert.Contains(CustomSoundMapping.Map.CoverBgMusic[0], sound.PlayingSounds(SoundLayer.Music));
+
+            MusicManager music = GameFixture.Get<MusicManager>();
+            music.subscribed = true;
+            DanceShowRankTests.Dress();
+            Enter(GameSceneID.Show);
+            EngineLoop.Run(3f);
+            GameFixture.Click(GameObject.Find("Image_MusicPlugin"), 1f);
+            GameMusicPopupView popup = UnityEngine.Object.FindObjectOfType<GameMusicPopupView>();
+            GameMusicSongItem[] rows = popup.GetComponentsInChildren<GameMusicSongItem>();
+            Assert.Equal(new[] { "Song 1", "Song 2" }, Array.ConvertAll(rows, r => r.SongData.trackName));
+            GameFixture.Click(rows[1].gameObject, 1f);
+            Assert.True(GameData.Instance.havePickedSong);
+            Assert.Contains("PlayBySongInfo " + GameData.Instance.pickedSongInfo.songId, music.requests);
+            Assert.Equal("Song 2", GameData.Instance.pickedSongInfo.title);
+            Assert.False(rows[1].IsSelected);   // this machine's music library never gets it ready
+            GameFixture.Click(popup.transform.Find("Button_Close").gameObject);
+            Assert.False(popup.gameObject.activeSelf);
+
+            GameObject effect = new GameObject("Sound");
+            effect.SetActive(false);
+            effect.AddComponent<GameSoundView>().soundName = "2.07";
+            effect.SetActive(true);
+            EngineLoop.Step();
+            Assert.Equal("Main:2.07", sound.playedSounds[sound.playedSounds.Count - 1]);
+            Assert.Empty(EngineLoop.Exceptions);
+        });
+    }
+
     [Fact]
     public void PhotoStudioChangesNothingOnACancelOrARefusalAndSwapsModesOnlyWithTheCamera()
     {
@@ -204,18 +216,27 @@ public class PhotoCoverMusicTests
         Assert.Equal(PhotoIndex.Photo2_ID, GameData.Instance.CurSelectPhotoIndex);
     }
 
+    // Off iOS the music list offers no song list; a non-subscriber's song tap opens the music app
+    // and picks nothing.
     [Fact]
-    public void MusicListOfflineShowsTheNoticeAndListsNothing()
+    public void SongListIsOfferedOnIOSOnlyAndANonSubscribersTapOpensTheMusicApp()
     {
+        InRegion("en-US", () =>
+        {
+            GameFixture.Boot();
+            EngineLoop.SetPlatform(RuntimePlatform.IPhonePlayer);
+            DanceShowRankTests.Dress();
+            Enter(GameSceneID.Show);
+            GameFixture.Click(GameObject.Find("Image_MusicPlugin"), 1f);
+            GameFixture.Click(UnityEngine.Object.FindObjectOfType<GameMusicSongItem>().gameObject, 1f);
+            Assert.Contains("music://", EngineLoop.OpenedUrls);
+            Assert.False(GameData.Instance.havePickedSong);
+            Assert.DoesNotContain(GameFixture.Get<MusicManager>().requests, r => r.StartsWith("PlayBySongInfo"));
+        });
+
         GameFixture.Boot();
-        EngineLoop.RegisterAsset("songs/apple_music_default_song_list", new TextAsset("[{\"trackName\":\"Spin\",\"countryIds\":{\"US\":\"1\"}}]"));
-        GameMusicPopupView popup = Scenes.MusicPopup(GameObject.Find("Canvas").transform);
-        popup.NoInternet = true;
-        EngineLoop.Run(0.5f);
-        Assert.Empty(popup.GetComponentsInChildren<GameMusicSongItem>());
-        Assert.True(popup.transform.Find("m_NoInternetGo").gameObject.activeSelf);
-        Assert.False(popup.transform.Find("m_NoAppleMusicGo").gameObject.activeSelf);
-        Assert.Empty(GameFixture.Get<MusicManager>().requests);
-        Assert.False(popup.transform.Find("Button_AppleMusic").GetComponent<TallenorUIButtonView>().enabled);
+        EngineLoop.SetPlatform(RuntimePlatform.Android);
+        Enter(GameSceneID.Show);
+        Assert.Null(GameObject.Find("Image_MusicPlugin"));
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for TabTale's music plugin (TabTale, TabTale.Plugins), written for this project from its callers.
-// This machine has no music library: nothing plays, a song is never prepared, the country code comes from the system culture.
+// This machine has no music library: nothing plays, a song is never prepared, the country code comes from the system culture,
+// and the player subscribes to no streaming service unless a test's own call sets subscribed.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -28,10 +29,13 @@ namespace TabTale
         public MusicSongIsPreparedToPlaySignal preparedSignal { get; set; }
         [Inject]
         public MusicGetCountryCodeFinishedSignal countryCodeSignal { get; set; }
+        [Inject]
+        public MusicCheckAppleMusicsubscriptionFinishedSignal subscriptionSignal { get; set; }
 
         // What was asked, in order.
         public readonly List<string> requests = new List<string>();
         public bool loop;
+        public bool subscribed;
         public MusicSongInfo songInfo;
 
         public bool MusicIsPlaying()
@@ -65,6 +69,12 @@ namespace TabTale
             requests.Add("PlayBySongInfo " + info.songId);
             songInfo = info;
             preparedSignal.Dispatch(false);
+        }
+
+        public bool MusicCheckAppleMusicSubscription()
+        {
+            subscriptionSignal.Dispatch(subscribed);
+            return subscribed;
         }
 
         // The region of the system culture, e.g. "US"; empty when the culture names none.

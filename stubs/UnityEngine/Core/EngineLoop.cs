@@ -20,7 +20,8 @@ namespace UnityEngine
         internal static string sceneName = "";
         internal static string pendingScene;
         internal static string dataFolder = Path.Combine(Path.GetTempPath(), "unity-standin");
-        internal static string resourcesFolder;
+        // The build's Resources folder, beside the program.
+        internal static string resourcesFolder = Path.Combine(AppContext.BaseDirectory, "Resources");
 
         // Exceptions thrown by game code during the loop (Unity logs them and goes on).
         public static readonly List<Exception> Exceptions = new List<Exception>();
