@@ -1,6 +1,6 @@
 // The cover shoot scene: the drifting camera, the pose state machine of the character's
-// controller, and the popups (covers to pick, photos to pick) with the objects their views move
-// and the buttons that call them.
+// controller, the way home, and the popups (covers to pick, photos to pick) with the objects their
+// views move and the buttons that call them.
 using TabTale;
 using UnityEngine;
 using UnityEngine.Events;
@@ -16,6 +16,8 @@ public static partial class Scenes
         drift.mCameraAngel = new[] { new Vector3(0, 180f, 0) };
         camera.AddComponent<CoverShootCameraPhotoView>();
         manager.mCharacterAnimatorController = PoseController();
+        // Its manager routes no button: the way home loads the main scene by itself.
+        UI(GameObject.Find("Canvas").transform, "HomeButton", typeof(Image)).AddComponent<GameLoadLevelButtonView>().targetSceneId = GameSceneID.MainScene;
 
         GameObject covers = UIPrefab("UIPrefabs/CoverShoot_SelectCover_Prefab");
         GameCoverShootCoverPopupView coverPopup = covers.AddComponent<GameCoverShootCoverPopupView>();

@@ -91,6 +91,8 @@ public class PhotoCoverMusicTests
         Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Album", Path.GetFileName(GameData.Instance.getCurPhotoPath()))));
         Tap(photos, "Button_Done", 1f);
         Assert.True(photos == null);
+        GameFixture.Click(GameObject.Find("HomeButton"), 3f);
+        Assert.Equal(GameSceneID.MainScene, GameData.Instance.CurSceneID);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
