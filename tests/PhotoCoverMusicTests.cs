@@ -1,10 +1,8 @@
 using System;
-using System.Collections;
 using System.Globalization;
 using System.IO;
 using TabTale;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
