@@ -21,8 +21,8 @@ public static partial class Scenes
     // comb with its bug panel as the tool of the last step, whose head dresses are in the grid.
     static partial void HairSalonContent(GameHairSalonSceneManager manager)
     {
-        UICamera();
         SceneButtons(manager);
+        StarBar(manager.transform);
         GameObject drop = new GameObject("salon@drop", typeof(Animator));
         Node(drop.transform, "drops", typeof(SkinnedMeshRenderer));
         GameObject hair = new GameObject("salon@hair", typeof(Animator));

@@ -90,9 +90,10 @@ public static partial class Scenes
         return c;
     }
 
-    // The UI camera of a scene, with the star icon that coins and stars fly to.
+    // The UI camera of a scene, with the star icon that coins and stars fly to; one a scene.
     static Camera UICamera()
     {
+        if (GameObject.Find("Camera_UI") != null) return GameObject.Find("Camera_UI").GetComponent<Camera>();
         GameObject go = UI(null, "Camera_UI");
         go.SetActive(true);
         Camera cam = go.AddComponent<Camera>();
