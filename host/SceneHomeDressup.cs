@@ -41,8 +41,8 @@ public static partial class Scenes
 
     static void RegisterHomePrefabs()
     {
-        GameObject category = UIPrefab("Home_Category_Button");
-        category.AddComponent<Image>();
+        // A category button takes its category when made and selects it when tapped.
+        UIPrefab("Home_Category_Button", typeof(Image), typeof(HomeUICategoryView));
 
         GameObject face = UIPrefab("Home_FaceDesign_Item");
         face.AddComponent<Image>();

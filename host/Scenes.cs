@@ -40,6 +40,7 @@ public static partial class Scenes
             EngineLoop.RegisterScene(scene.Key, () => Build(manager));
         }
         CommonContent();
+        EditNamePrefab();
         ShowPrefabs();
         RegisterSalonScenes();
     }

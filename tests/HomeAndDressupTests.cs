@@ -4,6 +4,7 @@ using TabTale;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 public class HomeAndDressupTests
@@ -21,41 +22,75 @@ public class HomeAndDressupTests
         return GamePlayerDressController.Instance.mCharacterController;
     }
 
+    // The player from the title: Start (Skip if the intro plays), the first chat tapped away, then
+    // a place of the activity menu.
+    internal static void PlayFromTitleTo(string folder, string place)
+    {
+        GameFixture.Boot(folder, 3f);
+        Scenes.Tap("CoverPageStart");
+        EngineLoop.Run(2f);
+        Scenes.Tap("SkipIntro");
+        EngineLoop.Run(8f);
+        for (int i = 0; i < 6; i++)
+        {
+            GameFixture.Click(TallenorStoryDialogManager.Instance.transform.Find("Mask").gameObject, 0.5f);
+        }
+        GameFixture.Click(GameObject.Find("ActivityMenu").transform.Find(place).gameObject, 7f);
+    }
+
+    // Job 7: a tap on each category fills the grid with its items; the picked shapes, skin, eye
+    // colour and eyebrow are worn, the new name is shown, and the next run has them all.
     [Fact]
     public void HomeFaceDesignShapesTheFaceAndIsKeptInTheRecord()
     {
         string folder = GameFixture.NewDataFolder();
-        GameCharacterController doll = Enter(folder, GameSceneID.Home);
+        PlayFromTitleTo(folder, "Home");
         Assert.Equal("Home", SceneManager.GetActiveScene().name);
+        GameCharacterController doll = GamePlayerDressController.Instance.mCharacterController;
         SkinnedMeshRenderer head = doll.GetDressupStatusRef(AssetCategoryType.Basic_Head).targetSMRs[0];
-
-        GameFixture.Click(Item<HomeUIItemView>("face_3").gameObject, 0.5f);
+        HomeUICategoryView[] categories = Object.FindObjectsOfType<HomeUICategoryView>().OrderBy(c => c.transform.GetSiblingIndex()).ToArray();
+        Assert.Equal(7, categories.Length);
+        string[] picks = { "face_3", "eye_2", "nose_4", "mouth_2", "skin_4", "eyecolor_003_1", "eyebrow_002_1" };
+        for (int i = 0; i < picks.Length; i++)
+        {
+            GameFixture.Click(categories[i].gameObject, 0.2f);
+            Component item = i < 5 ? Item<HomeUIItemView>(picks[i]) : Item<GameMakeupWearItemView>(picks[i]);
+            GameFixture.Click(item.gameObject, 0.5f);
+        }
         Assert.Equal(new float[] { 0, 0, 100, 0, 0, 0 }, Enumerable.Range(6, 6).Select(head.GetBlendShapeWeight));
+        Assert.Equal(100, head.GetBlendShapeWeight(18 + 1));
+        Assert.Equal(GameData.Instance.GetColorByIndex(3), head.materials[0].color);
         Assert.Contains("face_3", GameData.Instance.designFaceDataList);
         Assert.DoesNotContain("face_1", GameData.Instance.designFaceDataList);
-
-        FaceDesignData faces = FaceDesignData.instance;
-        faces.curSelectedFaceCategorySignal.Dispatch(faces.designFaceCategoryList.First(c => c.faceStep == DesignFaceStep.Skin));
-        EngineLoop.Step();
-        GameFixture.Click(Item<HomeUIItemView>("skin_4").gameObject, 0.5f);
-        Assert.Equal(GameData.Instance.GetColorByIndex(3), head.materials[0].color);
+        Assert.Equal("eyebrow_002_1", doll.GetDressupStatusRef(AssetCategoryType.Makeup_Eyebrow).targetAssetId);
         GameFixture.Click(Item<ChangeSkin>("skinother_3").gameObject, 0.5f);
         Assert.Equal(GameData.Instance.GetColorByIndex(2), GameObject.Find("Sphere").GetComponent<MeshRenderer>().material.color);
-        faces.curSelectedFaceCategorySignal.Dispatch(faces.designFaceCategoryList.First(c => c.faceStep == DesignFaceStep.Eyecolor));
-        EngineLoop.Step();
-        GameFixture.Click(Item<GameMakeupWearItemView>("eyecolor_003_1").gameObject, 0.5f);
-        Assert.Equal("eyecolor_003_1", doll.GetDressupStatusRef(AssetCategoryType.Makeup_Eyecolor).targetAssetId);
+
+        // The name editor: the field shows the name; the player types a new one and takes it.
+        Assert.True(Scenes.Tap("HomeEditNameButton"));
+        EngineLoop.Run(0.5f);
+        InputField field = Object.FindObjectOfType<TextEditView>().targetEditText.GetComponent<InputField>();
+        Assert.Equal("Mia", field.text);
+        field.text = "Zoe";
+        Assert.True(Scenes.Tap("HomeEditNameOk"));
+        EngineLoop.Run(0.5f);
+        Assert.Null(Object.FindObjectOfType<TextEditView>());
+        Assert.Equal("Zoe", Object.FindObjectOfType<GameHomeSceneManager>().characterNameText.text);
 
         Assert.True(Scenes.Tap("NextButton"));
         EngineLoop.Run(7f);
         Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
 
-        // The next run's doll has the same face.
+        // The next run's doll has the same face and name.
         GameFixture.Boot(folder, 3f);
         doll = GamePlayerDressController.Instance.mCharacterController;
-        Assert.Equal(2, GameData.Instance.DesignFaceDataDic[DesignFaceStep.Face]);
-        Assert.Equal(100, doll.GetDressupStatusRef(AssetCategoryType.Basic_Head).targetSMRs[0].GetBlendShapeWeight(8));
+        Assert.Equal("Zoe", GameData.Instance.curCharacterName);
+        Assert.Equal(new[] { 2, 1, 3, 1, 3 }, new[] { DesignFaceStep.Face, DesignFaceStep.Eye, DesignFaceStep.Nose, DesignFaceStep.Mouth, DesignFaceStep.Skin }.Select(s => GameData.Instance.DesignFaceDataDic[s]));
+        head = doll.GetDressupStatusRef(AssetCategoryType.Basic_Head).targetSMRs[0];
+        Assert.Equal(100, head.GetBlendShapeWeight(8));
+        Assert.Equal(GameData.Instance.GetColorByIndex(3), head.materials[0].color);
         Assert.Equal("eyecolor_003_1", doll.GetDressupStatusRef(AssetCategoryType.Makeup_Eyecolor).targetAssetId);
+        Assert.Equal("eyebrow_002_1", doll.GetDressupStatusRef(AssetCategoryType.Makeup_Eyebrow).targetAssetId);
         Assert.Empty(EngineLoop.Exceptions);
     }
 

@@ -137,6 +137,12 @@ namespace TabTale
 			faceDesignData.curSelectedFaceCategorySignal.RemoveListener (OnFaceCategorySelected);
 			faceDesignData = null;
 
+			// The face the camera frames is kept as the player's avatar, in the sizes the map and
+			// the rank table read.
+			SaveAvatar (pluginManager.characterAvatarImagePathForBig, 256);
+			SaveAvatar (pluginManager.characterAvatarImagePath, 128);
+			SaveAvatar (pluginManager.characterAvatarImagePathForSmall, 64);
+
 			if (characterAnimator != null) {
 				characterAnimator.runtimeAnimatorController = null;
 			}
@@ -181,6 +187,11 @@ namespace TabTale
 
 			// Base is called last so that cleanup and saving happen before the scene moves on.
 			base.PlayEnd(pSceneId);
+		}
+
+		private void SaveAvatar(string pName, int pSize)
+		{
+			pluginManager.SaveTextureToPersistentDataPath (pluginManager.TakeCameraScreenCapture (mMainCamera, pSize, pSize), pName);
 		}
 
 		private bool isUGUITouched;
