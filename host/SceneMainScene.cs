@@ -11,7 +11,7 @@ public static partial class Scenes
     static readonly GameSceneID[] menuPlaces =
     {
         GameSceneID.Dress, GameSceneID.Home, GameSceneID.HairSalon, GameSceneID.Spa, GameSceneID.MakeUp, GameSceneID.Clinic,
-        GameSceneID.Gym, GameSceneID.Restaurant, GameSceneID.Photo, GameSceneID.CoverShoot, GameSceneID.Dance, GameSceneID.Map
+        GameSceneID.Gym, GameSceneID.Restaurant, GameSceneID.Photo, GameSceneID.CoverShoot, GameSceneID.Dance, GameSceneID.Map, GameSceneID.SelectCrew
     };
 
     // On the persistent dialog canvas: the story dialog manager, its mask and the bubbles' parent.

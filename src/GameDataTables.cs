@@ -64,6 +64,9 @@ public partial class GameData
     #region crews
     const int CrewGroupCount = 11, CrewSize = 5;
 
+    // A crew girl's face and skin, as the title's crew girls wear them; a boy doll has its own.
+    static readonly string[] crewGirlBase = { "head_001", "body_002", "eyecolor_001_1", "eyebrow_001_1", "eyelash_002" };
+
     // Eleven crews of five; crews 3..9 start locked, the last (the default) is open.
     public List<List<CrewRoleData>> crewGroupsList = Enumerable.Range(0, CrewGroupCount).Select(g => Enumerable.Range(0, CrewSize).Select(r => new CrewRoleData
     {
@@ -72,7 +75,7 @@ public partial class GameData
         colorIndex = (g + r) % 3,
         fatIndex = (g + 2 * r) % 6,
         allCloths = r % 2 == 0
-            ? new List<string> { "top_013_1", "skirts_013_1", "socks_001_1", "shoes_001_1", "hair_" + (2 + g % 4).ToString("000") + "_" + (1 + r), "pom_poms_002_1" }
+            ? crewGirlBase.Concat(new[] { "top_013_1", "skirts_013_1", "socks_001_1", "shoes_001_1", "hair_" + (2 + g % 4).ToString("000") + "_" + (1 + r), "pom_poms_002_1" }).ToList()
             : new List<string> { "boy_top_" + (1 + g % 3).ToString("000") + "_1", "boy_bottom_001_1", "boy_shoes_001_1", "boy_hair_" + (1 + g % 3).ToString("000") + "_1" },
     }).ToList()).ToList();
     #endregion

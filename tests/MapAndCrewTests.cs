@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections.Generic;
 using TabTale;
 using TabTale.Billing;
@@ -98,41 +99,50 @@ public class MapAndCrewTests
         Assert.Equal(1f, map.createPos.localScale.x);
     }
 
+    static Color[] SkinColours(GameObject crew, int member)
+    {
+        GameCharacterController doll = crew.GetComponentsInChildren<GameCharacterController>()[member];
+        return doll.GetComponentsInChildren<SkinnedMeshRenderer>().Where(r => r.name.Contains("head") || r.name.Contains("body")).Select(r => r.material.color).ToArray();
+    }
+
+    // Job 6: from the main scene's menu; a locked crew cannot be picked; the open last crew's
+    // members take the tapped skin colours on their head and body, and Select keeps the crew and
+    // its colours.
     [Fact]
     public void SelectCrewBrowsesTheCrewsRecoloursAndPicksAnOpenOne()
     {
-        GameFixture.Boot();
+        HomeAndDressupTests.PlayFromTitleTo(null, "SelectCrew");
         var record = GameFixture.Get<GameRecordStateModel>();
-        var names = GameFixture.Get<GameCommonNameButtonSignal>();
-        GameFixture.Load<GameSelectCrewSceneManager>("SelectCrew", 3f);
         Assert.Equal(11, GameObject.Find("Pages").transform.childCount);
         float last = Camera.main.transform.position.x;
         Assert.True(last < 0);
 
         // One crew left is a locked one: it cannot be picked.
-        names.Dispatch("LeftBtn");
-        EngineLoop.Run(1f);
+        GameFixture.Click(GameObject.Find("LeftBtn"), 1f);
         Assert.Equal(last * 9 / 10, Camera.main.transform.position.x, 2);
-        names.Dispatch("Select");
-        EngineLoop.Run(0.2f);
-        Assert.NotEqual(GameSceneID.MainScene, GameData.Instance.CurSceneID);
+        GameFixture.Click(GameObject.Find("Select"), 0.2f);
+        Assert.Equal(GameSceneID.SelectCrew, GameData.Instance.CurSceneID);
         Assert.False(GameObject.Find("Select").GetComponent<TallenorNameButtonView>().enabled);
 
-        // A drag to the right brings the open last crew back; its left member takes the third skin.
+        // A drag to the right brings the open last crew back; its girl and boy take new skins.
         Drag(ContinuousGesturePhase.Started, 0);
         for (int i = 0; i < 30; i++) Drag(ContinuousGesturePhase.Updated, -1000);
         Drag(ContinuousGesturePhase.Ended, 0);
         EngineLoop.Run(1f);
         Assert.Equal(last, Camera.main.transform.position.x, 2);
-        names.Dispatch("color3_L");
+        GameObject crew = GameObject.Find("Crew10");
+        Assert.Equal(new[] { 2, 2 }, new[] { SkinColours(crew, 0).Length, SkinColours(crew, 1).Length });
+        GameFixture.Click(GameObject.Find("color3_L"));
+        GameFixture.Click(GameObject.Find("color2_R"));
         Assert.True(GameObject.Find("SkinBar_L").transform.Find("color3_L/Mark").gameObject.activeSelf);
-        Assert.Equal(2, GameObject.Find("Crew10").GetComponentsInChildren<CharacterColorControl>()[0].ColorIndex);
+        Assert.All(SkinColours(crew, 0), c => Assert.Equal(GameData.Instance.GetColorByIndex(5), c));
+        Assert.All(SkinColours(crew, 1), c => Assert.Equal(GameData.Instance.GetColorByIndex(2), c));
 
-        names.Dispatch("Select");
-        EngineLoop.Run(0.2f);
+        GameFixture.Click(GameObject.Find("Select"), 0.2f);
         Assert.Equal(10, record.curCrewGroupIndex);
-        Assert.Equal(new List<int> { 5, 0 }, record.curCrewSkinColorIndex);
+        Assert.Equal(new List<int> { 5, 2 }, record.curCrewSkinColorIndex);
         Assert.Equal(GameSceneID.MainScene, GameData.Instance.CurSceneID);
+        Assert.Empty(EngineLoop.Exceptions);
     }
 
     static void TapCharacter()
