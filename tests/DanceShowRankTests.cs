@@ -282,38 +282,75 @@ public class DanceShowRankTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // Job 20: after a show the player's fans place her in the table (rank up from the bottom),
-    // a league tab shows its twenty rivals, and a rival's video opens from its row.
-    [Fact]
-    public void RankTablePlacesThePlayerByFansAndOpensARivalsVideo()
+    // Taps an item of a Dress-up category.
+    static void Wear(string category, string item)
     {
-        GameFixture.Boot();
-        var record = GameFixture.Get<GameRecordStateModel>();
-        record.fansValue = 337;
-        var plugins = GameFixture.Get<GamePluginManager>();
-        plugins.SaveTextureToPersistentDataPath(new Texture2D(8, 8), plugins.characterAvatarImagePathForSmall);
-        GameFixture.Get<GameLoadMyStatusSignal>().Dispatch(MyStatusType.Rank);
+        GameFixture.Click(Object.FindObjectsOfType<GameDressupCategoryView>().Single(v => v.name == category).gameObject, 0.5f);
+        GameFixture.Click(Object.FindObjectsOfType<GameDressupItemView>().Single(v => v.name == item || v.transform.parent.name == item).gameObject, 0.5f);
+    }
+
+    // Job 20: from the title the player dresses for the stage, leaves Home (which keeps her face
+    // as her avatar), and performs her first show from the town map; back in the main scene the
+    // rank table opens with her row and avatar, and a rival's video opens from its row.
+    [Fact]
+    public void RankTableAfterTheFirstShowShowsThePlayersRowAndOpensARivalsVideo()
+    {
+        HomeAndDressupTests.FromTitle(null);
+        HomeAndDressupTests.ToPlace("Dress");
+        Wear("Dressup_Top", "top_003_1");
+        Wear("Dressup_Skirts", "skirts_004_1");
+        Wear("Dressup_Shoes", "shoes_002_1");
+        Scenes.Tap("HomeButton");
+        EngineLoop.Run(7f);
+        HomeAndDressupTests.ToPlace("Home");
+        Scenes.Tap("NextButton");
+        EngineLoop.Run(7f);
+        HomeAndDressupTests.ToPlace("Map");
+        GameFixture.Click(Object.FindObjectOfType<GameImageMapSceneManager>().buttonParent.Find("Show").gameObject, 9f);
+
+        // The first show: stage, the guide's tip, the dance, the judges' vote, the score, the offer.
+        GameData data = GameData.Instance;
+        GameFixture.Click(GameObject.Find("SwitchToDesignDance"), 1f);
+        GameFixture.Click(GameObject.Find("OnTipClose"), 1f);
+        for (int i = 0; i < 120 && data.curDanceStep == DanceStep.PlayDance; i++) EngineLoop.Run(0.5f);
+        for (int i = 0; i < 40 && !data.videoPopupIsShow; i++)
+        {
+            EngineLoop.Run(0.5f);
+            ClickDialogButtons();
+        }
+        EngineLoop.Run(1f);
+        GameFixture.Click(GameObject.Find("VotingStar2"), 28f);
+        GameFixture.Click(GameObject.Find("ShowFinalScoreNext"), 1f);
+        GameFixture.Click(GameObject.Find("ShowStoreClose"), 0.5f);
+        foreach (var popup in Object.FindObjectsOfType<AppModalView>()) popup.Close();
         EngineLoop.Run(5f);
         PrintExceptions();
+
+        var record = GameFixture.Get<GameRecordStateModel>();
         RankItemView[] rows = Object.FindObjectOfType<RankPrefabView>().rankLines.Select(l => l.GetComponent<RankItemView>()).ToArray();
+        RankItemView mine = rows.Single(r => r.isMy);
         Assert.Equal(95, record.rankValue);
-        Assert.Equal("337", rows.Single(r => r.isMy).mPlayerFans.text);
+        Assert.Equal("337", mine.mPlayerFans.text);
+        Assert.Equal(64, mine.avatarButton.transform.GetChild(0).GetComponent<Image>().sprite.texture.width);
         // Only the player's own row lets its avatar take taps.
         Assert.Equal(new[] { true }, rows.Where(r => r.avatarButton.GetComponent<Image>().raycastTarget).Select(r => r.isMy));
-        Assert.Equal(15, System.Array.FindIndex(rows, r => r.isMy));
+
+        // A tap on her own name opens the name editor; the new name shows in her row.
+        GameFixture.Click(mine.mPlayerName.gameObject, 0.5f);
+        Object.FindObjectOfType<TextEditView>().targetEditText.GetComponent<InputField>().text = "Zoe";
+        Assert.True(Scenes.Tap("HomeEditNameOk"));
+        EngineLoop.Run(0.5f);
+        Assert.Equal("Zoe", rows.Single(r => r.isMy).mPlayerName.text);
 
         // The top league lists the best rivals; tapping the first one's video opens it, no longer new.
-        RecordVideoData shown = null;
-        GameData.Instance.showVideoPopupSignal.AddListener(v => shown = v);
         GameFixture.Click(GameObject.Find("table4"));
         Assert.Equal("179200", rows[0].mPlayerFans.text);
         Assert.DoesNotContain(rows, r => r.isMy);
-        rows[0].videoButton.GetComponent<Button>().onClick.Invoke();
-        Assert.Equal(rows[0].mPlayerName.text, shown.showName);
-        Assert.Equal(shown.showName, GameData.Instance.curVideoName);
+        GameFixture.Click(rows[0].videoButton);
+        Assert.Equal(rows[0].mPlayerName.text, data.curVideoName);
         Assert.False(GameMainController.Instance.GetRecordVideoDataByIndex(98).isNew);
         EngineLoop.Run(3f);
-        Assert.True(GameData.Instance.videoPopupIsShow && GameData.Instance.isPlayingRecord);
+        Assert.True(data.videoPopupIsShow && data.isPlayingRecord);
         PrintExceptions();
         Assert.Empty(EngineLoop.Exceptions);
     }

@@ -22,15 +22,19 @@ public class HomeAndDressupTests
         return GamePlayerDressController.Instance.mCharacterController;
     }
 
-    // The player from the title: Start (Skip if the intro plays), the first chat tapped away, then
-    // a place of the activity menu.
-    internal static void PlayFromTitleTo(string folder, string place)
+    // The player from the title: Start, and Skip if the intro plays, into the main scene.
+    internal static void FromTitle(string folder)
     {
         GameFixture.Boot(folder, 3f);
         Scenes.Tap("CoverPageStart");
         EngineLoop.Run(2f);
         Scenes.Tap("SkipIntro");
         EngineLoop.Run(8f);
+    }
+
+    // In the main scene: the chat tapped away, then a place of the activity menu.
+    internal static void ToPlace(string place)
+    {
         for (int i = 0; i < 6; i++)
         {
             GameFixture.Click(TallenorStoryDialogManager.Instance.transform.Find("Mask").gameObject, 0.5f);
@@ -44,7 +48,8 @@ public class HomeAndDressupTests
     public void HomeFaceDesignShapesTheFaceAndIsKeptInTheRecord()
     {
         string folder = GameFixture.NewDataFolder();
-        PlayFromTitleTo(folder, "Home");
+        FromTitle(folder);
+        ToPlace("Home");
         Assert.Equal("Home", SceneManager.GetActiveScene().name);
         GameCharacterController doll = GamePlayerDressController.Instance.mCharacterController;
         SkinnedMeshRenderer head = doll.GetDressupStatusRef(AssetCategoryType.Basic_Head).targetSMRs[0];

@@ -111,7 +111,8 @@ public class MapAndCrewTests
     [Fact]
     public void SelectCrewBrowsesTheCrewsRecoloursAndPicksAnOpenOne()
     {
-        HomeAndDressupTests.PlayFromTitleTo(null, "SelectCrew");
+        HomeAndDressupTests.FromTitle(null);
+        HomeAndDressupTests.ToPlace("SelectCrew");
         var record = GameFixture.Get<GameRecordStateModel>();
         Assert.Equal(11, GameObject.Find("Pages").transform.childCount);
         float last = Camera.main.transform.position.x;
