@@ -166,7 +166,9 @@ public class HomeAndDressupTests
     [Fact]
     public void LockedFaceItemsOpenTheStoreAndChangeNothing()
     {
-        GameCharacterController doll = Enter(null, GameSceneID.Home);
+        FromTitle(null);
+        ToPlace("Home");
+        GameCharacterController doll = GamePlayerDressController.Instance.mCharacterController;
         SkinnedMeshRenderer head = doll.GetDressupStatusRef(AssetCategoryType.Basic_Head).targetSMRs[0];
         HomeUIItemView locked = Item<HomeUIItemView>("face_5");
         Assert.True(locked.isLocked);
