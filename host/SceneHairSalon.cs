@@ -1,17 +1,22 @@
-// What the hair salon scene holds, and the clinic, spa and make-up scenes, which have no manager
-// in the game's scripts: their scenes are their views, built here.
+// What the hair salon scene holds, and the spa, make-up and clinic scenes: their views, and the
+// tools and items their managers put out by path.
 using TabTale;
 using UnityEngine;
 using UnityEngine.UI;
 
 public static partial class Scenes
 {
-    // The scenes without a manager, loaded by name like the others.
+    // What the spa, make-up and clinic scenes load by path: the spa's blemish layers (a few spots
+    // each, placeholders with no art, the second role's apart) and each spa step's tools; and the
+    // lock popup of the paid scenes.
     public static void RegisterSalonScenes()
     {
-        EngineLoop.RegisterScene("Clinic", () => ClinicScene());
-        EngineLoop.RegisterScene("Spa", () => SpaScene());
-        EngineLoop.RegisterScene("MakeUp", () => MakeupScene());
+        EngineLoop.RegisterAsset("Spa/pimple_001", SpaSpots(4, 6, 11, 6));
+        EngineLoop.RegisterAsset("Spa/pimple_002", SpaSpots(8, 3));
+        EngineLoop.RegisterAsset("Spa/pimple_003", SpaSpots(5, 7, 10, 7));
+        EngineLoop.RegisterAsset("Spa/pimple_004", SpaSpots(8, 4));
+        foreach (AssetCategoryType step in spaSteps) SpaPlate(step);
+        CommonPrefab("SceneLockMaskPerfab", SceneLockMaskPrefab());
     }
 
     // The salon: the water drops and the moving hair of the wash, and a step object for each
@@ -190,87 +195,103 @@ public static partial class Scenes
         return sprite;
     }
 
-    // The spa: a camera on the character's face, the UI camera holding the tool plates (the
-    // mask brush, the pimple needle and swab, the cucumber slices, the nose strip) and the
-    // water nozzle that rinses the face. The character is the main one, set up by the spa step.
-    public static GameObject SpaScene()
+    // The spa's steps in their order, each with its button and its plate of tools.
+    static readonly AssetCategoryType[] spaSteps = { AssetCategoryType.Spa_Cleanser, AssetCategoryType.Spa_Mask,
+        AssetCategoryType.Spa_Pimple, AssetCategoryType.Spa_Nosestrip, AssetCategoryType.Spa_Pouch, AssetCategoryType.Spa_Concealer };
+
+    // The spa: a camera on the character's face, the step buttons, the UI camera holding the tray
+    // the chosen step's tools lie on, and the water nozzle that rinses the face.
+    static void SpaContent(GameSpaSceneManager manager)
     {
-        // The blemish layers the spa tools remove: a few spots each (placeholders, no art).
-        EngineLoop.RegisterAsset("Spa/pimple_001", SpaSpots(4, 6, 11, 6));
-        EngineLoop.RegisterAsset("Spa/pimple_002", SpaSpots(8, 3));
-        GameObject main = new GameObject("Main Camera", typeof(Camera));
-        main.tag = "MainCamera";
-        main.transform.position = new Vector3(0, 1.1f, 0.6f);
-        main.transform.rotation = Quaternion.Euler(0, 180f, 0);
+        Camera.main.transform.position = new Vector3(0, 1.1f, 0.6f);
+        Camera.main.transform.rotation = Quaternion.Euler(0, 180f, 0);
+        SceneButtons(manager);
+        foreach (AssetCategoryType step in spaSteps) Button(GameObject.Find("Canvas").transform, step.ToString());
         Camera ui = UICamera();
-        GameObject root = new GameObject("SpaUI");
-        root.SetActive(false);
-        root.transform.SetParent(ui.transform, false);
-        root.transform.localPosition = new Vector3(0, 0, 10f);
-        Transform t = root.transform;
+        Transform t = Node(ui.transform, "SpaUI").transform;
+        t.localPosition = new Vector3(0, 0, 10f);
         Node(t, "Spa_ToolsDragParent", typeof(Image)).GetComponent<Image>().enabled = false;
-        GameObject plate = Node(t, "Plate");
-        plate.transform.localPosition = new Vector3(-6f, -4f, 0);
-        Node(plate.transform, "effect", typeof(ParticleSystem));
-        AssetCategoryType[] paints = { AssetCategoryType.Spa_Mask, AssetCategoryType.Spa_Pimple, AssetCategoryType.Spa_PimpleSwab, AssetCategoryType.Spa_Pouch };
-        for (int i = 0; i < paints.Length; i++)
-        {
-            GameObject go = Node(plate.transform, paints[i].ToString(), typeof(Image), typeof(CanvasGroup), typeof(AudioSource));
-            go.transform.localPosition = new Vector3(i * 1.5f, 0, 0);
-            GameSpaPaintItemView paint = go.AddComponent<GameSpaPaintItemView>();
-            paint.targetCategoryType = paints[i];
-            paint.hideObjs = new[] { Node(go.transform, "shadow") };
-            paint.brushMask = SpaMask(8);
-            paint.eraseMask = SpaMask(8);
-            paint.canvasMask = SpaMask(8);
-        }
-        GameObject cucumber = Node(plate.transform, "Cucumber", typeof(Image), typeof(CanvasGroup));
-        cucumber.transform.localPosition = new Vector3(6f, 0, 0);
-        GameSpaDropItemView drop = cucumber.AddComponent<GameSpaDropItemView>();
-        drop.targetCategoryType = AssetCategoryType.Spa_Mask;
-        drop.hideObjs = new[] { Node(cucumber.transform, "shadow") };
-        // The nose strip lies on the nose in its own holder, which hides once it is peeled off.
-        GameObject holder = Node(plate.transform, "NoseStripHolder");
-        holder.transform.localPosition = new Vector3(7.5f, 0, 0);
-        GameObject stripGo = Node(holder.transform, "NoseStrip", typeof(Image), typeof(CanvasGroup));
-        Node(stripGo.transform, "image", typeof(Image));
-        GameSpaDropPaintItemView strip = stripGo.AddComponent<GameSpaDropPaintItemView>();
-        strip.targetCategoryType = AssetCategoryType.Spa_Nosestrip;
-        strip.targetPutPos = new Vector3(-2f, 4f, 0);
-        strip.hideObjs = new GameObject[0];
-        strip.processBarImage = Node(stripGo.transform, "Process", typeof(Image)).GetComponent<Image>();
-        Node(strip.processBarImage.transform, "ProcessBar", typeof(Image));
+        manager.plateParent = Node(t, "Plate").transform;
+        manager.plateParent.localPosition = new Vector3(-6f, -4f, 0);
         GameObject nozzle = new GameObject("Nozzle", typeof(BoxCollider));
         nozzle.SetActive(false);
+        nozzle.GetComponent<BoxCollider>().size = Vector3.one * 0.05f;
         GameSpaNozzleItemView spray = nozzle.AddComponent<GameSpaNozzleItemView>();
         spray.waterParticle = Node(nozzle.transform, "water", typeof(ParticleSystem), typeof(AudioSource)).GetComponent<ParticleSystem>();
         spray.brushMask = SpaMask(8);
         spray.eraseMask = SpaMask(8);
         spray.cleanserEraseCanvasMask = SpaMask(8);
         spray.maskEraseCanvasMask = SpaMask(8);
-        root.SetActive(true);
         nozzle.SetActive(true);
-        return root;
     }
 
-    // The make-up: the face camera, the item list (a scroll view) with the one drag tool the
-    // paint items hand their strokes to, and the list's item prefabs: a paint item and a worn one.
-    public static GameObject MakeupScene()
+    // A step's tools: a brush (the mask's with the cucumber slices), the pimple needle and swab
+    // with the sparkle they play where they pop, or the nose strip in the holder that hides once
+    // it is peeled off.
+    static void SpaPlate(AssetCategoryType step)
     {
-        GameObject main = new GameObject("Main Camera", typeof(Camera));
-        main.tag = "MainCamera";
-        main.transform.position = new Vector3(0, 1.1f, 0.6f);
-        main.transform.rotation = Quaternion.Euler(0, 180f, 0);
+        Transform plate = Prefab("Spa/" + step).transform;
+        if (step == AssetCategoryType.Spa_Pimple) Node(plate, "effect", typeof(ParticleSystem));
+        if (step == AssetCategoryType.Spa_Nosestrip)
+        {
+            GameObject holder = Node(plate, "NoseStripHolder");
+            GameObject stripGo = Node(holder.transform, "NoseStrip", typeof(Image), typeof(CanvasGroup));
+            Node(stripGo.transform, "image", typeof(Image));
+            GameSpaDropPaintItemView strip = stripGo.AddComponent<GameSpaDropPaintItemView>();
+            strip.targetCategoryType = step;
+            strip.targetPutPos = new Vector3(-2f, 4f, 0);
+            strip.hideObjs = new GameObject[0];
+            strip.processBarImage = Node(stripGo.transform, "Process", typeof(Image)).GetComponent<Image>();
+            Node(strip.processBarImage.transform, "ProcessBar", typeof(Image));
+            return;
+        }
+        SpaBrush(plate, step, 0);
+        if (step == AssetCategoryType.Spa_Pimple) SpaBrush(plate, AssetCategoryType.Spa_PimpleSwab, 1.5f);
+        if (step != AssetCategoryType.Spa_Mask) return;
+        GameObject cucumber = Node(plate, "Cucumber", typeof(Image), typeof(CanvasGroup));
+        cucumber.transform.localPosition = new Vector3(1.5f, 0, 0);
+        GameSpaDropItemView drop = cucumber.AddComponent<GameSpaDropItemView>();
+        drop.targetCategoryType = step;
+        drop.hideObjs = new[] { Node(cucumber.transform, "shadow") };
+    }
+
+    // A brush-like tool; the concealer's sparkle plays while it touches the face.
+    static void SpaBrush(Transform plate, AssetCategoryType type, float x)
+    {
+        GameObject go = Node(plate, type.ToString(), typeof(Image), typeof(CanvasGroup), typeof(AudioSource));
+        go.transform.localPosition = new Vector3(x, 0, 0);
+        if (type == AssetCategoryType.Spa_Concealer) Node(go.transform, "sparkle", typeof(ParticleSystem));
+        GameSpaPaintItemView paint = go.AddComponent<GameSpaPaintItemView>();
+        paint.targetCategoryType = type;
+        paint.hideObjs = new[] { Node(go.transform, "shadow") };
+        paint.brushMask = SpaMask(8);
+        paint.eraseMask = SpaMask(8);
+        paint.canvasMask = SpaMask(8);
+    }
+
+    // The make-up: the face camera, a button for each of its categories, the item list (a scroll
+    // view) with the one drag tool the paint items hand their strokes to, and the list's item
+    // prefabs: a paint item and a worn one.
+    static void MakeupContent(GameMakeupSceneManager manager)
+    {
+        Camera.main.transform.position = new Vector3(0, 1.1f, 0.6f);
+        Camera.main.transform.rotation = Quaternion.Euler(0, 180f, 0);
+        SceneButtons(manager);
+        foreach (AssetCategoryType type in System.Enum.GetValues(typeof(AssetCategoryType)))
+        {
+            TallenorDressCategoryConfigHolder category = TallenorAssetsManager.instance.GetTargetCategoryHolder(type);
+            if (category != null && category.assetsHolderList[0].scene == "MakeUp") Button(GameObject.Find("Canvas").transform, type.ToString());
+        }
         Camera ui = UICamera();
         new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem));
-        GameObject root = new GameObject("MakeupUI");
-        root.SetActive(false);
-        root.transform.SetParent(ui.transform, false);
-        root.transform.localPosition = new Vector3(0, 0, 10f);
-        GameObject list = Node(root.transform, "List", typeof(ScrollRect));
+        Transform root = Node(null, "MakeupUI").transform;
+        root.SetParent(ui.transform, false);
+        root.localPosition = new Vector3(0, 0, 10f);
+        GameObject list = Node(root, "List", typeof(ScrollRect));
         list.transform.localPosition = new Vector3(-6f, 0, 0);
-        list.GetComponent<ScrollRect>().content = Node(list.transform, "Content", typeof(RectTransform)).GetComponent<RectTransform>();
-        GameMakeupDragToolView tool = Node(root.transform, "MakeupTool").AddComponent<GameMakeupDragToolView>();
+        manager.itemList = list.GetComponent<ScrollRect>();
+        manager.itemList.content = Node(list.transform, "Content", typeof(RectTransform)).GetComponent<RectTransform>();
+        GameMakeupDragToolView tool = Node(root, "MakeupTool").AddComponent<GameMakeupDragToolView>();
         tool.toolImage = Node(tool.transform, "image", typeof(Image)).GetComponent<Image>();
 
         GameObject paint = Prefab("UIPrefabs/MakeupPaintItem");
@@ -287,8 +308,7 @@ public static partial class Scenes
         worn.mGetFreeObj = Node(worn.transform, "free");
         worn.mSelectObj = Node(worn.transform, "select");
         worn.rankLockUI = Node(worn.transform, "rank", typeof(Image));
-        root.SetActive(true);
-        return root;
+        root.gameObject.SetActive(true);
     }
 
     // A clear texture with one opaque pixel at each spot (x, y pairs).
@@ -313,10 +333,11 @@ public static partial class Scenes
 
     // The clinic: the patient's sick spots, a tool for each, the X-ray machine with its three
     // bone games (five pieces each), the heart-beat monitor, the hand tip and the finish panel
-    // with its checklist.
-    public static GameObject ClinicScene()
+    // with its checklist, and the Home and Next buttons.
+    static void ClinicContent(GameClinicSceneManager manager)
     {
         UICamera();
+        SceneButtons(manager);
         GameObject root = new GameObject("Clinic");
         root.SetActive(false);
         Transform t = root.transform;
@@ -329,6 +350,7 @@ public static partial class Scenes
         handTip.handTip = hand.transform;
         GameObject finish = Node(t, "FinishPanel");
         finish.SetActive(false);
+        manager.finishPanel = finish;
         GameClinicChecklistCtrl checklist = finish.AddComponent<GameClinicChecklistCtrl>();
         var marks = new System.Collections.Generic.List<ClinicCheckListMaping>();
         GameClinicItemId[] tools = { GameClinicItemId.Injector, GameClinicItemId.Termomete, GameClinicItemId.Stethoscope, GameClinicItemId.Pill, GameClinicItemId.Perspective };
@@ -375,7 +397,6 @@ public static partial class Scenes
         GameClinicCloseFinishPanelView close = Node(finish.transform, "Close").AddComponent<GameClinicCloseFinishPanelView>();
         close.mFinishPabel = finish;
         root.SetActive(true);
-        return root;
     }
 
     static void ClinicTool(Transform parent, GameClinicItemId id, int i, GameObject shield)

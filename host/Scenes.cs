@@ -26,6 +26,9 @@ public static partial class Scenes
         { "Restaurant", typeof(GameRestaurantSceneManager) },
         { "Dance", typeof(GameDanceSceneManager) },
         { "Show", typeof(GameShowSceneManager) },
+        { "Spa", typeof(GameSpaSceneManager) },
+        { "MakeUp", typeof(GameMakeupSceneManager) },
+        { "Clinic", typeof(GameClinicSceneManager) },
     };
 
     public static void RegisterAll()
@@ -104,6 +107,9 @@ public static partial class Scenes
             case GameRestaurantSceneManager m: RestaurantContent(m); break;
             case GameDanceSceneManager m: DanceContent(m); break;
             case GameShowSceneManager m: ShowContent(m); break;
+            case GameSpaSceneManager m: SpaContent(m); break;
+            case GameMakeupSceneManager m: MakeupContent(m); break;
+            case GameClinicSceneManager m: ClinicContent(m); break;
         }
     }
 

@@ -18,104 +18,155 @@ public class SalonSpaMakeupClinicTests
         return Object.FindObjectsOfType<T>().First(c => c.name == name);
     }
 
-    static void Enter(GameSceneID scene, float seconds = 5f, System.Action before = null)
+    static void Enter(GameSceneID scene, float seconds = 5f)
     {
         GameFixture.Boot();
-        if (before != null) before();
         GameFixture.Get<GameLoadLevelSignal>().Dispatch(scene);
         EngineLoop.Run(5f + seconds);
         Assert.Equal(scene.GetSceneName(), SceneManager.GetActiveScene().name);
     }
 
-    [Fact]
-    public void ClinicToolsAndBoneGameTreatThePatientAndTheChecklistShowsIt()
+    // A paid scene bought by the test's own call, entered and played, then unbought again.
+    static void EnterPaid(GameSceneID scene, GameProductId product, System.Action play)
     {
-        Enter(GameSceneID.Clinic);
-        GameData data = GameData.Instance;
-        GameClinicItemView injector = Object.FindObjectsOfType<GameClinicItemView>().First(v => v.itemId == GameClinicItemId.Injector);
-        GameClinicSickItemView arm = Named<GameClinicSickItemView>("spot_Injector");
+        TabTale.Billing.BillingService.MarkPaid(product.ToString());
+        try
+        {
+            Enter(scene);
+            play();
+        }
+        finally
+        {
+            TabTale.Billing.BillingService.MarkPaid(product.ToString(), false);
+        }
+    }
 
-        injector.OnPointerDown(At(Vector3.zero));
-        Assert.True(arm.tipObj.activeSelf);
-        injector.OnBeginDrag(At(Vector3.zero));
-        injector.OnDrag(At(new Vector3(-5f, -1f, 0)));
-        Assert.False(data.GetClinicItemState(GameClinicItemId.Injector));
-        injector.OnDrag(At(arm.transform.position));
-        Assert.True(data.GetClinicItemState(GameClinicItemId.Injector));
-        Assert.False(arm.tipObj.activeSelf);
-        EngineLoop.Run(1.6f);
-        Assert.Equal(0f, injector.TargetGameObject.transform.Find("bar").GetComponent<UnityEngine.UI.Image>().fillAmount);
-        Assert.True(arm.transform.parent.GetComponent<Animation>().isPlaying);
+    // A clinic tool taken from the tray, dragged onto the point and let go.
+    static void UseTool(GameClinicItemId id, Vector3 point)
+    {
+        GameClinicItemView tool = Object.FindObjectsOfType<GameClinicItemView>().First(v => v.itemId == id);
+        tool.OnPointerDown(At(Vector3.zero));
+        tool.OnBeginDrag(At(Vector3.zero));
+        tool.OnDrag(At(point));
+        tool.OnEndDrag(At(point));
+        tool.OnPointerUp(At(point));
+    }
 
-        // The X-ray machine finds a broken bone and opens its bone game; five pieces mend it.
-        GameClinicMeachinView machine = Object.FindObjectOfType<GameClinicMeachinView>();
+    // The X-ray machine dragged over the broken bone it shows; returns that bone's game.
+    static GameObject XRay(GameClinicMeachinView machine)
+    {
         machine.OnBeginDrag(At(Vector3.zero));
         int broken = System.Array.FindIndex(machine.boneColliders, b => b.activeSelf);
-        Vector3 bone = machine.boneColliders[broken].transform.position;
-        machine.OnDrag(At(bone + new Vector3(0.7f, -0.7f, 0)));
+        machine.OnDrag(At(machine.boneColliders[broken].transform.position + new Vector3(0.7f, -0.7f, 0)));
         EngineLoop.Run(1.5f);
-        Assert.True(machine.bones[broken].activeSelf);
-        foreach (GameClinicPieceDragItemView piece in machine.bones[broken].GetComponentsInChildren<GameClinicPieceDragItemView>())
-        {
-            piece.OnPointerDown(At(Vector3.zero));
-            piece.OnDrag(At(piece.targetTrans.position));
-            Assert.Equal(piece.tarPos, piece.transform.localPosition);
-        }
-        Assert.True(data.GetClinicItemState(GameClinicItemId.Perspective));
-        EngineLoop.Run(1.5f);
-        Assert.False(machine.bones[broken].activeSelf);
-        Assert.True(machine.mCompleteObj.activeSelf);
-        Assert.True(injector.mCompleteObj.activeSelf);
-
-        // The finish panel's checklist marks what was treated; closing it goes back to the main scene.
-        GameObject finish = GameObject.Find("Clinic").transform.Find("FinishPanel").gameObject;
-        finish.SetActive(true);
-        EngineLoop.Step();
-        Assert.True(finish.transform.Find("check_Injector").gameObject.activeSelf);
-        Assert.True(finish.transform.Find("check_Perspective").gameObject.activeSelf);
-        Assert.False(finish.transform.Find("check_Pill").gameObject.activeSelf);
-        finish.GetComponentInChildren<GameClinicCloseFinishPanelView>().OnPointerClick(null);
-        Assert.False(finish.activeSelf);
-        Assert.Equal(GameSceneID.MainScene, data.CurSceneID);
+        return machine.bones[broken];
     }
 
     [Fact]
-    public void ClinicHeartMonitorHandTipTrayAndBackKeyFollowTheirSignals()
+    public void ClinicToolsAndBoneGameTreatTheFiveSpotsAndTheFinishPanelChecksThem()
     {
-        Enter(GameSceneID.Clinic);
-        GameClinicItemView stethoscope = Object.FindObjectsOfType<GameClinicItemView>().First(v => v.itemId == GameClinicItemId.Stethoscope);
-        stethoscope.OnBeginDrag(At(Vector3.zero));
-        stethoscope.OnDrag(At(Named<GameClinicSickItemView>("spot_Stethoscope").transform.position));
-        GameClinicHeartBeatEffectView monitor = Object.FindObjectOfType<GameClinicHeartBeatEffectView>();
-        EngineLoop.Run(3f);
-        Assert.All(monitor.hearts, h => Assert.Equal(Vector3.one, h.transform.localScale));
+        EnterPaid(GameSceneID.Clinic, GameProductId.Clinic, () =>
+        {
+            GameData data = GameData.Instance;
+            int stars = 0;
+            System.Action<int, int> count = (n, v) => stars++;
+            TallenorSignals.GenerateStarSingal.AddListener(count);
+            GameClinicItemView injector = Object.FindObjectsOfType<GameClinicItemView>().First(v => v.itemId == GameClinicItemId.Injector);
+            GameClinicSickItemView arm = Named<GameClinicSickItemView>("spot_Injector");
 
-        // The hand tip goes to one sick spot and leaves it again.
-        GameFixture.Get<SprayHandTipSignal>().Dispatch(true);
-        Transform hand = Object.FindObjectOfType<GameHandTipView>().handTip;
-        Assert.True(hand.gameObject.activeSelf);
-        Assert.Contains(Object.FindObjectsOfType<GameClinicSickItemView>(), s => s.transform.position == hand.position);
-        GameFixture.Get<SprayHandTipSignal>().Dispatch(false);
-        Assert.False(hand.gameObject.activeSelf);
+            // Each tool treats its spot; the patient reacts and the tool goes back marked complete.
+            injector.OnPointerDown(At(Vector3.zero));
+            Assert.True(arm.tipObj.activeSelf);
+            injector.OnBeginDrag(At(Vector3.zero));
+            injector.OnDrag(At(new Vector3(-5f, -1f, 0)));
+            Assert.False(data.GetClinicItemState(GameClinicItemId.Injector));
+            injector.OnDrag(At(arm.transform.position));
+            injector.OnEndDrag(null);
+            Assert.True(data.GetClinicItemState(GameClinicItemId.Injector));
+            Assert.False(arm.tipObj.activeSelf);
+            EngineLoop.Run(1.6f);
+            Assert.Equal(0f, injector.TargetGameObject.transform.Find("bar").GetComponent<UnityEngine.UI.Image>().fillAmount);
+            Assert.True(arm.transform.parent.GetComponent<Animation>().isPlaying);
+            EngineLoop.Run(2f);
+            Assert.True(injector.mCompleteObj.activeSelf);
+            Assert.False(injector.TargetGameObject.activeSelf);
+            foreach (GameClinicItemId id in new[] { GameClinicItemId.Termomete, GameClinicItemId.Stethoscope, GameClinicItemId.Pill })
+            {
+                UseTool(id, Named<GameClinicSickItemView>("spot_" + id).transform.position);
+                EngineLoop.Run(3.5f);
+            }
 
-        // The tray slides up on a click, and the signal leaves it there once it is up.
-        GameLeanTweenPositionView tray = Object.FindObjectOfType<GameLeanTweenPositionView>();
-        tray.OnPointerClick(null);
-        EngineLoop.Run(0.5f);
-        Assert.Equal(tray.targetPosition, tray.target.transform.localPosition);
-        GameFixture.Get<ClinicItemUpDownStateSignal>().Dispatch(MoveType.Up);
-        Assert.Equal(tray.targetPosition, tray.target.transform.localPosition);
+            // The X-ray machine finds a broken bone and opens its bone game; five pieces mend it.
+            GameClinicMeachinView machine = Object.FindObjectOfType<GameClinicMeachinView>();
+            GameObject bone = XRay(machine);
+            Assert.True(bone.activeSelf);
+            foreach (GameClinicPieceDragItemView piece in bone.GetComponentsInChildren<GameClinicPieceDragItemView>())
+            {
+                piece.OnPointerDown(At(Vector3.zero));
+                piece.OnDrag(At(piece.targetTrans.position));
+                Assert.Equal(piece.tarPos, piece.transform.localPosition);
+            }
+            EngineLoop.Run(1.5f);
+            Assert.False(bone.activeSelf);
+            Assert.True(machine.mCompleteObj.activeSelf);
 
-        // The back key closes an open bone game, dropping its progress.
-        GameClinicMeachinView machine = Object.FindObjectOfType<GameClinicMeachinView>();
-        Assert.False(machine.HandleBackButtonPress());
-        machine.bones[1].SetActive(true);
-        machine.bones[1].GetComponentInChildren<GameClinicPieceDragItemView>().OnDrag(At(machine.bones[1].transform.Find("slot1").position));
-        Assert.True(machine.HandleBackButtonPress());
-        EngineLoop.Run(1f);
-        Assert.False(machine.bones[1].activeSelf);
-        Assert.False(machine.mCompleteObj.activeSelf);
-        Assert.False(GameData.Instance.GetClinicItemState(GameClinicItemId.Perspective));
+            // With the five treated, each gave stars and the finish panel checks them all;
+            // closing it goes back to the main scene.
+            GameObject finish = GameObject.Find("Clinic").transform.Find("FinishPanel").gameObject;
+            Assert.False(finish.activeSelf);
+            EngineLoop.Run(3.5f);
+            TallenorSignals.GenerateStarSingal.RemoveListener(count);
+            Assert.Equal(5, stars);
+            Assert.True(finish.activeSelf);
+            Assert.All(finish.GetComponent<GameClinicChecklistCtrl>().transform.Cast<Transform>().Where(c => c.name.StartsWith("check_")), c => Assert.True(c.gameObject.activeSelf));
+            finish.GetComponentInChildren<GameClinicCloseFinishPanelView>().OnPointerClick(null);
+            Assert.False(finish.activeSelf);
+            Assert.Empty(EngineLoop.Exceptions);
+            Assert.Equal(GameSceneID.MainScene, data.CurSceneID);
+        });
+    }
+
+    [Fact]
+    public void ClinicTrayHandTipHeartMonitorBackKeyAndHomeButtonFollowThePlayer()
+    {
+        EnterPaid(GameSceneID.Clinic, GameProductId.Clinic, () =>
+        {
+            // The tray has come up, and a click leaves it up; a hand points at a sore spot.
+            GameLeanTweenPositionView tray = Object.FindObjectOfType<GameLeanTweenPositionView>();
+            Assert.Equal(tray.targetPosition, tray.target.transform.localPosition);
+            tray.OnPointerClick(null);
+            EngineLoop.Run(0.5f);
+            Assert.Equal(tray.targetPosition, tray.target.transform.localPosition);
+            Transform hand = Object.FindObjectOfType<GameHandTipView>().handTip;
+            Assert.True(hand.gameObject.activeSelf);
+            Assert.Contains(Object.FindObjectsOfType<GameClinicSickItemView>(), s => s.transform.position == hand.position);
+
+            // Taking the stethoscope hides the hand; on the chest it shows the heart beat.
+            GameClinicItemView stethoscope = Object.FindObjectsOfType<GameClinicItemView>().First(v => v.itemId == GameClinicItemId.Stethoscope);
+            stethoscope.OnPointerDown(At(Vector3.zero));
+            Assert.False(hand.gameObject.activeSelf);
+            stethoscope.OnBeginDrag(At(Vector3.zero));
+            stethoscope.OnDrag(At(Named<GameClinicSickItemView>("spot_Stethoscope").transform.position));
+            GameClinicHeartBeatEffectView monitor = Object.FindObjectOfType<GameClinicHeartBeatEffectView>();
+            EngineLoop.Run(3.5f);
+            Assert.All(monitor.hearts, h => Assert.Equal(Vector3.one, h.transform.localScale));
+
+            // The back key closes an open bone game, dropping its progress.
+            GameClinicMeachinView machine = Object.FindObjectOfType<GameClinicMeachinView>();
+            Assert.False(machine.HandleBackButtonPress());
+            GameObject bone = XRay(machine);
+            bone.GetComponentInChildren<GameClinicPieceDragItemView>().OnDrag(At(bone.transform.Find("slot1").position));
+            Assert.True(machine.HandleBackButtonPress());
+            EngineLoop.Run(1f);
+            Assert.False(bone.activeSelf);
+            Assert.False(machine.mCompleteObj.activeSelf);
+            Assert.False(GameData.Instance.GetClinicItemState(GameClinicItemId.Perspective));
+
+            // The Home button leaves the clinic.
+            Assert.True(Scenes.Tap("HomeButton"));
+            EngineLoop.Run(5f);
+            Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
+        });
     }
 
     static GameObject Step(int index)
@@ -186,135 +237,216 @@ public class SalonSpaMakeupClinicTests
         Assert.Equal(6, stars);
     }
 
-    // The main character, dressed, as the scenes without a manager find it.
-    static GameCharacterController Girl()
+    // The main character's head, the face quad the spa and make-up tools paint on.
+    static Transform Head()
     {
-        GamePlayerDressController dress = GameFixture.Get<GamePlayerDressController>();
-        dress.mCurCharacterController = dress.CreateMainCharacter();
-        dress.mCurCharacterTrans = dress.mCharacterTrans;
-        dress.mCharacterRootTrans.localPosition = Vector3.zero;
-        EngineLoop.Run(1f);
-        return dress.mCurCharacterController;
-    }
-
-    // Enters a scene that has no manager, with the main character in it; returns her head.
-    static Transform EnterWithGirl(GameSceneID scene, out GameCharacterController girl)
-    {
-        GameCharacterController g = null;
-        Enter(scene, 0.5f, () => g = Girl());
-        girl = g;
+        GameCharacterController girl = GameFixture.Get<GamePlayerDressController>().mCharacterController;
         return girl.GetComponentsInChildren<SkinnedMeshRenderer>().First(r => r.name.Contains("_head_")).transform;
     }
 
-    // The screen point over a texture coordinate of the face quad.
-    static PointerEventData Face(Transform head, float u, float v)
+    static Texture2D FaceTexture()
     {
-        Vector3 world = head.TransformPoint(new Vector3(0.08f - 0.16f * u, 1.02f + 0.16f * v, 0.09f));
+        return (Texture2D)Head().GetComponent<Renderer>().material.mainTexture;
+    }
+
+    // The screen point over a texture coordinate of the face quad.
+    static PointerEventData Face(float u, float v)
+    {
+        Vector3 world = Head().TransformPoint(new Vector3(0.08f - 0.16f * u, 1.02f + 0.16f * v, 0.09f));
         return new PointerEventData(null) { position = Camera.main.WorldToScreenPoint(world) };
     }
 
-    [Fact]
-    public void SpaMaskCucumberNozzleAndNoseStripTreatTheFace()
+    // A spa brush taken from the plate, dragged from the chin over the spots and let go.
+    static void Brush(AssetCategoryType tool, System.Collections.Generic.IEnumerable<Vector2> spots)
     {
-        Transform head = EnterWithGirl(GameSceneID.Spa, out _);
-        GameData data = GameData.Instance;
-        GameFixture.Get<GameSpaSetupSignal>().Dispatch(head);
-        Texture2D face = (Texture2D)head.GetComponent<Renderer>().material.mainTexture;
-        Color bare = face.GetPixel(face.width * 45 / 100, face.height * 58 / 100);
-        var over = new System.Collections.Generic.List<AssetCategoryType>();
-        System.Action<AssetCategoryType> done = c => over.Add(c);
-        TallenorSignals.SpaCategoryOverSignal.AddListener(done);
-        TallenorSignals.SpaShowOrHidePlateSignal.Dispatch(true, AssetCategoryType.Spa_Mask);
+        GameSpaPaintItemView view = Object.FindObjectsOfType<GameSpaPaintItemView>().First(v => v.targetCategoryType == tool);
+        view.OnPointerDown(Face(0.5f, 0.9f));
+        view.OnBeginDrag(Face(0.5f, 0.9f));
+        view.OnDrag(Face(0.5f, 0.9f));
+        foreach (Vector2 spot in spots.ToArray()) view.OnDrag(Face(spot.x, spot.y));
+        view.OnEndDrag(null);
+        view.OnPointerUp(null);
+    }
 
-        // The mask brush covers the face's six spots.
-        GameSpaPaintItemView mask = Object.FindObjectsOfType<GameSpaPaintItemView>().First(v => v.targetCategoryType == AssetCategoryType.Spa_Mask);
-        mask.OnPointerDown(Face(head, 0.5f, 0.5f));
-        mask.OnBeginDrag(Face(head, 0.5f, 0.5f));
-        foreach (Vector2 spot in data.listSpaPaintPos.ToArray()) mask.OnDrag(Face(head, spot.x, spot.y));
-        mask.OnEndDrag(null);
-        mask.OnPointerUp(null);
-        Assert.Empty(data.listSpaPaintPos);
-        Assert.NotEqual(bare, face.GetPixel(face.width * 45 / 100, face.height * 58 / 100));
+    static void Finger(ContinuousGesturePhase phase, Vector2 at)
+    {
+        TallenorSignals.DragGestureSignal.Dispatch(new DragGesture { Phase = phase, Position = at });
+    }
 
-        // A cucumber slice goes to the nearest free place over an eye.
-        GameSpaDropItemView cucumber = Object.FindObjectOfType<GameSpaDropItemView>();
-        Vector3 tray = cucumber.transform.localPosition;
-        cucumber.OnPointerDown(At(Vector3.zero));
-        cucumber.OnPointerUp(null);
-        EngineLoop.Run(0.5f);
-        Assert.True(data.spaDropItemInUse);
-        Assert.Equal(new Vector3(-190f, 335f, 0), cucumber.transform.localPosition);
-
-        // The nozzle's water rinses the mask off; the slice goes back to the plate.
-        GameSpaNozzleItemView nozzle = Object.FindObjectOfType<GameSpaNozzleItemView>();
-        foreach (Vector2 spot in data.listSpaNozzlePos.ToArray().Concat(new[] { new Vector2(0.5f, 0.5f) }))
+    // A finger on the nozzle, moved so the spray (120 px left of it, 50 px up) passes over the
+    // rinse spots and once more over the face, then lifted.
+    static void Rinse()
+    {
+        Vector2 nozzle = Camera.main.WorldToScreenPoint(Object.FindObjectOfType<GameSpaNozzleItemView>().transform.position);
+        Finger(ContinuousGesturePhase.Started, nozzle);
+        foreach (Vector2 spot in GameData.Instance.listSpaNozzlePos.ToArray().Concat(new[] { new Vector2(0.5f, 0.5f) }))
         {
-            TallenorSignals.SpaMoveModelByPosSignal.Dispatch(nozzle.gameObject, (Vector3)Face(head, spot.x, spot.y).position + new Vector3(120f, -50f, 0));
+            Finger(ContinuousGesturePhase.Updated, Face(spot.x, spot.y).position + new Vector2(120f, -50f));
         }
-        TallenorSignals.SpaMoveModelByPosSignal.Dispatch(nozzle.gameObject, new Vector3(0, 0, -1f));
-        Assert.False(data.spaDropItemInUse);
-        Assert.Equal(tray, cucumber.transform.localPosition);
-        Assert.Empty(data.listSpaNozzlePos);
-        Assert.Equal(bare, face.GetPixel(face.width * 45 / 100, face.height * 58 / 100));
-
-        // The nose strip is laid on, sets while its bar fills, and is peeled off.
-        GameSpaDropPaintItemView strip = Object.FindObjectOfType<GameSpaDropPaintItemView>();
-        strip.OnPointerDown(At(Vector3.zero));
-        strip.OnPointerUp(null);
+        Finger(ContinuousGesturePhase.Ended, nozzle);
         EngineLoop.Run(0.5f);
-        Assert.Equal(strip.targetPutPos, strip.transform.localPosition);
-        Assert.True(data.spaDropItemInUse);
-        EngineLoop.Run(5.5f);
-        Assert.False(strip.processBarImage.enabled);
-        strip.OnPointerDown(At(Vector3.zero));
-        strip.OnBeginDrag(At(Vector3.zero));
-        strip.OnEndDrag(At(Vector3.zero));
-        TallenorSignals.SpaCategoryOverSignal.RemoveListener(done);
-        Assert.Equal(Vector3.zero, strip.transform.parent.localScale);
-        Assert.False(data.spaDropItemInUse);
-        Assert.Equal(new[] { AssetCategoryType.None, AssetCategoryType.Spa_Mask, AssetCategoryType.Spa_Nosestrip }, over);
-    }
-
-    // An item of the make-up list, made and given its asset as the category list does.
-    static T ListItem<T>(string prefab, AssetCategoryType type, int index) where T : Component
-    {
-        GameObject go = (GameObject)Object.Instantiate(Resources.Load<GameObject>(prefab));
-        go.transform.SetParent(GameObject.Find("Content").transform, false);
-        TallenorAssetData data = new TallenorAssetData();
-        data.InitAssetData(TallenorAssetsManager.instance.GetTargetCategoryHolder(type).assetsHolderList[index]);
-        GameFixture.Get<InitUICategoryItemButtonSignal>().Dispatch(data);
-        return go.GetComponentInChildren<T>();
     }
 
     [Fact]
-    public void MakeupPaintsLipstickOnTheFaceAndWearsAndRemovesEyelashes()
+    public void SpaLaysTheBlemishesAndItsStepsCleanTheFaceOneAfterAnother()
     {
-        Transform head = EnterWithGirl(GameSceneID.MakeUp, out GameCharacterController girl);
+        EnterPaid(GameSceneID.Spa, GameProductId.Spa, () =>
+        {
+            GameData data = GameData.Instance;
+            Texture2D face = FaceTexture();
+            Assert.Equal(2, data.listPimeplePos.Count);
+            Vector2 pimple = data.listPimeplePos[0];
+            System.Func<bool> red = () => { Color c = face.GetPixel((int)(pimple.x * face.width), (int)(pimple.y * face.height)); return c.r == 1f && c.g == 0f && c.b == 0f; };
+            Assert.True(red());
+            Color bare = face.GetPixel(face.width * 45 / 100, face.height * 58 / 100);
+            int stars = 0;
+            System.Action<int, int> count = (n, v) => stars++;
+            TallenorSignals.GenerateStarSingal.AddListener(count);
+
+            // Cleanser, then mask: brushed over the face, then rinsed off by the nozzle.
+            foreach (AssetCategoryType brush in new[] { AssetCategoryType.Spa_Cleanser, AssetCategoryType.Spa_Mask })
+            {
+                Brush(brush, data.listSpaPaintPos);
+                Assert.NotEqual(bare, face.GetPixel(face.width * 45 / 100, face.height * 58 / 100));
+                if (brush == AssetCategoryType.Spa_Mask)
+                {
+                    // A cucumber slice goes to the nearest free place over an eye, and back to
+                    // the plate when the water starts.
+                    GameSpaDropItemView cucumber = Object.FindObjectOfType<GameSpaDropItemView>();
+                    Vector3 tray = cucumber.transform.localPosition;
+                    cucumber.OnPointerDown(At(Vector3.zero));
+                    cucumber.OnPointerUp(null);
+                    EngineLoop.Run(0.5f);
+                    Assert.Equal(new Vector3(-190f, 335f, 0), cucumber.transform.localPosition);
+                    Rinse();
+                    Assert.Equal(tray, cucumber.transform.localPosition);
+                }
+                else Rinse();
+                Assert.Equal(bare, face.GetPixel(face.width * 45 / 100, face.height * 58 / 100));
+            }
+
+            // The needle and the swab pop the pimples.
+            Brush(AssetCategoryType.Spa_Pimple, data.listPimeplePos);
+            Brush(AssetCategoryType.Spa_PimpleSwab, data.listPimepleSwabPos);
+            Assert.False(red());
+            EngineLoop.Run(0.5f);
+
+            // The nose strip is laid on, sets while its bar fills, and is peeled off.
+            GameSpaDropPaintItemView strip = Object.FindObjectOfType<GameSpaDropPaintItemView>();
+            strip.OnPointerDown(At(Vector3.zero));
+            strip.OnPointerUp(null);
+            EngineLoop.Run(6f);
+            Assert.False(strip.processBarImage.enabled);
+            strip.OnPointerDown(At(Vector3.zero));
+            strip.OnBeginDrag(At(Vector3.zero));
+            strip.OnEndDrag(At(Vector3.zero));
+            Assert.Equal(Vector3.zero, strip.transform.parent.localScale);
+            EngineLoop.Run(0.5f);
+
+            // The pouch and concealer brushes finish the last two steps.
+            Brush(AssetCategoryType.Spa_Pouch, data.listSpaPaintPos);
+            EngineLoop.Run(0.5f);
+            Brush(AssetCategoryType.Spa_Concealer, data.listSpaPaintPos);
+            TallenorSignals.GenerateStarSingal.RemoveListener(count);
+            Assert.Equal(new[] { AssetCategoryType.Spa_Cleanser, AssetCategoryType.Spa_Mask, AssetCategoryType.Spa_PimpleSwab,
+                AssetCategoryType.Spa_Nosestrip, AssetCategoryType.Spa_Pouch, AssetCategoryType.Spa_Concealer }, data.listSpaOverCategory);
+            Assert.Equal(6, stars);
+            Assert.True(Scenes.Tap("HomeButton"));
+            EngineLoop.Run(5f);
+            Assert.Empty(EngineLoop.Exceptions);
+            Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
+        });
+    }
+
+    [Fact]
+    public void SpaNeedlePopsOnlyOnAPimpleAndAHalfDoneMaskIsTakenBackWhenAnotherStepIsChosen()
+    {
+        EnterPaid(GameSceneID.Spa, GameProductId.Spa, () =>
+        {
+            GameData data = GameData.Instance;
+            Texture2D face = FaceTexture();
+            Assert.True(Scenes.Tap("Spa_Pimple"));
+            EngineLoop.Run(0.5f);
+            GameSpaPaintItemView needle = Object.FindObjectsOfType<GameSpaPaintItemView>().First(v => v.targetCategoryType == AssetCategoryType.Spa_Pimple);
+            needle.OnPointerDown(Face(0.5f, 0.9f));
+            needle.OnBeginDrag(Face(0.5f, 0.9f));
+            needle.OnDrag(Face(0.5f, 0.9f));
+            needle.OnEndDrag(null);
+            needle.OnPointerUp(null);
+            Assert.Equal(2, data.listPimeplePos.Count);
+            Brush(AssetCategoryType.Spa_Pimple, data.listPimeplePos);
+            Assert.Empty(data.listPimeplePos);
+            Assert.Empty(data.listSpaOverCategory);
+
+            Assert.True(Scenes.Tap("Spa_Mask"));
+            EngineLoop.Run(0.5f);
+            Color bare = face.GetPixel(28, 37);
+            GameSpaPaintItemView mask = Object.FindObjectsOfType<GameSpaPaintItemView>().First(v => v.targetCategoryType == AssetCategoryType.Spa_Mask);
+            mask.OnPointerDown(Face(0.45f, 0.58f));
+            mask.OnDrag(Face(0.45f, 0.58f));
+            mask.OnPointerUp(null);
+            Assert.NotEqual(bare, face.GetPixel(28, 37));
+            Assert.Equal(5, data.listSpaPaintPos.Count);
+            Assert.True(Scenes.Tap("Spa_Cleanser"));
+            Assert.Equal(bare, face.GetPixel(28, 37));
+        });
+    }
+
+    // Entered unpaid, the spa and the clinic lie under the lock mask, which opens the mini store
+    // at once and on a tap; no blemish is laid, no step comes out and no tool treats a spot.
+    [Fact]
+    public void SpaAndClinicEnteredUnpaidStayUnderTheLockThatLeadsToTheStore()
+    {
+        System.Func<string[]> open = () => ((ModalityManager)GameFixture.Get<IModalityManager>()).OpenModals.Select(m => ((AppModalHandle)m).path).ToArray();
+        Enter(GameSceneID.Spa);
+        Assert.Equal(new[] { "SceneLockMaskPerfab", "MiniStorePrefab" }, open());
+        GameFixture.Click(Object.FindObjectOfType<GameSceneLockMaskView>().gameObject);
+        Assert.Equal(3, open().Length);
+        Assert.True(Scenes.Tap("Spa_Mask"));
+        EngineLoop.Run(0.5f);
+        Assert.Empty(Object.FindObjectsOfType<GameSpaPaintItemView>());
+        Assert.Empty(GameData.Instance.listPimeplePos);
+
+        Enter(GameSceneID.Clinic);
+        Assert.Equal(new[] { "SceneLockMaskPerfab", "MiniStorePrefab" }, open());
+        UseTool(GameClinicItemId.Injector, Named<GameClinicSickItemView>("spot_Injector").transform.position);
+        Assert.False(GameData.Instance.GetClinicItemState(GameClinicItemId.Injector));
+    }
+
+    [Fact]
+    public void MakeupListsACategoryPaintsItOnTheFaceAndWearsAndRemovesEyelashes()
+    {
+        Enter(GameSceneID.MakeUp, 0.5f);
         var over = new System.Collections.Generic.List<string>();
         System.Action<AssetCategoryType, string> done = (c, id) => over.Add(c + " " + id);
         TallenorSignals.MakeupCategoryOverSignal.AddListener(done);
+        int stars = 0;
+        System.Action<int, int> count = (n, v) => stars++;
+        TallenorSignals.GenerateStarSingal.AddListener(count);
 
-        // A sideways drag from the lipstick paints it where the tool passes over the face.
-        MakeupPaintItemView lipstick = ListItem<MakeupPaintItemView>("UIPrefabs/MakeupPaintItem", AssetCategoryType.Makeup_Lipstick, 0);
-        lipstick.OnPointerDown(Face(head, 0.3f, 0.2f));
-        Texture2D face = (Texture2D)head.GetComponent<Renderer>().material.mainTexture;
+        // The lipsticks are listed first; a sideways drag from one paints it where the tool passes.
+        Transform content = GameObject.Find("Content").transform;
+        Assert.Equal(5, content.childCount);
+        MakeupPaintItemView lipstick = content.GetChild(0).GetComponent<MakeupPaintItemView>();
+        lipstick.OnPointerDown(Face(0.3f, 0.2f));
+        Texture2D face = FaceTexture();
         Color bare = face.GetPixel(32, 12);
-        lipstick.OnBeginDrag(Face(head, 0.3f, 0.2f));
-        lipstick.OnDrag(Face(head, 0.4f, 0.2f));
+        lipstick.OnBeginDrag(Face(0.3f, 0.2f));
+        lipstick.OnDrag(Face(0.4f, 0.2f));
         Assert.Equal(bare, face.GetPixel(32, 12));
-        lipstick.OnDrag(Face(head, 0.5f, 0.2f));
-        lipstick.OnEndDrag(Face(head, 0.5f, 0.2f));
-        lipstick.OnPointerUp(Face(head, 0.5f, 0.2f));
+        lipstick.OnDrag(Face(0.5f, 0.2f));
+        lipstick.OnEndDrag(Face(0.5f, 0.2f));
+        lipstick.OnPointerUp(Face(0.5f, 0.2f));
         TallenorSignals.MakeupCategoryOverSignal.RemoveListener(done);
         Assert.NotEqual(bare, face.GetPixel(32, 12));
         Assert.Equal(new[] { "Makeup_Lipstick lipstick_001_1" }, over);
         Assert.Contains("lipstick_001_1", GameData.Instance.listMakupUsedItems);
 
-        // A worn item goes on with a tap, giving stars the first time, and comes off with another.
-        int stars = 0;
-        System.Action<int, int> count = (n, v) => stars++;
-        TallenorSignals.GenerateStarSingal.AddListener(count);
-        GameMakeupWearItemView lashes = ListItem<GameMakeupWearItemView>("UIPrefabs/MakeupWearItem", AssetCategoryType.Makeup_Eyelash, 0);
+        // The eyelashes are listed in their place; one goes on with a tap and comes off with another.
+        Assert.True(Scenes.Tap("Makeup_Eyelash"));
+        Assert.Equal(5, content.childCount);
+        GameMakeupWearItemView lashes = content.GetChild(0).GetComponentInChildren<GameMakeupWearItemView>();
+        GameCharacterController girl = GameFixture.Get<GamePlayerDressController>().mCharacterController;
         lashes.OnPointerClick(null);
         EngineLoop.Run(0.5f);
         Assert.Equal("eyelash_001_1", girl.GetDressupStatusRef(AssetCategoryType.Makeup_Eyelash).targetAssetId);
@@ -323,7 +455,11 @@ public class SalonSpaMakeupClinicTests
         EngineLoop.Run(0.5f);
         TallenorSignals.GenerateStarSingal.RemoveListener(count);
         Assert.Null(girl.GetDressupStatusRef(AssetCategoryType.Makeup_Eyelash));
-        Assert.Equal(1, stars);
+        Assert.Equal(2, stars);
+        Assert.True(Scenes.Tap("HomeButton"));
+        EngineLoop.Run(5f);
+        Assert.Empty(EngineLoop.Exceptions);
+        Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
     }
 
     [Fact]
@@ -363,82 +499,37 @@ public class SalonSpaMakeupClinicTests
     }
 
     [Fact]
-    public void SpaPimplesArePoppedOneByOneAndAnUnfinishedMaskIsTakenBack()
-    {
-        Transform head = EnterWithGirl(GameSceneID.Spa, out _);
-        GameData data = GameData.Instance;
-        GameFixture.Get<GameSpaSetupSignal>().Dispatch(head);
-        Texture2D face = (Texture2D)head.GetComponent<Renderer>().material.mainTexture;
-        Assert.Equal(2, data.listPimeplePos.Count);
-        Assert.Single(data.listPimepleSwabPos);
-        Vector2 pimple = data.listPimeplePos[0];
-        System.Func<bool> red = () => { Color c = face.GetPixel((int)(pimple.x * face.width), (int)(pimple.y * face.height)); return c.r == 1f && c.g == 0f && c.b == 0f; };
-        Assert.True(red());
-        var over = new System.Collections.Generic.List<AssetCategoryType>();
-        System.Action<AssetCategoryType> done = c => over.Add(c);
-        TallenorSignals.SpaCategoryOverSignal.AddListener(done);
-
-        // The needle pops only where a pimple is; the swab finishes the last one.
-        foreach (AssetCategoryType tool in new[] { AssetCategoryType.Spa_Pimple, AssetCategoryType.Spa_PimpleSwab })
-        {
-            GameSpaPaintItemView view = Object.FindObjectsOfType<GameSpaPaintItemView>().First(v => v.targetCategoryType == tool);
-            var spots = tool == AssetCategoryType.Spa_Pimple ? data.listPimeplePos : data.listPimepleSwabPos;
-            view.OnPointerDown(Face(head, 0.5f, 0.9f));
-            view.OnBeginDrag(Face(head, 0.5f, 0.9f));
-            view.OnDrag(Face(head, 0.5f, 0.9f));
-            Assert.NotEmpty(spots);
-            foreach (Vector2 spot in spots.ToArray()) view.OnDrag(Face(head, spot.x, spot.y));
-            view.OnEndDrag(null);
-            view.OnPointerUp(null);
-            Assert.Empty(spots);
-        }
-        Assert.Equal(new[] { AssetCategoryType.Spa_PimpleSwab }, over);
-        Assert.False(red());
-
-        // A mask left half done is taken off the face when another step is chosen.
-        TallenorSignals.SpaShowOrHidePlateSignal.Dispatch(true, AssetCategoryType.Spa_Mask);
-        Color bare = face.GetPixel(28, 37);
-        GameSpaPaintItemView mask = Object.FindObjectsOfType<GameSpaPaintItemView>().First(v => v.targetCategoryType == AssetCategoryType.Spa_Mask);
-        mask.OnPointerDown(Face(head, 0.45f, 0.58f));
-        mask.OnDrag(Face(head, 0.45f, 0.58f));
-        mask.OnPointerUp(null);
-        Assert.NotEqual(bare, face.GetPixel(28, 37));
-        Assert.Equal(5, data.listSpaPaintPos.Count);
-        TallenorSignals.SpaShowOrHidePlateSignal.Dispatch(true, AssetCategoryType.Spa_Cleanser);
-        TallenorSignals.SpaCategoryOverSignal.RemoveListener(done);
-        Assert.Equal(bare, face.GetPixel(28, 37));
-    }
-
-    [Fact]
     public void MakeupUpwardDragScrollsTheListAndALockedItemOpensTheStoreWithoutPainting()
     {
-        Transform head = EnterWithGirl(GameSceneID.MakeUp, out _);
-        MakeupPaintItemView open = ListItem<MakeupPaintItemView>("UIPrefabs/MakeupPaintItem", AssetCategoryType.Makeup_Cheek, 0);
-        MakeupPaintItemView locked = ListItem<MakeupPaintItemView>("UIPrefabs/MakeupPaintItem", AssetCategoryType.Makeup_Cheek, 4);
+        Enter(GameSceneID.MakeUp, 0.5f);
+        Assert.True(Scenes.Tap("Makeup_Cheek"));
+        EngineLoop.Run(0.5f);
+        Transform content = GameObject.Find("Content").transform;
+        MakeupPaintItemView open = content.GetChild(0).GetComponent<MakeupPaintItemView>();
+        MakeupPaintItemView locked = content.GetChild(4).GetComponent<MakeupPaintItemView>();
         Assert.False(open.lockUI.activeSelf);
         Assert.True(locked.lockUI.activeSelf);
 
         // Upward, the drag moves the list and paints nothing.
-        Transform content = GameObject.Find("Content").transform;
         float y = content.position.y;
-        open.OnPointerDown(Face(head, 0.5f, 0.5f));
-        Texture2D face = (Texture2D)head.GetComponent<Renderer>().material.mainTexture;
+        open.OnPointerDown(Face(0.5f, 0.5f));
+        Texture2D face = FaceTexture();
         Color bare = face.GetPixel(32, 32);
-        open.OnBeginDrag(Face(head, 0.5f, 0.5f));
-        open.OnDrag(Face(head, 0.5f, 0.9f));
-        open.OnDrag(Face(head, 0.5f, 0.4f));
+        open.OnBeginDrag(Face(0.5f, 0.5f));
+        open.OnDrag(Face(0.5f, 0.9f));
+        open.OnDrag(Face(0.5f, 0.4f));
         Assert.NotEqual(y, content.position.y);
         EngineLoop.Step();
-        open.OnEndDrag(Face(head, 0.5f, 0.4f));
-        open.OnPointerUp(Face(head, 0.5f, 0.4f));
+        open.OnEndDrag(Face(0.5f, 0.4f));
+        open.OnPointerUp(Face(0.5f, 0.4f));
         Assert.Equal(bare, face.GetPixel(32, 32));
 
         // A locked item sends its sideways drag to the store (no ad is ready) and paints nothing.
-        locked.OnPointerDown(Face(head, 0.3f, 0.5f));
-        locked.OnBeginDrag(Face(head, 0.3f, 0.5f));
-        locked.OnDrag(Face(head, 0.4f, 0.5f));
-        locked.OnDrag(Face(head, 0.5f, 0.5f));
-        locked.OnDrag(Face(head, 0.6f, 0.5f));
+        locked.OnPointerDown(Face(0.3f, 0.5f));
+        locked.OnBeginDrag(Face(0.3f, 0.5f));
+        locked.OnDrag(Face(0.4f, 0.5f));
+        locked.OnDrag(Face(0.5f, 0.5f));
+        locked.OnDrag(Face(0.6f, 0.5f));
         Assert.Equal(bare, face.GetPixel(32, 32));
         Assert.Contains(((ModalityManager)GameFixture.Get<IModalityManager>()).OpenModals, m => ((AppModalHandle)m).path == "MiniStorePrefab");
         Assert.DoesNotContain("cheek_005_1", GameData.Instance.listMakupUsedItems);
