@@ -34,6 +34,7 @@ public class GameClinicSceneManager : GameSceneManagerBase
     protected override void OnRegister()
     {
         base.OnRegister();
+        gameData.SetSceneValue(GameSceneID.Clinic, 0);
         clinicPlayAniSignal.AddListener(ProcessItemTreated);
         playStandLoopSignal.AddListener(HideHandTip);
         TallenorSignals.GameGenerGiftSignal.AddListener(NextButton);

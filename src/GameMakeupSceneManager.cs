@@ -21,6 +21,7 @@ public class GameMakeupSceneManager : GameSceneManagerBase
     protected override void OnRegister()
     {
         base.OnRegister();
+        gameData.SetSceneValue(GameSceneID.MakeUp, 0);
         TallenorSignals.MakeupCategoryOverSignal.AddListener(ProcessCategoryOver);
         TallenorSignals.GameGenerGiftSignal.AddListener(NextButton);
     }

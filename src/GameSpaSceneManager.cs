@@ -26,6 +26,7 @@ public class GameSpaSceneManager : GameSceneManagerBase
     protected override void OnRegister()
     {
         base.OnRegister();
+        gameData.SetSceneValue(GameSceneID.Spa, 0);
         TallenorSignals.SpaCategoryOverSignal.AddListener(ProcessCategoryOver);
         TallenorSignals.SpaCategoryButtonSelectByNameSignal.AddListener(SelectStepButton);
         TallenorSignals.DragGestureSignal.AddListener(ProcessDragGesture);

@@ -118,7 +118,7 @@ public class SalonSpaMakeupClinicTests
             TallenorSignals.GenerateStarSingal.RemoveListener(count);
             Assert.Equal(5, stars);
             Assert.True(finish.activeSelf);
-            Assert.All(finish.GetComponent<GameClinicChecklistCtrl>().transform.Cast<Transform>().Where(c => c.name.StartsWith("check_")), c => Assert.True(c.gameObject.activeSelf));
+            Assert.All(finish.transform.Cast<Transform>().Where(c => c.name.StartsWith("check_")), c => Assert.True(c.gameObject.activeSelf));
             finish.GetComponentInChildren<GameClinicCloseFinishPanelView>().OnPointerClick(null);
             Assert.False(finish.activeSelf);
             Assert.Empty(EngineLoop.Exceptions);
