@@ -233,6 +233,7 @@ public static partial class Scenes
         Camera.main.transform.position = new Vector3(0, 1.1f, 0.6f);
         Camera.main.transform.rotation = Quaternion.Euler(0, 180f, 0);
         SceneButtons(manager);
+        StarBar(manager.transform);
         foreach (AssetCategoryType step in spaSteps) Button(GameObject.Find("Canvas").transform, step.ToString());
         Camera ui = UICamera();
         Transform t = Node(ui.transform, "SpaUI").transform;
@@ -304,6 +305,7 @@ public static partial class Scenes
         Camera.main.transform.position = new Vector3(0, 1.1f, 0.6f);
         Camera.main.transform.rotation = Quaternion.Euler(0, 180f, 0);
         SceneButtons(manager);
+        StarBar(manager.transform);
         foreach (AssetCategoryType type in System.Enum.GetValues(typeof(AssetCategoryType)))
         {
             TallenorDressCategoryConfigHolder category = TallenorAssetsManager.instance.GetTargetCategoryHolder(type);
@@ -365,6 +367,7 @@ public static partial class Scenes
     {
         UICamera();
         SceneButtons(manager);
+        StarBar(manager.transform);
         GameObject root = new GameObject("Clinic");
         root.SetActive(false);
         Transform t = root.transform;

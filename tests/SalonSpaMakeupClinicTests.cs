@@ -269,8 +269,11 @@ public class SalonSpaMakeupClinicTests
         Assert.Equal(deco.itemData.modelName + "_1", worn(AssetCategoryType.HairSalon_HeadDress).targetAssetId);
         Assert.Equal(6, stars);
 
-        // Home leaves the salon; the girl keeps the style picked in the grid.
-        Assert.True(Scenes.Tap("HomeButton"));
+        // The stars' coins fill the bar; once its star has flown, Next leaves the salon, and the
+        // girl keeps the style picked in the grid.
+        for (int i = 0; i < 30 * 20 && Object.FindObjectOfType<GameFinishedStarView>() == null; i++) EngineLoop.Step();
+        EngineLoop.Run(8f);
+        Assert.True(Scenes.Tap("NextButton"));
         EngineLoop.Run(7f);
         Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
         Assert.Equal("hair_003_1", worn(AssetCategoryType.HairSalon_Hair).targetAssetId);
