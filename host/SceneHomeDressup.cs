@@ -23,6 +23,7 @@ public static partial class Scenes
         manager.itemGrideTrans = Grid(canvas, "ItemGrideParent");
         manager.nextButton = Button(canvas, "NextButton").gameObject;
         Button(canvas, "HomeEditNameButton");
+        Button(canvas, "HomeButton", 0, TallenorUIButtonId.BackHome).gameObject.AddComponent<HomeButtonFlurry>();
         // The two spheres beside the face take the skin colour the skin buttons pick.
         new GameObject("Sphere").AddComponent<MeshRenderer>();
         new GameObject("Sphere1").AddComponent<MeshRenderer>();

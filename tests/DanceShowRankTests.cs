@@ -295,17 +295,17 @@ public class DanceShowRankTests
     [Fact]
     public void RankTableAfterTheFirstShowShowsThePlayersRowAndOpensARivalsVideo()
     {
-        HomeAndDressupTests.FromTitle(null);
-        HomeAndDressupTests.ToPlace("Dress");
+        GameFixture.NewPlayer(null);
+        GameFixture.EnterPlace(GameSceneID.Dress);
         Wear("Dressup_Top", "top_003_1");
         Wear("Dressup_Skirts", "skirts_004_1");
         Wear("Dressup_Shoes", "shoes_002_1");
         Scenes.Tap("HomeButton");
         EngineLoop.Run(7f);
-        HomeAndDressupTests.ToPlace("Home");
+        GameFixture.EnterPlace(GameSceneID.Home);
         Scenes.Tap("NextButton");
         EngineLoop.Run(7f);
-        HomeAndDressupTests.ToPlace("Map");
+        GameFixture.EnterPlace(GameSceneID.Map);
         GameFixture.Click(Object.FindObjectOfType<GameImageMapSceneManager>().buttonParent.Find("Show").gameObject, 9f);
 
         // The first show: stage, the guide's tip, the dance, the judges' vote, the score, the offer.

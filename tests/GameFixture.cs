@@ -55,10 +55,7 @@ public static class GameFixture
         return UnityEngine.Object.FindObjectOfType<T>();
     }
 
-    /// <summary>
-    /// Starts as a new player: Start on the title, Skip in the intro, then taps on the captain's
-    /// chat until it closes and the activity menu slides in.
-    /// </summary>
+    /// <summary>Starts as a new player: Start on the title, Skip in the intro, into the main scene.</summary>
     public static void NewPlayer(string dataFolder = null)
     {
         Boot(dataFolder, 3f);
@@ -66,15 +63,18 @@ public static class GameFixture
         EngineLoop.Run(2f);
         Scenes.Tap("SkipIntro");
         EngineLoop.Run(6f);
+    }
+
+    /// <summary>
+    /// In the main scene: taps on the captain's chat until it closes and the activity menu slides
+    /// in, then on a place of the menu, and waits for its scene.
+    /// </summary>
+    public static void EnterPlace(GameSceneID place, float seconds = 7f)
+    {
         TallenorStoryDialogManager story = TallenorStoryDialogManager.Instance;
         for (int i = 0; i < 8 && story.isUseMask; i++) Click(story.transform.Find("Mask").gameObject, 0.5f);
         EngineLoop.Run(1f);
-    }
-
-    /// <summary>Taps a place in the main scene's activity menu and waits for its scene.</summary>
-    public static void EnterPlace(GameSceneID place)
-    {
-        Click(GameObject.Find("ActivityMenu").transform.Find(place.ToString()).gameObject, 7f);
+        Click(GameObject.Find("ActivityMenu").transform.Find(place.ToString()).gameObject, seconds);
     }
 
     /// <summary>In Dress-up, opens each item's category and taps the item.</summary>

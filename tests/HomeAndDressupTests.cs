@@ -22,34 +22,14 @@ public class HomeAndDressupTests
         return GamePlayerDressController.Instance.mCharacterController;
     }
 
-    // The player from the title: Start, and Skip if the intro plays, into the main scene.
-    internal static void FromTitle(string folder)
-    {
-        GameFixture.Boot(folder, 3f);
-        Scenes.Tap("CoverPageStart");
-        EngineLoop.Run(2f);
-        Scenes.Tap("SkipIntro");
-        EngineLoop.Run(8f);
-    }
-
-    // In the main scene: the chat tapped away, then a place of the activity menu.
-    internal static void ToPlace(string place)
-    {
-        for (int i = 0; i < 6; i++)
-        {
-            GameFixture.Click(TallenorStoryDialogManager.Instance.transform.Find("Mask").gameObject, 0.5f);
-        }
-        GameFixture.Click(GameObject.Find("ActivityMenu").transform.Find(place).gameObject, 7f);
-    }
-
     // Job 7: a tap on each category fills the grid with its items; the picked shapes, skin, eye
     // colour and eyebrow are worn, the new name is shown, and the next run has them all.
     [Fact]
     public void HomeFaceDesignShapesTheFaceAndIsKeptInTheRecord()
     {
         string folder = GameFixture.NewDataFolder();
-        FromTitle(folder);
-        ToPlace("Home");
+        GameFixture.NewPlayer(folder);
+        GameFixture.EnterPlace(GameSceneID.Home);
         Assert.Equal("Home", SceneManager.GetActiveScene().name);
         GameCharacterController doll = GamePlayerDressController.Instance.mCharacterController;
         SkinnedMeshRenderer head = doll.GetDressupStatusRef(AssetCategoryType.Basic_Head).targetSMRs[0];
@@ -163,8 +143,8 @@ public class HomeAndDressupTests
     [Fact]
     public void LockedFaceItemsOpenTheStoreAndChangeNothing()
     {
-        FromTitle(null);
-        ToPlace("Home");
+        GameFixture.NewPlayer();
+        GameFixture.EnterPlace(GameSceneID.Home);
         GameCharacterController doll = GamePlayerDressController.Instance.mCharacterController;
         SkinnedMeshRenderer head = doll.GetDressupStatusRef(AssetCategoryType.Basic_Head).targetSMRs[0];
         HomeUIItemView locked = Item<HomeUIItemView>("face_5");

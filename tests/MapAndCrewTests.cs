@@ -29,8 +29,12 @@ public class MapAndCrewTests
     public void FirstTimeFlowLeadsFromTheChatThroughDressUpAndTheDanceToTheShow()
     {
         GameFixture.NewPlayer();
+        TallenorStoryDialogManager story = TallenorStoryDialogManager.Instance;
+        Assert.True(story.isUseMask);
+        Assert.Equal("Mia", story.transform.Find("Items").GetChild(1).Find("Name").GetComponent<UnityEngine.UI.Text>().text);
+        for (int i = 0; i < 8 && story.isUseMask; i++) GameFixture.Click(story.transform.Find("Mask").gameObject, 0.5f);
+        EngineLoop.Run(1f);
         GameObject menu = GameObject.Find("ActivityMenu");
-        Assert.False(TallenorStoryDialogManager.Instance.isUseMask);
         Assert.Equal(300f, menu.transform.localPosition.x, 1);
         Assert.True(GameObject.Find("FingerTip").activeSelf);
         Assert.True(menu.transform.Find("Spa/Lock").gameObject.activeSelf);
@@ -99,7 +103,7 @@ public class MapAndCrewTests
     public void TownMapIgnoresInputDuringItsEntryThenItsBackButtonLeadsToTheTitle()
     {
         GameFixture.NewPlayer();
-        GameFixture.Click(GameObject.Find("ActivityMenu").transform.Find("Map").gameObject);
+        GameFixture.EnterPlace(GameSceneID.Map, 0f);
         for (int i = 0; i < 30 * 10 && Object.FindObjectOfType<GameImageMapSceneManager>() == null; i++) EngineLoop.Step();
         var map = Object.FindObjectOfType<GameImageMapSceneManager>();
         EngineLoop.Run(0.3f);
@@ -128,8 +132,8 @@ public class MapAndCrewTests
     [Fact]
     public void SelectCrewBrowsesTheCrewsRecoloursAndPicksAnOpenOne()
     {
-        HomeAndDressupTests.FromTitle(null);
-        HomeAndDressupTests.ToPlace("SelectCrew");
+        GameFixture.NewPlayer(null);
+        GameFixture.EnterPlace(GameSceneID.SelectCrew);
         var record = GameFixture.Get<GameRecordStateModel>();
         Assert.Equal(11, GameObject.Find("Pages").transform.childCount);
         float last = Camera.main.transform.position.x;

@@ -6,12 +6,32 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class PhotoCoverMusicTests
+public class PhotoCoverMusicTests : System.IDisposable
 {
+    // The photo studio is paid for only within a test that buys it.
+    public void Dispose()
+    {
+        TabTale.Billing.BillingService.MarkPaid("Photo", false);
+    }
+
     // Goes to the scene as a map button does, and waits for the transition to finish.
     static void Enter(GameSceneID scene)
     {
         GameFixture.Get<GameLoadLevelSignal>().Dispatch(scene);
+        WaitForTransition();
+    }
+
+    // A new player, on the given platform, taps the place in the main scene's activity menu.
+    static void EnterPlace(GameSceneID scene, RuntimePlatform platform)
+    {
+        GameFixture.NewPlayer();
+        EngineLoop.SetPlatform(platform);
+        GameFixture.EnterPlace(scene, 0f);
+        WaitForTransition();
+    }
+
+    static void WaitForTransition()
+    {
         EngineLoop.Step();
         for (int i = 0; i < 600 && !GameMainController.Instance.SceneTranstionFinished; i++) EngineLoop.Step();
     }
@@ -19,9 +39,8 @@ public class PhotoCoverMusicTests
     [Fact]
     public void PhotoStudioSavesAPhotoToTheAlbumAndPicksItBackAsABackground()
     {
-        GameFixture.Boot();
-        EngineLoop.SetPlatform(RuntimePlatform.Android);
-        Enter(GameSceneID.Photo);
+        TabTale.Billing.BillingService.MarkPaid("Photo");
+        EnterPlace(GameSceneID.Photo, RuntimePlatform.Android);
         GameFixture.Click(GameObject.Find("Button_ScreenShot"), 1f);
         PhotoStudioPhotoPrefabView popup = UnityEngine.Object.FindObjectOfType<PhotoStudioPhotoPrefabView>();
         Assert.Equal(Screen.width / 2, popup.mPhotoImage.texture.width);
@@ -50,9 +69,7 @@ public class PhotoCoverMusicTests
     [Fact]
     public void CoverShootPosesThenPicksACoverTakesPhotosAndSavesThePickedOne()
     {
-        GameFixture.Boot();
-        EngineLoop.SetPlatform(RuntimePlatform.Android);
-        Enter(GameSceneID.CoverShoot);
+        EnterPlace(GameSceneID.CoverShoot, RuntimePlatform.Android);
         Animator animator = GameFixture.Get<GamePlayerDressController>().mCharacterTrans.GetComponent<Animator>();
         // Pose, idle, pose...: the pose number changes as the animator follows it.
         int changes = 0, pose = 0;
@@ -156,11 +173,10 @@ public class PhotoCoverMusicTests
     [Fact]
     public void PhotoStudioChangesNothingOnACancelOrARefusalAndSwapsModesOnlyWithTheCamera()
     {
-        GameFixture.Boot();
-        EngineLoop.SetPlatform(RuntimePlatform.Android);
+        TabTale.Billing.BillingService.MarkPaid("Photo");
+        EnterPlace(GameSceneID.Photo, RuntimePlatform.Android);
         AndroidPermissionsWrapper permissions = AndroidPermissionsWrapper.Instance;
         permissions.Refused.AddRange(new[] { GamePluginManager.PERMISSION_READ_EXTERNAL_STORAGE, GamePluginManager.PERMISSION_WRITE_EXTERNAL_STORAGE, GamePluginManager.PERMISSION_CAMERA });
-        GameFixture.Load<GamePhotoSceneManager>("Photo", 1f);
         GameFixture.Click(GameObject.Find("Button_ScreenShot"), 1f);
         PhotoStudioPhotoPrefabView popup = UnityEngine.Object.FindObjectOfType<PhotoStudioPhotoPrefabView>();
         GameFixture.Click(popup.transform.Find("Button_Save").gameObject, 1f);
@@ -195,8 +211,7 @@ public class PhotoCoverMusicTests
     [Fact]
     public void CoverAndPhotoPicksWaitForThePopupsToSettle()
     {
-        GameFixture.Boot();
-        Enter(GameSceneID.CoverShoot);
+        EnterPlace(GameSceneID.CoverShoot, RuntimePlatform.Android);
         EngineLoop.Step();
         GameCoverShootCoverPopupView covers = UnityEngine.Object.FindObjectOfType<GameCoverShootCoverPopupView>();
         Tap(covers, "Cover0", 0f);

@@ -18,11 +18,11 @@ public class SalonSpaMakeupClinicTests
         return Object.FindObjectsOfType<T>().First(c => c.name == name);
     }
 
+    // A new player taps the place in the main scene's activity menu.
     static void Enter(GameSceneID scene, float seconds = 5f)
     {
-        GameFixture.Boot();
-        GameFixture.Get<GameLoadLevelSignal>().Dispatch(scene);
-        EngineLoop.Run(5f + seconds);
+        GameFixture.NewPlayer();
+        GameFixture.EnterPlace(scene, 5f + seconds);
         Assert.Equal(scene.GetSceneName(), SceneManager.GetActiveScene().name);
     }
 
@@ -200,9 +200,14 @@ public class SalonSpaMakeupClinicTests
         GameSalonShowerItemView shower = Object.FindObjectOfType<GameSalonShowerItemView>();
         shower.OnPointerDown(At(Vector3.zero));
         foreach (Transform f in shower.FoamParent.transform) shower.OnDrag(At(f.position));
-        EngineLoop.Run(5f);
+        bool dropping = false;
+        for (int i = 0; i < 30 * 5; i++)
+        {
+            EngineLoop.Step();
+            dropping |= Object.FindObjectsOfType<UnityEngine.UI.Image>().Any(image => image.name == "Water(Clone)");
+        }
         Assert.True(Step(2).activeSelf);
-        Assert.Contains(Object.FindObjectsOfType<UnityEngine.UI.Image>(), i => i.name == "Water(Clone)");
+        Assert.True(dropping);
 
         // Drier: blowing over the drops dries them away.
         GameSalonDrierItemView drier = Object.FindObjectOfType<GameSalonDrierItemView>();
