@@ -734,6 +734,8 @@ public class GameCoverPageManager : GameSceneManagerBase
 		introStepParent.SetActive(true);
 		
 		playStatus = PlayStatus.Intro;
+		if (null != playAnimCoro)
+			StopCoroutine (playAnimCoro);
 
 		yield return new WaitForEndOfFrame();
 		// Crew slots 1 to 5 are removed. Slot 0 and the main character are parked below the stage

@@ -27,9 +27,10 @@ public class CoverAndSceneTests
         string leadTop = squad[0].GetDressupStatusRef(AssetCategoryType.Dressup_Top).targetAssetId;
         Assert.All(squad, c => Assert.Equal(leadTop, c.GetDressupStatusRef(AssetCategoryType.Dressup_Top).targetAssetId));
 
-        // The routines loop: the squad dances one move together, then another.
+        // The routines loop: the squad dances one move together, then another. Start comes in the
+        // middle of a move of the other dance type than the intro's first.
         HashSet<string> routines = new HashSet<string>();
-        for (int i = 0; i < 420; i++)
+        for (int i = 0; i < 510; i++)
         {
             EngineLoop.Step();
             string move = Routine(squad[0]);
