@@ -1,6 +1,7 @@
 // Prefabs that views of any scene load by path: the tip dialog, the alert view and the store
 // popups. Missing art is blank; each prefab holds the objects and fields its views read.
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 public static partial class Scenes
@@ -59,11 +60,18 @@ public static partial class Scenes
         return Node(button.transform, "Label", typeof(Text)).GetComponent<Text>();
     }
 
-    // The store popup: its close button logs which store was closed.
+    // The store popup: its close button shrinks the popup away, which closes it, and logs which
+    // store was closed.
     static GameObject StorePrefab(string storeType)
     {
         GameObject root = Node(null, storeType + "StorePrefab", typeof(RectTransform));
-        GameStoreCloseFlurryView close = Node(root.transform, "CloseButton", typeof(Image)).AddComponent<GameStoreCloseFlurryView>();
+        TallenorUIPopupView popup = root.AddComponent<TallenorUIPopupView>();
+        popup.popupName = root.name;
+        TallenorUIButtonView button = Button(root.transform, "StoreCloseButton");
+        button.handleEvents = true;
+        button.targetEvent = new UnityEvent();
+        button.targetEvent.AddListener(popup.DisappearPopupView);
+        GameStoreCloseFlurryView close = button.gameObject.AddComponent<GameStoreCloseFlurryView>();
         close.eventName = "Store_Close";
         close.parameterNams = new[] { "Store_Type" };
         close.parameterValues = new[] { storeType };

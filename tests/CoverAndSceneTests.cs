@@ -98,8 +98,14 @@ public class CoverAndSceneTests
     {
         string folder = GameFixture.NewDataFolder();
         GameFixture.Boot(folder, 3f);
+        var modals = (ModalityManager)GameFixture.Get<IModalityManager>();
         Assert.True(Scenes.Tap("CoverPageStore"));
-        Assert.Contains(((ModalityManager)GameFixture.Get<IModalityManager>()).OpenModals, m => ((AppModalHandle)m).path == "NormalStorePrefab");
+        Assert.Contains(modals.OpenModals, m => ((AppModalHandle)m).path == "NormalStorePrefab");
+        // The store closes by its close button.
+        EngineLoop.Run(0.5f);
+        Assert.True(Scenes.Tap("StoreCloseButton"));
+        EngineLoop.Run(0.5f);
+        Assert.Empty(modals.OpenModals);
         // Skip during the intro records it as seen and leaves.
         Scenes.Tap("CoverPageStart");
         EngineLoop.Run(2f);
