@@ -1,6 +1,7 @@
 // What the gym scene holds: the three stage games and the countdown on the manager's object, the
 // combo, score and perfect labels, the star bar with its flying stars, the grade and description
-// popups, the timed rings (one and double) and the character's gym state machine.
+// popups, the pause button and panel, the timed rings (one and double), the result panel and the
+// character's gym state machine.
 using TabTale;
 using UnityEngine;
 using UnityEngine.Events;
@@ -44,6 +45,22 @@ public static partial class Scenes
         CommonPrefab("GYMCatwalk_Button_One", GymOneRing());
         CommonPrefab("GYMCatwalk_Button_Double", GymDoubleRing());
         GiftPrefabs();
+
+        // The pause button and the pause panel's buttons.
+        DanceKit.Replace(manager, "btnPause", Button(t, "GymBtnPause").gameObject);
+        Button(manager.pausePanel.transform, "GymBtnPlay");
+        Button(manager.pausePanel.transform, "GymBtnHome");
+        manager.pausePanel.SetActive(false);
+
+        // The result the end shows: the best combo, the score and the perfect taps; Yes and Home.
+        GameObject result = manager.resultPanel;
+        result.SetActive(false);
+        GYMResultView shown = result.AddComponent<GYMResultView>();
+        shown.txtTime = UI(result.transform, "Time", typeof(Text)).GetComponent<Text>();
+        shown.txtScore = UI(result.transform, "Score", typeof(Text)).GetComponent<Text>();
+        shown.txtCal = UI(result.transform, "Cal", typeof(Text)).GetComponent<Text>();
+        Button(result.transform, "GYMResultYesBtn");
+        Button(result.transform, "GYMResultHomeBtn");
     }
 
     static AnimationClip GymClip(string name, float length)

@@ -60,6 +60,8 @@ public class GYMSceneManager : GameSceneManagerBase {
 
 	public GameObject pausePanel;
 
+	public GameObject resultPanel;
+
 	Coroutine combooAnim;
 	Coroutine PerfectAnim;
 
@@ -219,7 +221,7 @@ public class GYMSceneManager : GameSceneManagerBase {
 
 	/// <summary>
 	/// Sets the state to Over first so pausing stops working, then waits for the win animation
-	/// before logging the score.
+	/// before logging the score and showing the result.
 	/// </summary>
 	IEnumerator StopGame() {
 		gameState = GYMGameState.Over;
@@ -249,6 +251,7 @@ public class GYMSceneManager : GameSceneManagerBase {
 		default:
 			break;
 		}
+		resultPanel.SetActive(true);
 	}
 
 	private ButtonType RandomButton(GYMGrade grade) {

@@ -298,9 +298,10 @@ public partial class GameData
         }
     }
 
+    // Each finished scene once: the finished star, Next and the gift all record the same finish.
     public void AddCompleteScene(GameSceneID pId)
     {
-        CompleteSceneData.Add(pId);
+        if (!CompleteSceneData.Contains(pId)) CompleteSceneData.Add(pId);
     }
 
     public void ClearAllHaveCompleteScene()

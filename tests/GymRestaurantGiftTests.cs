@@ -20,10 +20,12 @@ public class GymRestaurantGiftTests
         return Object.FindObjectOfType<T>();
     }
 
-    // Picks the grade in its popup and closes the description, which starts the countdown.
+    // Enters the gym from the main scene's menu, picks the grade in its popup and closes the
+    // description, which starts the countdown.
     static GYMSceneManager StartGym(GYMGrade grade)
     {
-        GYMSceneManager gym = Enter<GYMSceneManager>(GameSceneID.Gym);
+        CoverAndSceneTests.EnterFromMenu("Gym");
+        GYMSceneManager gym = Object.FindObjectOfType<GYMSceneManager>();
         Object.FindObjectsOfType<GymGradeBtnView>().First(b => b.grade == grade).OnPointerUp(Pointer());
         EngineLoop.Run(0.5f);
         Assert.Empty(Object.FindObjectsOfType<GymGradeBtnView>());
@@ -74,19 +76,16 @@ public class GymRestaurantGiftTests
         Assert.Null(gym.GetComponent<GYMRotateGame>());
         Assert.True(Character().GetCurrentAnimatorStateInfo(0).IsName("gym_rotate_win"));
 
-        // The result panel shows the best combo, the score and the perfect taps; Yes goes on.
-        GameObject panel = new GameObject("GYMResult");
-        panel.SetActive(false);
-        GYMResultView result = panel.AddComponent<GYMResultView>();
-        result.txtTime = new GameObject("Time").AddComponent<Text>();
-        result.txtScore = new GameObject("Score").AddComponent<Text>();
-        result.txtCal = new GameObject("Cal").AddComponent<Text>();
-        panel.SetActive(true);
-        EngineLoop.Step();
+        // The result shows the best combo, the score and the perfect taps; the gym is finished
+        // once; Yes goes on.
+        GYMResultView result = Object.FindObjectOfType<GYMResultView>();
         Assert.Equal(tapped.Count.ToString(), result.txtTime.text);
         Assert.Equal(points.ToString(), result.txtScore.text);
-        TallenorSignals.tallenorUIButtonNameSignal.Dispatch("GYMResultYesBtn");
+        Assert.Equal(tapped.Count.ToString(), result.txtCal.text);
+        Assert.Equal(new[] { GameSceneID.Gym }, data.CompleteSceneData);
+        Assert.True(Scenes.Tap("GYMResultYesBtn"));
         Assert.Equal(GameSceneID.Clinic, data.CurSceneID);
+        Assert.Empty(EngineLoop.Exceptions);
     }
 
     [Fact]
@@ -190,10 +189,11 @@ public class GymRestaurantGiftTests
         Assert.True(data.isCanCreateGymBtn);
         Assert.True(Character().GetCurrentAnimatorStateInfo(0).IsName("gym_jump_ing"));
 
-        TallenorSignals.tallenorUIButtonNameSignal.Dispatch("GymBtnPause");
+        Assert.True(Scenes.Tap("GymBtnPause"));
         Assert.Equal(0f, Time.timeScale);
         Assert.True(gym.pausePanel.activeSelf);
-        TallenorSignals.tallenorUIButtonNameSignal.Dispatch("GymBtnPlay");
+        EngineLoop.Step();
+        Assert.True(Scenes.Tap("GymBtnPlay"));
         Assert.Equal(1f, Time.timeScale);
         Assert.False(gym.pausePanel.activeSelf);
     }
