@@ -105,12 +105,12 @@ public static partial class Scenes
         return root;
     }
 
-    // A ring: its show clip shrinks the background ring, which a tap is scored by, and ends with the
-    // onButtonShowEnd event; the four score marks wait hidden.
+    // A ring: its clip shrinks the background ring and ends with onButtonShowEnd; the four score
+    // marks wait hidden.
     static GameObject GymOneRing()
     {
         GameObject root = UI(null, "GYMCatwalk_Button_One");
-        root.AddComponent<Animation>().clip = GymRingClip("GYMDance_ButtonEffect", "Image - Button - BG");
+        root.AddComponent<Animation>().clip = RingClip("GYMDance_ButtonEffect", 2f, "Image - Button - BG");
         GYMDanceSceneButton ring = root.AddComponent<GYMDanceSceneButton>();
         ring.mButtonObj = UI(root.transform, "Button", typeof(Image), typeof(CanvasGroup));
         UI(root.transform, "Image - Button - BG", typeof(Image));
@@ -127,7 +127,7 @@ public static partial class Scenes
     static GameObject GymDoubleRing()
     {
         GameObject root = UI(null, "GYMCatwalk_Button_Double");
-        root.AddComponent<Animation>().clip = GymRingClip("GYMDance_DoubleButtonEffect", "DanceButton1/Image - Button - BG", "DanceButton2/Image - Button - BG");
+        root.AddComponent<Animation>().clip = RingClip("GYMDance_DoubleButtonEffect", 2f, "DanceButton1/Image - Button - BG", "DanceButton2/Image - Button - BG");
         GYMDanceSceneDoubleButton pair = root.AddComponent<GYMDanceSceneDoubleButton>();
         GameObject[] rings = { UI(root.transform, "DanceButton1"), UI(root.transform, "DanceButton2") };
         GameObject[] buttons = new GameObject[2];
@@ -158,14 +158,15 @@ public static partial class Scenes
         return root;
     }
 
-    // The background ring shrinks from 1.5 to nothing over the clip; a tap scores best midway.
-    static AnimationClip GymRingClip(string name, params string[] backgrounds)
+    // A tap ring's clip (the gym's and the show's): the background ring shrinks from 1.5 to nothing
+    // over the clip, which a tap is scored by, best midway; the clip ends with onButtonShowEnd.
+    static AnimationClip RingClip(string name, float length, params string[] backgrounds)
     {
-        AnimationClip clip = GymClip(name, 2f);
+        AnimationClip clip = GymClip(name, length);
         foreach (string path in backgrounds)
             foreach (string axis in new[] { "x", "y" })
-                clip.SetCurve(path, typeof(Transform), "m_LocalScale." + axis, AnimationCurve.Linear(0f, 1.5f, 2f, 0f));
-        clip.AddEvent(new AnimationEvent { time = 2f, functionName = "onButtonShowEnd" });
+                clip.SetCurve(path, typeof(Transform), "m_LocalScale." + axis, AnimationCurve.Linear(0f, 1.5f, length, 0f));
+        clip.AddEvent(new AnimationEvent { time = length, functionName = "onButtonShowEnd" });
         return clip;
     }
 

@@ -206,14 +206,13 @@ public static partial class Scenes
         RingPrefab("UIPrefabs/show_effect_button_double", 2);
     }
 
-    // A tap ring: its button over the shrinking ring, its perfect/hit/miss marks; the clip's end
-    // counts untapped rings as missed.
+    // A tap ring: its button over the ring that shrinks over the ring's time (the clip is played
+    // at one over it), its perfect/hit/miss marks; the clip's end counts untapped rings as missed.
     static void RingPrefab(string path, int rings)
     {
         GameObject root = UIPrefab(path);
-        AnimationClip clip = new AnimationClip { name = "ring", length = 2.5f };
-        clip.AddEvent(new AnimationEvent { time = 2.4f, functionName = "onButtonShowEnd" });
-        root.AddComponent<Animation>().clip = clip;
+        string bg = "Image - Button - BG";
+        root.AddComponent<Animation>().clip = rings == 1 ? RingClip("ring", 1f, bg) : RingClip("ring", 1f, "Ring0/" + bg, "Ring1/" + bg);
         SetField(root.AddComponent<ShowEffectButtonView>(), "needChangeSprites", new Image[0]);
         DanceSceneButton button = rings == 1 ? root.AddComponent<DanceSceneButton>() : root.AddComponent<DanceSceneDoubleButton>();
         button.mButtonObjs = new GameObject[rings];
@@ -223,7 +222,7 @@ public static partial class Scenes
         for (int i = 0; i < rings; i++)
         {
             Transform ring = rings == 1 ? root.transform : UI(root.transform, "Ring" + i).transform;
-            UI(ring, "Image - Button - BG", typeof(Image)).transform.localScale = Vector3.one * 0.5f;
+            UI(ring, bg, typeof(Image));
             button.mButtonObjs[i] = UI(ring, "Button", typeof(Image), typeof(CanvasGroup));
             button.mScorePerfect[i] = ScoreMark(ring, "Perfect");
             button.mScoreHit[i] = ScoreMark(ring, "Hit");
@@ -363,7 +362,9 @@ public static partial class Scenes
         }
         Transform cheers = new GameObject("Cheers").transform;
         cheers.SetParent(effects.transform);
+        // The crowd's cheer: its clip is missing art, a silent one.
         GameObject cheer = new GameObject("Viewer_Effect_1", typeof(AudioSource));
+        cheer.GetComponent<AudioSource>().clip = new AudioClip();
         cheer.transform.SetParent(new GameObject("Crowd").transform);
         cheer.transform.parent.SetParent(cheers);
         SetField(cheer.AddComponent<PlayDanceAudioEffectView>(), "targetDanceStep", DanceStep.PlayDance);
