@@ -206,8 +206,9 @@ public static partial class Scenes
         RingPrefab("UIPrefabs/show_effect_button_double", 2);
     }
 
-    // A tap ring: its button over the ring that shrinks over the ring's time (the clip is played
-    // at one over it), its perfect/hit/miss marks; the clip's end counts untapped rings as missed.
+    // A tap ring: its button over the ring that shrinks over the ring's time (a one-second clip the
+    // show plays at one over that time), its perfect/hit/miss marks; the clip's end counts untapped
+    // rings as missed.
     static void RingPrefab(string path, int rings)
     {
         GameObject root = UIPrefab(path);
