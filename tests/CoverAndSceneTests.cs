@@ -18,6 +18,25 @@ public class CoverAndSceneTests
         return Enumerable.Range(1, 14).Select(i => "dance_" + i.ToString("000")).FirstOrDefault(n => state.IsName(n));
     }
 
+    // A new player from the host's start: Start and Skip on the cover page, then a place of the
+    // main scene's menu.
+    public static void EnterFromMenu(string place)
+    {
+        GameFixture.Boot(null, 3f);
+        Scenes.Tap("CoverPageStart");
+        EngineLoop.Run(2f);
+        Scenes.Tap("SkipIntro");
+        EngineLoop.Run(12f);
+        TapMenu(place);
+    }
+
+    // Taps on the main scene's chat until the activity menu slides in, then on one of its places.
+    public static void TapMenu(string place)
+    {
+        for (int i = 0; i < 6; i++) GameFixture.Click(TallenorStoryDialogManager.Instance.transform.Find("Mask").gameObject, 0.5f);
+        GameFixture.Click(GameObject.Find("ActivityMenu").transform.Find(place).gameObject, 6f);
+    }
+
     [Fact]
     public void CoverPageDancesTheSquadThenRunsTheIntroChatIntoTheMainScene()
     {
@@ -27,9 +46,10 @@ public class CoverAndSceneTests
         string leadTop = squad[0].GetDressupStatusRef(AssetCategoryType.Dressup_Top).targetAssetId;
         Assert.All(squad, c => Assert.Equal(leadTop, c.GetDressupStatusRef(AssetCategoryType.Dressup_Top).targetAssetId));
 
-        // The routines loop: the squad dances one move together, then another.
+        // The routines loop: the squad dances one move together, then another. Start comes in the
+        // middle of a move of the other dance type than the intro's first.
         HashSet<string> routines = new HashSet<string>();
-        for (int i = 0; i < 420; i++)
+        for (int i = 0; i < 510; i++)
         {
             EngineLoop.Step();
             string move = Routine(squad[0]);
@@ -96,8 +116,14 @@ public class CoverAndSceneTests
     {
         string folder = GameFixture.NewDataFolder();
         GameFixture.Boot(folder, 3f);
+        var modals = (ModalityManager)GameFixture.Get<IModalityManager>();
         Assert.True(Scenes.Tap("CoverPageStore"));
-        Assert.Contains(((ModalityManager)GameFixture.Get<IModalityManager>()).OpenModals, m => ((AppModalHandle)m).path == "NormalStorePrefab");
+        Assert.Contains(modals.OpenModals, m => ((AppModalHandle)m).path == "NormalStorePrefab");
+        // The store closes by its close button.
+        EngineLoop.Run(0.5f);
+        Assert.True(Scenes.Tap("StoreCloseButton"));
+        EngineLoop.Run(0.5f);
+        Assert.Empty(modals.OpenModals);
         // Skip during the intro records it as seen and leaves.
         Scenes.Tap("CoverPageStart");
         EngineLoop.Run(2f);
