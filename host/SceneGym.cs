@@ -49,7 +49,8 @@ public static partial class Scenes
         // The pause button and the pause panel's buttons.
         DanceKit.Replace(manager, "btnPause", Button(t, "GymBtnPause").gameObject);
         Button(manager.pausePanel.transform, "GymBtnPlay");
-        Button(manager.pausePanel.transform, "GymBtnHome");
+        Button(manager.pausePanel.transform, "GymBtnHome").gameObject.AddComponent<HomeButtonFlurry>();
+        DanceKit.Replace(manager, "btnHome", Button(t, "GymBtnHome").gameObject).AddComponent<HomeButtonFlurry>();
         manager.pausePanel.SetActive(false);
 
         // The result the end shows: the best combo, the score and the perfect taps; Yes and Home.

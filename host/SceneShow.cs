@@ -79,6 +79,7 @@ public static partial class Scenes
 
         DesignStageManagerView stage = UI(ui, "DesignStage").AddComponent<DesignStageManagerView>();
         stage.targetHomeButton = Button(ui, "ShowBackToMap").gameObject;
+        stage.targetHomeButton.AddComponent<HomeButtonFlurry>();
         stage.targetNextButton = Button(ui, "SwitchToDesignDance", 2).gameObject;
         stage.particleEffect = Node(null, "NextParticle");
         stage.m_MusicControl = (GameMusicControl)GetField(m, "m_MusicControl");

@@ -18,25 +18,6 @@ public class CoverAndSceneTests
         return Enumerable.Range(1, 14).Select(i => "dance_" + i.ToString("000")).FirstOrDefault(n => state.IsName(n));
     }
 
-    // A new player from the host's start: Start and Skip on the cover page, then a place of the
-    // main scene's menu.
-    public static void EnterFromMenu(string place)
-    {
-        GameFixture.Boot(null, 3f);
-        Scenes.Tap("CoverPageStart");
-        EngineLoop.Run(2f);
-        Scenes.Tap("SkipIntro");
-        EngineLoop.Run(12f);
-        TapMenu(place);
-    }
-
-    // Taps on the main scene's chat until the activity menu slides in, then on one of its places.
-    public static void TapMenu(string place)
-    {
-        for (int i = 0; i < 6; i++) GameFixture.Click(TallenorStoryDialogManager.Instance.transform.Find("Mask").gameObject, 0.5f);
-        GameFixture.Click(GameObject.Find("ActivityMenu").transform.Find(place).gameObject, 6f);
-    }
-
     [Fact]
     public void CoverPageDancesTheSquadThenRunsTheIntroChatIntoTheMainScene()
     {

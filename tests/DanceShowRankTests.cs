@@ -146,12 +146,12 @@ public class DanceShowRankTests
     }
 
     // A new player from the host's start dresses up and goes home, designs and saves a routine in
-    // the Dance scene, which leads back to the main scene, and enters the show. (The main scene's
-    // tutorial step into the show is issue 14's; the load it makes is sent here.) The stage is
-    // set and the performance begins.
+    // the Dance scene, which leads back to the main scene, and taps the stage the guide points to.
+    // The stage is set and the performance begins.
     static void StartTheFirstShow()
     {
-        CoverAndSceneTests.EnterFromMenu("Dress");
+        GameFixture.NewPlayer();
+        GameFixture.EnterPlace(GameSceneID.Dress);
         foreach (string item in new[] { "Top/top_001_1", "Skirts/skirts_002_1", "Shoes/shoes_001_1" })
         {
             GameFixture.Click(Named<GameDressupCategoryView>("Dressup_" + item.Split('/')[0]), 0.5f);
@@ -159,7 +159,7 @@ public class DanceShowRankTests
         }
         Scenes.Tap("HomeButton");
         EngineLoop.Run(12f);
-        CoverAndSceneTests.TapMenu("Dance");
+        GameFixture.EnterPlace(GameSceneID.Dance);
         Press(Move(0));
         EngineLoop.Run(7f);
         foreach (int move in new[] { 1, 2, 3, 4, 5 })
@@ -172,8 +172,7 @@ public class DanceShowRankTests
         Assert.Equal("MainScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 
         GameData data = GameData.Instance;
-        GameFixture.Get<GameLoadLevelSignal>().Dispatch(GameSceneID.Show);
-        EngineLoop.Run(8f);
+        GameFixture.Click(GameObject.Find("ShowStage"), 8f);
         Assert.Equal(DanceStep.DesignStage, data.curDanceStep);
         GameFixture.Click(GameObject.Find("Category_Backgrounds"), 1f);
         GameFixture.Click(GameObject.Find("dance_background_02"), 1f);
@@ -316,7 +315,8 @@ public class DanceShowRankTests
         TapTheRingsByTheirTiming();
         VoteAndLeave();
         EngineLoop.Run(3f);
-        // The own row's avatar is not made yet (issue 16), so its load throws; nothing else does.
+        // The own row's avatar is made when Home is left, which this player never did, so its load
+        // throws; nothing else does.
         Assert.All(EngineLoop.Exceptions, e => Assert.Contains("ProcessAvatarImageDownload", e.StackTrace));
         EngineLoop.Exceptions.Clear();
         GameData data = GameData.Instance;

@@ -22,7 +22,8 @@ public class GymRestaurantGiftTests
     // description, which starts the countdown.
     static GYMSceneManager StartGym(GYMGrade grade)
     {
-        CoverAndSceneTests.EnterFromMenu("Gym");
+        GameFixture.NewPlayer();
+        GameFixture.EnterPlace(GameSceneID.Gym);
         GYMSceneManager gym = Object.FindObjectOfType<GYMSceneManager>();
         Object.FindObjectsOfType<GymGradeBtnView>().First(b => b.grade == grade).OnPointerUp(Pointer());
         EngineLoop.Run(0.5f);
