@@ -133,6 +133,17 @@ public static partial class Scenes
         manager.mColorGrid = SalonGrid(manager.allItemGrid.transform, "ColorGrid", 120f);
         manager.mHairTypeGrid = SalonGrid(manager.allItemGrid.transform, "HairTypeGrid", 0f);
         manager.mHeadDressGrid = SalonGrid(manager.allItemGrid.transform, "HeadDressGrid", -120f);
+        // The item panel's tabs between the dye, the comb and the head dress.
+        GameSalonItemId[] tabs = { GameSalonItemId.Dye, GameSalonItemId.Comb, GameSalonItemId.HeadDress };
+        for (int i = 0; i < tabs.Length; i++)
+        {
+            GameSalonDyeChangeNextItemView tab = Node(manager.allItemGrid.transform, tabs[i] + "Tab", typeof(Image)).AddComponent<GameSalonDyeChangeNextItemView>();
+            tab.itemID = tabs[i];
+            tab.index = i + 1;
+            tab.sceneManager = manager;
+            tab.bjImage = tab.GetComponent<Image>();
+            tab.iconImage = Node(tab.transform, "Icon", typeof(Image)).GetComponent<Image>();
+        }
         SalonGerms(steps[5].transform, t, head);
         root.SetActive(true);
     }
