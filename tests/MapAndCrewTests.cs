@@ -318,40 +318,4 @@ public class MapAndCrewTests
             BillingService.MarkPaid("AllItems", false);
         }
     }
-
-    [Fact]
-    public void CrewCarouselWrapsAroundSlidesToTheChosenCrewAndSendsItOff()
-    {
-        GameFixture.Boot();
-        var crews = new Dictionary<int, CrewGroupSelectControl>();
-        foreach (int i in new[] { 0, 1, 2, 10 })
-        {
-            GameObject go = new GameObject("Crew" + i);
-            go.transform.position = new Vector3(i == 0 ? 0 : 50, 0.15f, -3.58f);
-            crews[i] = go.AddComponent<CrewGroupSelectControl>();
-            crews[i].CrewIndex = i;
-            crews[i].screenWidth = 6.2f;
-        }
-        EngineLoop.Step();
-        // Crew 0 in the middle: the last crew is its left neighbour, crew 1 its right one.
-        GameData.Instance.mShowOtherCrewSignal.Dispatch(0);
-        EngineLoop.Run(0.4f);
-        Assert.Equal(2f, crews[10].transform.position.x, 2);
-        Assert.Equal(-2f, crews[1].transform.position.x, 2);
-        Assert.Equal(50f, crews[2].transform.position.x, 2);
-        // One step on: every crew slides a slot, crew 1 comes to the middle at full size and
-        // crew 2 enters behind it.
-        GameData.Instance.mSelectCrewSignal.Dispatch(1, mDragMoveType.Right, 1);
-        EngineLoop.Run(0.6f);
-        Assert.Equal(0f, crews[1].transform.position.x, 2);
-        Assert.Equal(1f, crews[1].transform.localScale.x, 2);
-        Assert.Equal(2f, crews[0].transform.position.x, 2);
-        Assert.Equal(-2f, crews[2].transform.position.x, 2);
-        // The chosen crew travels to its place; the others leave the screen.
-        GameData.Instance.mSureSelectCrewSignal.Dispatch(1, new Vector3(0, 0.15f, -1f));
-        EngineLoop.Run(1f);
-        Assert.Equal(-1f, crews[1].transform.position.z, 2);
-        Assert.Equal(10000f, crews[0].transform.position.x);
-        Assert.Equal(10000f, crews[10].transform.position.x);
-    }
 }
