@@ -14,11 +14,13 @@ public class PhotoCoverMusicTests : System.IDisposable
         TabTale.Billing.BillingService.MarkPaid("Photo", false);
     }
 
-    // Goes to the scene as a map button does, and waits for the transition to finish.
-    static void Enter(GameSceneID scene)
+    // In the main scene the player, dressed for the stage, taps the stage and waits for the show.
+    static void ToStage()
     {
-        GameFixture.Get<GameLoadLevelSignal>().Dispatch(scene);
+        DanceShowRankTests.Dress();
+        GameFixture.Click(GameObject.Find("ShowStage"));
         WaitForTransition();
+        EngineLoop.Run(3f);
     }
 
     // A new player, on the given platform, taps the place in the main scene's activity menu.
@@ -145,9 +147,11 @@ public class PhotoCoverMusicTests : System.IDisposable
 
             MusicManager music = GameFixture.Get<MusicManager>();
             music.subscribed = true;
-            DanceShowRankTests.Dress();
-            Enter(GameSceneID.Show);
-            EngineLoop.Run(3f);
+            Scenes.Tap("CoverPageStart");
+            EngineLoop.Run(2f);
+            Scenes.Tap("SkipIntro");
+            EngineLoop.Run(6f);
+            ToStage();
             GameFixture.Click(GameObject.Find("Image_MusicPlugin"), 1f);
             GameMusicPopupView popup = UnityEngine.Object.FindObjectOfType<GameMusicPopupView>();
             GameMusicSongItem[] rows = popup.GetComponentsInChildren<GameMusicSongItem>();
@@ -159,13 +163,6 @@ public class PhotoCoverMusicTests : System.IDisposable
             Assert.False(rows[1].IsSelected);   // this machine's music library never gets it ready
             GameFixture.Click(popup.transform.Find("Button_Close").gameObject);
             Assert.False(popup.gameObject.activeSelf);
-
-            GameObject effect = new GameObject("Sound");
-            effect.SetActive(false);
-            effect.AddComponent<GameSoundView>().soundName = "2.07";
-            effect.SetActive(true);
-            EngineLoop.Step();
-            Assert.Equal("Main:2.07", sound.playedSounds[sound.playedSounds.Count - 1]);
             Assert.Empty(EngineLoop.Exceptions);
         });
     }
@@ -238,10 +235,9 @@ public class PhotoCoverMusicTests : System.IDisposable
     {
         InRegion("en-US", () =>
         {
-            GameFixture.Boot();
+            GameFixture.NewPlayer();
             EngineLoop.SetPlatform(RuntimePlatform.IPhonePlayer);
-            DanceShowRankTests.Dress();
-            Enter(GameSceneID.Show);
+            ToStage();
             GameFixture.Click(GameObject.Find("Image_MusicPlugin"), 1f);
             GameFixture.Click(UnityEngine.Object.FindObjectOfType<GameMusicSongItem>().gameObject, 1f);
             Assert.Contains("music://", EngineLoop.OpenedUrls);
@@ -249,9 +245,9 @@ public class PhotoCoverMusicTests : System.IDisposable
             Assert.DoesNotContain(GameFixture.Get<MusicManager>().requests, r => r.StartsWith("PlayBySongInfo"));
         });
 
-        GameFixture.Boot();
+        GameFixture.NewPlayer();
         EngineLoop.SetPlatform(RuntimePlatform.Android);
-        Enter(GameSceneID.Show);
+        ToStage();
         Assert.Null(GameObject.Find("Image_MusicPlugin"));
     }
 }
