@@ -1,5 +1,7 @@
-// Prefabs that views of any scene load by path: the tip dialog, the alert view and the store
-// popups. Missing art is blank; each prefab holds the objects and fields its views read.
+// Prefabs that views of any scene load by path: the tip dialog, the alert view, the store popups
+// and the guide's arrow by the Next button. Missing art is blank; each prefab holds the objects
+// and fields its views read. Also the popup button that the popup files share.
+using TabTale;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -12,6 +14,7 @@ public static partial class Scenes
         CommonPrefab("UIPrefabs/ShowAlertViewUIPrefab", AlertViewPrefab());
         CommonPrefab("MiniStorePrefab", StorePrefab("Mini"));
         CommonPrefab("NormalStorePrefab", StorePrefab("Normal"));
+        CommonPrefab("nextguide", NextGuidePrefab());
     }
 
     // Built inactive so no script runs, then kept as an asset.
@@ -60,6 +63,16 @@ public static partial class Scenes
         return Node(button.transform, "Label", typeof(Text)).GetComponent<Text>();
     }
 
+    // The arrow that blinks beside a scene's Next button while the guide runs.
+    static GameObject NextGuidePrefab()
+    {
+        GameObject root = UI(null, "nextguide", typeof(Image));
+        NextGuideControl blink = root.AddComponent<NextGuideControl>();
+        SetField(blink, "showTime", 0.5f);
+        SetField(blink, "showIntervalTime", 0.5f);
+        return root;
+    }
+
     // The store popup: its close button shrinks the popup away, which closes it, and logs which
     // store was closed.
     static GameObject StorePrefab(string storeType)
@@ -67,14 +80,29 @@ public static partial class Scenes
         GameObject root = Node(null, storeType + "StorePrefab", typeof(RectTransform));
         TallenorUIPopupView popup = root.AddComponent<TallenorUIPopupView>();
         popup.popupName = root.name;
-        TallenorUIButtonView button = Button(root.transform, "StoreCloseButton");
-        button.handleEvents = true;
-        button.targetEvent = new UnityEvent();
-        button.targetEvent.AddListener(popup.DisappearPopupView);
+        TallenorUIButtonView button = PopupButton(root, "StoreCloseButton", popup.DisappearPopupView);
         GameStoreCloseFlurryView close = button.gameObject.AddComponent<GameStoreCloseFlurryView>();
         close.eventName = "Store_Close";
         close.parameterNams = new[] { "Store_Type" };
         close.parameterValues = new[] { storeType };
         return root;
+    }
+
+    // A popup's named button as its prefab wires it: before it reports its name it runs its
+    // calls, the last one closing the popup (a copy's button calls the copy's views).
+    static TallenorUIButtonView PopupButton(GameObject popup, string name, params UnityAction[] calls)
+    {
+        TallenorUIButtonView button = Button(popup.transform, name);
+        button.handleEvents = true;
+        button.targetEvent = new UnityEvent();
+        foreach (UnityAction call in calls) button.targetEvent.AddListener(call);
+        return button;
+    }
+
+    // The close of a popup that the modality manager opens: the modal view on its root.
+    static UnityAction ModalClose(GameObject popup)
+    {
+        AppModalView modal = popup.GetComponent<AppModalView>();
+        return (modal != null ? modal : popup.AddComponent<AppModalView>()).Close;
     }
 }

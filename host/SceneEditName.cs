@@ -4,7 +4,6 @@
 // handle. OK keeps the typed name; both close the popup.
 using TabTale;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 public static partial class Scenes
@@ -19,18 +18,8 @@ public static partial class Scenes
         input.placeholder = UI(field.transform, "Placeholder", typeof(Text)).GetComponent<Text>();
         edit.targetEditText = input.textComponent;
         edit.targetText = UI(root.transform, "Hint", typeof(Text)).GetComponent<Text>();
-        EditNameButton(root, "HomeEditNameOk", edit.ProcessTextChangeEvent);
-        EditNameButton(root, "HomeEditNameClose");
+        PopupButton(root, "HomeEditNameOk", edit.ProcessTextChangeEvent, ModalClose(root));
+        PopupButton(root, "HomeEditNameClose", ModalClose(root));
         CommonPrefab("UIPrefabs/HomeEditNameUIPrefab", root);
-    }
-
-    // A named button that runs its calls, then closes the popup, before it reports its name.
-    static void EditNameButton(GameObject root, string name, params UnityAction[] calls)
-    {
-        TallenorUIButtonView button = Button(root.transform, name);
-        button.handleEvents = true;
-        button.targetEvent = new UnityEvent();
-        foreach (UnityAction call in calls) button.targetEvent.AddListener(call);
-        button.targetEvent.AddListener(root.GetComponent<AppModalView>().Close);
     }
 }

@@ -92,9 +92,6 @@ public static partial class Scenes
         Node(frame.transform, "dialog_text", typeof(Text));
         SetField(guideControl, "guideDialog", dialog.AddComponent<MainSceneGuideDialogControl>());
         guide.SetActive(true);
-        NextGuideControl next = Node(ui.transform, "NextGuide", typeof(Image)).AddComponent<NextGuideControl>();
-        SetField(next, "showTime", 0.5f);
-        SetField(next, "showIntervalTime", 0.5f);
 
         // The town's dress-code sign and the crew head in the corner.
         Node(root, "DressCodeSign", typeof(TextMesh)).AddComponent<MapDressCodeView>();

@@ -127,10 +127,15 @@ public static partial class Scenes
     static void ShowPopups()
     {
         ButtonsPopup("UIPrefabs/ShowLeaveConfirmPopup", "ShowConfirmOk", "ShowConfirmClose");
-        ButtonsPopup("UIPrefabs/ShowPauseUIPrefab", "ShowPauseClose", "ShowPauseHome");
-        ButtonsPopup("UIPrefabs/MiniGameTips", "OnTipClose");
-        // The store offer scales its content in.
-        GameObject store = ButtonsPopup("UIPrefabs/ShowFinalStorePopup", "ShowStoreClose", "FinalStoreFullVersion");
+        // Resuming or leaving closes the pause popup; the tip closes as the dance starts.
+        GameObject pause = UIPrefab("UIPrefabs/ShowPauseUIPrefab");
+        PopupButton(pause, "ShowPauseClose", ModalClose(pause));
+        PopupButton(pause, "ShowPauseHome", ModalClose(pause));
+        GameObject tips = UIPrefab("UIPrefabs/MiniGameTips");
+        PopupButton(tips, "OnTipClose", ModalClose(tips));
+        // The store offer scales its content in; its close closes it.
+        GameObject store = ButtonsPopup("UIPrefabs/ShowFinalStorePopup", "FinalStoreFullVersion");
+        PopupButton(store, "ShowStoreClose", ModalClose(store));
         UI(store.transform, "PopupContent", typeof(Image));
         store.AddComponent<GameTShowTalkPopupsView>().isScale = true;
 
@@ -161,7 +166,9 @@ public static partial class Scenes
         foreach (string n in new[] { "Total_FansScore", "Total_Score" }) UI(score.scoreTextParent.transform, n, typeof(Text));
         foreach (string n in new[] { "Look_Score", "Shape_Score", "Dance_Score" })
         {
-            UI(UI(UI(score.scoreTextParent.transform, n + "_Bar").transform, n, typeof(Image)).transform, "Text", typeof(Text));
+            Transform bar = UI(score.scoreTextParent.transform, n + "_Bar").transform;
+            UI(UI(bar, n, typeof(Image)).transform, "Text", typeof(Text));
+            FullBarGlow(bar);
         }
         score.yellowStars = new GameObject[3];
         for (int i = 0; i < 3; i++)
@@ -177,7 +184,10 @@ public static partial class Scenes
             score.cupSprites[i] = DanceKit.Icon();
             score.cupSpriteBgs[i] = DanceKit.Icon();
         }
-        score.effectButtons = new[] { Button(t, "ShowFinalScoreNext").gameObject, Button(t, "ShowFinalScoreReplay").gameObject };
+        // Next and replay shrink the popup away, which closes it.
+        score.effectButtons = new GameObject[2];
+        score.effectButtons[0] = PopupButton(score.gameObject, "ShowFinalScoreNext", score.DisappearPopupView).gameObject;
+        score.effectButtons[1] = PopupButton(score.gameObject, "ShowFinalScoreReplay", score.DisappearPopupView).gameObject;
         score.particleParent = UI(t, "Particles", typeof(ParticleSystem));
         // The judge shows one of her faces.
         UI(score.judgeDialogUI.transform, "JudgeFace", typeof(Image)).AddComponent<GameTShowRandomFace>().sprites = new[] { DanceKit.Icon(), DanceKit.Icon(), DanceKit.Icon() };
@@ -206,6 +216,28 @@ public static partial class Scenes
         SetField(select, "backButton", UI(packs.transform, "Back"));
         RingPrefab("UIPrefabs/show_effect_button_one", 1);
         RingPrefab("UIPrefabs/show_effect_button_double", 2);
+    }
+
+    // A full score bar's glow and shine, off (images and views) until the bar fills: the glow
+    // fades in and out, the shine swells and shrinks, over and over.
+    static void FullBarGlow(Transform bar)
+    {
+        GameObject glow = UI(bar, "Glow", typeof(Image));
+        glow.GetComponent<Image>().enabled = false;
+        GameLeanTweenAlphaView fade = glow.AddComponent<GameLeanTweenAlphaView>();
+        fade.initAlpha = 0.2f;
+        fade.targetAlpha = 1f;
+        fade.time = 0.5f;
+        fade.IsPingPang = true;
+        fade.enabled = false;
+        GameObject shine = UI(bar, "Shine", typeof(Image));
+        shine.GetComponent<Image>().enabled = false;
+        GameLeanTweenScaleView swell = shine.AddComponent<GameLeanTweenScaleView>();
+        swell.initScale = Vector3.one;
+        swell.targetScale = Vector3.one * 1.2f;
+        swell.time = 0.5f;
+        swell.isPingPong = swell.isLoop = true;
+        swell.enabled = false;
     }
 
     // A tap ring: its button over the ring that shrinks over the ring's time (a one-second clip the

@@ -125,10 +125,11 @@ public class DanceShowRankTests
         slot0.OnEndDrag(to);
         Assert.Equal(new[] { 5, 1, 2, 3, 4, 0, -1, -1 }, data.designDanceDataArray);
 
-        // The player closes the offers, then presses Back.
-        foreach (var popup in Object.FindObjectsOfType<AppModalView>()) popup.Close();
-        EngineLoop.Run(0.1f);
-        GameFixture.Get<BackButtonService>().PressBack();
+        // The back key closes the three offers, the last first, then asks before leaving.
+        var modals = (ModalityManager)GameFixture.Get<IModalityManager>();
+        Assert.Equal(3, modals.OpenModals.Count);
+        for (int i = 0; i < 4; i++) GameFixture.Get<BackButtonService>().PressBack();
+        Assert.False(modals.IsModalPresent);
         Assert.Equal(0f, Time.timeScale);
         EngineLoop.Run(0.5f);
         GameFixture.Click(GameObject.Find("ShowConfirmOk"));
@@ -226,8 +227,9 @@ public class DanceShowRankTests
         Assert.Equal(DanceStep.ShowFinalScore, data.curDanceStep);
         GameFixture.Click(GameObject.Find("ShowFinalScoreNext"), 1f);
         GameFixture.Click(GameObject.Find("ShowStoreClose"), 0.5f);
-        // The player closes the store offer and the rate-us prompt.
-        foreach (var popup in Object.FindObjectsOfType<AppModalView>()) popup.Close();
+        // The rate-us prompt closes by the back key, and the show ends.
+        Assert.Equal("RateUsPrefab", LastModal());
+        GameFixture.Get<BackButtonService>().PressBack();
         EngineLoop.Run(3f);
     }
 
@@ -253,9 +255,10 @@ public class DanceShowRankTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // A returning player's sixth show: it starts at once; pausing stops it until resumed; rings
-    // left untapped are misses, so no combo and the lowest dance score, and the fans follow the
-    // scores. Replaying opens the effect packs: a league pack stays locked, a free one plays next.
+    // A returning player's sixth show: it starts at once; pausing stops it until resumed, which
+    // closes the pause popup; rings left untapped are misses, so no combo and the lowest dance
+    // score, and the fans follow the scores. Replaying opens the effect packs: a league pack stays
+    // locked, a free one plays next.
     [Fact]
     public void ShowPausesScoresMissesAndReplaysWithAnEffectPack()
     {
@@ -276,6 +279,7 @@ public class DanceShowRankTests
         EngineLoop.Run(0.5f);
         GameFixture.Click(GameObject.Find("ShowPauseClose"));
         Assert.Equal(1f, Time.timeScale);
+        Assert.False(GameFixture.Get<IModalityManager>().IsModalPresent);
         for (int i = 0; i < 120 && data.curDanceStep == DanceStep.PlayDance; i++) EngineLoop.Run(0.5f);
         Assert.Equal(0, data.CombooNum);
         Assert.Equal(30, data.danceScore);
@@ -364,17 +368,8 @@ public class DanceShowRankTests
         GameFixture.Click(GameObject.Find("SwitchToDesignDance"), 1f);
         GameFixture.Click(GameObject.Find("OnTipClose"), 1f);
         for (int i = 0; i < 120 && data.curDanceStep == DanceStep.PlayDance; i++) EngineLoop.Run(0.5f);
-        for (int i = 0; i < 40 && !data.videoPopupIsShow; i++)
-        {
-            EngineLoop.Run(0.5f);
-            ClickDialogButtons();
-        }
-        EngineLoop.Run(1f);
-        GameFixture.Click(GameObject.Find("VotingStar2"), 28f);
-        GameFixture.Click(GameObject.Find("ShowFinalScoreNext"), 1f);
-        GameFixture.Click(GameObject.Find("ShowStoreClose"), 0.5f);
-        foreach (var popup in Object.FindObjectsOfType<AppModalView>()) popup.Close();
-        EngineLoop.Run(5f);
+        VoteAndLeave();
+        EngineLoop.Run(2f);
         PrintExceptions();
 
         var record = GameFixture.Get<GameRecordStateModel>();

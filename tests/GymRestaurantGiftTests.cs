@@ -82,6 +82,16 @@ public class GymRestaurantGiftTests
         Assert.Equal(points.ToString(), result.txtScore.text);
         Assert.Equal(tapped.Count.ToString(), result.txtCal.text);
         Assert.Equal(new[] { GameSceneID.Gym }, data.CompleteSceneData);
+        // The Next button pops in, and while the guide runs an arrow blinks beside it.
+        for (int i = 0; i < 30 * 10 && Object.FindObjectOfType<NextGuideControl>() == null; i++) EngineLoop.Step();
+        Image arrow = Object.FindObjectOfType<NextGuideControl>().GetComponent<Image>();
+        var blinks = new HashSet<bool>();
+        for (int i = 0; i < 45; i++)
+        {
+            EngineLoop.Step();
+            blinks.Add(arrow.enabled);
+        }
+        Assert.Equal(2, blinks.Count);
         Assert.True(Scenes.Tap("GYMResultYesBtn"));
         Assert.Equal(GameSceneID.Clinic, data.CurSceneID);
         Assert.Empty(EngineLoop.Exceptions);
