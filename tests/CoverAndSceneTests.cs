@@ -76,11 +76,9 @@ public class CoverAndSceneTests
         Assert.True(main.SceneTranstionFinished);
         Assert.Null(GameObject.Find("UISceneTransition(Clone)"));
 
-        // A 3D building that loads a level.
+        // The Home button leads back to the main scene.
         GameFixture.Get<GameRecordStateModel>().curGuideIndex = data.GuideNum;
-        GameObject building = new GameObject("Building");
-        building.AddComponent<GameLoadLevelModelView>().bulidSceneId = GameSceneID.MainScene;
-        building.GetComponent<GameLoadLevelModelView>().LoadLevel();
+        Assert.True(Scenes.Tap("HomeButton"));
         EngineLoop.Run(7f);
         Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
         Assert.Equal(GameSceneID.Dress, data.lastSceneId);

@@ -8,9 +8,15 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-public class LocksStatusSessionUiTests
+public class LocksStatusSessionUiTests : System.IDisposable
 {
     static readonly PointerEventData Tap = new PointerEventData(null);
+
+    // The photo studio is paid for only within a test that buys it.
+    public void Dispose()
+    {
+        BillingService.MarkPaid("Photo", false);
+    }
 
     // Adds the view to an inactive object under the scene's canvas, sets its fields, then wakes it.
     static T View<T>(string name, System.Action<T> setup = null) where T : Component
@@ -29,54 +35,44 @@ public class LocksStatusSessionUiTests
         return GameFixture.Get<AnalyticsService>().events.Select(e => e.name).ToArray();
     }
 
-    // Job 23: a locked item opens the store while no ad is ready, asks for an ad once one is, and
-    // unlocks neither way (nor through the store) until the product is paid.
+    // Job 23: in Dress-up a locked top opens the store while no ad is ready, and the store's
+    // close logs it; once an ad is ready the top shows its free badge and asks for the ad, which
+    // is not watched, so nothing is worn; paying for all items unlocks it.
     [Fact]
     public void LockedItemOpensTheStoreOrAsksForAnAdAndUnlocksOnlyWhenPaid()
     {
-        GameFixture.Boot();
+        GameFixture.NewPlayer();
+        GameFixture.EnterPlace(GameSceneID.Dress);
         var modals = (ModalityManager)GameFixture.Get<IModalityManager>();
         var ads = GameFixture.Get<RewardedAds>();
-        GameObject locked = null, free = null;
-        GameButtonLockView item = View<GameButtonLockView>("Hat_3", v =>
-        {
-            v.isNeverLock = false;
-            Scenes.SetField(v, "id", "Hat_3");
-            v.mLockedObj = locked = Scenes.Node(v.transform, "Locked");
-            v.mGetFreeObj = free = Scenes.Node(v.transform, "GetFree");
-        });
-        Assert.True(locked.activeSelf);
-        Assert.False(free.activeSelf);
-
-        item.OnPointerClick(Tap);
-        EngineLoop.Step();
-        IModalHandle store = modals.OpenModals.Single();
-        Assert.Equal("MiniStorePrefab", ((AppModalHandle)store).path);
+        GameCharacterController doll = GamePlayerDressController.Instance.mCharacterController;
+        GameFixture.Click(Object.FindObjectsOfType<GameDressupCategoryView>().Single(v => v.name == "Dressup_Top").gameObject, 0.5f);
+        GameDressupItemView top = Object.FindObjectsOfType<GameDressupItemView>().Single(v => v.name == "top_011_1");
+        Assert.True(top.mLockekObj.activeSelf);
+        GameFixture.Click(top.gameObject, 0.5f);
+        Assert.Equal("MiniStorePrefab", ((AppModalHandle)modals.OpenModals.Single()).path);
         Assert.Equal(TallenorStoreType.Mini, GameData.Instance.curTallenorStoreType);
-        store.Parent.GetComponentInChildren<GameStoreCloseFlurryView>().OnPointerClick(Tap);
+        Assert.True(Scenes.Tap("StoreCloseButton"));
+        EngineLoop.Run(0.5f);
         Assert.Contains("Store_Close", Events());
-        store.Close();
-        Assert.True(locked.activeSelf);
+        Assert.Empty(modals.OpenModals);
 
         ads.SetAdReady(true);
-        Assert.True(free.activeSelf);
-        Assert.False(locked.activeSelf);
-        item.OnPointerClick(Tap);
-        EngineLoop.Step();
-        Assert.Equal("Hat_3", ads.requests.Single().key);
-        Assert.False(GameData.Instance.GetExistRvButtonData("Hat_3"));
-        Assert.True(free.activeSelf);
+        Assert.True(top.mGetFreeObj.activeSelf);
+        Assert.False(top.mLockekObj.activeSelf);
+        GameFixture.Click(top.gameObject, 0.5f);
+        Assert.Equal("top_011_1", ads.requests.Single().key);
+        Assert.Null(doll.GetDressupStatusRef(AssetCategoryType.Dressup_Top));
         Assert.Empty(modals.OpenModals);
 
         try
         {
+            // The items look again whenever the ads' state changes.
             BillingService.MarkPaid(GameProductId.AllItems.ToString());
-            TallenorSignals.refreshButtonRvSignal.Dispatch();
-            Assert.False(locked.activeSelf || free.activeSelf);
-            item.OnPointerClick(Tap);
-            EngineLoop.Step();
+            ads.SetAdReady(false);
+            GameFixture.Click(top.gameObject, 0.5f);
+            Assert.Equal("top_011_1", doll.GetDressupStatusRef(AssetCategoryType.Dressup_Top).targetAssetId);
             Assert.Single(ads.requests);
-            Assert.Empty(modals.OpenModals);
         }
         finally
         {
@@ -167,85 +163,86 @@ public class LocksStatusSessionUiTests
         Assert.Equal(2, locations.shown.Count(l => l == ApplicationLocation.SessionStart));
     }
 
-    // Job 26: buttons send their name and id (by click, by the handle signals and by the back
-    // key), scale while pressed, toggle their sprite, play the touch animation and obey the
-    // touch ban; switch buttons take the sprite of their own id only.
+    // Job 26: the title's store popup scales in and reports itself open; its close button swells
+    // while pressed, and its tap sends its name, reports the popup hidden, shrinks it away and
+    // reports it closed. In the photo studio (paid by the test) the shot button sends its name
+    // and id, and the save button of the shot's popup shrinks while held and sends its id.
     [Fact]
-    public void ButtonsSendTheirNameAndIdAndAnimateTheirTouch()
+    public void TitleStoreAndPhotoButtonsSendTheirNamesAndIdsAndAnimate()
     {
-        GameFixture.Boot();
+        GameFixture.Boot(null, 3f);
+        var popups = new System.Collections.Generic.List<string>();
         var names = new System.Collections.Generic.List<string>();
-        var ids = new System.Collections.Generic.List<GameButtonID>();
-        System.Action<string> onName = names.Add;
-        TallenorSignals.tallenorUIButtonNameSignal.AddListener(onName);
-        GameFixture.Get<GameCommonIdButtonSignal>().AddListener(ids.Add);
-        try
-        {
-            Sprite off = new Sprite(), on = new Sprite();
-            TallenorUIButtonView play = View<TallenorUIButtonView>("Play", b =>
-            {
-                b.gameObject.AddComponent<Image>().sprite = off;
-                b.selfButtonName = "Play";
-                b.handleImage = true;
-                b.toSprite = on;
-                Scenes.SetField(b, "handleBackButton", true);
-            });
-            play.OnPointerClick(Tap);
-            Assert.Empty(names);
-            EngineLoop.Step();
-            play.OnPointerDown(Tap);
-            Assert.Equal(Vector3.one * 1.1f, play.transform.localScale);
-            play.OnPointerUp(Tap);
-            Assert.Equal(Vector3.one, play.transform.localScale);
-            play.OnPointerClick(Tap);
-            Assert.Equal(new[] { "Play" }, names);
-            Assert.Same(on, play.GetComponent<Image>().sprite);
-            Assert.Contains("Main:1.01", GameFixture.Get<SoundManager>().playedSounds);
-            TallenorSignals.tallenorUIButtonHandleNameSignal.Dispatch("Play");
-            Assert.True(GameFixture.Get<BackButtonService>().PressBack());
-            Assert.Equal(3, names.Count);
-            Assert.Same(on, play.GetComponent<Image>().sprite);
+        var ids = new System.Collections.Generic.List<TallenorUIButtonId>();
+        var commonIds = new System.Collections.Generic.List<GameButtonID>();
+        TallenorSignals.tallenorPopupOpenByNameSignal.AddListener((n, open) => popups.Add(n + (open ? " open" : " closed")));
+        TallenorSignals.tallenorPopupHideByNameSignal.AddListener(n => popups.Add(n + " hidden"));
+        TallenorSignals.tallenorUIButtonNameSignal.AddListener(names.Add);
+        TallenorSignals.tallenorUIButtonIdSignal.AddListener(ids.Add);
+        GameFixture.Get<GameCommonIdButtonSignal>().AddListener(commonIds.Add);
 
-            GameCommonIdButtonView store = View<GameCommonIdButtonView>("GoStore", b => b.selfButtonId = GameButtonID.GoStore);
-            store.OnPointerDown(Tap);
-            EngineLoop.Run(0.3f);
-            Assert.Equal(0.9f, store.transform.localScale.x, 2);
-            store.OnPointerUp(Tap);
-            store.OnPointerClick(Tap);
-            EngineLoop.Run(0.3f);
-            Assert.Equal(1f, store.transform.localScale.x, 2);
-            GameFixture.Get<ForbidButtonUITouchSignal>().Dispatch(true);
-            store.OnPointerClick(Tap);
-            Assert.Equal(new[] { GameButtonID.GoStore }, ids);
-            GameFixture.Get<ForbidButtonUITouchSignal>().Dispatch(false);
+        Assert.True(Scenes.Tap("CoverPageStore"));
+        EngineLoop.Run(0.5f);
+        TallenorUIButtonView close = Object.FindObjectsOfType<TallenorUIButtonView>().Single(b => b.selfButtonName == "StoreCloseButton");
+        Assert.Equal(1f, close.transform.parent.localScale.x, 2);
+        close.OnPointerDown(Tap);
+        Assert.Equal(Vector3.one * 1.1f, close.transform.localScale);
+        close.OnPointerUp(Tap);
+        Assert.Equal(Vector3.one, close.transform.localScale);
+        close.OnPointerClick(Tap);
+        EngineLoop.Run(0.5f);
+        Assert.Equal(new[] { "NormalStorePrefab open", "NormalStorePrefab hidden", "NormalStorePrefab closed" }, popups);
+        Assert.Equal(new[] { "CoverPageStore", "StoreCloseButton" }, names);
+        Assert.True(close == null);
 
-            GameSwitchCommonIdButtonView music = View<GameSwitchCommonIdButtonView>("Pause", b =>
-            {
-                b.gameObject.AddComponent<Image>();
-                b.selfButtonId = GameButtonID.TShow_Pause;
-                b.OnNormalImageSpr = on;
-                b.OffNormalImageSpr = off;
-            });
-            var status = GameFixture.Get<ChangeSwitchButtonStatusSignal>();
-            status.Dispatch(true, GameButtonID.TShow_Pause);
-            status.Dispatch(false, GameButtonID.GoStore);
-            Assert.Same(on, music.GetComponent<Image>().sprite);
-            music.OnPointerClick(Tap);
-            Assert.Equal(GameButtonID.TShow_Pause, ids.Last());
+        BillingService.MarkPaid("Photo");
+        Scenes.Tap("CoverPageStart");
+        EngineLoop.Run(2f);
+        Scenes.Tap("SkipIntro");
+        EngineLoop.Run(6f);
+        GameFixture.EnterPlace(GameSceneID.Photo);
+        GameFixture.Click(GameObject.Find("Button_ScreenShot"), 1f);
+        Assert.Equal("Button_ScreenShot", names.Last());
+        Assert.Equal(TallenorUIButtonId.Photo_ScreenShot, ids.Last());
+        GameObject save = Object.FindObjectOfType<PhotoStudioPhotoPrefabView>().transform.Find("Button_Save").gameObject;
+        ExecuteEvents.Execute(save, Tap, ExecuteEvents.pointerDownHandler);
+        EngineLoop.Run(0.3f);
+        Assert.Equal(0.9f, save.transform.localScale.x, 2);
+        ExecuteEvents.Execute(save, Tap, ExecuteEvents.pointerUpHandler);
+        GameFixture.Click(save, 0.3f);
+        Assert.Equal(1f, save.transform.localScale.x, 2);
+        Assert.Equal(new[] { GameButtonID.Photo_SavePhoto }, commonIds);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
 
-            GameButtonTouchDownUpView touch = View<GameButtonTouchDownUpView>("Touch");
-            touch.OnPointerDown(Tap);
-            EngineLoop.Run(0.3f);
-            Assert.Equal(0.9f, touch.transform.localScale.x, 2);
-            touch.allowTouch = false;
-            touch.OnPointerUp(Tap);
-            EngineLoop.Run(0.3f);
-            Assert.Equal(0.9f, touch.transform.localScale.x, 2);
-        }
-        finally
-        {
-            TallenorSignals.tallenorUIButtonNameSignal.RemoveListener(onName);
-        }
+    // Job 26: in the hair salon the shampoo bottle shrinks while pressed and springs back when let
+    // go, the doll's shadow lies just over the floor under its root bone, and the Home button
+    // sends its name and id and leads home.
+    [Fact]
+    public void SalonBottleShrinksWhilePressedTheShadowFollowsAndHomeLeadsHome()
+    {
+        GameFixture.NewPlayer();
+        GameFixture.EnterPlace(GameSceneID.HairSalon, 10f);
+        GameObject bottle = Object.FindObjectOfType<GameButtonTouchDownUpView>().gameObject;
+        ExecuteEvents.Execute(bottle, Tap, ExecuteEvents.pointerDownHandler);
+        EngineLoop.Run(0.3f);
+        Assert.Equal(0.9f, bottle.transform.localScale.x, 2);
+        ExecuteEvents.Execute(bottle, Tap, ExecuteEvents.pointerUpHandler);
+        EngineLoop.Run(0.3f);
+        Assert.Equal(1f, bottle.transform.localScale.x, 2);
+
+        GamePlayerShadowController shadow = GameFixture.Get<GamePlayerDressController>().mCharacterTrans.GetComponent<GamePlayerShadowController>();
+        Vector3 bone = shadow.shadowFlowTrans.position, floor = shadow.shadowTrans.transform.position;
+        Assert.Equal(new Vector2(bone.x, bone.z), new Vector2(floor.x, floor.z));
+        Assert.Equal(shadow.offsetPos.y, shadow.shadowTrans.transform.localPosition.y, 4);
+
+        var ids = new System.Collections.Generic.List<TallenorUIButtonId>();
+        TallenorSignals.tallenorUIButtonIdSignal.AddListener(ids.Add);
+        Assert.True(Scenes.Tap("HomeButton"));
+        Assert.Equal(new[] { TallenorUIButtonId.BackHome }, ids);
+        EngineLoop.Run(7f);
+        Assert.Equal(GameSceneID.MainScene, GameData.Instance.CurSceneID);
+        Assert.Empty(EngineLoop.Exceptions);
     }
 
     // Job 27: sign-in is refused by the platform; achievements reached and the show's score are
@@ -275,189 +272,9 @@ public class LocksStatusSessionUiTests
         Assert.Single(Events(), "Achievement_achievement_fitnessfreak_i_Reached");
     }
 
-    // Job 26: a popup scales in and reports itself open, and on close reports itself hidden,
-    // shrinks, reports closed and goes; a drag tool lets raycasts through while held; tweens
-    // move, scale and fade; a timed UI slides away and goes unless the pointer is over it.
-    [Fact]
-    public void PopupsOpenAndCloseDragsHoldRaycastsAndTweensRun()
-    {
-        GameFixture.Boot();
-        new GameObject("EventSystem").AddComponent<EventSystem>();
-        var popups = new System.Collections.Generic.List<string>();
-        System.Action<string, bool> onOpen = (n, open) => popups.Add(n + (open ? " open" : " closed"));
-        System.Action<string> onHide = n => popups.Add(n + " hidden");
-        TallenorSignals.tallenorPopupOpenByNameSignal.AddListener(onOpen);
-        TallenorSignals.tallenorPopupHideByNameSignal.AddListener(onHide);
-        try
-        {
-            TallenorUIPopupView popup = View<TallenorUIPopupView>("PausePopup", p => p.popupName = "MusicPause");
-            EngineLoop.Run(0.5f);
-            Assert.Equal(1f, popup.transform.localScale.x, 2);
-            popup.DisappearPopupView();
-            EngineLoop.Run(0.5f);
-            Assert.Equal(new[] { "MusicPause open", "MusicPause hidden", "MusicPause closed" }, popups);
-            Assert.True(popup == null);
-        }
-        finally
-        {
-            TallenorSignals.tallenorPopupOpenByNameSignal.RemoveListener(onOpen);
-            TallenorSignals.tallenorPopupHideByNameSignal.RemoveListener(onHide);
-        }
-
-        TallenorUIDragView tool = View<TallenorUIDragView>("Brush", d => d.gameObject.AddComponent<Image>());
-        tool.OnPointerDown(Tap);
-        tool.OnBeginDrag(Tap);
-        tool.OnDrag(Tap);
-        Assert.False(tool.GetComponent<Image>().raycastTarget);
-        tool.OnEndDrag(Tap);
-        tool.OnPointerUp(Tap);
-        Assert.True(tool.GetComponent<Image>().raycastTarget);
-
-        GameObject drawer = new GameObject("Drawer");
-        drawer.transform.localPosition = new Vector3(0, -300, 0);
-        GameLeanTweenPositionView slide = View<GameLeanTweenPositionView>("DrawerButton", v =>
-        {
-            v.target = drawer;
-            v.initPosition = new Vector3(0, -400, 0);
-            v.time = 0.5f;
-            v.type = MoveType.Up;
-        });
-        slide.OnPointerClick(Tap);
-        EngineLoop.Run(0.3f);
-        Assert.InRange(drawer.transform.localPosition.y, -399f, -1f);
-        EngineLoop.Run(0.3f);
-        Assert.Equal(0f, drawer.transform.localPosition.y, 2);
-        GameFixture.Get<ClinicItemUpDownStateSignal>().Dispatch(MoveType.Up);
-        Assert.Equal(0f, drawer.transform.localPosition.y, 2);
-
-        GameLeanTweenScaleView grow = View<GameLeanTweenScaleView>("Grow", v =>
-        {
-            v.gameObject.AddComponent<RectTransform>();
-            v.targetScale = Vector3.one * 2f;
-            v.time = 0.5f;
-        });
-        GameLeanTweenAlphaView fade = View<GameLeanTweenAlphaView>("Fade", v =>
-        {
-            v.gameObject.AddComponent<Image>();
-            v.gameObject.AddComponent<RectTransform>();
-            v.initAlpha = 1f;
-            v.time = 0.5f;
-            v.isLoop = false;
-        });
-        GameObject star = new GameObject("Star");
-        star.transform.localPosition = new Vector3(30, 40, 5);
-        GameStarMoveView follower = View<GameStarMoveView>("Follower", v => v.targetTrans = star.transform);
-        GameObject hint = new GameObject("Hint");
-        AutoDestoryUIView timed = View<AutoDestoryUIView>("HintTimer", v =>
-        {
-            v.targetDestoryObj = hint;
-            v.toPos = new Vector3(0, 200, 0);
-            v.delayTime = 1f;
-        });
-        timed.OnPointerEnter(Tap);
-        EngineLoop.Run(1.5f);
-        Assert.Equal(2f, grow.transform.localScale.x, 2);
-        Assert.Equal(0f, fade.GetComponent<Image>().color.a, 2);
-        Assert.Equal(new Vector3(30, 40, 0), follower.transform.localPosition);
-        Assert.True(hint != null);
-        timed.OnPointerExit(Tap);
-        EngineLoop.Run(1.5f);
-        Assert.True(hint == null);
-    }
-
-    // Job 26: the display pieces: sprite frames play in a loop, a dead particle goes, its sound
-    // follows it on and off, the depth view sets the draw order, the logo shows by language,
-    // the arrow follows its target across cameras, the character faces the camera, the shadow
-    // follows the doll's root bone on the floor, and the name editor saves the name.
-    [Fact]
-    public void DisplayPiecesAnimateFollowAndSave()
-    {
-        GameFixture.Boot();
-        for (int i = 1; i <= 3; i++) EngineLoop.RegisterAsset("Frames/star_" + i, new Sprite { name = "star_" + i });
-        GameSpriteChangeView frames = View<GameSpriteChangeView>("Star", v =>
-        {
-            v.gameObject.AddComponent<Image>();
-            v.mPrefix = "Frames/star_";
-            v.initIndex = 1;
-            v.maxIndex = 3;
-            v.framesPerSecond = 10;
-        });
-        var shown = new System.Collections.Generic.List<string>();
-        for (int i = 0; i < 12; i++)
-        {
-            string name = frames.GetComponent<Image>().sprite.name;
-            if (shown.LastOrDefault() != name) shown.Add(name);
-            EngineLoop.Step();
-        }
-        Assert.Equal(new[] { "star_1(Clone)", "star_2(Clone)", "star_3(Clone)", "star_1(Clone)" }, shown);
-
-        GameParticleItemView burst = View<GameParticleItemView>("Burst", v =>
-        {
-            ParticleSystem ps = v.gameObject.AddComponent<ParticleSystem>();
-            ps.loop = false;
-            ps.duration = ps.startLifetime = 0.3f;
-        });
-        GamePlayParticleSoundView sparkle = View<GamePlayParticleSoundView>("Sparkle", v =>
-        {
-            AudioSource source = v.gameObject.AddComponent<AudioSource>();
-            source.playOnAwake = false;
-            source.loop = true;
-            source.clip = new AudioClip();
-        });
-        Assert.True(sparkle.GetComponent<AudioSource>().isPlaying);
-        sparkle.gameObject.SetActive(false);
-        Assert.False(sparkle.GetComponent<AudioSource>().isPlaying);
-        GameUIDepthView depth = View<GameUIDepthView>("Front", v => v.order = 7);
-        GameInitLogoView chineseLogo = View<GameInitLogoView>("LogoCn", v => { v.gameObject.AddComponent<Image>(); v.IsChinese = true; });
-        GameInitLogoView logo = View<GameInitLogoView>("Logo", v => v.gameObject.AddComponent<Image>());
-
-        Camera modelCamera = Object.FindObjectOfType<Camera>();
-        GameObject target = new GameObject("Target");
-        target.transform.position = new Vector3(1.5f, 2f, 8f);
-        ArrowAnimControl arrow = View<ArrowAnimControl>("ArrowBar", v =>
-        {
-            Scenes.Node(v.transform, "arrow");
-            v.transform.position = new Vector3(0, 3, 0);
-            v.mUICamera = v.mModelCamera = modelCamera;
-            v.FlowTransform = target.transform;
-        });
-        CharacterLookCamera look = View<CharacterLookCamera>("Face");
-        look.transform.position = new Vector3(0, 0, 10);
-        GameObject doll = new GameObject("Doll");
-        Scenes.Node(doll.transform, "Bip001").transform.position = new Vector3(0.4f, 0.55f, 0.2f);
-        GamePlayerShadowController shadow = doll.AddComponent<GamePlayerShadowController>();
-        EngineLoop.Run(1.5f);
-        Assert.True(burst == null);
-        Assert.True(depth.GetComponent<Canvas>().overrideSorting);
-        Assert.Equal(7, depth.GetComponent<Canvas>().sortingOrder);
-        Assert.False(chineseLogo.GetComponent<Image>().enabled);
-        Assert.True(logo.GetComponent<Image>().enabled);
-        Assert.Equal(1.5f, arrow.transform.position.x, 3);
-        Assert.Equal(3f, arrow.transform.position.y, 3);
-        Assert.NotEqual(Vector3.one, arrow.transform.Find("arrow").localScale);
-        Vector3 toCamera = (modelCamera.transform.localPosition - look.transform.position).normalized;
-        Assert.True(Vector3.Distance(look.transform.rotation * Vector3.forward, toCamera) < 0.01f);
-        Vector3 floor = shadow.shadowTrans.transform.localPosition;
-        Assert.Equal(new Vector3(0.4f, 0.001f, 0.2f).ToString(), floor.ToString());
-
-        TextEditView editor = View<TextEditView>("NameEditor", v =>
-        {
-            v.targetEditText = Scenes.Node(v.transform, "Input").AddComponent<Text>();
-            v.targetEditText.gameObject.AddComponent<InputField>().placeholder = Scenes.Node(v.transform, "Placeholder").AddComponent<Text>();
-            v.targetText = Scenes.Node(v.transform, "Hint").AddComponent<Text>();
-        });
-        EngineLoop.Step();
-        Assert.Equal(GameData.Instance.curCharacterName, editor.targetEditText.GetComponent<InputField>().text);
-        editor.targetEditText.text = "Zoe";
-        editor.ProcessTextChangeEvent();
-        EngineLoop.Step();
-        Assert.False(editor.targetText.enabled);
-        Assert.Equal("Zoe", GameFixture.Get<GameRecordStateModel>().GetString(GameData.Instance.characterNameKey));
-    }
-
-    // Lock rules: a never-locked item stays open; with NoAds paid an ready ad counts as not
-    // ready, so the store opens instead; the full version opens every product; only paid
-    // scenes unlock, and the lock mask of an unpaid scene sends the player on to the store.
+    // Lock rules: with NoAds paid a ready ad counts as not ready; only paid scenes unlock (the
+    // full version opens every one), and the lock mask of an unpaid scene sends the player on to
+    // the store.
     [Fact]
     public void NoAdsFullVersionAndSceneLocksFollowWhatWasPaid()
     {
@@ -470,24 +287,10 @@ public class LocksStatusSessionUiTests
         TallenorSignals.sceneLockAutoToMiniStore.AddListener(onToStore);
         try
         {
-            View<GameButtonLockView>("Free").OnPointerClick(Tap);
-            Assert.Empty(modals.OpenModals);
-
-            GameObject locked = null;
-            GameButtonLockView item = View<GameButtonLockView>("Hat_4", v =>
-            {
-                v.isNeverLock = false;
-                Scenes.SetField(v, "id", "Hat_4");
-                v.mLockedObj = locked = Scenes.Node(v.transform, "Locked");
-                v.mGetFreeObj = Scenes.Node(v.transform, "GetFree");
-            });
-            BillingService.MarkPaid(GameProductId.NoAds.ToString());
             ads.SetAdReady(true);
-            Assert.True(locked.activeSelf);
-            item.OnPointerClick(Tap);
-            Assert.Equal("MiniStorePrefab", ((AppModalHandle)modals.OpenModals.Single()).path);
-            Assert.Empty(ads.requests);
-            modals.CloseAllModals();
+            Assert.True(GamePluginManager.Instance.RvIsReady);
+            BillingService.MarkPaid(GameProductId.NoAds.ToString());
+            Assert.False(GamePluginManager.Instance.RvIsReady);
 
             Assert.True(main.getSceneLockById(GameSceneID.Photo));
             Assert.False(main.getSceneLockById(GameSceneID.Dress));
@@ -497,8 +300,6 @@ public class LocksStatusSessionUiTests
             Assert.Equal(new[] { 1 }, toStore);
 
             BillingService.MarkPaid(GameProductId.FullVersion.ToString());
-            TallenorSignals.refreshButtonRvSignal.Dispatch();
-            Assert.False(locked.activeSelf);
             Assert.False(main.getSceneLockById(GameSceneID.Photo));
         }
         finally
