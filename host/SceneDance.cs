@@ -67,8 +67,19 @@ public static partial class Scenes
 
         // The saved routine earns the scene's star in the finished-star popup.
         GiftPrefabs();
-        ButtonsPopup("UIPrefabs/ShowLeaveConfirmPopup", "ShowConfirmOk", "ShowConfirmClose");
-        UIPrefab("UIPrefabs/DanceMusicPauseUIPrefab", typeof(TallenorUIPopupView));
+        LeaveConfirmPopup();
+        // The music pause button and its popup: close resumes, home asks to leave.
+        DanceKit.Replace(m, "m_MusicPauseButton", Button(ui, "DanceMusicPause").gameObject);
+        GameObject pause = UIPrefab("UIPrefabs/DanceMusicPauseUIPrefab", typeof(TallenorUIPopupView));
+        Button(pause.transform, "DanceMusicClose");
+        Button(pause.transform, "DanceMusicHome").gameObject.AddComponent<HomeButtonFlurry>();
+    }
+
+    // Asked before leaving the Dance or the Show: OK leaves, the other button stays and closes it.
+    public static void LeaveConfirmPopup()
+    {
+        GameObject popup = ButtonsPopup("UIPrefabs/ShowLeaveConfirmPopup", "ShowConfirmOk");
+        PopupButton(popup, "ShowConfirmClose", popup.AddComponent<TallenorUIPopupView>().DisappearPopupView);
     }
 }
 

@@ -126,7 +126,7 @@ public static partial class Scenes
 
     static void ShowPopups()
     {
-        ButtonsPopup("UIPrefabs/ShowLeaveConfirmPopup", "ShowConfirmOk", "ShowConfirmClose");
+        LeaveConfirmPopup();
         // Resuming or leaving closes the pause popup; the tip closes as the dance starts.
         GameObject pause = UIPrefab("UIPrefabs/ShowPauseUIPrefab");
         PopupButton(pause, "ShowPauseClose", ModalClose(pause));

@@ -132,6 +132,12 @@ public class DanceShowRankTests
         Assert.False(modals.IsModalPresent);
         Assert.Equal(0f, Time.timeScale);
         EngineLoop.Run(0.5f);
+        // Staying closes the prompt and goes on; the Home button asks again, and OK leaves.
+        GameFixture.Click(GameObject.Find("ShowConfirmClose"), 0.5f);
+        Assert.Null(GameObject.Find("ShowConfirmOk"));
+        Assert.Equal(1f, Time.timeScale);
+        Assert.True(Scenes.Tap("ShowBackToMap"));
+        EngineLoop.Run(0.5f);
         GameFixture.Click(GameObject.Find("ShowConfirmOk"));
         EngineLoop.Run(3f);
         PrintExceptions();
