@@ -35,12 +35,8 @@ public static partial class Scenes
         bubble.bubbleTip = UI(bubble.transform, "BubbleBg", typeof(Image));
         CommonPrefab("UIPrefabs/GYMGold", UI(null, "GYMGold", typeof(Image)));
         CommonPrefab("UIPrefabs/GYMSelectGradePrefab", GymGradePopup());
-        GameObject desc = UI(null, "GYMDescPanel", typeof(Image), typeof(AppModalView));
-        TallenorUIButtonView close = UI(desc.transform, "CloseButton", typeof(Image)).AddComponent<TallenorUIButtonView>();
-        close.selfButtonName = "GymDescCloseButton";
-        close.handleEvents = true;
-        close.targetEvent = new UnityEvent();
-        close.targetEvent.AddListener(desc.GetComponent<AppModalView>().Close);
+        GameObject desc = UI(null, "GYMDescPanel", typeof(Image));
+        PopupButton(desc, "GymDescCloseButton", ModalClose(desc));
         CommonPrefab("UIPrefabs/GYMDescPanel", desc);
         CommonPrefab("GYMCatwalk_Button_One", GymOneRing());
         CommonPrefab("GYMCatwalk_Button_Double", GymDoubleRing());

@@ -8,7 +8,6 @@ using UnityEngine.EventSystems;
 /// </summary>
 public class HomeUICategoryView : GameView, IPointerClickHandler
 {
-	public DesignFaceStep targetStep;
 	private FaceDesignCategory selfCategory;
 
 	protected override void OnRegister()
@@ -26,7 +25,6 @@ public class HomeUICategoryView : GameView, IPointerClickHandler
 	private void Init(FaceDesignCategory pCategory)
 	{
 		selfCategory = pCategory;
-		targetStep = pCategory.faceStep;
 		// Each new button takes exactly one category, the one dispatched right after it is made.
 		FaceDesignData.instance.initFaceCategorySignal.RemoveListener (Init);
 	}

@@ -39,12 +39,11 @@ public class DanceShowRankTests
     [Fact]
     public void DanceDesignBuildsRemovesAndSavesARoutine()
     {
-        GameFixture.Boot();
+        GameFixture.NewPlayer();
         Dress();
         var record = GameFixture.Get<GameRecordStateModel>();
         int stars = record.currentStar;
-        GameFixture.Get<GameLoadLevelSignal>().Dispatch(GameSceneID.Dance);
-        EngineLoop.Run(6f);
+        GameFixture.EnterPlace(GameSceneID.Dance, 6f);
         GameData data = GameData.Instance;
         Assert.Equal(DanceStep.DesignDance, data.curDanceStep);
         Press(Move(0));
@@ -91,12 +90,11 @@ public class DanceShowRankTests
     [Fact]
     public void DanceDesignLocksSwapsAndLeaves()
     {
-        GameFixture.Boot();
+        GameFixture.NewPlayer();
         var record = GameFixture.Get<GameRecordStateModel>();
         record.curGuideIndex = GameData.Instance.GuideNum;
         Dress();
-        GameFixture.Get<GameLoadLevelSignal>().Dispatch(GameSceneID.Dance);
-        EngineLoop.Run(6f);
+        GameFixture.EnterPlace(GameSceneID.Dance, 6f);
         GameData data = GameData.Instance;
         for (int i = 0; i < 6; i++)
         {
@@ -268,7 +266,8 @@ public class DanceShowRankTests
     [Fact]
     public void ShowPausesScoresMissesAndReplaysWithAnEffectPack()
     {
-        GameFixture.Boot();
+        GameFixture.NewPlayer();
+        GameFixture.TapChatAway();
         var record = GameFixture.Get<GameRecordStateModel>();
         record.curGuideIndex = GameData.Instance.GuideNum;
         record.showTimes = 5;
@@ -276,8 +275,7 @@ public class DanceShowRankTests
         record.designDanceStepDataList = new System.Collections.Generic.List<int> { 0, 1, 2, 3, 4, 5, -1, -1 };
         Dress();
         GameData data = GameData.Instance;
-        GameFixture.Get<GameLoadLevelSignal>().Dispatch(GameSceneID.Show);
-        EngineLoop.Run(6f);
+        GameFixture.Click(GameObject.Find("ShowStage"), 6f);
         Assert.Equal(DanceStep.PlayDance, data.curDanceStep);
         GameFixture.Click(GameObject.Find("DancePause"));
         Assert.Equal(0f, Time.timeScale);

@@ -66,15 +66,21 @@ public static class GameFixture
     }
 
     /// <summary>
-    /// In the main scene: taps on the captain's chat until it closes and the activity menu slides
-    /// in, then on a place of the menu, and waits for its scene.
+    /// In the main scene: taps the captain's chat away, so the activity menu slides in, then a
+    /// place of the menu, and waits for its scene.
     /// </summary>
     public static void EnterPlace(GameSceneID place, float seconds = 7f)
+    {
+        TapChatAway();
+        Click(GameObject.Find("ActivityMenu").transform.Find(place.ToString()).gameObject, seconds);
+    }
+
+    /// <summary>In the main scene, taps on the story chat's mask until the chat closes.</summary>
+    public static void TapChatAway()
     {
         TallenorStoryDialogManager story = TallenorStoryDialogManager.Instance;
         for (int i = 0; i < 8 && story.isUseMask; i++) Click(story.transform.Find("Mask").gameObject, 0.5f);
         EngineLoop.Run(1f);
-        Click(GameObject.Find("ActivityMenu").transform.Find(place.ToString()).gameObject, seconds);
     }
 
     /// <summary>In Dress-up, opens each item's category and taps the item.</summary>

@@ -293,11 +293,9 @@ public class MapAndCrewTests
     {
         try
         {
-            GameFixture.Boot();
-            var names = GameFixture.Get<GameCommonNameButtonSignal>();
-            GameFixture.Load<GameSelectCrewSceneManager>("SelectCrew", 3f);
-            names.Dispatch("LeftBtn");
-            EngineLoop.Run(1f);
+            GameFixture.NewPlayer();
+            GameFixture.EnterPlace(GameSceneID.SelectCrew, 10f);
+            GameFixture.Click(GameObject.Find("LeftBtn"), 1f);
             CrewGroundControl badge = System.Array.Find(Object.FindObjectsOfType<CrewGroundControl>(), b => b.crewIndex == 9);
             Assert.True(badge.lockObj.activeSelf);
             GameFixture.Click(badge.gameObject);
@@ -310,7 +308,7 @@ public class MapAndCrewTests
             TallenorSignals.StorePopupCloseSignal.Dispatch();
             Assert.False(badge.lockObj.activeSelf);
             Assert.True(GameObject.Find("Select").GetComponent<TallenorNameButtonView>().enabled);
-            names.Dispatch("Select");
+            GameFixture.Click(GameObject.Find("Select"));
             Assert.Equal(9, GameFixture.Get<GameRecordStateModel>().curCrewGroupIndex);
         }
         finally

@@ -17,6 +17,7 @@ public class PhotoCoverMusicTests : System.IDisposable
     // In the main scene the player, dressed for the stage, taps the stage and waits for the show.
     static void ToStage()
     {
+        GameFixture.TapChatAway();
         DanceShowRankTests.Dress();
         GameFixture.Click(GameObject.Find("ShowStage"));
         WaitForTransition();

@@ -139,7 +139,6 @@ namespace TabTale
 
 			// The face the camera frames is kept as the player's avatar, in the sizes the map and
 			// the rank table read.
-			SaveAvatar (pluginManager.characterAvatarImagePathForBig, 256);
 			SaveAvatar (pluginManager.characterAvatarImagePath, 128);
 			SaveAvatar (pluginManager.characterAvatarImagePathForSmall, 64);
 
