@@ -63,6 +63,35 @@ public class PhotoCoverMusicTests : System.IDisposable
         Assert.Empty(EngineLoop.Exceptions);
     }
 
+    // Unpaid, the photo studio stays under its lock: the store's close and a tap on the lock (the
+    // store again) take no photo, and the back key, once the store is closed, leads out to the
+    // main scene. Bought, the studio opens with no lock and takes a photo.
+    [Fact]
+    public void PhotoStudioUnpaidStaysLockedAndTheBackKeyLeavesItBoughtItTakesAPhoto()
+    {
+        EnterPlace(GameSceneID.Photo, RuntimePlatform.Android);
+        EngineLoop.Run(1.5f);
+        BackButtonService back = GameFixture.Get<BackButtonService>();
+        GameFixture.Click(GameObject.Find("StoreCloseButton"), 1f);
+        GameFixture.Click(UnityEngine.Object.FindObjectOfType<GameSceneLockMaskView>().gameObject, 1f);
+        Assert.True(back.PressBack());
+        EngineLoop.Run(1f);
+        Assert.Null(GameObject.Find("StoreCloseButton"));
+        Assert.True(back.PressBack());
+        WaitForTransition();
+        Assert.Equal(GameSceneID.MainScene, GameData.Instance.CurSceneID);
+        Assert.False(Directory.Exists(Path.Combine(Application.persistentDataPath, "Album")));
+
+        TabTale.Billing.BillingService.MarkPaid("Photo");
+        GameFixture.EnterPlace(GameSceneID.Photo, 0f);
+        WaitForTransition();
+        EngineLoop.Run(1.5f);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<GameSceneLockMaskView>());
+        GameFixture.Click(GameObject.Find("Button_ScreenShot"), 1f);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<PhotoStudioPhotoPrefabView>());
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
     // Taps a button of a popup by its name.
     static void Tap(Component popup, string name, float seconds)
     {
