@@ -66,6 +66,13 @@ public static partial class Scenes
         Fill(root.AddComponent<GamePluginManager>(), 2);
         Fill(root.AddComponent<GamePlayerDressController>(), 2);
         Fill(root.AddComponent<GameMakeupController>(), 2);
+        // The game's gesture handlers, with FingerGestures' recognisers that send them the finger.
+        root.AddComponent<TallenorGestureManager>();
+        foreach (Type recognizer in new[] { typeof(TapRecognizer), typeof(DragRecognizer), typeof(PinchRecognizer), typeof(SwipeRecognizer), typeof(FingerDownDetector), typeof(FingerUpDetector) })
+            root.AddComponent(recognizer);
+        DragRecognizer twoFingerDrag = root.AddComponent<DragRecognizer>();
+        twoFingerDrag.RequiredFingerCount = 2;
+        twoFingerDrag.EventMessageName = "OnTwoFingerDrag";
         root.SetActive(true);
         StoryDialogContent(main.transform.Find("DialogCanvas"));
         return root;

@@ -111,7 +111,7 @@ public class LocksStatusSessionUiTests : System.IDisposable
         Assert.Equal(0f, tip.dialogUiParentRight.transform.localPosition.x, 2);
         Assert.Equal(Vector3.one, text.transform.parent.localScale);
         Assert.True(main.TipDialogIsShow);
-        TallenorSignals.DownEventSignal.Dispatch(new FingerDownEvent());
+        FingerGestures.Give(new FingerDownEvent());
         EngineLoop.Run(1f);
         Assert.False(main.TipDialogIsShow);
 

@@ -10,9 +10,10 @@ using Xunit;
 
 public class MapAndCrewTests
 {
+    // The player's finger dragging across the screen, given to FingerGestures.
     static void Drag(ContinuousGesturePhase phase, float dx)
     {
-        TallenorSignals.DragGestureSignal.Dispatch(new DragGesture { Phase = phase, DeltaMove = new Vector2(dx, 0) });
+        FingerGestures.Give(new DragGesture { Phase = phase, DeltaMove = new Vector2(dx, 0) });
     }
 
     static void Press(GameObject go)
@@ -66,8 +67,8 @@ public class MapAndCrewTests
     }
 
     // Job 5: after the first Dress-up the player opens the town map from the menu: Dress-up's
-    // star flies to the bar, which counts it; a drag scrolls within the map; a tapped place zooms
-    // in and loads; the back button leads to the title.
+    // star flies to the bar, which counts it; a finger's drag scrolls within the map; a tapped place
+    // zooms in and loads; the back button leads to the title.
     [Fact]
     public void TownMapCountsAFinishedPlacesStarScrollsAndZoomsIntoATappedPlace()
     {
@@ -170,7 +171,7 @@ public class MapAndCrewTests
     static void TapCharacter()
     {
         Vector3 body = GameFixture.Get<GamePlayerDressController>().mCharacterTrans.position + Vector3.up * 0.6f;
-        TallenorSignals.TapGestureSignal.Dispatch(new TapGesture { Position = Camera.main.WorldToScreenPoint(body) });
+        FingerGestures.Give(new TapGesture { Position = Camera.main.WorldToScreenPoint(body) });
         EngineLoop.Run(0.5f);
     }
 

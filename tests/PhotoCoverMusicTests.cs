@@ -191,7 +191,7 @@ public class PhotoCoverMusicTests : System.IDisposable
         Assert.Equal(3, GameData.Instance.listPhotoImageData.Count);
 
         // A swipe brings the next background to the centre.
-        TallenorSignals.SwipeGestureSignal.Dispatch(new SwipeGesture { Direction = FingerGestures.SwipeDirection.Left });
+        FingerGestures.Give(new SwipeGesture { Direction = FingerGestures.SwipeDirection.Left });
         EngineLoop.Run(1f);
         Assert.Equal(2, GameData.Instance.PhotoStudioCenterImageIndex);
 

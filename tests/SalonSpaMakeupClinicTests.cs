@@ -318,7 +318,7 @@ public class SalonSpaMakeupClinicTests
 
     static void Finger(ContinuousGesturePhase phase, Vector2 at)
     {
-        TallenorSignals.DragGestureSignal.Dispatch(new DragGesture { Phase = phase, Position = at });
+        FingerGestures.Give(new DragGesture { Phase = phase, Position = at });
     }
 
     // A finger on the nozzle, moved so the spray (120 px left of it, 50 px up) passes over the

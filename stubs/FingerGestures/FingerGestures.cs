@@ -1,6 +1,8 @@
 // Stand-in for FingerGestures (touch gesture library), written for this project from its callers:
-// plain gesture events carrying what the host or a test feeds in; src passes them on through
-// TallenorSignals.
+// gesture events, and the recognisers a scene holds beside the game's gesture handlers. There is
+// no touch screen: the device (the host, or a test as the player's finger) gives a gesture already
+// recognised to FingerGestures.Give, and each recogniser of its kind sends it, as the library's
+// recognisers do, to its own object's handler named by EventMessageName.
 using UnityEngine;
 
 public class FingerGestures
@@ -11,7 +13,49 @@ public class FingerGestures
         Right,
         Left
     }
+
+    // The driver the real library does not have: a gesture made with that many fingers.
+    public static void Give(GestureEvent gesture, int fingers = 1)
+    {
+        foreach (GestureRecognizer recognizer in Object.FindObjectsOfType<GestureRecognizer>())
+        {
+            if (recognizer.enabled && recognizer.Recognizes(gesture, fingers))
+            {
+                recognizer.gameObject.SendMessage(recognizer.EventMessageName, gesture, SendMessageOptions.DontRequireReceiver);
+            }
+        }
+    }
 }
+
+// A recogniser's message is named after it unless set: TapRecognizer sends OnTap, FingerDownDetector
+// OnFingerDown.
+public abstract class GestureRecognizer : MonoBehaviour
+{
+    public string EventMessageName;
+    public int RequiredFingerCount = 1;
+
+    protected GestureRecognizer()
+    {
+        EventMessageName = "On" + GetType().Name.Replace("Recognizer", "").Replace("Detector", "");
+    }
+
+    internal abstract bool Recognizes(GestureEvent gesture, int fingers);
+}
+
+public class GestureRecognizer<T> : GestureRecognizer where T : GestureEvent
+{
+    internal override bool Recognizes(GestureEvent gesture, int fingers)
+    {
+        return gesture is T && fingers == RequiredFingerCount;
+    }
+}
+
+public class TapRecognizer : GestureRecognizer<TapGesture> { }
+public class DragRecognizer : GestureRecognizer<DragGesture> { }
+public class PinchRecognizer : GestureRecognizer<PinchGesture> { public PinchRecognizer() { RequiredFingerCount = 2; } }
+public class SwipeRecognizer : GestureRecognizer<SwipeGesture> { }
+public class FingerDownDetector : GestureRecognizer<FingerDownEvent> { }
+public class FingerUpDetector : GestureRecognizer<FingerUpEvent> { }
 
 public class GestureEvent
 {

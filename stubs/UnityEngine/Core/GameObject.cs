@@ -138,19 +138,31 @@ namespace UnityEngine
             return l.ToArray();
         }
 
+        // Calls the method on every script of this object that has it.
+        public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            if (!Receive(method, value) && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + method + " has no receiver!");
+        }
+
         // Calls the method on every script of this object and its ancestors that has it.
         public void SendMessageUpwards(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             bool any = false;
-            for (Transform t = tr; t != null; t = t.parent)
-                if (t.gameObject.activeInHierarchy)
-                    foreach (Component c in t.gameObject.components.ToArray())
-                        if (c is MonoBehaviour m && !c.destroyed && m.Find(method) != null)
-                        {
-                            any = true;
-                            m.Call(method, value);
-                        }
+            for (Transform t = tr; t != null; t = t.parent) any |= t.gameObject.Receive(method, value);
             if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + method + " has no receiver!");
+        }
+
+        bool Receive(string method, object value)
+        {
+            bool any = false;
+            if (activeInHierarchy)
+                foreach (Component c in components.ToArray())
+                    if (c is MonoBehaviour m && !c.destroyed && m.Find(method) != null)
+                    {
+                        any = true;
+                        m.Call(method, value);
+                    }
+            return any;
         }
 
         public static GameObject Find(string name)
