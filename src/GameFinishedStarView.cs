@@ -228,7 +228,7 @@ public class GameFinishedStarView : GameView
         bool pFlyStar = true;
         bool pFlyIcon = true;
         // Scenes not listed keep pCurIndex -1 and null targets, so every meter is tinted grey, and
-        // flyIconUI stays null for the fly code below.
+        // fly the star with no icon.
         switch (gameData.CurSceneID)
         {
             case GameSceneID.Nail:
@@ -298,6 +298,9 @@ public class GameFinishedStarView : GameView
                 recordStateModel.danceLevel += Mathf.FloorToInt(pToValue);
                 pluginManager.LogEvent("Skills_Progress", "Dance", "Level_" + recordStateModel.danceLevel + "_Skill_" + Mathf.RoundToInt(recordStateModel.danceProgress * 100));
                 break;
+            default:
+                pFlyIcon = false;
+                break;
         }
         //当前场景的UI设置
         for (int i = 0; i < 3; i++)
@@ -315,7 +318,7 @@ public class GameFinishedStarView : GameView
             }
         }
         //创建一些必须的东西
-        if (pFlyStar && pFlyIcon)
+        if (pFlyStar)
         {
             pOldPos = profileUI.transform.localPosition;
             pOldPos.x = -400;
@@ -333,7 +336,10 @@ public class GameFinishedStarView : GameView
 
 
             flyStarUI.transform.position = pStartPos;
-            flyIconUI.transform.position = pStartPos;
+            if (pFlyIcon)
+            {
+                flyIconUI.transform.position = pStartPos;
+            }
 
             //星星飞行的时候闪烁的点
             Transform pShineParticleTrans = flyStarUI.transform.FindChild("Particle System - Star");
@@ -348,15 +354,18 @@ public class GameFinishedStarView : GameView
             // Light rings start at scale 0 and grow once the star lands.
             pLightTrans.localScale = Vector3.zero;
             //关闭皮肤icon飞行过程中的小圈圈动画
-            Transform pIconLightTrans = flyIconUI.transform.FindChild("GiftLighting");
-            pIconLightTrans.localScale = Vector3.zero;
+            Transform pIconLightTrans = pFlyIcon ? flyIconUI.transform.FindChild("GiftLighting") : null;
             //得到方向
             float pDir = flyStarUI.transform.localPosition.x > -100 ? 1 : -1;
 
             float pFallTime = 1f;
-            //icon 先落下
-            LeanTween.moveLocalY(flyIconUI, -28, pFallTime).setEase(LeanTweenType.easeOutBounce);
-            LeanTween.moveLocalX(flyIconUI, 100, pFallTime);
+            if (pFlyIcon)
+            {
+                pIconLightTrans.localScale = Vector3.zero;
+                //icon 先落下
+                LeanTween.moveLocalY(flyIconUI, -28, pFallTime).setEase(LeanTweenType.easeOutBounce);
+                LeanTween.moveLocalX(flyIconUI, 100, pFallTime);
+            }
 
             //星星按方向旋转
             LeanTween.rotateAroundLocal(flyStarUI.transform.FindChild("Image_Star").GetComponent<RectTransform>(), Vector3.forward, 144 * pDir, pFallTime);
@@ -369,7 +378,10 @@ public class GameFinishedStarView : GameView
             float pShowLightTime = 0.1f;
             yield return new WaitForSeconds(pShowLightTime);
             LeanTween.scale(pLightTrans.gameObject, Vector3.one, 0.3f);
-            LeanTween.scale(pIconLightTrans.gameObject, Vector3.one, 0.3f);
+            if (pFlyIcon)
+            {
+                LeanTween.scale(pIconLightTrans.gameObject, Vector3.one, 0.3f);
+            }
             // The wait ends 0.2 s before the landing, so the bar slides in while the bounce
             // finishes: 1 - 0.1 - 0.2 = 0.7 s.
             yield return new WaitForSeconds(pFallTime - pShowLightTime - 0.2f);
@@ -443,7 +455,10 @@ public class GameFinishedStarView : GameView
                 LeanTween.scale(flyIconUI, Vector3.one * 0.55f, pFlyTime);
             }
             yield return new WaitForSeconds(pFlyTime);
-            flyIconUI.SetActive(false);
+            if (pFlyIcon)
+            {
+                flyIconUI.SetActive(false);
+            }
             profileParticles[0].Stop();
             if (pEndPosUI != null)
             {
@@ -475,7 +490,7 @@ public class GameFinishedStarView : GameView
                 yield return new WaitForSeconds(0.7f);
             }
             //技能提示对话框，只显示一次
-            if (gameData.isGuideOver(recordStateModel.curGuideIndex) && !recordStateModel.HasKey("SkillTipDialogKey"))
+            if (pFlyIcon && gameData.isGuideOver(recordStateModel.curGuideIndex) && !recordStateModel.HasKey("SkillTipDialogKey"))
             {
                 recordStateModel.SetData("SkillTipDialogKey", 1);
                 // The hand points 50 units right of the fill meter; both path points match, so it

@@ -117,6 +117,8 @@ public class GymRestaurantGiftTests
         int times = record.restaurantSceneTimes;
         var eaten = new List<string>();
         bool won = false;
+        GameFinishedStarView star = null;
+        ProgressBarControl stars = null;
         foreach (GameRestaurantDragItemView food in foods)
         {
             PointerEventData drag = Pointer();
@@ -136,6 +138,8 @@ public class GymRestaurantGiftTests
         {
             EngineLoop.Step();
             won |= Character().GetCurrentAnimatorStateInfo(0).IsName("Win");
+            star = star ?? Object.FindObjectOfType<GameFinishedStarView>();
+            stars = stars ?? Object.FindObjectOfType<ProgressBarControl>();
         }
         Assert.True(restaurant.ItemCompleteState.Values.All(v => v));
         Assert.Contains("restaurant_hamburger", eaten);
@@ -143,9 +147,15 @@ public class GymRestaurantGiftTests
         Assert.True(won);
         Assert.Equal(100f, GameData.Instance.GetSceneValue(GameSceneID.Restaurant));
         Assert.Equal(times + 1, record.restaurantSceneTimes);
-        // The full bar's gift gives the finished star and marks the place for the map's star.
+        // The full bar's gift gives the finished star, which flies into the crew's star bar with no
+        // skill icon, closes, and marks the place for the map's star.
+        EngineLoop.Run(5f);
         Assert.Equal(1, record.currentStar);
+        Assert.False(star.flyStarUI.activeSelf);
+        Assert.Equal(1f / record.maxStar, stars.fillImage.fillAmount);
+        Assert.Null(Object.FindObjectOfType<GameFinishedStarView>());
         Assert.Contains(GameSceneID.Restaurant, GameData.Instance.sceneIdList);
+        Assert.Empty(EngineLoop.Exceptions);
     }
 
     [Fact]
