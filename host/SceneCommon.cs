@@ -44,21 +44,22 @@ public static partial class Scenes
         return panel;
     }
 
-    // Title, message and two buttons named as the alert's caller reads them.
+    // Title, message and two buttons named as the alert's caller reads them; each closes the alert.
     static GameObject AlertViewPrefab()
     {
         GameObject root = Node(null, "ShowAlertViewUIPrefab", typeof(RectTransform));
         GameUIAlertViewContentAdjuster adjuster = root.AddComponent<GameUIAlertViewContentAdjuster>();
         adjuster.title = Node(root.transform, "Title", typeof(Text)).GetComponent<Text>();
         adjuster.message = Node(root.transform, "Message", typeof(Text)).GetComponent<Text>();
-        adjuster.buttonOne = AlertButton(root.transform, "ShowAlertViewOne");
-        adjuster.buttonTwo = AlertButton(root.transform, "ShowAlertViewTwo");
+        adjuster.buttonOne = AlertButton(root, "ShowAlertViewOne");
+        adjuster.buttonTwo = AlertButton(root, "ShowAlertViewTwo");
         return root;
     }
 
-    static Text AlertButton(Transform parent, string name)
+    static Text AlertButton(GameObject popup, string name)
     {
-        GameObject button = Node(parent, name, typeof(Image), typeof(TallenorNameButtonView));
+        GameObject button = PopupButton(popup, name, ModalClose(popup)).gameObject;
+        button.AddComponent<TallenorNameButtonView>();
         button.transform.localPosition = new Vector3(0, -120, 0);
         return Node(button.transform, "Label", typeof(Text)).GetComponent<Text>();
     }
