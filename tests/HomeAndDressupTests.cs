@@ -80,7 +80,8 @@ public class HomeAndDressupTests
     }
 
     // Job 8: the tutorial sends the new player to Dress-up; an item is worn, removed and worn
-    // again, a locked one stays off, and only each item's first wear gives coins.
+    // again, a locked one stays off, and only each item's first wear gives coins; the colour
+    // swatches come with a worn item, tint it, and go when the category is left.
     [Fact]
     public void DressUpWearsAndRemovesItemsWithCoinsOnFirstWear()
     {
@@ -107,8 +108,21 @@ public class HomeAndDressupTests
         Assert.True(locked.mLockekObj.activeSelf);
         GameFixture.Click(locked.gameObject, 0.5f);
         Assert.Null(doll.GetDressupStatusRef(AssetCategoryType.Dressup_Top));
+        Transform colors = GameObject.Find("ColorPanel").transform;
+        Assert.Equal(Vector3.zero, colors.localScale);
         GameFixture.Click(Item<GameDressupItemView>("top_002_1").gameObject, 1.5f);
         Assert.Equal(6, Object.FindObjectsOfType<GameGoldMoveView>().Length);
+        Assert.Equal(Vector3.one, colors.localScale);
+        Assert.True(Item<GameDressupChangeColorView>("White").isSelect);
+        Material top = doll.GetDressupStatusRef(AssetCategoryType.Dressup_Top).targetSMRs[0].materials[0];
+        GameFixture.Click(Item<GameDressupChangeColorView>("Red").gameObject, 0.5f);
+        Assert.Equal(Color.red, top.color);
+        GameFixture.Click(Item<GameDressupChangeColorView>("Blue").gameObject, 0.5f);
+        Assert.Equal(Color.blue, top.color);
+        Assert.False(Item<GameDressupChangeColorView>("Red").isSelect);
+        Assert.Contains("top_002_1", GameData.Instance.GetCharacterDressRecord(GameData.Instance.curRole));
+        GameFixture.Click(Item<GameDressupCategoryView>("Dressup_Skirts").gameObject, 0.5f);
+        Assert.Equal(Vector3.zero, colors.localScale);
         Assert.Empty(EngineLoop.Exceptions);
     }
 

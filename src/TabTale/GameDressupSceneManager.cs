@@ -446,8 +446,13 @@ namespace TabTale
             }
         }
 
+        [Inject]
+        public ChangeColorButtonSignal changeColorButtonSignal { get; set; }
+
         private void ProcessCategorySelectEvent(TallenorUICategoryData pCategoryData)
         {
+            // The colour swatches go with the category they tint.
+            changeColorButtonSignal.Dispatch(ChangeColorType.Disappear);
             // Categories without an item prefab open no item list.
             if (string.IsNullOrEmpty(pCategoryData.itemPrefabName))
             {
@@ -459,6 +464,13 @@ namespace TabTale
         private void ProcessItemSelectEvent(TallenorAssetData pItemData)
         {
             needShowTip = false;
+            // An item worn in the current category (not a "RemoveItem_" message) brings the colour
+            // swatches, with white picked, as the new item wears its own colour.
+            if (mCurCateforyData.assetCategoryTypes.Contains(pItemData.targetCategoryType) && !pItemData.targetAssetId.StartsWith("RemoveItem_"))
+            {
+                changeColorButtonSignal.Dispatch(ChangeColorType.Appear);
+                changeColorButtonSignal.Dispatch(ChangeColorType.BeDefault);
+            }
         }
 
         private TallenorUICategoryData mCurCateforyData;
