@@ -21,7 +21,9 @@ public static partial class Scenes
         Transform canvas = GameObject.Find("Canvas").transform;
         manager.categoryGrideTrans = Grid(canvas, "CategoryGrideParent");
         manager.itemGrideTrans = Grid(canvas, "ItemGrideParent");
+        // Next stays scaled to nothing until the first pick pops it in.
         manager.nextButton = Button(canvas, "NextButton").gameObject;
+        manager.nextButton.transform.localScale = Vector3.zero;
         Button(canvas, "HomeEditNameButton");
         Button(canvas, "HomeButton", 0, TallenorUIButtonId.BackHome).gameObject.AddComponent<HomeButtonFlurry>();
         // The two spheres beside the face take the skin colour the skin buttons pick.
