@@ -302,10 +302,15 @@ public static partial class Scenes
     }
 
     // A design category's list: its four looks (the last two locked in the store), the music list
-    // ending with the song upload item.
+    // ending with the song upload item. The list slides out by itself, to where a replaced list
+    // goes, a while after the finger leaves it.
     static void StageItems(string path, string category)
     {
         GameObject root = UIPrefab(path);
+        AutoDestoryUIView close = root.AddComponent<AutoDestoryUIView>();
+        close.targetDestoryObj = root;
+        close.toPos = Vector3.right * 80;
+        close.targetDanceStep = DanceStep.DesignStage;
         bool music = category.Contains("music");
         Transform grid = UI(music ? UI(root.transform, "ScrollRectParent").transform : root.transform, "Grid", typeof(GridLayoutGroup)).transform;
         for (int i = 1; i <= 4; i++)
@@ -365,6 +370,8 @@ public static partial class Scenes
         {
             StageItems("UIPrefabs/Show_Items_" + tabs[c], stageCategories[c]);
         }
+        // The name a list sends when it slides out by itself: the resources hold no list under it.
+        EngineLoop.RegisterAsset("none", null);
         GameObject lineup = UIPrefab("Show/lineup", typeof(Animation));
         for (int i = 1; i <= 6; i++)
         {

@@ -74,10 +74,12 @@ namespace UnityEngine
         public static Object Load(string path) { return Load(path, typeof(Object)); }
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 
-        // What was registered under the path, else a file under the resources folder, else a blank of the asked type.
+        // What was registered under the path (none if null was), else a file under the resources folder, else a blank
+        // of the asked type.
         public static Object Load(string path, Type type)
         {
-            if (EngineLoop.assets.TryGetValue(path, out Object a) && a)
+            if (EngineLoop.assets.TryGetValue(path, out Object a) && (object)a == null) return null;
+            if (a)
             {
                 if (type.IsInstanceOfType(a)) return a;
                 if (a is GameObject g && typeof(Component).IsAssignableFrom(type)) return g.GetComponent(type);
