@@ -323,7 +323,6 @@ public static partial class Scenes
             if (category != null && category.assetsHolderList[0].scene == "MakeUp") Button(GameObject.Find("Canvas").transform, type.ToString());
         }
         Camera ui = UICamera();
-        new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem));
         Transform root = Node(null, "MakeupUI").transform;
         root.SetParent(ui.transform, false);
         root.localPosition = new Vector3(0, 0, 10f);

@@ -1,6 +1,6 @@
 // Unity's part: what each scene of the build holds. Engine scenes are not written, so a scene is
-// its manager on a root object, a main camera and a canvas; the manager's serialized references
-// that the scene would set are filled with blank objects, as missing art is.
+// its manager on a root object, a main camera, a canvas and an event system; the manager's
+// serialized references that the scene would set are filled with blank objects, as missing art is.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -81,6 +81,7 @@ public static partial class Scenes
         camera.tag = "MainCamera";
         camera.AddComponent<Camera>();
         new GameObject("Canvas").AddComponent<Canvas>();
+        new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem));
         GameObject go = new GameObject(manager.Name);
         go.SetActive(false);
         Component component = go.AddComponent(manager);

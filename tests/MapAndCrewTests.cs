@@ -241,8 +241,9 @@ public class MapAndCrewTests
         Transform bubbles = TallenorStoryDialogManager.Instance.transform.Find("Items");
         Assert.True(record.HasKey("MainScene_Story2"));
         Assert.Equal(0, bubbles.childCount);
-        GameFixture.Get<CloseRankAndVideoSignal>().Dispatch();
-        EngineLoop.Run(0.5f);
+        // The rank table is open; the back key closes it.
+        Assert.True(GameFixture.Get<BackButtonService>().PressBack());
+        EngineLoop.Run(1f);
         Assert.Equal(2, bubbles.childCount);
         for (int i = 0; i < 12 && bubbles.childCount != 1; i++)
         {

@@ -189,6 +189,7 @@ public class PhotoCoverMusicTests : System.IDisposable
         GameFixture.Click(UnityEngine.Object.FindObjectOfType<GameUIAlertViewContentAdjuster>().buttonOne.transform.parent.gameObject, 1f);
         Assert.Contains(GamePluginManager.PERMISSION_READ_EXTERNAL_STORAGE, permissions.Granted);
         Assert.Equal(3, GameData.Instance.listPhotoImageData.Count);
+        EngineLoop.SetTouches(new Touch()); // the finger on the screen for the swipe below
 
         // A swipe brings the next background to the centre.
         TallenorSignals.SwipeGestureSignal.Dispatch(new SwipeGesture { Direction = FingerGestures.SwipeDirection.Left });
