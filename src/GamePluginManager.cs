@@ -336,6 +336,16 @@ public class GamePluginManager : GameView
 
 
 
+    /// <summary>
+    /// Keeps what the camera frames as the player's avatar, in the sizes the map and the rank table
+    /// read.
+    /// </summary>
+    public void SaveCharacterAvatar(Camera pCamera)
+    {
+        SaveTextureToPersistentDataPath(TakeCameraScreenCapture(pCamera, 128, 128), characterAvatarImagePath);
+        SaveTextureToPersistentDataPath(TakeCameraScreenCapture(pCamera, 64, 64), characterAvatarImagePathForSmall);
+    }
+
     public void SaveTextureToPersistentDataPath(Texture2D pTargetTexture, string pTextureName)
     {
         byte[] pTextureBytes = pTargetTexture.EncodeToPNG();

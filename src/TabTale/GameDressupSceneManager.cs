@@ -176,6 +176,9 @@ namespace TabTale
 
         private void PlayEnd(GameSceneID pSceneId)
         {
+            // The look made here is kept as the player's avatar, which the rank table reads.
+            pluginManager.SaveCharacterAvatar(mMainCamera);
+
             // Puts back the collider size changed in InitCharacter, so other scenes get the
             // character unchanged.
             CapsuleCollider col = characterController.GetComponent<CapsuleCollider>();

@@ -137,10 +137,8 @@ namespace TabTale
 			faceDesignData.curSelectedFaceCategorySignal.RemoveListener (OnFaceCategorySelected);
 			faceDesignData = null;
 
-			// The face the camera frames is kept as the player's avatar, in the sizes the map and
-			// the rank table read.
-			SaveAvatar (pluginManager.characterAvatarImagePath, 128);
-			SaveAvatar (pluginManager.characterAvatarImagePathForSmall, 64);
+			// The face the camera frames is kept as the player's avatar.
+			pluginManager.SaveCharacterAvatar (mMainCamera);
 
 			if (characterAnimator != null) {
 				characterAnimator.runtimeAnimatorController = null;
@@ -186,11 +184,6 @@ namespace TabTale
 
 			// Base is called last so that cleanup and saving happen before the scene moves on.
 			base.PlayEnd(pSceneId);
-		}
-
-		private void SaveAvatar(string pName, int pSize)
-		{
-			pluginManager.SaveTextureToPersistentDataPath (pluginManager.TakeCameraScreenCapture (mMainCamera, pSize, pSize), pName);
 		}
 
 		private bool isUGUITouched;
