@@ -255,8 +255,8 @@ public class GameShowSceneManager : GameSceneManagerBase
     }
 
     /// <summary>
-    /// Fans are added to the total only after a completed dance. The leaderboard value adds fansNum
-    /// on top of the updated total.
+    /// Fans are added to the total only after a completed dance. The leaderboard gets the updated
+    /// total.
     /// </summary>
     protected override void OnUnRegister()
     {
@@ -274,7 +274,7 @@ public class GameShowSceneManager : GameSceneManagerBase
             recordStateModel.SetData("Scenes_completed_after_3stars_reached", 0);
 
            
-            int curFansValue = recordStateModel.fansValue + gameData.fansNum;
+            int curFansValue = recordStateModel.fansValue;
             TallenorGcGpgsService.Instance.SetLeaderboardScoreByName("leaderboard_cheerleading_star", curFansValue);
 
             switch (recordStateModel.ShowCompleteTimes)
