@@ -12,12 +12,14 @@ public class DanceShowRankTests
         foreach (var e in EngineLoop.Exceptions) System.Console.WriteLine(e);
     }
 
-    // The player has dressed up (as in the Dressup scene): top, skirt and shoes instead of the intro dress.
+    // From the main scene the player dresses up by taps (top, skirt and shoes instead of the intro
+    // dress), and Dress-up's home button leads back to the main scene.
     internal static void Dress()
     {
-        GameCharacterController player = GamePlayerDressController.Instance.mCharacterController;
-        foreach (string id in new[] { "top_001_1", "skirts_001_1", "shoes_001_1" }) player.RequestNewClothByDesign(id, false);
-        EngineLoop.Run(0.5f);
+        GameFixture.EnterPlace(GameSceneID.Dress);
+        GameFixture.Wear("top_001_1", "skirts_001_1", "shoes_001_1");
+        Scenes.Tap("HomeButton");
+        EngineLoop.Run(8f);
     }
 
     static void Press(GameObject go)
@@ -39,8 +41,7 @@ public class DanceShowRankTests
     [Fact]
     public void DanceDesignBuildsRemovesAndSavesARoutine()
     {
-        GameFixture.NewPlayer();
-        Dress();
+        GameFixture.FirstDressUp();
         var record = GameFixture.Get<GameRecordStateModel>();
         int stars = record.currentStar;
         GameFixture.EnterPlace(GameSceneID.Dance, 6f);
@@ -145,25 +146,12 @@ public class DanceShowRankTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    static GameObject Named<T>(string name) where T : Component
-    {
-        return Object.FindObjectsOfType<T>().First(v => v.name == name || v.transform.parent.name == name).gameObject;
-    }
-
-    // A new player from the host's start dresses up and goes home, designs and saves a routine in
+    // A new player from the host's start does her first Dress-up, designs and saves a routine in
     // the Dance scene, which leads back to the main scene, and taps the stage the guide points to.
     // The stage is set and the performance begins.
     static void StartTheFirstShow()
     {
-        GameFixture.NewPlayer();
-        GameFixture.EnterPlace(GameSceneID.Dress);
-        foreach (string item in new[] { "Top/top_001_1", "Skirts/skirts_002_1", "Shoes/shoes_001_1" })
-        {
-            GameFixture.Click(Named<GameDressupCategoryView>("Dressup_" + item.Split('/')[0]), 0.5f);
-            GameFixture.Click(Named<GameDressupItemView>(item.Split('/')[1]), 0.5f);
-        }
-        Scenes.Tap("HomeButton");
-        EngineLoop.Run(12f);
+        GameFixture.FirstDressUp();
         GameFixture.EnterPlace(GameSceneID.Dance);
         Press(Move(0));
         EngineLoop.Run(7f);
@@ -240,7 +228,9 @@ public class DanceShowRankTests
     // Job 18: the first show. The player sets the stage, the crew performs the saved routine
     // while she taps the rings, perfect or good by their timing (combo, perfect, effects), the
     // judges' vote runs on the replay, the final score gives the fans, and leaving saves the show
-    // and adds the fans.
+    // and adds the fans, which the leaderboard gets. Back in the main scene the rank table shows
+    // her row with her avatar; she leaves it by the back key, the captain speaks and the finger
+    // points to the character.
     [Fact]
     public void ShowPerformsTheRoutineVotesScoresAndRewards()
     {
@@ -251,11 +241,28 @@ public class DanceShowRankTests
         Assert.Equal(new[] { 0, 1, 2, 3, 4, 5 }, data.curRecordVideoData.animOrderIndex);
         Assert.True(data.EffectsScore > 0);
         VoteAndLeave();
-        PrintExceptions();
         Assert.Equal(GameSceneID.MainScene, data.CurSceneID);
         Assert.Equal(data.fansNum, record.fansValue);
+        Assert.Equal("ReportScore " + GPGS.leaderboard_cheerleading_star + " " + record.fansValue, Social.requests.Last(r => r.StartsWith("ReportScore")));
         Assert.Equal(1, record.ShowCompleteTimes);
         Assert.Single(record.ShowRecordList);
+
+        // The rank table opens; the captain's line on it ends, and the player leaves it.
+        EngineLoop.Run(8f);
+        RankItemView mine = Object.FindObjectOfType<RankPrefabView>().rankLines.Select(l => l.GetComponent<RankItemView>()).Single(r => r.isMy);
+        Assert.Equal(64, mine.avatarButton.transform.GetChild(0).GetComponent<Image>().sprite.texture.width);
+        Assert.True(GameFixture.Get<BackButtonService>().PressBack());
+        EngineLoop.Run(1f);
+        Assert.Null(Object.FindObjectOfType<RankPrefabView>());
+        string captain = GameLocalization.Get("txt_tutorial_15_1_Kim");
+        Transform bubbles = TallenorStoryDialogManager.Instance.transform.Find("Items");
+        for (int i = 0; i < 30 * 10 && !bubbles.GetComponentsInChildren<Text>().Any(t => t.text == captain); i++) EngineLoop.Step();
+        Assert.Contains(bubbles.GetComponentsInChildren<Text>(), t => t.text == captain);
+        EngineLoop.Run(5f);
+        Assert.True(GameObject.Find("FingerTip").activeSelf);
+        Assert.Equal(new Vector3(-130, 20, 0), GameObject.Find("FingerTip").transform.localPosition);
+        Assert.Equal((int)GuideProcessType.Goto17, record.curGuideIndex);
+        PrintExceptions();
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -323,10 +330,6 @@ public class DanceShowRankTests
         TapTheRingsByTheirTiming();
         VoteAndLeave();
         EngineLoop.Run(3f);
-        // The own row's avatar is made when Home is left, which this player never did, so its load
-        // throws; nothing else does.
-        Assert.All(EngineLoop.Exceptions, e => Assert.Contains("ProcessAvatarImageDownload", e.StackTrace));
-        EngineLoop.Exceptions.Clear();
         GameData data = GameData.Instance;
         RankItemView mine = Object.FindObjectOfType<RankPrefabView>().rankLines.Select(l => l.GetComponent<RankItemView>()).Single(r => r.isMy);
         RecordVideoData show = LitJson.JsonMapper.ToObject<RecordVideoData>(GameFixture.Get<GameRecordStateModel>().ShowRecordList[0]);
@@ -341,13 +344,6 @@ public class DanceShowRankTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // Taps an item of a Dress-up category.
-    static void Wear(string category, string item)
-    {
-        GameFixture.Click(Object.FindObjectsOfType<GameDressupCategoryView>().Single(v => v.name == category).gameObject, 0.5f);
-        GameFixture.Click(Object.FindObjectsOfType<GameDressupItemView>().Single(v => v.name == item || v.transform.parent.name == item).gameObject, 0.5f);
-    }
-
     // Job 20: from the title the player dresses for the stage, leaves Home (which keeps her face
     // as her avatar), and performs her first show from the town map; back in the main scene the
     // rank table opens with her row and avatar, and a rival's video opens from its row.
@@ -356,9 +352,7 @@ public class DanceShowRankTests
     {
         GameFixture.NewPlayer(null);
         GameFixture.EnterPlace(GameSceneID.Dress);
-        Wear("Dressup_Top", "top_003_1");
-        Wear("Dressup_Skirts", "skirts_004_1");
-        Wear("Dressup_Shoes", "shoes_002_1");
+        GameFixture.Wear("top_003_1", "skirts_004_1", "shoes_002_1");
         Scenes.Tap("HomeButton");
         EngineLoop.Run(7f);
         GameFixture.EnterPlace(GameSceneID.Home);
