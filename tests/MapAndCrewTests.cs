@@ -1,4 +1,3 @@
-using System.Linq;
 using System.Collections.Generic;
 using System.Linq;
 using TabTale;

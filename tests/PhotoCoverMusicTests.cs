@@ -217,6 +217,7 @@ public class PhotoCoverMusicTests : System.IDisposable
         GameFixture.Click(GameObject.Find("Button_PickImageFromAlbum"), 1f);
         GameFixture.Click(UnityEngine.Object.FindObjectOfType<GameUIAlertViewContentAdjuster>().buttonOne.transform.parent.gameObject, 1f);
         Assert.Contains(GamePluginManager.PERMISSION_READ_EXTERNAL_STORAGE, permissions.Granted);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<GameUIAlertViewContentAdjuster>());
         Assert.Equal(3, GameData.Instance.listPhotoImageData.Count);
         EngineLoop.SetTouches(new Touch()); // the finger on the screen for the swipe below
 
