@@ -26,6 +26,9 @@ namespace TabTale
         [Inject]
         public GameDelayLoadLevelSignal delayLoadLevelSignal { get; set; }
 
+        [Inject]
+        public ChangeColorButtonSignal changeColorButtonSignal { get; set; }
+
 
         private GameSceneID mSceneId = GameSceneID.Dress;
         private GameSceneID mCurSceneId = GameSceneID.Dress;
@@ -448,9 +451,6 @@ namespace TabTale
                 TallenorSignals.uiCategorySelectSignal.Dispatch(categoryData[0]);
             }
         }
-
-        [Inject]
-        public ChangeColorButtonSignal changeColorButtonSignal { get; set; }
 
         private void ProcessCategorySelectEvent(TallenorUICategoryData pCategoryData)
         {
