@@ -19,13 +19,15 @@ public static partial class Scenes
         CommonPrefab("SceneLockMaskPerfab", SceneLockMaskPrefab());
     }
 
-    // The salon: the water drops and the moving hair of the wash, and a step object for each
+    // The salon: a camera on the character's face, the water drops and the moving hair of the wash, and a step object for each
     // tool in the manager's order (shampoo, shower, drier, dye, comb, head dress), the head's
     // hit areas in UI space beside the character, the item prefabs of the colour, style and
     // head-dress grids, a dye bottle for each colour the dress controller dyes in, and the germ
     // comb with its bug panel as the tool of the last step, whose head dresses are in the grid.
     static partial void HairSalonContent(GameHairSalonSceneManager manager)
     {
+        Camera.main.transform.position = new Vector3(0, 1.1f, 0.6f);
+        Camera.main.transform.rotation = Quaternion.Euler(0, 180f, 0);
         SceneButtons(manager);
         StarBar(manager.transform);
         GameObject drop = new GameObject("salon@drop", typeof(Animator));

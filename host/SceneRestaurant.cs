@@ -192,21 +192,4 @@ public static partial class Scenes
         view.changeColor = Color.gray;
         return root;
     }
-
-    // A gift box: its lid, the star coin inside, the backdrop and the light around it.
-    public static GameObject GiftPrefab()
-    {
-        GameObject root = UI(null, "Gift", typeof(Image), typeof(Animation));
-        UI(root.transform, "Gift_Top", typeof(Image));
-        UI(root.transform, "Gift_Bg", typeof(Image));
-        UI(root.transform, "GiftLighting", typeof(Image));
-        GameObject star = UI(root.transform, "Gift_Star", typeof(Image), typeof(Animation));
-        GameGoldMoveView coin = star.AddComponent<GameGoldMoveView>();
-        coin.starPar = UI(star.transform, "Star", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
-        SetField(coin, "iconSprites", new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite() });
-        GameGiftView gift = root.AddComponent<GameGiftView>();
-        gift.starPar = UI(root.transform, "StarParticle", typeof(ParticleSystem));
-        gift.starPar.SetActive(false);
-        return root;
-    }
 }

@@ -24,7 +24,7 @@ public static class GameFixture
         return folder;
     }
 
-    /// <summary>Clears the loop and the game's static state, then sets the data folder.</summary>
+    /// <summary>Clears the loop and the game's static state, then sets the data folder and the Android player, as the host does.</summary>
     public static void Reset(string dataFolder = null)
     {
         EngineLoop.Reset();
@@ -34,6 +34,7 @@ public static class GameFixture
         typeof(GameData).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         typeof(GameMusicData).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         EngineLoop.SetDataFolder(dataFolder ?? NewDataFolder());
+        EngineLoop.SetPlatform(RuntimePlatform.Android);
         Scenes.RegisterAll();
     }
 

@@ -24,11 +24,10 @@ public class PhotoCoverMusicTests : System.IDisposable
         EngineLoop.Run(3f);
     }
 
-    // A new player, on the given platform, taps the place in the main scene's activity menu.
-    static void EnterPlace(GameSceneID scene, RuntimePlatform platform)
+    // A new player taps the place in the main scene's activity menu.
+    static void EnterPlace(GameSceneID scene)
     {
         GameFixture.NewPlayer();
-        EngineLoop.SetPlatform(platform);
         GameFixture.EnterPlace(scene, 0f);
         WaitForTransition();
     }
@@ -43,7 +42,7 @@ public class PhotoCoverMusicTests : System.IDisposable
     public void PhotoStudioSavesAPhotoToTheAlbumAndPicksItBackAsABackground()
     {
         TabTale.Billing.BillingService.MarkPaid("Photo");
-        EnterPlace(GameSceneID.Photo, RuntimePlatform.Android);
+        EnterPlace(GameSceneID.Photo);
         GameFixture.Click(GameObject.Find("Button_ScreenShot"), 1f);
         PhotoStudioPhotoPrefabView popup = UnityEngine.Object.FindObjectOfType<PhotoStudioPhotoPrefabView>();
         Assert.Equal(Screen.width / 2, popup.mPhotoImage.texture.width);
@@ -69,7 +68,7 @@ public class PhotoCoverMusicTests : System.IDisposable
     [Fact]
     public void PhotoStudioUnpaidStaysLockedAndTheBackKeyLeavesItBoughtItTakesAPhoto()
     {
-        EnterPlace(GameSceneID.Photo, RuntimePlatform.Android);
+        EnterPlace(GameSceneID.Photo);
         EngineLoop.Run(1.5f);
         BackButtonService back = GameFixture.Get<BackButtonService>();
         GameFixture.Click(GameObject.Find("StoreCloseButton"), 1f);
@@ -101,7 +100,7 @@ public class PhotoCoverMusicTests : System.IDisposable
     [Fact]
     public void CoverShootPosesThenPicksACoverTakesPhotosAndSavesThePickedOne()
     {
-        EnterPlace(GameSceneID.CoverShoot, RuntimePlatform.Android);
+        EnterPlace(GameSceneID.CoverShoot);
         Animator animator = GameFixture.Get<GamePlayerDressController>().mCharacterTrans.GetComponent<Animator>();
         // Pose, idle, pose...: the pose number changes as the animator follows it.
         int changes = 0, pose = 0;
@@ -201,7 +200,7 @@ public class PhotoCoverMusicTests : System.IDisposable
     public void PhotoStudioChangesNothingOnACancelOrARefusalAndSwapsModesOnlyWithTheCamera()
     {
         TabTale.Billing.BillingService.MarkPaid("Photo");
-        EnterPlace(GameSceneID.Photo, RuntimePlatform.Android);
+        EnterPlace(GameSceneID.Photo);
         AndroidPermissionsWrapper permissions = AndroidPermissionsWrapper.Instance;
         permissions.Refused.AddRange(new[] { GamePluginManager.PERMISSION_READ_EXTERNAL_STORAGE, GamePluginManager.PERMISSION_WRITE_EXTERNAL_STORAGE, GamePluginManager.PERMISSION_CAMERA });
         GameFixture.Click(GameObject.Find("Button_ScreenShot"), 1f);
@@ -219,7 +218,6 @@ public class PhotoCoverMusicTests : System.IDisposable
         Assert.Contains(GamePluginManager.PERMISSION_READ_EXTERNAL_STORAGE, permissions.Granted);
         Assert.Null(UnityEngine.Object.FindObjectOfType<GameUIAlertViewContentAdjuster>());
         Assert.Equal(3, GameData.Instance.listPhotoImageData.Count);
-        EngineLoop.SetTouches(new Touch()); // the finger on the screen for the swipe below
 
         // A swipe brings the next background to the centre.
         FingerGestures.Give(new SwipeGesture { Direction = FingerGestures.SwipeDirection.Left });
@@ -240,7 +238,7 @@ public class PhotoCoverMusicTests : System.IDisposable
     [Fact]
     public void CoverAndPhotoPicksWaitForThePopupsToSettle()
     {
-        EnterPlace(GameSceneID.CoverShoot, RuntimePlatform.Android);
+        EnterPlace(GameSceneID.CoverShoot);
         EngineLoop.Step();
         GameCoverShootCoverPopupView covers = UnityEngine.Object.FindObjectOfType<GameCoverShootCoverPopupView>();
         Tap(covers, "Cover0", 0f);
@@ -278,7 +276,6 @@ public class PhotoCoverMusicTests : System.IDisposable
         });
 
         GameFixture.NewPlayer();
-        EngineLoop.SetPlatform(RuntimePlatform.Android);
         ToStage();
         Assert.Null(GameObject.Find("Image_MusicPlugin"));
     }

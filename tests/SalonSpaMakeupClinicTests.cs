@@ -219,6 +219,12 @@ public class SalonSpaMakeupClinicTests
         EngineLoop.Run(5f);
         Assert.True(Step(3).activeSelf);
 
+        // Dried, the doll turns by a drag across her.
+        Vector2 face = new Vector2(Screen.width / 2f, Screen.height / 2f);
+        FingerGestures.Give(new DragGesture { Phase = ContinuousGesturePhase.Started, Position = face, DeltaMove = new Vector2(10, 0) });
+        FingerGestures.Give(new DragGesture { Phase = ContinuousGesturePhase.Updated, Position = face, DeltaMove = new Vector2(40, 0) });
+        Assert.Equal(340f, girl.transform.eulerAngles.y, 1);
+
         // Dye: the item panel has slid in with its grids back in their scroll views; a bottle of
         // each colour, and brushing the head with the blue one turns the hair blue.
         Assert.Equal(-227f, salon.allItemGrid.transform.localPosition.x, 1);

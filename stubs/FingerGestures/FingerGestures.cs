@@ -1,8 +1,9 @@
 // Stand-in for FingerGestures (touch gesture library), written for this project from its callers:
 // gesture events, and the recognisers a scene holds beside the game's gesture handlers. There is
 // no touch screen: the device (the host, or a test as the player's finger) gives a gesture already
-// recognised to FingerGestures.Give, and each recogniser of its kind sends it, as the library's
-// recognisers do, to its own object's handler named by EventMessageName.
+// recognised, with its fingers on the screen, to FingerGestures.Give, and each recogniser of its
+// kind sends it, as the library's recognisers do, to its own object's handler named by
+// EventMessageName.
 using UnityEngine;
 
 public class FingerGestures
@@ -14,9 +15,13 @@ public class FingerGestures
         Left
     }
 
-    // The driver the real library does not have: a gesture made with that many fingers.
+    // The driver the real library does not have: a gesture made with that many fingers, which are
+    // the screen's touches, at the gesture's position, while it is delivered, and are lifted after.
     public static void Give(GestureEvent gesture, int fingers = 1)
     {
+        Touch[] touches = new Touch[fingers];
+        for (int i = 0; i < fingers; i++) touches[i] = new Touch { fingerId = i, position = gesture.Position };
+        EngineLoop.SetTouches(touches);
         foreach (GestureRecognizer recognizer in Object.FindObjectsOfType<GestureRecognizer>())
         {
             if (recognizer.enabled && recognizer.Recognizes(gesture, fingers))
@@ -24,6 +29,7 @@ public class FingerGestures
                 recognizer.gameObject.SendMessage(recognizer.EventMessageName, gesture, SendMessageOptions.DontRequireReceiver);
             }
         }
+        EngineLoop.SetTouches();
     }
 }
 

@@ -143,9 +143,11 @@ namespace UnityEngine
     public struct Touch
     {
         public int fingerId { get; set; }
+        public Vector2 position { get; set; }
     }
 
-    // No keyboard here; touches are what the host or a test feeds with EngineLoop.SetTouches.
+    // No keyboard here; touches are the fingers of a gesture given to FingerGestures.Give, set with
+    // EngineLoop.SetTouches.
     public static class Input
     {
         internal static Touch[] touches = new Touch[0];
