@@ -19,15 +19,15 @@ public static partial class Scenes
         CommonPrefab("SceneLockMaskPerfab", SceneLockMaskPrefab());
     }
 
-    // The salon: a camera on the character's face, the water drops and the moving hair of the wash, and a step object for each
-    // tool in the manager's order (shampoo, shower, drier, dye, comb, head dress), the head's
-    // hit areas in UI space beside the character, the item prefabs of the colour, style and
-    // head-dress grids, a dye bottle for each colour the dress controller dyes in, and the germ
-    // comb with its bug panel as the tool of the last step, whose head dresses are in the grid.
+    // The salon: a camera on the character's face, the water drops and the moving hair of the
+    // wash, a step object for each tool in the manager's order (shampoo, shower, drier, dye, comb,
+    // head dress), the head's hit areas in UI space beside the character, the item prefabs of the
+    // colour, style and head-dress grids, a dye bottle for each colour the dress controller dyes
+    // in, and the germ comb with its bug panel as the tool of the last step, whose head dresses
+    // are in the grid.
     static partial void HairSalonContent(GameHairSalonSceneManager manager)
     {
-        Camera.main.transform.position = new Vector3(0, 1.1f, 0.6f);
-        Camera.main.transform.rotation = Quaternion.Euler(0, 180f, 0);
+        FaceCamera();
         SceneButtons(manager);
         StarBar(manager.transform);
         GameObject drop = new GameObject("salon@drop", typeof(Animator));
@@ -235,6 +235,13 @@ public static partial class Scenes
         return sprite;
     }
 
+    // The main camera in front of the character's face, looking at it.
+    static void FaceCamera()
+    {
+        Camera.main.transform.position = new Vector3(0, 1.1f, 0.6f);
+        Camera.main.transform.rotation = Quaternion.Euler(0, 180f, 0);
+    }
+
     // The spa's steps in their order, each with its button and its plate of tools.
     static readonly AssetCategoryType[] spaSteps = { AssetCategoryType.Spa_Cleanser, AssetCategoryType.Spa_Mask,
         AssetCategoryType.Spa_Pimple, AssetCategoryType.Spa_Nosestrip, AssetCategoryType.Spa_Pouch, AssetCategoryType.Spa_Concealer };
@@ -243,8 +250,7 @@ public static partial class Scenes
     // the chosen step's tools lie on, and the water nozzle that rinses the face.
     static void SpaContent(GameSpaSceneManager manager)
     {
-        Camera.main.transform.position = new Vector3(0, 1.1f, 0.6f);
-        Camera.main.transform.rotation = Quaternion.Euler(0, 180f, 0);
+        FaceCamera();
         SceneButtons(manager);
         StarBar(manager.transform);
         foreach (AssetCategoryType step in spaSteps) Button(GameObject.Find("Canvas").transform, step.ToString());
@@ -315,8 +321,7 @@ public static partial class Scenes
     // prefabs: a paint item and a worn one.
     static void MakeupContent(GameMakeupSceneManager manager)
     {
-        Camera.main.transform.position = new Vector3(0, 1.1f, 0.6f);
-        Camera.main.transform.rotation = Quaternion.Euler(0, 180f, 0);
+        FaceCamera();
         SceneButtons(manager);
         StarBar(manager.transform);
         foreach (AssetCategoryType type in System.Enum.GetValues(typeof(AssetCategoryType)))
