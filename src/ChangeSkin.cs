@@ -77,7 +77,7 @@ public class ChangeSkin : GameView, IPointerClickHandler, IPointerDownHandler, I
 		}
 
 		if(selectEffectObj!=null)
-			selectEffectObj.SetActive(false);
+			selectEffectObj.SetActive(isSelect);
 	}
 
 	public void OnPointerClick (PointerEventData eventData)
