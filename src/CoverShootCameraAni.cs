@@ -36,6 +36,7 @@ public class CoverShootCameraAni : GameView
 			if(mCanShowCameraAni)
 			{
 				// Started by name so that StopCoroutine with the same string can stop it.
+				StopCoroutine("showCameraAni");
 				StartCoroutine("showCameraAni");
 			}
 			else
