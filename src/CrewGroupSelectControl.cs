@@ -81,7 +81,7 @@ public class CrewGroupSelectControl : GameView {
 		}else if (type == mDragMoveType.Left) {
 			for (int i=0;i<step;i++){
 				int showPreIndex = index - 1 - i;
-				int leftIndex = showPreIndex < 0 ? gameData.crewGroupsList.Count - 1 : showPreIndex;
+				int leftIndex = showPreIndex < 0 ? gameData.crewGroupsList.Count + showPreIndex : showPreIndex;
 			if (CrewIndex == leftIndex) {
 					gameObject.SetActive(true);
 					gameObject.transform.position = new Vector3((2+i)*screenWidth/ratio,posy,posz);
