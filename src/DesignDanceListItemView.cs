@@ -215,7 +215,7 @@ public class DesignDanceListItemView : TabTale.GameView, IPointerDownHandler, IP
 		// A locked slot, or one not yet given a move, writes -1 so it counts as empty in the full
 		// check.
 		gameData.designDanceDataArray [targetIndex] = isLocked || !isInit ? -1 : targetAnimIndex;
-		gameData.designDanceAdvancedArray [targetIndex] = false;
+		gameData.designDanceAdvancedArray [targetIndex] = !isLocked && isInit && gameData.designDanceAdvancedArray [targetIndex];
 		gameData.danceListItemPosArray [targetIndex] = transform;
 		// Only unlocked slots join the available list, and the Contains test keeps repeat calls
 		// from adding the same index twice, so the full check compares against unlocked slots
@@ -305,6 +305,7 @@ public class DesignDanceListItemView : TabTale.GameView, IPointerDownHandler, IP
 		// A missing texture clears the slot as well, and its stored index is reset to -1.
 		if (targetAnimIndex < 0 || pTexture == null) {
 			gameData.designDanceDataArray [pTargetIndex] = -1;
+			targetAnimIndex = -1;
 			GetComponent<Image> ().sprite = null;
 			GetComponent<Image> ().color = Color.clear;
 			selectEffectObj.SetActive (false);
