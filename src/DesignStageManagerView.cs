@@ -81,8 +81,7 @@ public class DesignStageManagerView : GameView
         gameData.curDanceCategorySelectSignal.RemoveListener(ProcessCategorySelectEvent);
 		gameData.checkDesignStageOverSignal.RemoveListener(ProcessDesignStageOverEvent);
         gameData.designStageUIClickedSignal.RemoveListener(onUIClickedEvent);
-        // The gesture listeners are only added in onUIClickedEvent, but removing them here is
-        // harmless when they were never added.
+        // Removing the gesture listeners here is harmless when they were never added.
         TallenorSignals.DownEventSignal.RemoveListener(onDownGestureEvent);
         TallenorSignals.UpEventSignal.RemoveListener(onUpGestureEvent);
 
@@ -113,6 +112,13 @@ public class DesignStageManagerView : GameView
 		if (isSelfStep)
 		{
             targetHomeButton.transform.localPosition = new Vector3(60, targetHomeButton.transform.localPosition.y, targetHomeButton.transform.localPosition.z);
+            if (showStep && recordStateModel.ShowCompleteTimes >= 2)
+            {
+                TallenorSignals.DownEventSignal.RemoveListener(onDownGestureEvent);
+                TallenorSignals.UpEventSignal.RemoveListener(onUpGestureEvent);
+                TallenorSignals.DownEventSignal.AddListener(onDownGestureEvent);
+                TallenorSignals.UpEventSignal.AddListener(onUpGestureEvent);
+            }
             // Entering the stage step always opens the music category first.
             gameData.curDanceCategorySelectSignal.Dispatch(DanceStep.DesignStage, "UIPrefabs/Show_Items_Musics");
 
@@ -127,6 +133,8 @@ public class DesignStageManagerView : GameView
 		else
 		{
             HideVButtonTip();
+            TallenorSignals.DownEventSignal.RemoveListener(onDownGestureEvent);
+            TallenorSignals.UpEventSignal.RemoveListener(onUpGestureEvent);
 
             gameData.hideFeedTipHandSignal.Dispatch(1);
             gameData.hideFeedTipHandSignal.Dispatch(2);
