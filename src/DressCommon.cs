@@ -100,7 +100,7 @@ public enum AssetCategoryType{//对应Resources中的文件夹名称
 	Spa_Steam,//蒸脸
 	Spa_Pouch,//眼袋
 	Spa_Concealer,//遮瑕膏
-	Spa_Perfume,//花露水
+	Spa_Perfume = 419,//花露水
 	Spa_Towel = 417, //毛巾
 	Spa_PimpleSwab = 418,//祛痘棉棒
 	//诊所
