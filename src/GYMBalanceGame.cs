@@ -31,6 +31,7 @@ public class GYMBalanceGame : GameView
 
 	#region game state
 	bool isGaming = false;
+	Coroutine endGameRoutine = null;
 	#endregion
 
 	#region strange method
@@ -101,10 +102,9 @@ public class GYMBalanceGame : GameView
 	
 	IEnumerator OverGame()
 	{
-		// Both calls make new enumerators, so they do not stop coroutines that are already
-		// running; a pending EndGame can still restart play.
+		// A pending EndGame is stopped through its stored handle so it cannot restart play.
 		StopCoroutine(StartGame());
-		StopCoroutine(EndGame());
+		if (endGameRoutine != null) StopCoroutine(endGameRoutine);
 		gameData.isCanCreateGymBtn = false;
 		isGaming = false;
 		charaterAnimator.Play("gym_balance_win");
@@ -146,7 +146,7 @@ public class GYMBalanceGame : GameView
 			// The fall waits for the balancing state, so it never cuts off the start animation.
 			if (charaterAnimator.GetCurrentAnimatorStateInfo(0).IsName("gym_balance_ing"))
 			{
-				StartCoroutine(EndGame());
+				endGameRoutine = StartCoroutine(EndGame());
 			}
 		}
 	}
