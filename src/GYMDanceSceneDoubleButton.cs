@@ -138,7 +138,7 @@ public class GYMDanceSceneDoubleButton : GameView
         }
         else
         {
-            if (!isButton1Clicked && !isButton2Clicked)
+            if (!(isButton1Clicked || button1Clicked) && !(isButton2Clicked || button2Clicked))
             {
                 isButton1Clicked = true;
                 isButton2Clicked = true;
@@ -165,7 +165,7 @@ public class GYMDanceSceneDoubleButton : GameView
                 }
                 StartCoroutine(showMissEffect());
             }
-            else if (isButton1Clicked && !isButton2Clicked)
+            else if ((isButton1Clicked || button1Clicked) && !(isButton2Clicked || button2Clicked))
             {
                 isButton2Clicked = true;
                 mOnceScore = 0;
@@ -184,7 +184,7 @@ public class GYMDanceSceneDoubleButton : GameView
                 TallenorSignals.GymMissSignal.Dispatch();
                 StartCoroutine(showMissEffect());
             }
-            else if (!isButton1Clicked && isButton2Clicked)
+            else if (!(isButton1Clicked || button1Clicked) && (isButton2Clicked || button2Clicked))
             {
                 isButton1Clicked = true;
                 mOnceScore = 0;
