@@ -24,6 +24,8 @@ public class GYMJumpGame : GameView
 
     protected int missCount;
 
+    private Coroutine endGameRoutine;
+
     protected override void OnRegister()
     {
         base.OnRegister();
@@ -91,7 +93,11 @@ public class GYMJumpGame : GameView
     IEnumerator OverGame()
     {
         StopCoroutine(StartGame());
-        StopCoroutine(EndGame());
+        if (endGameRoutine != null)
+        {
+            StopCoroutine(endGameRoutine);
+            endGameRoutine = null;
+        }
         gameData.isCanCreateGymBtn = false;
         isGaming = false;
         charaterAnimator.Play("gym_jump_win");
@@ -122,7 +128,7 @@ public class GYMJumpGame : GameView
             if (state.IsName("gym_jump_ing") && Mathf.Repeat(state.normalizedTime, 1.0f) > 0.98f)
             {
                 // EndGame sets isGaming false at once, so this starts only one fall.
-                StartCoroutine(EndGame());
+                endGameRoutine = StartCoroutine(EndGame());
             }
         }
     }
