@@ -26,6 +26,8 @@ public class GYMRotateGame : GameView {
 
 	private bool isGaming;
 
+	private Coroutine endGameRoutine;
+
 
 	protected override void OnRegister() {
 		base.OnRegister ();
@@ -80,7 +82,10 @@ public class GYMRotateGame : GameView {
 	/// </summary>
 	IEnumerator OverGame() {
 		StopCoroutine(StartGame());
-		StopCoroutine(EndGame());
+		if(endGameRoutine != null) {
+			StopCoroutine(endGameRoutine);
+			endGameRoutine = null;
+		}
 		gameData.isCanCreateGymBtn = false;
 		isGaming = false;
 		charaterAnimator.Play("gym_rotate_win");
@@ -107,7 +112,7 @@ public class GYMRotateGame : GameView {
 			AnimatorStateInfo stateinfo = charaterAnimator.GetCurrentAnimatorStateInfo(0);
 			Debug.LogError(Mathf.Repeat(stateinfo.normalizedTime, 1.0f));
 			if(stateinfo.IsName("gym_rotate_start") && Mathf.Repeat(stateinfo.normalizedTime, 1.0f) > 0.98f) {
-				StartCoroutine(EndGame());
+				endGameRoutine = StartCoroutine(EndGame());
 			}
 		}
 
