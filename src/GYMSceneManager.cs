@@ -394,6 +394,7 @@ public class GYMSceneManager : GameSceneManagerBase {
 			// loop twice.
 			if(gameState != GYMGameState.Start) {
 				gameState = GYMGameState.Start;
+				mCurrentPause = false;
 				curType = GYMType.Jump;
 				jumpGame.LaunchGame();
 				StartCoroutine(OnLoop());
