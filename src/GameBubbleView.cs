@@ -16,6 +16,7 @@ public class GameBubbleView : GameView
     public GameObject next;
     public GameObject bubbleTip;
     public GameObject bubbleShowTip;
+    Coroutine prepareRoutine;
     bool isShowAnim; 
 
     [Inject]
@@ -82,7 +83,7 @@ public class GameBubbleView : GameView
         }
         if (!this.isShowAnim)
         {
-            StartCoroutine(PrepareToClose());
+            prepareRoutine = StartCoroutine(PrepareToClose());
         }
     }
 
@@ -142,9 +143,12 @@ public class GameBubbleView : GameView
 
     IEnumerator CloseBubble ()
     {
-        StopCoroutine(PrepareToClose());
+        if (prepareRoutine != null)
+        {
+            StopCoroutine(prepareRoutine);
+        }
         yield return new WaitForSeconds(20f);
-        StartCoroutine(PrepareToClose());
+        prepareRoutine = StartCoroutine(PrepareToClose());
     }
 
     /// <summary>
@@ -154,7 +158,7 @@ public class GameBubbleView : GameView
     {
         if (!this.isShowAnim)
         {
-            StartCoroutine(PrepareToClose());
+            prepareRoutine = StartCoroutine(PrepareToClose());
         }
     }
 
