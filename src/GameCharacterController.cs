@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using UnityEngine;
 using TabTale;
 
@@ -515,7 +516,11 @@ public class GameCharacterController : GameView
 			if (topindex == skirtsindex) {
 				string		suitsId 	= "suits" + topindex;
 				TallenorAssetData	suitsAsset		 = GetNewTallenorAssetDataById ( suitsId );
-				AddDressupStatusRef( AssetCategoryType.Dressup_Suits, suitsAsset);
+				if (suitsAsset != null) {
+					AddDressupStatusRef( AssetCategoryType.Dressup_Suits, suitsAsset);
+				} else {
+					RemoveDressupStatusRef ( AssetCategoryType.Dressup_Suits);
+				}
 			} else {
 				RemoveDressupStatusRef ( AssetCategoryType.Dressup_Suits);
 			}
@@ -562,7 +567,8 @@ public class GameCharacterController : GameView
 			if(pTargetData.targetCategoryType == AssetCategoryType.HairSalon_HeadDress){
 				// The headdress is not skinned, so it is parented to the head bone found by name.
 				// Only one headdress object is kept at a time, and it is replaced on each request.
-				GameObject headbone=GameObject.Find("Bip001 Head");
+				Transform headTrans = GetComponentsInChildren<Transform>().FirstOrDefault(t => t.name == "Bip001 Head");
+				GameObject headbone = headTrans != null ? headTrans.gameObject : null;
 				if (headbone != null) {
 					if (headdress != null) {
 						Destroy(headdress);
@@ -749,17 +755,17 @@ public class GameCharacterController : GameView
 		}
 
 		// The colour must be four comma-separated floats, for example "1,0.8,0.6,1" for r,g,b,a.
-		// Fewer parts throw IndexOutOfRangeException, and float.Parse follows the current
-		// culture's decimal separator.
+		// Fewer parts throw IndexOutOfRangeException, and each part is parsed with the
+		// invariant culture's decimal separator.
 		string[]  pHairData  = pHairColor.Split (',');
 
 		foreach (var item in currentHair.targetMats) {
 			// Hair shaders that expose _Discolor are tinted through it; any other shader gets its
 			// main _Color tinted.
 			if (item.HasProperty ("_Discolor")) {
-				item.SetColor ("_Discolor", new Color (float.Parse (pHairData [0]), float.Parse (pHairData [1]), float.Parse (pHairData [2]), float.Parse (pHairData [3])));
+				item.SetColor ("_Discolor", new Color (float.Parse (pHairData [0], CultureInfo.InvariantCulture), float.Parse (pHairData [1], CultureInfo.InvariantCulture), float.Parse (pHairData [2], CultureInfo.InvariantCulture), float.Parse (pHairData [3], CultureInfo.InvariantCulture)));
 			} else {
-				item.SetColor ("_Color", new Color (float.Parse (pHairData [0]), float.Parse (pHairData [1]), float.Parse (pHairData [2]), float.Parse (pHairData [3])));
+				item.SetColor ("_Color", new Color (float.Parse (pHairData [0], CultureInfo.InvariantCulture), float.Parse (pHairData [1], CultureInfo.InvariantCulture), float.Parse (pHairData [2], CultureInfo.InvariantCulture), float.Parse (pHairData [3], CultureInfo.InvariantCulture)));
 			}
 		}
 	} 
