@@ -89,7 +89,7 @@ public class GameCoverShootTurorialPopupView : GameView
 		// ends.
 		LeanTween.scale(gameObject, Vector3.zero, 0.5f).setIgnoreTimeScale(true);
 
-		yield return new WaitForSeconds (0.5f);
+		yield return new WaitForSecondsRealtime (0.5f);
 
 		GetComponent<AppModalView> ().Close ();
 	}
