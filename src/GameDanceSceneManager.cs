@@ -156,11 +156,11 @@ public class GameDanceSceneManager : GameSceneManagerBase
                 characterControllers[0].mCharacterRootTrans.localEulerAngles = Vector3.zero;
             }
 
-            // This assumes all five crew slots were filled; a crew group with fewer than five
-            // roles leaves null entries, and reading them here throws.
+            // A crew group with fewer than five roles leaves null entries, which are skipped here.
             for (int i = 1; i < 6; i++)
             {
-                dressController.RemoveCharacterController(characterControllers[i].selfCharacterName);
+                if (characterControllers[i] != null)
+                    dressController.RemoveCharacterController(characterControllers[i].selfCharacterName);
             }
         }
 
@@ -1060,7 +1060,8 @@ public class GameDanceSceneManager : GameSceneManagerBase
             int pIndex = 0;
             while (pIndex < characterAnimators.Length)
             {
-                characterAnimators[pIndex].Play("Idle", 0, 0);
+                if (characterAnimators[pIndex] != null)
+                    characterAnimators[pIndex].Play("Idle", 0, 0);
                 pIndex++;
             }
         }
