@@ -135,7 +135,7 @@ public class GamePhotoBgImageView : GameView
         // Crops the texture to fill the view without stretching: a texture taller than the view
         // keeps full width and trims top and bottom equally, otherwise the sides are trimmed.
         bool tIsHeightLength = (float)selfImage.texture.height / (float)selfImage.texture.width > imageHeight / imageWidth;
-        Rect tRect = selfImage.uvRect;
+        Rect tRect = new Rect(0, 0, 1, 1);
         if (tIsHeightLength)
         {
             float tWidthBefore = imageWidth / selfImage.texture.width * selfImage.texture.height;
