@@ -59,8 +59,10 @@ public class GamePlayerDressController : GameView
         changedCategory = new List<string> ();
         changedDress = new List<string> ();
         Debug.Log ("shuliangshuliang" + changedDress.Count);
-        // The bundle cache is static, so creating it again here drops every cached entry.
-        dicAssetBundleRefs = new Dictionary<string, AssetBundleRef> ();
+        // The bundle cache is static, so it is created only once and kept across controllers.
+        if (dicAssetBundleRefs == null) {
+            dicAssetBundleRefs = new Dictionary<string, AssetBundleRef> ();
+        }
         listDownloadTask = new List<string> ();
         listDownloadId = new List<string> ();
 
@@ -427,10 +429,13 @@ public class GamePlayerDressController : GameView
 
         using(WWW www = WWW.LoadFromCacheOrDownload (pUrl, pVersion)) {
             yield return www;
-            // A failed download is still cached, with whatever bundle the request returned, and
-            // its task is still cleared.
+            // A failed download is not cached; its task and id are cleared so a later request can
+            // try again.
             if (www.error != null) {
                 Debug.LogError ("WWW download : " + www.error + "[" + www.url + "]");
+                listDownloadTask.Remove (keyName);
+                listDownloadId.Remove (pId);
+                yield break;
             }
 
             AssetBundleRef abRef = new AssetBundleRef (pUrl, pVersion);
