@@ -572,25 +572,24 @@ public class GamePluginManager : GameView
         LogFlurry(pEventName, pParameterDic);
     }
     /// <summary>
-    /// The start event is sent under the prefixed name "LogStart: " + pEventName. The one-argument
-    /// LogStartEvent uses the bare name, so events from the two overloads are timed separately.
+    /// The start event is sent under the bare pEventName, as in the one-argument LogStartEvent.
     /// </summary>
     public void LogStartEvent(string pEventName, string pParaName, string pParaValue)
     {
         Dictionary<String, System.Object> pParameterDic = new Dictionary<String, System.Object>();
         pParameterDic.Add(pParaName, pParaValue);
-        flurryAnalystics.LogEvent("LogStart: " + pEventName, pParameterDic, true);
+        flurryAnalystics.LogEvent(pEventName, pParameterDic, true);
     }
 
     /// <summary>
-    /// The end event is likewise sent under "LogEnd: " + pEventName. That is a different name from
-    /// any start event, so it does not close the timer opened with the bare name.
+    /// The end event is likewise sent under the bare pEventName, so it closes the timer opened with
+    /// that name.
     /// </summary>
     public void LogEndEvent(string pEventName, string pParaName, string pParaValue)
     {
         Dictionary<String, System.Object> pParameterDic = new Dictionary<String, System.Object>();
         pParameterDic.Add(pParaName, pParaValue);
-        flurryAnalystics.EndLogEvent("LogEnd: " + pEventName, pParameterDic);
+        flurryAnalystics.EndLogEvent(pEventName, pParameterDic);
     }
 
     /// <summary>
