@@ -515,6 +515,7 @@ public class GameSalonDyeItemView : GameView, IPointerClickHandler, IBeginDragHa
             else
             {
                 isCanPlayPar = true;
+                PlaySoundEffect(false);
             }
             // Clears the baseline so the next drag recomputes the progress range.
             maxValue = 0;
