@@ -544,6 +544,7 @@ public class GameSpaPaintItemView : TabTale.GameView,IPointerDownHandler,IPointe
 						listTipPimples [removeIndex].SetActive (false);
 						listTipPimples.RemoveAt (removeIndex);
 					}
+					listRemovePimple.Clear ();
 				}
 			}
 			break;
