@@ -25,10 +25,10 @@ public class GameTShowTalkPopupsView : GameView {
 		mainContest = transform.FindChild ("PopupContent");
 		if (mainContest == null) {
 			// Starting at startScale, zero by default, keeps the popup invisible until the scale
-			// tween runs; with isScale off it stays that way.
-			gameObject.transform.localScale = startScale;				
+			// tween runs; with isScale off it starts at endScale instead.
+			gameObject.transform.localScale = isScale ? startScale : endScale;				
 		} else {
-			mainContest.localScale = startScale;
+			mainContest.localScale = isScale ? startScale : endScale;
 		}
 	}
 	protected override void Start () {
