@@ -13,9 +13,9 @@ public class GameTheatreSceneManager : MonoBehaviour
     public String[] sequence = {"02", "07", "10", "11", "12"};
 	void Update()
 	{
-		// GetKey fires on every frame the key is held, so a new coroutine starts each frame and
-		// the running ones compete for the clip.
-		if(Input.GetKey("a"))
+		// GetKeyDown fires only on the frame the key is pressed, so holding the key starts a
+		// single coroutine.
+		if(Input.GetKeyDown("a"))
 		{
             StartCoroutine(PlayCharaterAnimation());
     	}

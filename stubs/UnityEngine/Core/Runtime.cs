@@ -159,6 +159,7 @@ namespace UnityEngine
         }
         public static bool GetKey(string name) { return false; }
         public static bool GetKeyDown(KeyCode key) { return false; }
+        public static bool GetKeyDown(string name) { return false; }
         internal static void Reset() { touches = new Touch[0]; multiTouchEnabled = true; }
     }
 
