@@ -123,6 +123,13 @@ public class RankItemView : GameView {
     }
     protected override void OnUnRegister() {
 
+        Button rowButton = GetComponent<Button>();
+        if(rowButton != null) {
+
+            rowButton.onClick.RemoveListener(OnVideoButtonClick);
+
+        }
+
         if(videoButton != null) {
 
             Button butn = videoButton.GetComponent<Button>();
