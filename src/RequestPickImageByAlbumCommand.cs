@@ -99,6 +99,12 @@ public class RequestPickImageByAlbumCommand : Command
 
 
         Texture2D pTexture = EtceteraAndroid.textureFromFileAtPath(targetImagePath);
+        if (pTexture == null)
+        {
+            targetImagePath = string.Empty;
+            mProcessResult = ProcessResult.ProcessFailed;
+            return;
+        }
         // Each pick gets a new file from an index bumped per pick, for example albumtexture_0.png
         // and then albumtexture_1.png, so earlier picks stay on disk.
         targetImagePath = Application.persistentDataPath + "/albumtexture_" + pluginManager.curAlbumImageIndex + ".png";
