@@ -387,9 +387,8 @@ public class ShowFinalUIPopupViw : GameView {
             LeanTween.scale(this.effectButtons[i], Vector3.one, 0.7f).setEase(LeanTweenType.easeOutElastic);
         }
         yield return new WaitForSeconds(0.7f);
-        // Fewer than three cups awarded points the later hint at the second button; otherwise it
-        // points at the first.
-        this.tipTargetTrans = finishedCupEffectList.Count < 3 ? this.effectButtons[1].transform : this.effectButtons[0].transform;
+        // The later hint points at the first button, since the second one is kept off screen.
+        this.tipTargetTrans = this.effectButtons[0].transform;
         // Hint id 10 is the one onHandTipFinishedEvent listens for.
         gameData.showFeedTipHandSignal.Dispatch(10, false, new Vector3[] {effectButtons[0].transform.position, effectButtons[0].transform.position});
         // On the fourth completion the judge story plays, and the shield stays up until its dialog
@@ -495,8 +494,7 @@ public class ShowFinalUIPopupViw : GameView {
         // The cup reveal begins 0.8 s in, while the first score is still counting.
         yield return new WaitForSeconds(0.8f);
         for (int i = 0; i < pCupsNum; i++) {
-            // Each cup index is revealed once. The list count also steers the hint target in
-            // StartProcessSingleSocres.
+            // Each cup index is revealed once.
             if (this.finishedCupEffectList.Contains(i)) {
                 continue;
             } else {
