@@ -871,7 +871,7 @@ public class ShowRecordVideoManagerView : GameView, IBackButtonListener
 
 			for (int characterIndex = 0 ; characterIndex < characterAnimators.Length ; characterIndex ++)
 			{
-				characterAnimators[characterIndex].Play (gameData.danceAnimName_TypeA_B[characterIndex], 0, 0f);
+				characterAnimators[characterIndex].Play (gameData.danceAnimName_TypeB_A[characterIndex], 0, 0f);
 			}
 			yield return new WaitForSeconds(1.8f);
 		}
