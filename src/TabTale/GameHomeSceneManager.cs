@@ -415,7 +415,7 @@ namespace TabTale
 				temp.y = -grideRect.GetHeight () * 1.5f;
 				grideRect.localPosition = temp;
 			} else {
-				grideRect.SetHeight (-700);
+				grideRect.SetHeight (700);
 			}
 
 		}
