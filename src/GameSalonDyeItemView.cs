@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
+using System.Globalization;
 using UnityEngine.EventSystems;
 using TabTale;
 using TabTale.Publishing;
@@ -392,7 +393,7 @@ public class GameSalonDyeItemView : GameView, IPointerClickHandler, IBeginDragHa
             if (int.Parse(CombIsCompleteValue.text) == 0)
             {
                 // Saved as "r,g,b,a" floats.
-                recordStateModel.GirlHairColor = currentColor.r + "," + currentColor.g + "," + currentColor.b + "," + currentColor.a;
+                recordStateModel.GirlHairColor = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", currentColor.r, currentColor.g, currentColor.b, currentColor.a);
                 progressBarImg.SetActive(false);
                 if (!recordStateModel.GetBool("First_Use_Comb"))
                 {
@@ -414,7 +415,7 @@ public class GameSalonDyeItemView : GameView, IPointerClickHandler, IBeginDragHa
             }
             else
             {                
-                recordStateModel.GirlHairColor = currentColor.r + "," + currentColor.g + "," + currentColor.b + "," + currentColor.a;
+                recordStateModel.GirlHairColor = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", currentColor.r, currentColor.g, currentColor.b, currentColor.a);
                 progressBarImg.SetActive(false);
                 if (!recordStateModel.GetBool("First_Use_Comb"))
                 {                
@@ -491,7 +492,7 @@ public class GameSalonDyeItemView : GameView, IPointerClickHandler, IBeginDragHa
             // already saved and signalled; it is then re-armed for the next drag.
             if (isCanPlayPar)
             {
-                recordStateModel.GirlHairColor = currentColor.r + "," + currentColor.g + "," + currentColor.b + "," + currentColor.a;
+                recordStateModel.GirlHairColor = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", currentColor.r, currentColor.g, currentColor.b, currentColor.a);
                 
                 if (!recordStateModel.GetBool("First_Use_Comb"))
                 {
