@@ -1808,7 +1808,7 @@ public class GameShowSceneManager : GameSceneManagerBase
             typeControllerAnimation.Play("b_a");
             for (int i = 0; i < characterAnimators.Length; i++)
             {
-                characterAnimators[i].Play(gameData.danceAnimName_TypeA_B[i], 0, 0);
+                characterAnimators[i].Play(gameData.danceAnimName_TypeB_A[i], 0, 0);
             }
             yield return new WaitForSeconds(1.8f);
         }
