@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using TabTale;
 using UnityEngine;
@@ -226,7 +227,13 @@ public class SalonSpaMakeupClinicTests
         Assert.Equal(340f, girl.transform.eulerAngles.y, 1);
 
         // Dye: the item panel has slid in with its grids back in their scroll views; a bottle of
-        // each colour, and brushing the head with the blue one turns the hair blue.
+        // each colour, and brushing the head with the blue one turns the hair blue. The device
+        // writes decimals with a comma.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        comma.NumberFormat.NumberGroupSeparator = ".";
+        CultureInfo.CurrentCulture = comma;
         Assert.Equal(-227f, salon.allItemGrid.transform.localPosition.x, 1);
         Assert.All(new[] { salon.mColorGrid, salon.mHairTypeGrid, salon.mHeadDressGrid }, g => Assert.Equal(0f, g.transform.localPosition.y, 1));
         GameSalonDyeItemView[] dyes = Object.FindObjectsOfType<GameSalonDyeItemView>();
@@ -248,6 +255,7 @@ public class SalonSpaMakeupClinicTests
         comb.OnBeginDrag(At(Vector3.zero));
         for (int i = 0; i < 40; i++) comb.OnDrag(At(comb.mCollider.transform.position));
         EngineLoop.Run(5f);
+        CultureInfo.CurrentCulture = culture;
         Assert.True(Step(5).activeSelf);
         Assert.Equal("hair_002_1", worn(AssetCategoryType.HairSalon_Hair).targetAssetId);
         Assert.Equal(dyed, worn(AssetCategoryType.HairSalon_Hair).targetMats[0].GetColor("_Discolor"));
