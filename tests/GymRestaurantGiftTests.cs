@@ -20,7 +20,7 @@ public class GymRestaurantGiftTests
 
     // Enters the gym from the main scene's menu, picks the grade in its popup and closes the
     // description, which starts the countdown.
-    static GYMSceneManager StartGym(GYMGrade grade)
+    static GYMSceneManager StartGym(GYMGrade grade, bool loseFocus = false)
     {
         GameFixture.NewPlayer();
         GameFixture.EnterPlace(GameSceneID.Gym);
@@ -28,6 +28,11 @@ public class GymRestaurantGiftTests
         Object.FindObjectsOfType<GymGradeBtnView>().First(b => b.grade == grade).OnPointerUp(Pointer());
         EngineLoop.Run(0.5f);
         Assert.Empty(Object.FindObjectsOfType<GymGradeBtnView>());
+        if (loseFocus)
+        {
+            EngineLoop.Focus(false);
+            EngineLoop.Focus(true);
+        }
         Object.FindObjectsOfType<TallenorUIButtonView>().First(b => b.selfButtonName == "GymDescCloseButton").OnPointerClick(Pointer());
         return gym;
     }
@@ -161,7 +166,7 @@ public class GymRestaurantGiftTests
     [Fact]
     public void GymMissResetsTheComboThreeMissesDropTheJumperAndPauseStopsTime()
     {
-        GYMSceneManager gym = StartGym(GYMGrade.Easy);
+        GYMSceneManager gym = StartGym(GYMGrade.Easy, true);
         GameData data = GameData.Instance;
         var tapped = new HashSet<GameObject>();
         for (int i = 0; i < 30 * 10 && tapped.Count == 0; i++)
@@ -184,6 +189,12 @@ public class GymRestaurantGiftTests
         Assert.True(data.isCanCreateGymBtn);
         Assert.True(Character().GetCurrentAnimatorStateInfo(0).IsName("gym_jump_ing"));
 
+        // Focus was lost before the start; in play the back key pauses and resumes the game.
+        BackButtonService back = GameFixture.Get<BackButtonService>();
+        back.PressBack();
+        Assert.True(gym.pausePanel.activeSelf);
+        back.PressBack();
+        Assert.False(gym.pausePanel.activeSelf);
         Assert.True(Scenes.Tap("GymBtnPause"));
         Assert.Equal(0f, Time.timeScale);
         Assert.True(gym.pausePanel.activeSelf);
