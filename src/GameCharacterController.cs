@@ -328,11 +328,11 @@ public class GameCharacterController : GameView
 	private void	ProcessSpecialCloth( TallenorAssetData pData ){
 		switch (pData.targetCategoryType) {
 		case AssetCategoryType.Dressup_Suits:
-			string sss 	= pData.targetAssetId.Replace ("suits", "top");
-			RequestNewClothByDesign  ( sss , pData .showEffect );
+			string partId 	= pData.targetAssetId.Replace ("suits", "top");
+			RequestNewClothByDesign  ( partId , pData .showEffect );
 
-			sss 	= pData.targetAssetId.Replace ("suits", "skirts");
-			RequestNewClothByDesign  ( sss , pData .showEffect );
+			partId 	= pData.targetAssetId.Replace ("suits", "skirts");
+			RequestNewClothByDesign  ( partId , pData .showEffect );
 			break;
 		default:
 			break;
@@ -623,10 +623,10 @@ public class GameCharacterController : GameView
 					List<Transform>		bones 	= new List<Transform>();
 					// Bones are matched by name to this character's hierarchy. A clothing bone
 					// with no matching name is dropped, which shortens the bone array.
-					var gggg = GetComponentsInChildren<Transform>();
+					var characterBones = GetComponentsInChildren<Transform>();
 
 					foreach (var item1 in sm[i].bones) {
-						foreach (var item2 in  gggg) {
+						foreach (var item2 in  characterBones) {
 							if (item2.name == item1.name) {
 								bones.Add(item2);
 								break;
