@@ -220,8 +220,7 @@ public class GameCoverShootSceneManager : GameView
     }
     Vector3 GetScreenToWorldPos(Camera pTargetCamera, Vector3 pScreenPos)
     {
-        Vector3 tResult = pTargetCamera.ScreenToWorldPoint(pScreenPos);
-        return tResult;
+        return pTargetCamera.ScreenToWorldPoint(pScreenPos);
     }
 
     /// <summary>

@@ -359,8 +359,7 @@ public class GamePlayerDressController : GameView
             // added on other platforms.
             string _uriPrefix = (Application.platform == RuntimePlatform.Android) ? "" : "file://";
             string platformflag = "/assetbundles_android";
-            string _assetPath = _uriPrefix + Application.streamingAssetsPath + platformflag + "/models/";
-            return _assetPath;
+            return _uriPrefix + Application.streamingAssetsPath + platformflag + "/models/";
         }
     }
 
@@ -390,8 +389,7 @@ public class GamePlayerDressController : GameView
         // entries.
         string keyName = targetUrl + targetVersion.ToString ();
         if (dicAssetBundleRefs.ContainsKey (keyName)) {
-            AssetBundle tempBundle = dicAssetBundleRefs [keyName].assetBundle;
-            return tempBundle;
+            return dicAssetBundleRefs [keyName].assetBundle;
         }
         return null;
     }

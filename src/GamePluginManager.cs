@@ -354,8 +354,7 @@ public class GamePluginManager : GameView
 
     public string GetTexturePersistentDataPath(string pTextureName)
     {
-        string pFilePath = Application.persistentDataPath + "/" + pTextureName + ".png";
-        return pFilePath;
+        return Application.persistentDataPath + "/" + pTextureName + ".png";
     }
 
 
@@ -367,8 +366,7 @@ public class GamePluginManager : GameView
 
     public string GetTextureTemporaryCachePath(string pTextureName)
     {
-        string pFilePath = Application.temporaryCachePath + "/" + pTextureName + ".png";
-        return pFilePath;
+        return Application.temporaryCachePath + "/" + pTextureName + ".png";
     }
 
     public IEnumerator ProcessDownloadImage(string pImagePath, System.Action<Texture2D> pImageCallBack)

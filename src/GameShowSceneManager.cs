@@ -975,8 +975,7 @@ public class GameShowSceneManager : GameSceneManagerBase
 
     Vector3 GetScreenToWorldPos(Camera pTargetCamera, Vector3 pScreenPos)
     {
-        Vector3 tPos = pTargetCamera.ScreenToWorldPoint(pScreenPos);
-        return tPos;
+        return pTargetCamera.ScreenToWorldPoint(pScreenPos);
     }
     /// <summary>
     /// This is a ray intersected with the plane z = pZ. A ray parallel to that plane has

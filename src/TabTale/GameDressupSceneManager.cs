@@ -635,8 +635,7 @@ namespace TabTale
             // Intersects the screen ray with the plane z = pZ; a ray parallel to that plane
             // divides by zero.
             float distance = (pZ - ray.origin.z) / ray.direction.z;
-            Vector3 pos = ray.GetPoint(distance);
-            return pos;
+            return ray.GetPoint(distance);
         }
 
         private bool isFignerDown = false;

@@ -621,8 +621,7 @@ public class GamePhotoSceneManager : GameSceneManagerBase
 	/// <param name="pScreenPos">P screen position.</param>
 	private Vector3 GetScreenToWorldPos(Camera pTargetCamera, Vector3 pScreenPos)
 	{
-		Vector3 worldPos = pTargetCamera.ScreenToWorldPoint(pScreenPos);
-		return worldPos;
+		return pTargetCamera.ScreenToWorldPoint(pScreenPos);
 	}
 
 	private Vector3 GetWorldPos(Camera pCamera, Vector2 pScreenPos, float pZ)
