@@ -1195,6 +1195,7 @@ public class GameShowSceneManager : GameSceneManagerBase
                 HideMusicPauseButton();
                 if (mainController.GuideOver)
                 {
+                    gameData.OnCloseSelectEffectSignal.AddListener(OnSelectEffectPopupClose);
                     mainController.ShowPopup("UIPrefabs/selectEffectPopup", IModalMaskType.NonMasked);
                 }
                 else
@@ -1218,8 +1219,8 @@ public class GameShowSceneManager : GameSceneManagerBase
                 // already counted, so a replay inside the same visit does not count again.
                 if (curShowTimes != recordStateModel.showTimes)
                 {
-                    curShowTimes = recordStateModel.showTimes;
                     recordStateModel.showTimes++;
+                    curShowTimes = recordStateModel.showTimes;
                     FirstTimeShowFinishedFlurry();
                 }
                 // This is reset so each run records a new video. Clearing recordDataSaved allows
@@ -2557,7 +2558,7 @@ public class GameShowSceneManager : GameSceneManagerBase
     /// <summary>
     /// After closing the effect popup, the mini-game tips show until the first-guide flag is
     /// stored. After that, play starts directly. The listener is removed, so only the first close
-    /// is acted on; OnRegister adds it again for each visit.
+    /// is acted on; it is added again each time the popup opens.
     /// </summary>
     void OnSelectEffectPopupClose()
     {

@@ -266,6 +266,25 @@ public class DanceShowRankTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
+    // The judges' vote on the replay with the finish star, then the final score's replay, which
+    // goes back to the routine's design.
+    static void VoteAndReplay()
+    {
+        GameData data = GameData.Instance;
+        for (int i = 0; i < 40 && !data.videoPopupIsShow; i++)
+        {
+            EngineLoop.Run(0.5f);
+            ClickDialogButtons();
+        }
+        EngineLoop.Run(1f);
+        GameFixture.Click(GameObject.Find("VotingStarFinished"));
+        EngineLoop.Run(8f);
+        Assert.Equal(DanceStep.ShowFinalScore, data.curDanceStep);
+        GameFixture.Click(GameObject.Find("ShowFinalScoreReplay"));
+        EngineLoop.Run(1.5f);
+        Assert.Equal(DanceStep.DesignDance, data.curDanceStep);
+    }
+
     // A returning player's sixth show: it starts at once; pausing stops it until resumed, which
     // closes the pause popup; rings left untapped are misses, so no combo and the lowest dance
     // score, and the fans follow the scores. Replaying opens the effect packs: a league pack stays
@@ -296,18 +315,7 @@ public class DanceShowRankTests
         Assert.Equal(30, data.danceScore);
         Assert.Equal(Mathf.RoundToInt(1800f * (data.styleScore + data.fitnessScore + 30) / 300 + 20 * 6), data.fansNum);
 
-        for (int i = 0; i < 40 && !data.videoPopupIsShow; i++)
-        {
-            EngineLoop.Run(0.5f);
-            ClickDialogButtons();
-        }
-        EngineLoop.Run(1f);
-        GameFixture.Click(GameObject.Find("VotingStarFinished"));
-        EngineLoop.Run(8f);
-        Assert.Equal(DanceStep.ShowFinalScore, data.curDanceStep);
-        GameFixture.Click(GameObject.Find("ShowFinalScoreReplay"));
-        EngineLoop.Run(1.5f);
-        Assert.Equal(DanceStep.DesignDance, data.curDanceStep);
+        VoteAndReplay();
         GameFixture.Click(GameObject.Find("EffectPack_2"));
         Assert.Equal("UIPrefabs/RankStorePrefab", LastModal());
         GameFixture.Click(GameObject.Find("EffectPack_1"));
@@ -317,6 +325,19 @@ public class DanceShowRankTests
         PrintExceptions();
         Assert.Equal(1, data.selectEffectPackIndex);
         Assert.Equal(DanceStep.PlayDance, data.curDanceStep);
+        Assert.Equal(6, record.showTimes);
+
+        // Played through, the replay counts no second show of the visit, and a second replay
+        // opens the effect packs again and plays on.
+        for (int i = 0; i < 120 && data.curDanceStep == DanceStep.PlayDance; i++) EngineLoop.Run(0.5f);
+        VoteAndReplay();
+        GameFixture.Click(GameObject.Find("EffectPack_1"));
+        EngineLoop.Run(4f);
+        GameFixture.Click(GameObject.Find("OnTipClose"));
+        EngineLoop.Run(0.5f);
+        Assert.Equal(DanceStep.PlayDance, data.curDanceStep);
+        Assert.Equal(6, record.showTimes);
+        PrintExceptions();
         Assert.Empty(EngineLoop.Exceptions);
     }
 
