@@ -246,10 +246,12 @@ public class SalonSpaMakeupClinicTests
         EngineLoop.Run(5f);
         Assert.True(Step(4).activeSelf);
 
-        // Style: a tap on a style in the grid puts it on; combing gives the comb's style, still blue.
+        // Style: after a tap on the third hair colour, a tap on a style in the grid puts it on in
+        // that colour; combing gives the comb's style, still in that colour and blue.
+        GameFixture.Click(Object.FindObjectsOfType<GameSalonItemView>().First(v => v.type == SalonItemType.Color && v.itemData.colorIndex == 3).gameObject, 1f);
         GameSalonItemView style = Object.FindObjectsOfType<GameSalonItemView>().First(v => v.type == SalonItemType.HairType && v.itemData.modelName == "hair_003");
         GameFixture.Click(style.gameObject, 1f);
-        Assert.Equal("hair_003_1", worn(AssetCategoryType.HairSalon_Hair).targetAssetId);
+        Assert.Equal("hair_003_3", worn(AssetCategoryType.HairSalon_Hair).targetAssetId);
         Assert.True(style.mSelectObj.activeSelf);
         GameSalonCombItemView comb = Object.FindObjectOfType<GameSalonCombItemView>();
         comb.OnBeginDrag(At(Vector3.zero));
@@ -257,7 +259,7 @@ public class SalonSpaMakeupClinicTests
         EngineLoop.Run(5f);
         CultureInfo.CurrentCulture = culture;
         Assert.True(Step(5).activeSelf);
-        Assert.Equal("hair_002_1", worn(AssetCategoryType.HairSalon_Hair).targetAssetId);
+        Assert.Equal("hair_002_3", worn(AssetCategoryType.HairSalon_Hair).targetAssetId);
         Assert.Equal(dyed, worn(AssetCategoryType.HairSalon_Hair).targetMats[0].GetColor("_Discolor"));
 
         // Germs: combing the head opens the bug panel; closed, it leaves the step open, and the
@@ -289,13 +291,13 @@ public class SalonSpaMakeupClinicTests
         Assert.Equal(6, stars);
 
         // The stars' coins fill the bar; once its star has flown, Next leaves the salon, and the
-        // girl keeps the style picked in the grid.
+        // girl keeps the style and colour picked in the grid.
         for (int i = 0; i < 30 * 20 && Object.FindObjectOfType<GameFinishedStarView>() == null; i++) EngineLoop.Step();
         EngineLoop.Run(8f);
         Assert.True(Scenes.Tap("NextButton"));
         EngineLoop.Run(7f);
         Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
-        Assert.Equal("hair_003_1", worn(AssetCategoryType.HairSalon_Hair).targetAssetId);
+        Assert.Equal("hair_003_3", worn(AssetCategoryType.HairSalon_Hair).targetAssetId);
         Assert.Empty(EngineLoop.Exceptions);
     }
 

@@ -667,10 +667,10 @@ namespace TabTale
         }
         void ChangeHairType(HairType type)
         {
-            // The id is looked up by type and hairColor. hairColor is never reassigned in this
-            // class, so the light brown entry is the one used; the dye kept in the record is put
-            // back on the new hair once it is worn.
-            string typeid = gameData.HairTypeID[type][hairColor];
+            // The style is looked up by type and hairColor, and worn in the selected colour, as a
+            // tap on a style does; the dye kept in the record is put back on the new hair once it
+            // is worn.
+            string typeid = gameData.HairTypeID[type][hairColor].Substring(0, 8) + "_" + gameData.mCurColorSelectData.colorIndex;
             characterController.RequestNewClothByDesign(typeid);
             hairId = typeid;
             StartCoroutine(keepDye());
