@@ -182,7 +182,7 @@ public class GameSelectCrewSceneManager : GameView
 
         curCrewsControl = CrewsDic[mCurIndex];
         // A group with fewer than two roles has no left/right pair. Clearing curCrewsControl here
-        // makes Select and the colour buttons fail on that group.
+        // makes Select keep the saved colours and the colour buttons do nothing on that group.
         if (curCrewsControl.Length < 2)
         {
             curCrewsControl = null;
@@ -283,10 +283,14 @@ public class GameSelectCrewSceneManager : GameView
                 {
                     return;
                 }
-                List<int> colorcontrl = new List<int>();
-                colorcontrl.Add(indexTorealId(curCrewsControl[0].GetComponent<CharacterColorControl>().ColorIndex));
-                colorcontrl.Add(indexTorealId(curCrewsControl[1].GetComponent<CharacterColorControl>().ColorIndex));
-                recordStateModel.curCrewSkinColorIndex = colorcontrl;
+                // A group without a left/right pair keeps the saved skin colours.
+                if (curCrewsControl != null)
+                {
+                    List<int> colorcontrl = new List<int>();
+                    colorcontrl.Add(indexTorealId(curCrewsControl[0].GetComponent<CharacterColorControl>().ColorIndex));
+                    colorcontrl.Add(indexTorealId(curCrewsControl[1].GetComponent<CharacterColorControl>().ColorIndex));
+                    recordStateModel.curCrewSkinColorIndex = colorcontrl;
+                }
                 recordStateModel.curCrewGroupIndex = mCurIndex;
                 // Before the guide is finished, confirming leads to the main scene instead of the
                 // show.
@@ -361,6 +365,10 @@ public class GameSelectCrewSceneManager : GameView
     /// </summary>
     private void OnColorBtnClick(int barindex, int colorIndex)
     {
+        if (curCrewsControl == null)
+        {
+            return;
+        }
         SkinColorBarControl skinbar = barindex == 0 ? skinbarLeft : skinbarRight;
         CharacterColorControl colorControl = curCrewsControl[barindex].gameObject.GetComponent<CharacterColorControl>();
         colorControl.ColorIndex = colorIndex;
