@@ -202,17 +202,23 @@ public class DanceShowRankTests
         return perfect;
     }
 
-    // The judges' vote: the mean judge talks, the replay plays, the player gives three stars; then
-    // the final score, the store offer closed, and the way back to the main scene.
-    static void VoteAndLeave()
+    // The judges talk until the replay they vote on is shown.
+    static void WaitForTheVote()
     {
-        GameData data = GameData.Instance;
-        for (int i = 0; i < 40 && !data.videoPopupIsShow; i++)
+        for (int i = 0; i < 40 && !GameData.Instance.videoPopupIsShow; i++)
         {
             EngineLoop.Run(0.5f);
             ClickDialogButtons();
         }
         EngineLoop.Run(1f);
+    }
+
+    // The judges' vote: the mean judge talks, the replay plays, the player gives three stars; then
+    // the final score, the store offer closed, and the way back to the main scene.
+    static void VoteAndLeave()
+    {
+        GameData data = GameData.Instance;
+        WaitForTheVote();
         GameFixture.Click(GameObject.Find("VotingStar2"));
         Assert.Equal(Vector3.one, GameObject.Find("VotingStar2").transform.GetChild(0).localScale);
         EngineLoop.Run(28f);
@@ -271,12 +277,7 @@ public class DanceShowRankTests
     static void VoteAndReplay()
     {
         GameData data = GameData.Instance;
-        for (int i = 0; i < 40 && !data.videoPopupIsShow; i++)
-        {
-            EngineLoop.Run(0.5f);
-            ClickDialogButtons();
-        }
-        EngineLoop.Run(1f);
+        WaitForTheVote();
         GameFixture.Click(GameObject.Find("VotingStarFinished"));
         EngineLoop.Run(8f);
         Assert.Equal(DanceStep.ShowFinalScore, data.curDanceStep);
